@@ -1,0 +1,23 @@
+using UnityEngine;
+
+namespace Unwilling.Character
+{
+    public class ShadowTransformer : MonoBehaviour
+    {
+
+
+        // Update is called once per frame
+        void Update()
+        {
+            CheckForInput();
+        }
+
+        private void CheckForInput()
+        {
+            if(Input.GetKeyDown(KeyCode.T))
+            {
+                GetComponent<NpcController>().TransformateFromShadow(null);
+            }
+        }
+    }
+}

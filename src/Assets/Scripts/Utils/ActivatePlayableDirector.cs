@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Playables;
+
+public class ActivatePlayableDirector : MonoBehaviour
+{
+    void OnEnable()
+    {
+        GetComponent<PlayableDirector>().Play();
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Unwilling
+{
+
+    public class CloseApp : MonoBehaviour
+    {
+        public void CloseApplication()
+        {
+            Application.Quit();
+        }
+    }
+
+}

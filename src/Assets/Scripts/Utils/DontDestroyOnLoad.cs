@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DontDestroyOnLoad : MonoBehaviour {
+
+    private void Awake()
+    {
+        DontDestroyOnLoad(this.gameObject);
+    }
+}
