@@ -74,7 +74,7 @@ namespace Unwilling.UI.Pause {
             FMODUnity.RuntimeManager.PlayOneShot (m_openPauseInterfaceSound, Vector3.zero);
 
             // CHECK IF WE CAN SAVE THE GAME
-            if (Singleton<UIManager>.Instance.PreviousState == UIState.GAMEPLAY && !Singleton<TimedEventsManager>.Instance.WillEventsBeCalledAfterDialogue) {
+            if (Singleton<UIManager>.Instance.PreviousState == UIManager.UIState.OFF && !Singleton<TimedEventsManager>.Instance.WillEventsBeCalledAfterDialogue) {
                 m_canSaveGame = true;
             } else {
                 m_canSaveGame = false;

@@ -9,7 +9,7 @@ using Unwilling.Timer;
 using Unwilling.UDebug;
 using Unwilling.UI;
 using Unwilling.UI.Notebook;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
 using Unwilling.Environment;
 using Unwilling.Isometric;
@@ -587,7 +587,7 @@ namespace Unwilling.Character
 						}
 					}
 
-					if (npcToInteract != null && UIManager.Instance.State == UIManager.UIState.NONE)
+					if (npcToInteract != null && UIManager.Instance.State == UIManager.UIState.OFF)
 					{
 						PlayerTalking(npcToInteract);
 						List<NpcController> npcList = new List<NpcController> { npcToInteract };
@@ -601,7 +601,7 @@ namespace Unwilling.Character
 						return true;
 					}
 					// If there is no NPC to interact to and there are interactable objects, the player interact to an object
-					else if (m_interactableObjects.Count > 0 && UIManager.Instance.State == UIManager.UIState.NONE)
+					else if (m_interactableObjects.Count > 0 && UIManager.Instance.State == UIManager.UIState.OFF)
 					{
 						// normDir mide 0.5f porque quiero que mida 1 en la posicion de relativamente el propio PJ
 						Vector2 normDirObj = IsoVector2.GetVectorFromDirection(m_playerAnimController.Direction) * 0.5f;

@@ -5,7 +5,6 @@ using Unwilling.UI;
 using Unwilling.Utils;
 using UnityEngine;
 using UnityEngine.Events;
-using DialoguesEnums;
 using Unwilling.Timer;
 using Unwilling.Ink;
 using UnityEngine.SceneManagement;

@@ -8,10 +8,9 @@ using Unwilling.Scenes;
 using Unwilling.Timer;
 using Unwilling.Transitions;
 using Unwilling.UI;
-using DialoguesEnums;
 using Unwilling.Ink;
 using UnityEngine;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
 
 namespace Unwilling
@@ -92,7 +91,7 @@ namespace Unwilling
 		{
 			if (Singleton<InkManager>.Instance.GetVarState(m_inkVarToCheck).ToString() == "completado" &&
 						m_introDreamState == IntroDreamState.CHECK_SPEAK &&
-						Singleton<UIManager>.Instance.State == GameWorldState.FREE_ROAM)
+						Singleton<UIManager>.Instance.State == UIManager.UIState.OFF)
 			{
 				Singleton<PlayerController>.Instance.StopPlayer();
 				Singleton<AudioController>.Instance.PlayOneShot(m_exitDreamStart);

@@ -2,7 +2,7 @@ using DG.Tweening;
 using Polyglot;
 using System;
 using System.Collections.Generic;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
 using Unwilling.Settings;
 using UnityEngine;

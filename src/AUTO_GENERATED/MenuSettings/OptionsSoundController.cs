@@ -1,6 +1,6 @@
 using UnityEngine;
 using Unwilling.Utils;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Input;
 using Unwilling.Menu;
 using FMODUnity;

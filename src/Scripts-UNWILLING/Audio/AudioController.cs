@@ -144,7 +144,7 @@ namespace Unwilling.Audio {
                                     m_interiorMusicEvent.start();
                                     break;
                                 default:                                    
-                                    Debug.Log("This state it's not programmed: " + m_currentMusicState.ToString() + "  " + m_previousMusicState);
+                                    UnityEngine.Debug.Log("This state it's not programmed: " + m_currentMusicState.ToString() + "  " + m_previousMusicState);
                                     break;
                             }
                             break;
@@ -168,11 +168,11 @@ namespace Unwilling.Audio {
                     }
                 }
                 else {
-                    Debug.LogWarning("Music/SFX " + newMusicEvent + " Event not valid, but we carry on");
+                    UnityEngine.Debug.LogWarning("Music/SFX " + newMusicEvent + " Event not valid, but we carry on");
                 }
             }
             else {
-                Debug.LogWarning("There's no music to change");
+                UnityEngine.Debug.LogWarning("There's no music to change");
             }
         }
 
@@ -236,7 +236,7 @@ namespace Unwilling.Audio {
 
                                 break;
                             default:
-                                Debug.Log("CHANGE PREVIOUS MUSIC: " + m_previousMusicString + " " + "m_currentMusicState: " + m_currentMusicState + " m_previousMusicState: " + m_previousMusicState);
+                                UnityEngine.Debug.Log("CHANGE PREVIOUS MUSIC: " + m_previousMusicString + " " + "m_currentMusicState: " + m_currentMusicState + " m_previousMusicState: " + m_previousMusicState);
                                 break;
                         }
                         //Reajust what is the current state and previous state after doing the Swap
@@ -245,7 +245,7 @@ namespace Unwilling.Audio {
                         m_previousMusicState = musicStateAux;
                     }
                     else {
-                        Debug.LogWarning("Music/SFX " + m_currentMusicState + " Event not valid, but we carry on");
+                        UnityEngine.Debug.LogWarning("Music/SFX " + m_currentMusicState + " Event not valid, but we carry on");
                     }
                 }
             }
@@ -315,7 +315,7 @@ namespace Unwilling.Audio {
                 m_musicEvent.triggerCue();
             }
             else {
-                Debug.LogWarning("Tried to Trigger Cue, but current MUSIC EVENT didn't have one");
+                UnityEngine.Debug.LogWarning("Tried to Trigger Cue, but current MUSIC EVENT didn't have one");
             }
         }
 
@@ -397,7 +397,7 @@ namespace Unwilling.Audio {
                     _eventInstance.triggerCue();
                 }
                 else {
-                    Debug.LogWarning("Tried to Trigger Cue, but current ONE SHOT EVENT didn't have one");
+                    UnityEngine.Debug.LogWarning("Tried to Trigger Cue, but current ONE SHOT EVENT didn't have one");
                 }
             }
 

@@ -322,7 +322,7 @@ namespace Unwilling.Isometric
             return IsoDir.Zero;
         }
 
-        public static IsoDir GetEuclideanDirectionFromVector(Vector2 vector)
+        public static IsoDir GetEuclideanDirectionFromVector(this Vector2 vector)
         {
             Vector2 closestVector = GetClosestEuclideanVectorToVector(vector);
 
@@ -462,7 +462,7 @@ namespace Unwilling.Isometric
             return closestDir;
         }
 
-        public static Vector2 GetClosestEuclideanVectorToVector(Vector2 targetDir)
+        public static Vector2 GetClosestEuclideanVectorToVector(this Vector2 targetDir)
         {
             if (targetDir == m_euclideanDirections[0])
                 return targetDir;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Unwilling.Menu;
 using Unwilling.Timer;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
 
 namespace Unwilling.LoadMenu

@@ -4,7 +4,7 @@ using Unwilling.Character;
 using Unwilling.Environment;
 using Unwilling.Transitions;
 using Unwilling.UI;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Scenes;
 using Unwilling.Utils;
 using Unwilling.Roaming;
@@ -123,7 +123,7 @@ namespace Unwilling.Missions
                                     {
                                         // Revert to initial state
                                         PlayerController.Instance.EnablePlayerFreeRoam();
-                                        playerTrans.GetComponent<CharacterAudioController>().ChangeStepSoundTo(CharacterAudioController.StepType.CARPETED);
+                                        playerTrans.GetComponent<CharacterAudioController>().ChangeStepSoundTo(CharacterAudioController.StepType.INTERIOR);
                                         ObjectData cama = MissionObjectsManager.EvReturnObject("CAMA");
                                         cama.ObjTrans.localPosition = new Vector3(cama.ObjTrans.localPosition.x, 2f, cama.ObjTrans.localPosition.z);
                                         ObjectDataManager.Instance.SetObjectStateData(cama.ObjData.ObjName, cama.ObjAnim.m_inactiveAnimName);

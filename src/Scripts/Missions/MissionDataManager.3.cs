@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using Unwilling.Character;
-using Unwilling.Constants;
 using Unwilling.Environment;
 using Unwilling.Hud;
 using Unwilling.Ink;
@@ -10,11 +9,9 @@ using Unwilling.Scenes;
 using Unwilling.Timer;
 using Unwilling.Transitions;
 using Unwilling.UI;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
-using Unwilling.Items;
 using UnityEngine;
-using static Unwilling.UI.ImageDocumentManager;
 
 namespace Unwilling.Missions {
 	public partial class MissionDataManager : Singleton<MissionDataManager> {

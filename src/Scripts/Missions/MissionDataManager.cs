@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using Rewired;
 using Unwilling.Ink;
 using Unwilling.Environment;
-using Unwilling.Ink.Ink2FMOD.Runtime;
 using Unwilling.ScriptableObjects;
 using Unwilling.Save;
 using Unwilling.Transitions;

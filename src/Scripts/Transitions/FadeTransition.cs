@@ -1,7 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.Transitions
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using FMODUnity;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Polyglot;
 using Unwilling.Utils;
 using Unwilling.Input;

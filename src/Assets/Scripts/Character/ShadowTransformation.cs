@@ -1,7 +1,7 @@
 namespace Unwilling.Character {
     using UnityEngine;
     using FMODUnity;
-    using NpcController;
+    using static Unwilling.Character.NpcController;
 
     public class ShadowTransformation : MonoBehaviour {
         [EventRef]

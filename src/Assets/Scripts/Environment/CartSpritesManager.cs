@@ -34,7 +34,7 @@ namespace Unwilling.Environment
             m_npcControllerToCheck = AreaRoamManager.EvReturnNpcControllerInScene(m_characterToCheck);
             if(m_npcControllerToCheck != null)
             {
-                if(m_npcControllerToCheck.GetNpcState()== NpcController.NPC_STATES.ROAMING_SHOP)
+                if(m_npcControllerToCheck.GetNpcState()== NpcController.NpcState.ROAMING)
                 {
                     if(m_isEmilysCart)
                     {
@@ -59,7 +59,7 @@ namespace Unwilling.Environment
                 else
                 {
                     m_cartRenderer.sprite = m_cartSpriteOnAndOff[1];
-                    if(m_npcControllerToCheck.GetComponent<NpcRoaming>().GetRoamState()== NpcRoaming.RoamState.COUNTING_TIME_TO_ROAM || m_npcControllerToCheck.GetComponent<NpcRoaming>().GetRoamState() == NpcRoaming.RoamState.ENTERING_TO_INTERIOR ||
+                    if(m_npcControllerToCheck.GetComponent<NpcRoaming>().GetRoamState()== NpcRoaming.RoamState.STANDING || m_npcControllerToCheck.GetComponent<NpcRoaming>().GetRoamState() == NpcRoaming.RoamState.ENTERING_TO_INTERIOR ||
                         m_npcControllerToCheck.GetComponent<NpcRoaming>().GetRoamState() == NpcRoaming.RoamState.ENTERING_TO_POINT)
                     {
                         DOTween.Sequence().AppendInterval(30).AppendCallback(() =>
@@ -77,7 +77,7 @@ namespace Unwilling.Environment
 
         void CheckIfNPCHasStopped()
         {
-            if (m_npcControllerToCheck.GetNpcState() == NpcController.NPC_STATES.ROAMING_SHOP)
+            if (m_npcControllerToCheck.GetNpcState() == NpcController.NpcState.ROAMING)
             {
                 m_cartRenderer.DOFade(0.5f, 0.4f).SetEase(Ease.Linear).OnComplete(() =>
                 {

@@ -14,6 +14,7 @@ namespace Unwilling.Environment
         public static Action<string> EvDeactivateObject;
         public static Action<string> EvActivateObject;
         public static Func<string, NpcController> EvReturnNpcController;
+        public static Func<string, ObjectData> EvReturnObject;
 
 
         [SerializeField]
@@ -29,6 +30,7 @@ namespace Unwilling.Environment
             EvDeactivateObject += DeactivateObject;
             EvActivateObject += ActivateObject;
             EvReturnNpcController += GetNpcControllerToTalk;
+            EvReturnObject += GetObjectData;
         }
 
         void OnEnable()
@@ -42,6 +44,7 @@ namespace Unwilling.Environment
             EvDeactivateObject -= DeactivateObject;
             EvActivateObject -= ActivateObject;
             EvReturnNpcController -= GetNpcControllerToTalk;
+            EvReturnObject -= GetObjectData;
         }
 
         void CheckObjectsHaveToActivate()
@@ -92,6 +95,21 @@ namespace Unwilling.Environment
             }
             Debug.LogError("m_npcToTalk is null");
             throw new NullReferenceException();
+        }
+
+        ObjectData GetObjectData(string objectName)
+        {
+            MissionObject obj = m_SceneMissionObjects.FirstOrDefault(myObject => myObject.MissionObjectName == objectName);
+            if (obj == null)
+            {
+                return null;
+            }
+            return new ObjectData()
+            {
+                ObjTrans = obj.transform,
+                ObjData = new ObjectData.ObjectName() { ObjName = obj.MissionObjectName },
+                ObjAnim = new ObjectData.ObjectAnimation() { m_inactiveAnimName = "off" }
+            };
         }
 
         void CheckVariablesToActivate()

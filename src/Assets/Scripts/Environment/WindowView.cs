@@ -4,7 +4,6 @@ using UnityEngine;
 using Unwilling.Audio;
 using Unwilling.Input;
 using Unwilling.UI;
-using Unwilling.UI.Exploration;
 using Unwilling.Utils;
 
 namespace Unwilling.Environment

@@ -13,7 +13,7 @@ using Unwilling.Isometric;
 using Unwilling.TheaterPlay;
 using Unwilling.Save;
 using Unwilling.UI;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
 using Unwilling.Timer;
 using Unwilling.Transitions;
@@ -371,7 +371,7 @@ namespace Unwilling.Interior
         {
             if(m_checkForButtonPress && 
                 Singleton<InputRewiredManager>.Instance.A_ButtonPressed &&
-                Singleton<UIManager>.Instance.State == UIManager.UIState.NONE &&
+                Singleton<UIManager>.Instance.State == UIManager.UIState.OFF &&
                 Singleton<PlayerController>.Instance.State == PlayerController.PlayerState.FREE_ROAM)
             {
                 m_checkForButtonPress = false;

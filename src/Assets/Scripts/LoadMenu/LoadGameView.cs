@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.LoadMenu {
     public class LoadGameView : MonoBehaviour {

@@ -6,7 +6,7 @@ using Unwilling.Scenes;
 using Unwilling.Transitions;
 using Unwilling.Save;
 using Unwilling.UI.Pause;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
 using Unwilling.Ink;
 using Unwilling.Inventory;

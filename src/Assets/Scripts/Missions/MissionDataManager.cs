@@ -719,7 +719,7 @@ namespace Unwilling.Missions {
                         if(PlayerController.Instance.CurrentInterior == InteriorManager.InteriorToTransition.GILES_KIOSK) {
                             AreaRoamManager.EvTeleportNPCFromInteriorToExterior("GILES", "KIOSK");
                             AreaRoamManager.EvTeleportNPCFromInteriorToExterior("PLAYER", "KISOK_ENTRY");
-                            AreaRoamManager.EvHideInterior(InteriorManager.InteriorToTransition.GILES_KIOSK);
+                            AreaRoamManager.EvHideInterior((int)InteriorManager.InteriorToTransition.GILES_KIOSK);
                         }
 
                         MissionObjectsManager.EvCheckSwapSprite();

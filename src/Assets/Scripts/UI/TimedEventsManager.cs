@@ -22,7 +22,7 @@ namespace Unwilling.UI
 
         private void Update()
         {
-            if (Singleton<UIManager>.Instance.State == UIManager.UIState.FREE_ROAM && Singleton<PlayerController>.Instance.State == PlayerController.PlayerState.FREE_ROAM && m_listDialogueEndedEventsCallback.Count > 0 && m_canEventBeCalled)
+            if (Singleton<UIManager>.Instance.State == UIManager.UIState.OFF && Singleton<PlayerController>.Instance.State == PlayerController.PlayerState.FREE_ROAM && m_listDialogueEndedEventsCallback.Count > 0 && m_canEventBeCalled)
             {
                 CheckEvents();
             }
@@ -79,7 +79,7 @@ namespace Unwilling.UI
 
         private void TriggerNextEvent()
         {
-            if(Singleton<UIManager>.Instance.State == UIManager.UIState.FREE_ROAM && Singleton<PlayerController>.Instance.State == PlayerController.PlayerState.FREE_ROAM)
+            if(Singleton<UIManager>.Instance.State == UIManager.UIState.OFF && Singleton<PlayerController>.Instance.State == PlayerController.PlayerState.FREE_ROAM)
             {
                 m_canEventBeCalled = true;
             }

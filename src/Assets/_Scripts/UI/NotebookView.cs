@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using FMODUnity;
 using Rewired;
 using Unwilling.Utils;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Input;
 using Unwilling.Environment;
 

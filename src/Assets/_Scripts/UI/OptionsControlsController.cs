@@ -5,7 +5,7 @@ using Unwilling.Utils;
 using Unwilling.Input;
 using Unwilling.Audio;
 using Unwilling.Menu;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling
 {

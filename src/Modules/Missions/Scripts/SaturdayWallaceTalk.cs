@@ -12,7 +12,7 @@ using Unwilling.Timer;
 using Unwilling.Environment;
 using Unwilling.Interior;
 using UnityEngine.Video;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Camera;
 using Unwilling.Audio;
 using Unwilling.Isometric;

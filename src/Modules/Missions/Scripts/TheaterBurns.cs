@@ -3,16 +3,14 @@ using Unwilling.Utils;
 using Unwilling.Timer;
 using Unwilling.Ink;
 using System;
-using Unwilling.Player.Save;
 using Unwilling.UI;
 using Unwilling.Scenes;
 using Unwilling.Transitions;
 using Unwilling.Character;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Audio;
 using DG.Tweening;
 using Unwilling.Environment;
-using Unwilling.Gamepad;
 
 namespace Unwilling.Missions
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 using Unwilling.Utils;
 using System.Linq;
 using Unwilling.ScriptableObjects;
-using Unwilling.ScriptableObjectsSerialized;
 
 namespace Unwilling.Pathfinder
 {

@@ -1,4 +1,5 @@
 using System;
+using DG.Tweening;
 using UnityEngine;
 using Unwilling.UI;
 using Unwilling.Ink;
@@ -6,8 +7,6 @@ using Unwilling.Utils;
 using Unwilling.Environment;
 using Exploder.Utils;
 using System.Collections.Generic;
-using Unwilling.Dialogue;
-using Unwilling.Zones;
 using Unwilling.Character;
 using Unwilling.Timer;
 

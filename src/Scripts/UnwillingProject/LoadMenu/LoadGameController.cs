@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using FMODUnity;
-using Unwilling.DataPersistence;
 using Unwilling.Input;
-using Unwilling.Level;
 using Unwilling.Timer;
 using Unwilling.UI;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
 using Unwilling.Menu;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Unwilling.Input;
 using DG.Tweening;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Level;
 using TMPro;
 using UnityEngine.UI;

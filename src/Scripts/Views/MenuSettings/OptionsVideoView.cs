@@ -4,7 +4,7 @@ using DG.Tweening;
 using Polyglot;
 using UnityEngine;
 using UnityEngine.UI;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.MenuSettings
 {

@@ -29,7 +29,7 @@ namespace Unwilling.Environment
             Gizmos.color = Color.cyan;
             
             float camSize = m_contemplateCamSize * 2;
-            float camWidth = (m_contemplateCamSize * 2) * Camera.main.aspect;
+            float camWidth = (m_contemplateCamSize * 2) * UnityEngine.Camera.main.aspect;
             
             Gizmos.DrawWireCube((Vector3)((Vector2)transform.position + m_contemplatePoint), new Vector3(camWidth, camSize, 0.2f));
             Gizmos.DrawWireCube(transform.position, (Vector3.one / 3));

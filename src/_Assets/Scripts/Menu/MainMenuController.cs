@@ -13,7 +13,7 @@ using Unwilling.Transitions;
 using Unwilling.UI.Pause;
 using Unwilling.UI.Ending;
 using FMODUnity;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.Menu
 {

@@ -59,7 +59,7 @@ namespace Unwilling
 
             foreach (var item in newResetKeyCodeList)
             {
-                if (!Input.GetKey(item))
+                if (!UnityEngine.Input.GetKey(item))
                 {
                     allKeyCodesPressed = false;
                 }

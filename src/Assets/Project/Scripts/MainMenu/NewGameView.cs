@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using Polyglot;
 using Unwilling.Transitions;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
 using Rewired;
 using UnityEngine.Video;

@@ -279,7 +279,7 @@ namespace Unwilling.Character
             SelectAction();
 
             // Transform when the shadow state has been turned off and no menu is open
-            if (m_isAlwaysShadow == false && m_isInShadowForm == true && System.Convert.ToBoolean(m_inkManager.GetVarState("SOMBRA_" + m_npcName)) == false && global::Unwilling.Utils.Singleton<global::Unwilling.UI.UIManager>.Instance.State == global::Unwilling.UI.UIManager.EState.NO_MENU)
+            if (m_isAlwaysShadow == false && m_isInShadowForm == true && System.Convert.ToBoolean(m_inkManager.GetVarState("SOMBRA_" + m_npcName)) == false && global::Unwilling.Utils.Singleton<global::Unwilling.UI.UIManager>.Instance.State == global::Unwilling.UI.UIManager.UIState.OFF)
             {
                 TransformateFromShadow(null);
             }

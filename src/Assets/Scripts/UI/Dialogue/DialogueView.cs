@@ -316,7 +316,7 @@ namespace Unwilling.UI.Dialogue
                         if (p.charName == speakerName)
                             m_speakerR.Swap(speakerName, m_proportionTransitionsSpeed, p.charPortraitSprite, p.charPortraitClosedEyesSprite, callback);
                         else if (p.charShadowName == speakerName)
-                            m_speakerR.Swap(speakerName, m_proportionTransitionsSpeed, strangerSprite, callback: callback);
+                            m_speakerR.Swap(speakerName, m_proportionTransitionsSpeed, strangerSprite, null, callback);
                         break;
                     }
                 }

@@ -7,7 +7,7 @@ using Unwilling.Inventory;
 using Unwilling.ScriptableObjects;
 using Unwilling.Scenes;
 using Unwilling.Input;
-using UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Transitions;
 using Unwilling.Utils;
 using UnityEngine;

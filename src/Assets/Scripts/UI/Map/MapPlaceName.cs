@@ -1,5 +1,5 @@
 using Polyglot;
-using UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.UI.Map
 {

@@ -1,4 +1,4 @@
-using UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

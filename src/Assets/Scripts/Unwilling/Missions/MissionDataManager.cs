@@ -8,7 +8,6 @@ using Pathfinding;
 using Rewired;
 using Unwilling.UI;
 using Unwilling.Character;
-using Unwilling.Gamepad;
 using Unwilling.Environment;
 using Unwilling.Timer;
 using Unwilling.Transitions;

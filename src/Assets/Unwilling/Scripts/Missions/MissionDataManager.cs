@@ -4,9 +4,7 @@ using Ink.Runtime;
 using FMODUnity;
 
 using Unwilling.Ink;
-using Unwilling.Graphics;
 using Unwilling.UI;
-using Unwilling.SFX;
 using Unwilling.Utils;
 using Unwilling.Transitions;
 using Unwilling.Timer;
@@ -14,15 +12,9 @@ using Unwilling.Environment;
 using Unwilling.Character;
 using Unwilling.Roaming;
 using Unwilling.Scenes;
-using Unwilling.InteriorEnvironmentLogics;
 using Unwilling.Interior;
-using Unwilling.Puzzles;
-using Unwilling.Mechanics;
-using Unwilling.SaveLoad;
-using Unwilling.Cinematics;
-using Unwilling.Lights;
 using Unwilling.ScriptableObjects;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.Missions {
 	public partial class MissionDataManager : Singleton<MissionDataManager> {

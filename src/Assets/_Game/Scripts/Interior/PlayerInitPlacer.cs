@@ -9,7 +9,7 @@ using Unwilling.Scenes;
 using Unwilling.Timer;
 using Unwilling.Save;
 using Unwilling.Transitions;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
 
 namespace Unwilling

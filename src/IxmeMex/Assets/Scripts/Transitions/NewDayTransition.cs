@@ -9,7 +9,7 @@ namespace Unwilling.Transitions
     using Unwilling.Save;
     using Unwilling.UI;
     using Unwilling.UI.Commerce;
-    using Unwilling.UI.UIExtensions;
+    using static Unwilling.UI.UIExtensions;
     using Unwilling.Ink;
     using Unwilling.Missions;
     using Unwilling.Timer;
@@ -147,7 +147,7 @@ namespace Unwilling.Transitions
             if(GlobalTime.Instance.GameDay == 20 && TimeExtensions.IsCurrentTimeLaterThanCheckTime(21, 30) 
             && InkManager.Instance.GetVarState("sabado_pobre_progreso").ToString() != "completado" && InkManager.Instance.GetVarState("sabado_pobre_progreso").ToString() != "marcha"
             && InkManager.Instance.GetVarState("sabado_rico_progreso").ToString() != "completado" && InkManager.Instance.GetVarState("sabado_rico_helper").ToString() != "fundidoon"
-            && InkManager.Instance.GetVarState("sabado_rico_helper").ToString() != "fundidooff" && UIManager.Instance.State == UIManager.UIState.NONE)
+            && InkManager.Instance.GetVarState("sabado_rico_helper").ToString() != "fundidooff" && UIManager.Instance.State == UIManager.UIState.OFF)
             {
                 InkManager.Instance.SetVarState("sabado_rico_helper", "fundidoon");
 

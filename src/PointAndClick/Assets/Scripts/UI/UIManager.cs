@@ -17,8 +17,6 @@ using Unwilling.UI.Pause;
 using Unwilling.Inventory;
 using Unwilling.UI.Notebook;
 using Unwilling.UI.Map;
-using Log = Unwilling.Utils.Log;
-using Unwilling.Sound;
 using Unwilling.Inventory.Papers;
 
 namespace Unwilling.UI {

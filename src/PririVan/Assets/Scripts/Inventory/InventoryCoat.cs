@@ -1,5 +1,5 @@
 using UnityEngine;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.Inventory
 {

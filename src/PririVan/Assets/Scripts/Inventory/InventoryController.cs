@@ -5,7 +5,7 @@ using Unwilling.Ink;
 using Unwilling.Input;
 using Unwilling.Utils;
 using Unwilling.UI;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Environment;
 using FMODUnity;
 using Unwilling.ScriptableObjects;

@@ -194,7 +194,7 @@ namespace Unwilling.Environment
         {
             if (InkManager.Instance.GetVarState(m_inkVarToCheck) == VarTypes.BOOL_FULFILLED &&
                 m_ancientSceneState == AncientSceneState.CHECK_SPEAK_SHADOW &&
-                UIManager.Instance.State == UIManagerState.CONVERSATION)
+                UIManager.Instance.State == UIManager.UIState.DIALOGUE)
             {
                 HudButtons.EvHideHud();
                 PlayerController.Instance.MovePlayerDistInDir(18.5f, IsoVector2.GetVectorFromDirection(IsoVector2.IsoDir.NW), () =>
@@ -235,7 +235,7 @@ namespace Unwilling.Environment
         private void CheckSoggothSpokenTo()
         {
             if (InkManager.Instance.GetVarState(m_inkVarToCheckSoggoth) == VarTypes.BOOL_FULFILLED &&
-               UIManager.Instance.State == UIManagerState.CONVERSATION)
+               UIManager.Instance.State == UIManager.UIState.DIALOGUE)
             {
                 HudButtons.EvHideHud();
                 PlayerController.Instance.StopPlayer();

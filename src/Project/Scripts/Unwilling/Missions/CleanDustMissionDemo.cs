@@ -6,20 +6,15 @@ using DG.Tweening;
 using Unwilling.Environment;
 using Unwilling.Transitions;
 using Unwilling.Character;
-using Unwilling.Campaign;
 using Unwilling.Hud;
-using Unwilling.Tutorial;
 using Unwilling.Audio;
 using FMODUnity;
 using Rewired.Integration.UnityUI;
 using Unwilling.Camera;
-using Unwilling.DocumentCampaign;
 using Unwilling.Save;
 using Unwilling.UI;
 using UnwillingEnvironmentInterior = Unwilling.Interior;
 using UnwillingTimer = Unwilling.Timer;
-using Unwilling.Achievements;
-using Unwilling.Modding;
 
 namespace Unwilling.Missions
 {

@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using Polyglot;
 using DG.Tweening;
 using Unwilling.Utils;
-using Unwilling.AppManager;
-using Unwilling.Video;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.Inventory.Papers
 {

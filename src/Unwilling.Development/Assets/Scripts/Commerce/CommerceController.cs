@@ -5,7 +5,7 @@ namespace Unwilling.UI.Commerce
     using Ink;
     using Inventory;
     using Input;
-    using UIExtensions;
+    using static Unwilling.UI.UIExtensions;
     using UnityEngine;
     using Save;
     using Utils;

@@ -425,7 +425,7 @@ namespace Unwilling.UI.Commerce
                 switch (m_cityShopsData[shop].shopName)
                 {
                     case "HARRIET":
-                        if (PlayerController.Instance.CurrentInterior != InteriorManager.InteriorToTransition.NONE)
+                        if (PlayerController.Instance.CurrentInterior != InteriorManager.InteriorToTransition.EXTERIOR)
                             acceptShop = false;
                         break;
 

@@ -10,7 +10,7 @@ using Unwilling.Utils;
 using Unwilling.Ink;
 using Unwilling.Timer;
 using DG.Tweening;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.UI.Ending;
 using FMOD.Studio;
 using Unwilling.Isometric;

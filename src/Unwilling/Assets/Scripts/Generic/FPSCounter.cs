@@ -61,7 +61,7 @@ namespace Unwilling.Utils
 
             foreach (var key in resetValuesKey)
             {
-                if (!Input.GetKey(key))
+                if (!UnityEngine.Input.GetKey(key))
                 {
                     alreadyPressed = false;
                 }

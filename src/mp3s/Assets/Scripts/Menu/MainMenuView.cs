@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 using Unwilling.UI;
 using Unwilling.Utils;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.Menu
 {

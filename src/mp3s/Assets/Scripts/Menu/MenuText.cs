@@ -5,11 +5,7 @@ using Polyglot;
 using Unwilling.UI;
 using Unwilling.Utils;
 using Unwilling.Input;
-using Unwilling.UI.DialogueTree;
-using Unwilling.UI.Inventory;
-using Unwilling.UI.Options;
-using Unwilling.UI.PopUp;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.Menu
 {

@@ -14,7 +14,7 @@ namespace Unwilling.Character
 
         private void CheckForInput()
         {
-            if(Input.GetKeyDown(KeyCode.T))
+            if(UnityEngine.Input.GetKeyDown(KeyCode.T))
             {
                 GetComponent<NpcController>().TransformateFromShadow(null);
             }

@@ -6,7 +6,7 @@ namespace Unwilling.Inventory.Papers
     using Unwilling;
     using Unwilling.Input;
     using Unwilling.ScriptableObjects;
-    using Unwilling.UI.UIExtensions;
+    using static Unwilling.UI.UIExtensions;
     using Unwilling.Utils;
     using UnityEngine;
     using UnityEngine.UI;

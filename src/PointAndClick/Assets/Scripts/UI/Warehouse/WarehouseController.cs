@@ -1,20 +1,14 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Unwilling.UI;
-using Unwilling.UI.NavigationBlocks;
 using Unwilling.UI.Commerce;
 using Unwilling.Input;
 using Unwilling.Ink;
-using Unwilling.Localization;
 using Unwilling.Inventory;
 using Unwilling.Utils;
 using Unwilling.UI.Pause;
-using Unwilling.Pointer;
 using Unwilling.Timer;
 using Unwilling.Save;
-using Unwilling.Sound;
-using Unwilling.Scenario;
-using Unwilling.MemoryCard;
 
 namespace Unwilling.UI.Warehouse {
     public class WarehouseController : MonoBehaviour

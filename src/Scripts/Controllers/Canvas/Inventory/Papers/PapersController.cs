@@ -8,7 +8,7 @@ using Unwilling.Utils;
 using Unwilling.UI;
 using Unwilling.Character;
 using DG.Tweening;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.UI.Pause;
 using Unwilling.Timer;
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using Unwilling.ScriptableObjects;
 using UnityEngine.UI;
 using System;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using System.Linq;
 using DG.Tweening;
 

@@ -10,7 +10,7 @@ using Unwilling.UI.Commerce;
 using Unwilling.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using static UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.UI.Newspaper
 {

@@ -1,4 +1,4 @@
-using static UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using UnityEngine;
 
 namespace Unwilling.UI.Newspaper

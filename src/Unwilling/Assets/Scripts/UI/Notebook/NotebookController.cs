@@ -7,7 +7,7 @@ using Unwilling.Input;
 using Unwilling.UI.Pause;
 using Unwilling.Utils;
 using UnityEngine;
-using static UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 namespace Unwilling.UI.Notebook
 {

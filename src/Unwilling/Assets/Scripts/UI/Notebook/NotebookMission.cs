@@ -1,7 +1,7 @@
 using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine;
-using static UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using Unwilling.Utils;
 
 namespace Unwilling.UI.Notebook

@@ -4,7 +4,7 @@ using Polyglot;
 using Rewired;
 using System;
 using System.Collections.Generic;
-using UIExtensions;
+using static Unwilling.UI.UIExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Unwilling.Character;

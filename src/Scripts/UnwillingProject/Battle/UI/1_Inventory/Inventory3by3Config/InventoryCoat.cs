@@ -1,7 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 using Unwilling.Inventory;
-using Unwilling.UI.UIExtensions;
+using static Unwilling.UI.UIExtensions;
 
 public class InventoryCoat : MonoBehaviour
 {

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace Unwilling.Example
+{
+    /// <summary>
+    /// The typed commands: a button name presses it for a frame; `hold BUTTON[+BUTTON...] SECONDS` holds buttons;
+    /// `type TEXT` types into the focused input field; `wait SECONDS` runs frames; `look` prints the screen;
+    /// `quit` ends. Lines starting with # are comments.
+    /// </summary>
+    public class Commands
+    {
+        public const string Help = "A B X Y START SELECT ENTER ESC UP DOWN LEFT RIGHT LB RB L3 R3 | hold BUTTON[+BUTTON...] SECONDS | type TEXT | wait SECONDS | look | quit";
+
+        /// <summary>The keys of each button: the keyboard's (as the game's input map has them) and the pad's.</summary>
+        public static readonly Dictionary<string, KeyCode[]> Buttons = new Dictionary<string, KeyCode[]>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "A", new[] { Rewired.ReInput.KeyForAction("Interact Button") } },
+            { "B", new[] { Rewired.ReInput.KeyForAction("Cancel Button") } },
+            { "X", new[] { Rewired.ReInput.KeyForAction("Notebook Button") } },
+            { "Y", new[] { Rewired.ReInput.KeyForAction("Inventory Button") } },
+            { "START", new[] { Rewired.ReInput.KeyForAction("Start Button"), KeyCode.Joystick1Button7 } },
+            { "SELECT", new[] { Rewired.ReInput.KeyForAction("Select Button"), KeyCode.Joystick1Button6 } },
+            { "ENTER", new[] { Rewired.ReInput.KeyForAction("Start Interface Button") } },
+            { "ESC", new[] { Rewired.ReInput.KeyForAction("Escape Button") } },
+            { "UP", new[] { Rewired.ReInput.KeyForAction("Move Up") } },
+            { "DOWN", new[] { Rewired.ReInput.KeyForAction("Move Down") } },
+            { "LEFT", new[] { Rewired.ReInput.KeyForAction("Move Left") } },
+            { "RIGHT", new[] { Rewired.ReInput.KeyForAction("Move Right") } },
+            { "LB", new[] { Rewired.ReInput.KeyForAction("Left Bumper"), KeyCode.Joystick1Button4 } },
+            { "RB", new[] { Rewired.ReInput.KeyForAction("Right Bumper"), KeyCode.Joystick1Button5 } },
+            { "L3", new[] { KeyCode.Joystick1Button8 } },
+            { "R3", new[] { KeyCode.Joystick1Button9 } }
+        };
+
+        private readonly TextWriter m_output;
+
+        public Commands(TextWriter output)
+        {
+            m_output = output;
+        }
+
+        /// <summary>True once the game has quit or `quit` was typed.</summary>
+        public bool Finished => m_quit || Engine.QuitRequested;
+
+        private bool m_quit;
+
+        public void Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#") || Finished)
+            {
+                return;
+            }
+
+            string[] parts = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            string command = parts[0].ToLowerInvariant();
+            string argument = parts.Length > 1 ? parts[1].Trim() : "";
+
+            switch (command)
+            {
+                case "look":
+                    string screen = Engine.Look();
+                    m_output.Write(screen.Length > 0 ? screen : "(nothing on screen)\n");
+                    break;
+                case "wait":
+                    if (TryParseSeconds(argument, out float seconds))
+                    {
+                        Engine.RunSeconds(seconds);
+                    }
+                    break;
+                case "type":
+                    if (!Engine.Type(argument))
+                    {
+                        m_output.WriteLine("No text field is taking input now.");
+                    }
+                    Engine.Step();
+                    break;
+                case "hold":
+                    Hold(argument);
+                    break;
+                case "quit":
+                    m_quit = true;
+                    break;
+                default:
+                    if (Buttons.TryGetValue(command, out KeyCode[] keys))
+                    {
+                        Press(keys, 1);
+                    }
+                    else
+                    {
+                        m_output.WriteLine("Unknown command '" + line + "'. Commands: " + Help);
+                    }
+                    break;
+            }
+
+            if (Engine.QuitRequested)
+            {
+                m_output.WriteLine("The game has quit.");
+            }
+        }
+
+        private void Hold(string argument)
+        {
+            string[] parts = argument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 2 || !TryParseSeconds(parts[1], out float seconds))
+            {
+                m_output.WriteLine("Usage: hold BUTTON[+BUTTON...] SECONDS");
+                return;
+            }
+
+            List<KeyCode> keys = new List<KeyCode>();
+            foreach (string name in parts[0].Split('+'))
+            {
+                if (!Buttons.TryGetValue(name, out KeyCode[] buttonKeys))
+                {
+                    m_output.WriteLine("Unknown button '" + name + "'. Buttons: " + string.Join(" ", Buttons.Keys));
+                    return;
+                }
+                keys.AddRange(buttonKeys);
+            }
+            Press(keys, Math.Max(1, Mathf.CeilToInt(seconds / Engine.FrameTime - 0.001f)));
+        }
+
+        /// <summary>Holds the keys for the frames given, then runs the frame that releases them.</summary>
+        private static void Press(IEnumerable<KeyCode> keys, int frames)
+        {
+            foreach (KeyCode key in keys.Where(k => k != KeyCode.None))
+            {
+                Engine.Press(key, frames);
+            }
+            Engine.RunFrames(frames + 1);
+        }
+
+        private bool TryParseSeconds(string text, out float seconds)
+        {
+            if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) && seconds >= 0f)
+            {
+                return true;
+            }
+            m_output.WriteLine("Expected a number of seconds, not '" + text + "'.");
+            return false;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Unwilling.Intro;
+
+namespace Unwilling.Example
+{
+    public static partial class Scenes
+    {
+        /// <summary>The first scene: InitScript starts the clock and loads the studio logos.</summary>
+        private static void InitGame()
+        {
+            Build.Add<InitScript>("InitScript");
+        }
+
+        /// <summary>The studio logo, its video and the Ink + FMOD credits, while the next scenes load behind.</summary>
+        private static void LogoStudio()
+        {
+            SpriteRenderer background = Build.Add<SpriteRenderer>("Background");
+            background.sprite = Build.Sprite("logo_background");
+
+            Transform canvas = Build.Add<Canvas>("Canvas").transform;
+            CanvasGroup fog = Build.Group("Fog", canvas);
+            List<Image> fogImages = new List<Image> { Build.Image("Fog_1", fog.transform, "fog"), Build.Image("Fog_2", fog.transform, "fog") };
+            Image cybebexLogo = Build.Image("CybeBex_Logo", canvas, "cybebex_logo", 0f);
+            Image credits = Build.Image("Ink_FMOD_Credits", canvas, "ink_fmod_credits", 0f);
+            CanvasGroup logoGroup = Build.Group("Unwilling_Logo", canvas, 0f);
+            Image rotatingLogo = Build.Image("Logo_Circle", logoGroup.transform, "unwilling_logo_circle");
+            Build.Image("Logo_Title", logoGroup.transform, "unwilling_logo");
+
+            VideoPlayer video = Build.Add<VideoPlayer>("Logo_Video");
+            video.clip = new VideoClip { name = "cybebex_logo_video", length = 5.0 };
+
+            InitLogos logos = Build.Add<InitLogos>("InitLogos");
+            Build.Set(logos, "m_fogCanvasroup", fog);
+            Build.Set(logos, "m_fogImages", fogImages);
+            Build.Set(logos, "m_cybebexLogo", cybebexLogo);
+            Build.Set(logos, "m_InkAndFMODCreditsImage", credits);
+            Build.Set(logos, "m_backgroundRenderer", background);
+            Build.Set(logos, "m_videoLogoPlayer", video);
+            Build.Set(logos, "m_logoCanvasGroup", logoGroup);
+            Build.Set(logos, "m_logoToRotateRectTransform", rotatingLogo.rectTransform);
+        }
+    }
+}

@@ -1,0 +1,145 @@
+// Stand-in for Rewired's entry point (ReInput) and for its input configuration, which is made in Rewired's editor
+// and which we don't have: here it is a built-in default, one keyboard map (KeyboardMapTable below), read from the
+// keyboard of the engine stand-in (UnityEngine.Input). No joystick is ever connected, so the controller events
+// are never raised. Host-facing (not part of Rewired): DefaultKeyboardMap, KeyForAction, Reset.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Rewired
+{
+    public static class ReInput
+    {
+        /// <summary>
+        /// The built-in input configuration: player 0's keyboard map, in category "Default", action → key.
+        /// Buttons read their key through UnityEngine.Input; an axis is +1 while its positive key is held,
+        /// −1 while its negative key is, 0 with neither or both.
+        /// <code>
+        /// Interact Button         S
+        /// Cancel Button           D
+        /// Notebook Button         A
+        /// Inventory Button        W
+        /// Start Button            Return
+        /// Start Interface Button  KeypadEnter
+        /// Escape Button           Escape
+        /// Select Button           G
+        /// Right Bumper            E
+        /// Left Bumper             Q
+        /// Move Up                 UpArrow
+        /// Move Down               DownArrow
+        /// Move Left               LeftArrow
+        /// Move Right              RightArrow
+        /// Move Horizontal (axis)  RightArrow +1, LeftArrow −1
+        /// Move Vertical (axis)    UpArrow +1, DownArrow −1
+        /// Zoom Map (axis)         Z +1, X −1   (Rewired's PageUp/PageDown; KeyCode here has no page keys)
+        /// Interaction Button      S            (not in InputRewiredManager: the action name that InventoryButton
+        ///                                       compares its inspector field with; mapped like Interact Button)
+        /// </code>
+        /// </summary>
+        private static readonly (string action, KeyCode key, Pole pole)[] KeyboardMapTable =
+        {
+            ("Interact Button", KeyCode.S, Pole.Positive),
+            ("Cancel Button", KeyCode.D, Pole.Positive),
+            ("Notebook Button", KeyCode.A, Pole.Positive),
+            ("Inventory Button", KeyCode.W, Pole.Positive),
+            ("Start Button", KeyCode.Return, Pole.Positive),
+            ("Start Interface Button", KeyCode.KeypadEnter, Pole.Positive),
+            ("Escape Button", KeyCode.Escape, Pole.Positive),
+            ("Select Button", KeyCode.G, Pole.Positive),
+            ("Right Bumper", KeyCode.E, Pole.Positive),
+            ("Left Bumper", KeyCode.Q, Pole.Positive),
+            ("Move Up", KeyCode.UpArrow, Pole.Positive),
+            ("Move Down", KeyCode.DownArrow, Pole.Positive),
+            ("Move Left", KeyCode.LeftArrow, Pole.Positive),
+            ("Move Right", KeyCode.RightArrow, Pole.Positive),
+            ("Move Horizontal", KeyCode.RightArrow, Pole.Positive),
+            ("Move Horizontal", KeyCode.LeftArrow, Pole.Negative),
+            ("Move Vertical", KeyCode.UpArrow, Pole.Positive),
+            ("Move Vertical", KeyCode.DownArrow, Pole.Negative),
+            ("Zoom Map", KeyCode.Z, Pole.Positive),
+            ("Zoom Map", KeyCode.X, Pole.Negative),
+            ("Interaction Button", KeyCode.S, Pole.Positive)
+        };
+
+        /// <summary>The category of the built-in keyboard map.</summary>
+        public const string DefaultCategory = "Default";
+
+        private static readonly PlayerHelper s_players = new PlayerHelper();
+
+        internal static readonly Controller Keyboard = new Controller(0, ControllerType.Keyboard, "Keyboard");
+
+        public static PlayerHelper players => s_players;
+
+        /// <summary>Never raised: no joystick is ever connected here.</summary>
+        public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
+
+        /// <summary>Never raised: no joystick is ever connected here.</summary>
+        public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
+
+        /// <summary>The built-in keyboard map as a list of its bindings (action, key, pole), in table order.</summary>
+        public static IReadOnlyList<ActionElementMap> DefaultKeyboardMap => KeyboardMapTable
+            .Select(row => new ActionElementMap(row.action, row.key, row.pole))
+            .ToList();
+
+        /// <summary>The key bound to the action (its negative key for Pole.Negative), KeyCode.None if there is none.</summary>
+        public static KeyCode KeyForAction(string action, Pole pole = Pole.Positive)
+        {
+            foreach ((string action, KeyCode key, Pole pole) row in KeyboardMapTable)
+            {
+                if (row.action == action && row.pole == pole)
+                {
+                    return row.key;
+                }
+            }
+            return KeyCode.None;
+        }
+
+        /// <summary>Whether the configuration has this action.</summary>
+        internal static bool HasAction(string action) => KeyboardMapTable.Any(row => row.action == action);
+
+        /// <summary>Enables every map again (the game disables the keyboard map while the player types a name).</summary>
+        public static void Reset()
+        {
+            s_players.ResetMaps();
+        }
+
+        internal static ControllerMap CreateKeyboardMap()
+        {
+            return new ControllerMap(Keyboard, DefaultCategory,
+                KeyboardMapTable.Select(row => new ActionElementMap(row.action, row.key, row.pole)));
+        }
+
+        public sealed class PlayerHelper
+        {
+            private readonly Dictionary<int, Player> m_players = new Dictionary<int, Player>();
+
+            internal PlayerHelper()
+            {
+            }
+
+            /// <summary>The same Player for the same id; only player 0 has the keyboard. Null for a negative id.</summary>
+            public Player GetPlayer(int playerId)
+            {
+                if (playerId < 0)
+                {
+                    return null;
+                }
+                if (!m_players.TryGetValue(playerId, out Player player))
+                {
+                    player = new Player(playerId == 0);
+                    m_players[playerId] = player;
+                }
+                return player;
+            }
+
+            internal void ResetMaps()
+            {
+                foreach (Player player in m_players.Values)
+                {
+                    player.EnableAllMaps();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,482 @@
+// Stand-in for Unity's 2D physics: box, circle and polygon colliders as shapes in world space, raycasts and
+// overlaps against them, rigid bodies that move by their velocity (and gravity), and the trigger messages
+// (OnTriggerEnter2D/Stay/Exit) for overlapping pairs where one is a trigger and one has a Rigidbody2D.
+// There is no collision response: the game stops its characters with its own raycasts.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger { get; set; }
+
+        public Vector2 offset { get; set; }
+
+        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+
+        public bool usedByComposite { get; set; }
+
+        /// <summary>The collider's outline in world space (a circle as a polygon).</summary>
+        internal virtual List<Vector2[]> WorldPaths() => new List<Vector2[]>();
+
+        internal bool IsLive => !m_destroyed && m_enabled && m_gameObject.activeInHierarchy && !m_gameObject.m_isPlaceholder;
+
+        public Bounds bounds
+        {
+            get
+            {
+                List<Vector2> points = WorldPaths().SelectMany(p => p).ToList();
+                if (points.Count == 0)
+                {
+                    return new Bounds(transform.position, Vector3.zero);
+                }
+                float minX = points.Min(p => p.x), maxX = points.Max(p => p.x);
+                float minY = points.Min(p => p.y), maxY = points.Max(p => p.y);
+                return new Bounds(new Vector3((minX + maxX) / 2f, (minY + maxY) / 2f, 0f), new Vector3(maxX - minX, maxY - minY, 0f));
+            }
+        }
+
+        public bool OverlapPoint(Vector2 point) => WorldPaths().Any(path => Geometry.Contains(path, point));
+
+        public ColliderDistance2D Distance(Collider2D collider)
+        {
+            List<Vector2[]> mine = WorldPaths();
+            List<Vector2[]> theirs = collider.WorldPaths();
+            bool overlapped = Geometry.Overlap(mine, theirs);
+            float distance = Geometry.Distance(mine, theirs);
+            return new ColliderDistance2D { distance = overlapped ? -distance : distance, isOverlapped = overlapped, isValid = true };
+        }
+
+        public bool IsTouching(Collider2D collider) => IsLive && collider.IsLive && Geometry.Overlap(WorldPaths(), collider.WorldPaths());
+    }
+
+    public sealed class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+
+        internal override List<Vector2[]> WorldPaths()
+        {
+            Vector2 h = size * 0.5f;
+            Vector2[] corners =
+            {
+                offset + new Vector2(-h.x, -h.y), offset + new Vector2(h.x, -h.y),
+                offset + new Vector2(h.x, h.y), offset + new Vector2(-h.x, h.y)
+            };
+            return new List<Vector2[]> { corners.Select(c => (Vector2)transform.TransformPoint(c)).ToArray() };
+        }
+    }
+
+    public sealed class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+
+        internal override List<Vector2[]> WorldPaths()
+        {
+            Vector3 scale = transform.lossyScale;
+            float r = radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
+            Vector2 center = transform.TransformPoint(offset);
+            Vector2[] points = new Vector2[16];
+            for (int i = 0; i < points.Length; i++)
+            {
+                float angle = i * Mathf.PI * 2f / points.Length;
+                points[i] = center + new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * r;
+            }
+            return new List<Vector2[]> { points };
+        }
+    }
+
+    public sealed class PolygonCollider2D : Collider2D
+    {
+        private List<Vector2[]> m_paths = new List<Vector2[]>
+        {
+            new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) }
+        };
+
+        public Vector2[] points
+        {
+            get { return m_paths.Count > 0 ? (Vector2[])m_paths[0].Clone() : new Vector2[0]; }
+            set
+            {
+                if (m_paths.Count == 0)
+                {
+                    m_paths.Add(null);
+                }
+                m_paths[0] = (Vector2[])value.Clone();
+            }
+        }
+
+        public int pathCount
+        {
+            get { return m_paths.Count; }
+            set
+            {
+                while (m_paths.Count < value)
+                {
+                    m_paths.Add(new Vector2[0]);
+                }
+                if (m_paths.Count > value)
+                {
+                    m_paths.RemoveRange(value, m_paths.Count - value);
+                }
+            }
+        }
+
+        public Vector2[] GetPath(int index) => (Vector2[])m_paths[index].Clone();
+
+        public void SetPath(int index, Vector2[] points)
+        {
+            pathCount = Math.Max(pathCount, index + 1);
+            m_paths[index] = (Vector2[])points.Clone();
+        }
+
+        internal override List<Vector2[]> WorldPaths()
+        {
+            return m_paths.Where(p => p.Length > 0).Select(p => p.Select(v => (Vector2)transform.TransformPoint(v + offset)).ToArray()).ToList();
+        }
+    }
+
+    public enum RigidbodyType2D
+    {
+        Dynamic = 0,
+        Kinematic = 1,
+        Static = 2
+    }
+
+    public sealed class Rigidbody2D : Component
+    {
+        public Vector2 velocity { get; set; }
+        public float gravityScale { get; set; } = 1f;
+        public RigidbodyType2D bodyType { get; set; }
+        public float mass { get; set; } = 1f;
+        public bool simulated { get; set; } = true;
+        public Vector2 position => transform.position;
+
+        public void AddForce(Vector2 force)
+        {
+            if (bodyType == RigidbodyType2D.Dynamic)
+            {
+                velocity += force / mass * Time.fixedDeltaTime;
+            }
+        }
+
+        public void MovePosition(Vector2 position)
+        {
+            transform.position = new Vector3(position.x, position.y, transform.position.z);
+        }
+    }
+
+    public struct RaycastHit2D
+    {
+        public Vector2 point { get; set; }
+        public Vector2 normal { get; set; }
+        public float distance { get; set; }
+        public float fraction { get; set; }
+        public Collider2D collider { get; internal set; }
+        public Transform transform => collider != null ? collider.transform : null;
+        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
+
+        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
+    }
+
+    public struct ContactFilter2D
+    {
+        public bool useTriggers;
+        public bool useLayerMask;
+        public LayerMask layerMask;
+
+        public void SetLayerMask(LayerMask mask)
+        {
+            layerMask = mask;
+            useLayerMask = true;
+        }
+
+        public ContactFilter2D NoFilter() => new ContactFilter2D { useTriggers = true };
+    }
+
+    public struct ColliderDistance2D
+    {
+        public float distance { get; set; }
+        public bool isOverlapped { get; set; }
+        public bool isValid { get; set; }
+    }
+
+    public class Physics2D
+    {
+        public const int DefaultRaycastLayers = -5;
+
+        private static readonly HashSet<(Collider2D, Collider2D)> s_contacts = new HashSet<(Collider2D, Collider2D)>();
+
+        public static bool queriesHitTriggers { get; set; } = true;
+
+        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+
+        private static IEnumerable<Collider2D> LiveColliders()
+        {
+            return Object.FindObjectsOfType<Collider2D>().Where(c => c.IsLive);
+        }
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
+        {
+            return RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
+        }
+
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
+        {
+            Vector2 dir = direction.normalized;
+            List<RaycastHit2D> hits = new List<RaycastHit2D>();
+            foreach (Collider2D collider in LiveColliders())
+            {
+                if ((layerMask & (1 << collider.gameObject.layer)) == 0 || (collider.isTrigger && !queriesHitTriggers))
+                {
+                    continue;
+                }
+                if (Geometry.Raycast(collider.WorldPaths(), origin, dir, distance, out float hitDistance, out Vector2 normal))
+                {
+                    hits.Add(new RaycastHit2D
+                    {
+                        collider = collider,
+                        distance = hitDistance,
+                        point = origin + dir * hitDistance,
+                        normal = normal,
+                        fraction = float.IsInfinity(distance) ? 0f : hitDistance / distance
+                    });
+                }
+            }
+            return hits.OrderBy(h => h.distance).ToArray();
+        }
+
+        public static int OverlapCollider(Collider2D collider, ContactFilter2D contactFilter, Collider2D[] results)
+        {
+            List<Vector2[]> shape = collider.WorldPaths();
+            int count = 0;
+            foreach (Collider2D other in LiveColliders())
+            {
+                if (count >= results.Length)
+                {
+                    break;
+                }
+                if (other == collider || (other.isTrigger && !contactFilter.useTriggers)
+                    || (contactFilter.useLayerMask && (contactFilter.layerMask & (1 << other.gameObject.layer)) == 0))
+                {
+                    continue;
+                }
+                if (Geometry.Overlap(shape, other.WorldPaths()))
+                {
+                    results[count++] = other;
+                }
+            }
+            return count;
+        }
+
+        /// <summary>One physics step: bodies move by their velocity, then the trigger messages go out.</summary>
+        internal static void UpdateTriggers()
+        {
+            foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
+            {
+                if (!body.simulated || body.bodyType == RigidbodyType2D.Static)
+                {
+                    continue;
+                }
+                if (body.bodyType == RigidbodyType2D.Dynamic && body.gravityScale != 0f)
+                {
+                    body.velocity += gravity * body.gravityScale * Time.deltaTime;
+                }
+                if (body.velocity != Vector2.zero)
+                {
+                    body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
+                }
+            }
+
+            List<Collider2D> colliders = LiveColliders().ToList();
+            HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < colliders.Count; i++)
+            {
+                for (int j = i + 1; j < colliders.Count; j++)
+                {
+                    Collider2D a = colliders[i], b = colliders[j];
+                    if (!a.isTrigger && !b.isTrigger)
+                    {
+                        continue;
+                    }
+                    Rigidbody2D bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
+                    if ((bodyA == null && bodyB == null) || (bodyA != null && bodyA == bodyB))
+                    {
+                        continue;
+                    }
+                    if (Geometry.Overlap(a.WorldPaths(), b.WorldPaths()))
+                    {
+                        now.Add(a.m_instanceId < b.m_instanceId ? (a, b) : (b, a));
+                    }
+                }
+            }
+            foreach ((Collider2D a, Collider2D b) in s_contacts.ToList())
+            {
+                if (!now.Contains((a, b)))
+                {
+                    s_contacts.Remove((a, b));
+                    if (a != null && a.m_gameObject.activeInHierarchy)
+                    {
+                        Runtime.SendTrigger(a, b, 2);
+                    }
+                    if (b != null && b.m_gameObject.activeInHierarchy)
+                    {
+                        Runtime.SendTrigger(b, a, 2);
+                    }
+                }
+            }
+            foreach ((Collider2D a, Collider2D b) in now)
+            {
+                int kind = s_contacts.Add((a, b)) ? 0 : 1;
+                Runtime.SendTrigger(a, b, kind);
+                Runtime.SendTrigger(b, a, kind);
+            }
+        }
+
+        internal static void Reset()
+        {
+            s_contacts.Clear();
+        }
+    }
+
+    /// <summary>Plane geometry on polygons (lists of closed outlines).</summary>
+    internal static class Geometry
+    {
+        public static bool Contains(Vector2[] polygon, Vector2 point)
+        {
+            bool inside = false;
+            for (int i = 0, j = polygon.Length - 1; i < polygon.Length; j = i++)
+            {
+                Vector2 a = polygon[i], b = polygon[j];
+                if ((a.y > point.y) != (b.y > point.y) && point.x < (b.x - a.x) * (point.y - a.y) / (b.y - a.y) + a.x)
+                {
+                    inside = !inside;
+                }
+            }
+            return inside;
+        }
+
+        private static IEnumerable<(Vector2, Vector2)> Edges(Vector2[] polygon)
+        {
+            for (int i = 0; i < polygon.Length; i++)
+            {
+                yield return (polygon[i], polygon[(i + 1) % polygon.Length]);
+            }
+        }
+
+        private static bool SegmentsCross(Vector2 p1, Vector2 p2, Vector2 q1, Vector2 q2)
+        {
+            float d1 = Cross(q2 - q1, p1 - q1), d2 = Cross(q2 - q1, p2 - q1);
+            float d3 = Cross(p2 - p1, q1 - p1), d4 = Cross(p2 - p1, q2 - p1);
+            return ((d1 > 0 && d2 < 0) || (d1 < 0 && d2 > 0)) && ((d3 > 0 && d4 < 0) || (d3 < 0 && d4 > 0));
+        }
+
+        private static float Cross(Vector2 a, Vector2 b) => a.x * b.y - a.y * b.x;
+
+        public static bool Overlap(List<Vector2[]> a, List<Vector2[]> b)
+        {
+            foreach (Vector2[] pa in a)
+            {
+                foreach (Vector2[] pb in b)
+                {
+                    if (pa.Length == 0 || pb.Length == 0)
+                    {
+                        continue;
+                    }
+                    if (Contains(pa, pb[0]) || Contains(pb, pa[0]))
+                    {
+                        return true;
+                    }
+                    foreach ((Vector2 a1, Vector2 a2) in Edges(pa))
+                    {
+                        foreach ((Vector2 b1, Vector2 b2) in Edges(pb))
+                        {
+                            if (SegmentsCross(a1, a2, b1, b2))
+                            {
+                                return true;
+                            }
+                        }
+                    }
+                }
+            }
+            return false;
+        }
+
+        private static float PointSegment(Vector2 p, Vector2 a, Vector2 b)
+        {
+            Vector2 ab = b - a;
+            float t = ab.sqrMagnitude < 1e-12f ? 0f : Mathf.Clamp01(Vector2.Dot(p - a, ab) / ab.sqrMagnitude);
+            return (p - (a + ab * t)).magnitude;
+        }
+
+        /// <summary>The shortest distance between the outlines.</summary>
+        public static float Distance(List<Vector2[]> a, List<Vector2[]> b)
+        {
+            float best = float.PositiveInfinity;
+            foreach (Vector2[] pa in a)
+            {
+                foreach (Vector2[] pb in b)
+                {
+                    foreach (Vector2 p in pa)
+                    {
+                        foreach ((Vector2 b1, Vector2 b2) in Edges(pb))
+                        {
+                            best = Math.Min(best, PointSegment(p, b1, b2));
+                        }
+                    }
+                    foreach (Vector2 p in pb)
+                    {
+                        foreach ((Vector2 a1, Vector2 a2) in Edges(pa))
+                        {
+                            best = Math.Min(best, PointSegment(p, a1, a2));
+                        }
+                    }
+                }
+            }
+            return float.IsInfinity(best) ? 0f : best;
+        }
+
+        /// <summary>The first crossing of a ray with an outline; a ray that starts inside hits at once.</summary>
+        public static bool Raycast(List<Vector2[]> paths, Vector2 origin, Vector2 dir, float maxDistance, out float distance, out Vector2 normal)
+        {
+            distance = float.PositiveInfinity;
+            normal = Vector2.zero;
+            foreach (Vector2[] path in paths)
+            {
+                if (path.Length == 0)
+                {
+                    continue;
+                }
+                if (Contains(path, origin))
+                {
+                    distance = 0f;
+                    normal = -dir;
+                    return true;
+                }
+                foreach ((Vector2 a, Vector2 b) in Edges(path))
+                {
+                    Vector2 edge = b - a;
+                    float denominator = Cross(dir, edge);
+                    if (Math.Abs(denominator) < 1e-9f)
+                    {
+                        continue;
+                    }
+                    float t = Cross(a - origin, edge) / denominator;
+                    float u = Cross(a - origin, dir) / denominator;
+                    if (t >= 0f && u >= 0f && u <= 1f && t < distance)
+                    {
+                        distance = t;
+                        Vector2 n = new Vector2(edge.y, -edge.x).normalized;
+                        normal = Vector2.Dot(n, dir) > 0 ? -n : n;
+                    }
+                }
+            }
+            return distance <= maxDistance;
+        }
+    }
+}

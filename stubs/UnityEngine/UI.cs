@@ -1,0 +1,414 @@
+// Stand-in for Unity's uGUI (UnityEngine.UI, UnityEngine.EventSystems): the components keep their values
+// (a text, a sprite, a colour, an input field's text and focus). Nothing is drawn; Engine.Look lists the
+// texts and images that would be visible (active, enabled, with alpha above 0 through their canvas groups).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        public RectTransform rectTransform
+        {
+            get
+            {
+                if (!(transform is RectTransform))
+                {
+                    gameObject.AddComponent<RectTransform>();
+                }
+                return (RectTransform)transform;
+            }
+        }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+
+        public GameObject currentSelectedGameObject { get; private set; }
+
+        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        private Material m_material;
+
+        public Color color { get; set; } = Color.white;
+
+        public virtual Material material
+        {
+            get { return m_material ?? (m_material = new Material()); }
+            set { m_material = value; }
+        }
+
+        public bool raycastTarget { get; set; } = true;
+
+        public Canvas canvas => GetComponentInParent<Canvas>();
+
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+        {
+            color = new Color(color.r, color.g, color.b, alpha);
+        }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        public bool maskable { get; set; } = true;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type
+        {
+            Simple,
+            Sliced,
+            Tiled,
+            Filled
+        }
+
+        public Sprite sprite { get; set; }
+        public Sprite overrideSprite { get => sprite; set => sprite = value; }
+        public Type type { get; set; }
+        public float fillAmount { get; set; } = 1f;
+        public bool preserveAspect { get; set; }
+
+        public void SetNativeSize() { }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+    }
+
+    public enum TextAnchor
+    {
+        UpperLeft,
+        UpperCenter,
+        UpperRight,
+        MiddleLeft,
+        MiddleCenter,
+        MiddleRight,
+        LowerLeft,
+        LowerCenter,
+        LowerRight
+    }
+
+    public class Text : MaskableGraphic
+    {
+        private string m_text = "";
+        private TextGenerator m_generator;
+
+        public virtual string text
+        {
+            get { return m_text; }
+            set { m_text = value ?? ""; }
+        }
+
+        public int fontSize { get; set; } = 14;
+        public Font font { get; set; }
+        public float lineSpacing { get; set; } = 1f;
+        public FontStyle fontStyle { get; set; }
+        public TextAnchor alignment { get; set; }
+        public bool supportRichText { get; set; } = true;
+
+        /// <summary>Each line of the text (as it breaks) is one font size high.</summary>
+        public float preferredHeight => (m_text.Count(c => c == '\n') + 1) * fontSize * lineSpacing;
+
+        public float preferredWidth => m_text.Split('\n').Max(l => l.Length) * fontSize * 0.5f;
+
+        public TextGenerator cachedTextGenerator
+        {
+            get
+            {
+                if (m_generator == null)
+                {
+                    m_generator = new TextGenerator();
+                }
+                m_generator.Populate(m_text, fontSize);
+                return m_generator;
+            }
+        }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+
+        public virtual void Select()
+        {
+            EventSystem.current?.SetSelectedGameObject(gameObject);
+        }
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+    }
+
+    /// <summary>A text box; the host types into the focused one (Engine.Type), a character at a time.</summary>
+    public class InputField : Selectable
+    {
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        private string m_text = "";
+
+        internal static InputField s_focused;
+
+        public string text
+        {
+            get { return m_text; }
+            set
+            {
+                string newText = value ?? "";
+                if (characterLimit > 0 && newText.Length > characterLimit)
+                {
+                    newText = newText.Substring(0, characterLimit);
+                }
+                if (newText == m_text)
+                {
+                    return;
+                }
+                m_text = newText;
+                if (textComponent != null)
+                {
+                    textComponent.text = newText;
+                }
+                onValueChanged.Invoke(newText);
+            }
+        }
+
+        public Text textComponent { get; set; }
+        public Graphic placeholder { get; set; }
+        public int characterLimit { get; set; }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public bool isFocused => s_focused == this && isActiveAndEnabled;
+
+        public void ActivateInputField()
+        {
+            s_focused = this;
+        }
+
+        public void DeactivateInputField()
+        {
+            if (s_focused == this)
+            {
+                s_focused = null;
+                onEndEdit.Invoke(m_text);
+            }
+        }
+
+        public override void Select()
+        {
+            base.Select();
+            ActivateInputField();
+        }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        public float value { get; set; }
+        public float size { get; set; } = 0.2f;
+    }
+
+    public class Slider : Selectable
+    {
+        public float value { get; set; }
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1f;
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content { get; set; }
+        public float verticalNormalizedPosition { get; set; } = 1f;
+        public float horizontalNormalizedPosition { get; set; }
+        public Scrollbar verticalScrollbar { get; set; }
+    }
+
+    public class Dropdown : Selectable
+    {
+        public class OptionData
+        {
+            public OptionData() { }
+
+            public OptionData(string text) { this.text = text; }
+
+            public string text { get; set; }
+            public Sprite image { get; set; }
+        }
+
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+
+        private int m_value;
+
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+
+        public int value
+        {
+            get { return m_value; }
+            set
+            {
+                int clamped = options.Count == 0 ? 0 : Mathf.Clamp(value, 0, options.Count - 1);
+                if (clamped != m_value)
+                {
+                    m_value = clamped;
+                    onValueChanged.Invoke(m_value);
+                }
+            }
+        }
+
+        public void AddOptions(List<string> newOptions) => options.AddRange(newOptions.Select(o => new OptionData(o)));
+
+        public void ClearOptions() => options.Clear();
+
+        public void RefreshShownValue() { }
+    }
+
+    public abstract class LayoutGroup : UIBehaviour
+    {
+    }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        public float spacing { get; set; }
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class Mask : UIBehaviour
+    {
+        public bool showMaskGraphic { get; set; } = true;
+    }
+
+    public class Shadow : UIBehaviour
+    {
+        public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
+        public Vector2 effectDistance { get; set; } = new Vector2(1f, -1f);
+    }
+
+    public class Outline : Shadow
+    {
+    }
+}
+
+namespace UnityEngine
+{
+    public static partial class Engine
+    {
+        /// <summary>Types into the focused input field, a character at a time, as a keyboard does.</summary>
+        public static bool Type(string text)
+        {
+            InputField field = InputField.s_focused;
+            if (field == null || !field.isActiveAndEnabled)
+            {
+                return false;
+            }
+            foreach (char c in text)
+            {
+                field.text += c;
+            }
+            return true;
+        }
+
+        private static float GroupAlpha(GameObject go)
+        {
+            float alpha = 1f;
+            for (Transform t = go.transform; !ReferenceEquals(t, null); t = t.m_parent)
+            {
+                foreach (CanvasGroup group in t.m_gameObject.GetComponents<CanvasGroup>())
+                {
+                    if (group.enabled)
+                    {
+                        alpha *= group.alpha;
+                    }
+                }
+            }
+            return alpha;
+        }
+
+        /// <summary>What the screen would show: the visible texts and images, scene by scene, in hierarchy order
+        /// (a text drawn again right over itself, as a shadow, is listed once).</summary>
+        public static string Look()
+        {
+            StringBuilder screen = new StringBuilder();
+            foreach (SceneData scene in Runtime.s_scenes.Where(s => s.isLoaded).ToList())
+            {
+                List<string> lines = new List<string>();
+                foreach (GameObject root in Runtime.Roots(scene))
+                {
+                    foreach (GameObject go in Runtime.Descendants(root, false))
+                    {
+                        if (go.m_isPlaceholder)
+                        {
+                            continue;
+                        }
+                        foreach (Component component in go.m_components)
+                        {
+                            string line = Describe(component, go);
+                            if (line != null && (lines.Count == 0 || lines[lines.Count - 1] != line || !line.StartsWith("\"")))
+                            {
+                                lines.Add(line);
+                            }
+                        }
+                    }
+                }
+                if (lines.Count > 0)
+                {
+                    screen.AppendLine("[" + scene.name + "]");
+                    foreach (string line in lines)
+                    {
+                        screen.AppendLine("  " + line);
+                    }
+                }
+            }
+            return screen.ToString();
+        }
+
+        private static string Describe(Component component, GameObject go)
+        {
+            switch (component)
+            {
+                case Text text when text.enabled && text.text.Trim().Length > 0 && text.color.a * GroupAlpha(go) > 0.01f:
+                    return "\"" + text.text.Trim().Replace("\n", " / ") + "\"";
+                case TMPro.TMP_Text tmp when tmp.enabled && tmp.text.Trim().Length > 0 && tmp.color.a * GroupAlpha(go) > 0.01f:
+                    return "\"" + tmp.text.Trim().Replace("\n", " / ") + "\"";
+                case Image image when image.enabled && image.sprite != null && image.color.a * GroupAlpha(go) > 0.01f:
+                    return "[" + image.sprite.name + "]";
+                case SpriteRenderer sprite when sprite.enabled && sprite.sprite != null && sprite.color.a > 0.01f:
+                    return "[" + sprite.sprite.name + "]";
+                default:
+                    return null;
+            }
+        }
+    }
+}
