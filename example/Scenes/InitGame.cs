@@ -9,14 +9,20 @@ namespace Unwilling.Example
     public static partial class Scenes
     {
         /// <summary>The first scene: InitScript starts the clock and loads the studio logos.</summary>
+        [Scene("Init_Game")]
         private static void InitGame()
         {
             Build.Add<InitScript>("InitScript");
         }
 
         /// <summary>The studio logo, its video and the Ink + FMOD credits, while the next scenes load behind.</summary>
+        [Scene("Logo_Studio")]
         private static void LogoStudio()
         {
+            UnityEngine.Camera camera = Build.Add<UnityEngine.Camera>("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+
             SpriteRenderer background = Build.Add<SpriteRenderer>("Background");
             background.sprite = Build.Sprite("logo_background");
 

@@ -1,59 +1,148 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using Unwilling.Audio;
+using Unwilling.Character;
+using Unwilling.Environment;
+using Unwilling.Hud;
+using Unwilling.Ink;
 using Unwilling.Input;
+using Unwilling.Interlude;
+using Unwilling.Missions;
+using Unwilling.Pathfinder;
+using Unwilling.Roaming;
 using Unwilling.Save;
 using Unwilling.Scenes;
+using Unwilling.ScriptableObjects;
 using Unwilling.Transitions;
 using Unwilling.UI;
+using Unwilling.UI.Commerce;
+using Unwilling.UI.Ending;
+using Unwilling.UI.Map;
+using Unwilling.UI.Notebook;
 using Unwilling.UI.Pause;
+using Unwilling.Inventory;
 
 namespace Unwilling.Example
 {
+    /// <summary>What the parts of PersistentGameObjects share while they are built.</summary>
+    public sealed class Persistent
+    {
+        public Transform Canvas;
+        public UIManager UIManager;
+        public TextMaskDataSO TextMask;
+        public DialogueViewDataSO DialogueViewData;
+        public MissionsDataSO Missions;
+        public CommerceDataSO Commerce;
+        public InventoryDataSO Inventory;
+        public PlayerController Player;
+    }
+
     public static partial class Scenes
     {
         /// <summary>
-        /// The objects that stay loaded for the whole session: the managers, the interfaces and the fade.
+        /// The objects that stay loaded for the whole session: the managers, the player, the interfaces, the fade.
         /// </summary>
+        [Scene("PersistentGameObjects")]
         private static void PersistentGameObjects()
         {
-            Transform canvas = Build.Add<Canvas>("UI_Canvas").transform;
+            Persistent scene = new Persistent
+            {
+                Canvas = Build.Add<Canvas>("UI_Canvas").transform,
+                TextMask = ScriptableObject.CreateInstance<TextMaskDataSO>(),
+                DialogueViewData = Assets.Load<DialogueViewDataSO>("Dialogue_View_Data"),
+                Missions = Assets.Load<MissionsDataSO>("Missions_Data"),
+                Commerce = Assets.Load<CommerceDataSO>("Commerce_Data"),
+                Inventory = Assets.Load<InventoryDataSO>("Inventory_Data")
+            };
+            NameSprites(scene.DialogueViewData);
 
-            Build.Add<InputRewiredManager>("InputRewiredManager");
-            Build.Add<ResetGame>("ResetGame");
-            Build.Add<GameSceneManager>("GameSceneManager");
-            Build.Add<SaveGameManager>("SaveGameManager");
+            BuildManagers(scene);
+            scene.UIManager = Build.Add<UIManager>("UIManager");
+            BuildPlayer(scene);
+            BuildDialogue(scene);
+            BuildPause(scene);
+            BuildHud(scene);
+            BuildNewDay(scene);
+            BuildScreens(scene);
+            BuildDebug(scene);
 
-            Build.Add<UIManager>("UIManager");
-            BuildPause(canvas);
-
-            Image fade = Build.Image("Fade", canvas, "black");
+            Image fade = Build.Image("Fade", scene.Canvas, "black");
             fade.color = Color.black;
             fade.gameObject.AddComponent<FadeTransition>();
         }
 
-        private static void BuildPause(Transform canvas)
-        {
-            Transform pauseCanvas = Build.Rect("Pause", canvas).transform;
-            PauseView pauseView = pauseCanvas.gameObject.AddComponent<PauseView>();
-            CanvasGroup panel = Build.Group("Pause_Panel", pauseCanvas, 0f, false);
-            Build.Set(pauseView, "m_pauseCanvasGroup", panel);
-            foreach (string key in new[] { "PAUSE_RESUME", "PAUSE_HELP", "PAUSE_SAVE_EXIT" })
-            {
-                Build.AddTo(pauseView, "m_optionTexts", Build.Text(key, panel.transform, "", key));
-            }
-            CanvasGroup help = Build.Group("Help_Controls", pauseCanvas, 0f, false);
-            Build.Image("Controls_Sheet", help.transform, "controls_sheet");
-            Build.Set(pauseView, "m_helpCanvasGroup", help);
-            CanvasGroup documentHelp = Build.Group("Help_Document", pauseCanvas, 0f, false);
-            Build.Image("Document_Help_Sheet", documentHelp.transform, "document_help_sheet");
-            Build.Set(pauseView, "m_documentHelpCanvasGroup", documentHelp);
+        static partial void BuildScreens(Persistent scene);
 
-            PauseController pauseController = Build.Add<PauseController>("PauseController", pauseCanvas);
-            Build.Set(pauseController, "m_pauseView", pauseView);
-            Build.Set(pauseController, "m_openPauseInterfaceSound", "event:/UI/Pause/Open");
-            Build.Set(pauseController, "m_closePauseInterfaceSound", "event:/UI/Pause/Close");
-            Build.Set(pauseController, "m_movePauseInterfaceSound", "event:/UI/Pause/Move");
-            Build.Set(pauseController, "m_selectPauseInterfaceSound", "event:/UI/Pause/Select");
+        static partial void BuildDebug(Persistent scene);
+
+        /// <summary>The managers that keep the game's state, each with its data.</summary>
+        private static void BuildManagers(Persistent scene)
+        {
+            Build.Add<InputRewiredManager>("InputRewiredManager");
+            Build.Add<ResetGame>("ResetGame");
+            Build.Add<GameSceneManager>("GameSceneManager");
+            Build.Add<SaveGameManager>("SaveGameManager");
+            Build.Add<TimedEventsManager>("TimedEventsManager");
+            Build.Add<AudioController>("AudioController");
+            Build.Add<DailyNotesManager>("DailyNotesManager");
+            Build.Add<EndingManager>("EndingManager");
+            Build.Add<CityPathfinder>("CityPathfinder");
+            Build.Add<ObjectDataManager>("ObjectDataManager");
+
+            InkManager ink = Build.Object("InkManager", null, false).AddComponent<InkManager>();
+            TextAsset story = Story();
+            foreach (string field in new[] { "m_masterInkAsset", "m_masterInkAsset_ES", "m_masterInkAsset_FR", "m_masterInkAsset_IT", "m_masterInkAsset_GR", "m_masterInkAsset_CH", "m_masterInkAsset_KR", "m_masterInkAsset_JP" })
+            {
+                Build.Set(ink, field, story);
+            }
+            ink.gameObject.SetActive(true);
+
+            InkDataManager inkData = Build.Add<InkDataManager>("InkDataManager");
+            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Assets.Folder, "Ink_Data.json")), inkData);
+
+            RoamingDataManager roaming = Build.Add<RoamingDataManager>("RoamingDataManager");
+            Build.Set(roaming, "m_NPCPrefabsDataSO", Assets.Load<PrefabsNPCDataSO>("Prefabs_NPC_Data"));
+            Build.Set(roaming, "m_NPCRoamingDataSO", Assets.Load<RoamingNPCDataSO>("Roaming_NPC_Data"));
+
+            Build.Set(Build.Add<MissionDataManager>("MissionDataManager"), "m_missionDataSO", scene.Missions);
+            Build.Set(Build.Add<NotebookModel>("NotebookModel"), "m_missionsDataSO", scene.Missions);
+
+            InventoryModel inventory = Build.Add<InventoryModel>("InventoryModel");
+            Build.Set(inventory, "m_commerceDataSO", scene.Commerce);
+            Build.Set(inventory, "m_inventoryDataSO", scene.Inventory);
+            Build.Set(Build.Add<CommerceModel>("CommerceModel"), "m_commerceDataSO", scene.Commerce);
+
+            CityNodesDataSO cityNodes = Assets.Load<CityNodesDataSO>("City_Nodes_Data");
+            MapTeleportDataSO map = Assets.Load<MapTeleportDataSO>("Map_Data");
+            Build.Set(map, "m_cityNodesDataSO", cityNodes);
+            Build.Set(Build.Add<MapModel>("MapModel"), "m_mapTeleportDataSO", map);
+
+            Build.Set(Build.Add<ShadowInteriorManager>("ShadowInteriorManager"), "m_shadowGroupsSO", Assets.Load<InteriorShadowGroupsSO>("Interior_Shadow_Groups"));
+            Build.Set(Build.Add<InterludeManager>("InterludeManager"), "m_interludeDataSO", Assets.Load<InterludeDataSO>("Interlude_Data"));
+
+            DanaPainManager danaPain = Build.Add<DanaPainManager>("DanaPainManager");
+            Build.Set(danaPain, "m_minutesIngameUntilPainStarts", new List<float> { 60f, 120f, 180f });
+        }
+
+        /// <summary>The story: every .ink file of src/Data/Story, as the ink compiler joins a story's includes.</summary>
+        public static TextAsset Story()
+        {
+            string folder = Path.Combine(Assets.Folder, "Story");
+            string text = string.Join("\n", Directory.GetFiles(folder, "*.ink").OrderBy(f => f, System.StringComparer.Ordinal).Select(File.ReadAllText));
+            return new TextAsset(text) { name = "Master" };
+        }
+
+        /// <summary>The portraits of the dialogue data, known by their character's name.</summary>
+        private static void NameSprites(DialogueViewDataSO data)
+        {
+            foreach (DialogueViewDataSO.CharacterData character in data.CharData)
+            {
+                character.charPortraitSprite = Build.Sprite("portrait_" + character.charName.ToLowerInvariant());
+                character.charPortraitClosedEyesSprite = Build.Sprite("portrait_" + character.charName.ToLowerInvariant() + "_eyes_closed");
+            }
         }
     }
 }

@@ -1,18 +1,32 @@
+using System;
+using System.Reflection;
 using UnityEngine;
 
 namespace Unwilling.Example
 {
+    /// <summary>Marks a builder of the scene of that name (a builder may make several scenes).</summary>
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class SceneAttribute : Attribute
+    {
+        public readonly string Name;
+
+        public SceneAttribute(string name) { Name = name; }
+    }
+
     /// <summary>
-    /// Every scene name that the game loads, with the builder that makes its objects.
+    /// Every scene name that the game loads, with the builder that makes its objects (the methods marked [Scene]).
     /// </summary>
     public static partial class Scenes
     {
         public static void RegisterAll()
         {
-            Engine.RegisterScene("Init_Game", InitGame);
-            Engine.RegisterScene("Logo_Studio", LogoStudio);
-            Engine.RegisterScene("PersistentGameObjects", PersistentGameObjects);
-            Engine.RegisterScene("Start_Menu", StartMenu);
+            foreach (MethodInfo method in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                foreach (SceneAttribute scene in method.GetCustomAttributes<SceneAttribute>())
+                {
+                    Engine.RegisterScene(scene.Name, (Action)Delegate.CreateDelegate(typeof(Action), method));
+                }
+            }
         }
     }
 }

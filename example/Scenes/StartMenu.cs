@@ -8,6 +8,7 @@ namespace Unwilling.Example
     public static partial class Scenes
     {
         /// <summary>The title screen and the main menu.</summary>
+        [Scene("Start_Menu")]
         private static void StartMenu()
         {
             Transform canvas = Build.Add<Canvas>("Menu_Canvas").transform;

@@ -3,7 +3,7 @@
 // when that language changes.
 //
 // For the host: Localization.TablePath says which CSV file the instance reads (set it before first use;
-// null means the default, Application.streamingAssetsPath/Localization.csv), and Localization.Reset()
+// null means the default, Application.streamingAssetsPath/Localization, a folder of sheets), and Localization.Reset()
 // forgets the instance, so the next use reads the table again and starts in English (or the table's first
 // language when it has no English column) with no listeners.
 using System;
@@ -17,7 +17,7 @@ namespace Polyglot
 {
     public class Localization : ScriptableObject
     {
-        public const string TableFileName = "Localization.csv";
+        public const string TableFileName = "Localization";
 
         private static Localization s_instance;
         private static string s_tablePath;
@@ -26,7 +26,7 @@ namespace Polyglot
         private Language m_selectedLanguage = Language.English;
         private readonly List<ILocalize> m_listeners = new List<ILocalize>();
 
-        /// <summary>The CSV file that a new instance reads; null gives back the default, streamingAssetsPath/Localization.csv.</summary>
+        /// <summary>The CSV file or folder that a new instance reads; null gives back the default, streamingAssetsPath/Localization.</summary>
         public static string TablePath
         {
             get { return s_tablePath ?? Path.Combine(Application.streamingAssetsPath, TableFileName); }

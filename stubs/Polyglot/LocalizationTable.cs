@@ -1,7 +1,8 @@
-// Stand-in for Polyglot (localisation): the table of texts, read from a CSV file (by default
-// Localization.csv in Application.streamingAssetsPath; see Localization.TablePath).
+// Stand-in for Polyglot (localisation): the table of texts, read from a CSV file, or from every CSV file of a
+// folder (Polyglot's several sheets; by default the folder Localization in Application.streamingAssetsPath; see
+// Localization.TablePath). The files of a folder are read in the order of their names and must share one header.
 //
-// Format of Localization.csv (UTF-8, with or without a byte order mark):
+// Format of each sheet (a .csv file) (UTF-8, with or without a byte order mark):
 //   - the first row is the header: KEY, then one column per language, named as the Language enum names it
 //     (English, Spanish, French, Italian, German, Portuguese, Greek, Russian, Japanese, Korean, Chinese;
 //     case is ignored), e.g.  KEY,English,Spanish,French
@@ -16,6 +17,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -48,9 +50,34 @@ namespace Polyglot
             return column < row.Length && row[column].Length > 0 ? row[column] : null;
         }
 
-        /// <summary>Reads the table at the path; a missing file gives an empty table with English only.</summary>
+        /// <summary>Reads the table at the path (a file, or a folder of files); a missing one gives an empty table with English only.</summary>
         public static LocalizationTable Load(string path)
         {
+            if (Directory.Exists(path))
+            {
+                List<List<string>> records = new List<List<string>>();
+                foreach (string file in Directory.GetFiles(path, "*.csv").OrderBy(f => f, StringComparer.Ordinal))
+                {
+                    List<List<string>> fileRecords = ReadRecords(File.ReadAllText(file, Encoding.UTF8), file);
+                    if (fileRecords.Count == 0)
+                    {
+                        continue;
+                    }
+                    if (records.Count == 0)
+                    {
+                        records.AddRange(fileRecords);
+                    }
+                    else if (!fileRecords[0].SequenceEqual(records[0]))
+                    {
+                        Debug.LogWarning("Localization: the header of '" + file + "' differs from the first sheet's; it is skipped.");
+                    }
+                    else
+                    {
+                        records.AddRange(fileRecords.Skip(1));
+                    }
+                }
+                return Build(records, path);
+            }
             if (!File.Exists(path))
             {
                 Debug.LogWarning("Localization: no table at '" + path + "'; every key shows as itself.");
@@ -62,10 +89,11 @@ namespace Polyglot
             return Parse(File.ReadAllText(path, Encoding.UTF8), path);
         }
 
-        public static LocalizationTable Parse(string csv, string source = "Localization.csv")
+        public static LocalizationTable Parse(string csv, string source = "Localization.csv") => Build(ReadRecords(csv, source), source);
+
+        private static LocalizationTable Build(List<List<string>> records, string source)
         {
             LocalizationTable table = new LocalizationTable();
-            List<List<string>> records = ReadRecords(csv, source);
             if (records.Count == 0)
             {
                 Debug.LogWarning("Localization: the table '" + source + "' is empty.");

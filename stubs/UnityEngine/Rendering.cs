@@ -16,11 +16,15 @@ namespace UnityEngine
     public sealed class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+
+        internal Texture2D() { }
     }
 
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+
+        internal RenderTexture() { }
     }
 
     /// <summary>An image asset, known here by its name.</summary>

@@ -169,6 +169,10 @@ namespace UnityEngine
             {
                 return null;
             }
+            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+            {
+                return null;
+            }
             Object asset = (Object)Activator.CreateInstance(type, true);
             asset.name = fieldName;
             return asset;

@@ -394,6 +394,18 @@ namespace UnityEngine
             return screen.ToString();
         }
 
+        /// <summary>Inside the main camera's view (the world's sprites are only seen through a camera).</summary>
+        private static bool InView(Vector3 position)
+        {
+            Camera camera = Camera.main;
+            if (camera == null)
+            {
+                return false;
+            }
+            Vector3 offset = position - camera.transform.position;
+            return Mathf.Abs(offset.y) <= camera.orthographicSize && Mathf.Abs(offset.x) <= camera.orthographicSize * camera.aspect;
+        }
+
         private static string Describe(Component component, GameObject go)
         {
             switch (component)
@@ -404,7 +416,7 @@ namespace UnityEngine
                     return "\"" + tmp.text.Trim().Replace("\n", " / ") + "\"";
                 case Image image when image.enabled && image.sprite != null && image.color.a * GroupAlpha(go) > 0.01f:
                     return "[" + image.sprite.name + "]";
-                case SpriteRenderer sprite when sprite.enabled && sprite.sprite != null && sprite.color.a > 0.01f:
+                case SpriteRenderer sprite when sprite.enabled && sprite.sprite != null && sprite.color.a > 0.01f && InView(sprite.transform.position):
                     return "[" + sprite.sprite.name + "]";
                 default:
                     return null;
