@@ -67,7 +67,20 @@ namespace Unwilling.Example
             Build.Set(mainMenuController, "m_continueGameSound", "event:/UI/Menu/Continue");
 
             Build.Set(menuManager, "m_mainMenuController", mainMenuController);
+
+            BuildNewGameMenu(canvas, menuManager);
+            BuildLoadGameMenu(canvas, menuManager);
+            BuildOptionsMenus(canvas, menuManager);
+            BuildEndingsMenu(canvas, menuManager);
         }
+
+        static partial void BuildNewGameMenu(Transform canvas, MenuManager menuManager);
+
+        static partial void BuildLoadGameMenu(Transform canvas, MenuManager menuManager);
+
+        static partial void BuildOptionsMenus(Transform canvas, MenuManager menuManager);
+
+        static partial void BuildEndingsMenu(Transform canvas, MenuManager menuManager);
 
         /// <summary>
         /// A menu text: its shadow and the text over it, localized by the key. The texts sit in a "Label" object,
