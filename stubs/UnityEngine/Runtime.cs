@@ -931,9 +931,12 @@ namespace UnityEngine
             {
                 UnloadScene(scene);
             }
-            foreach (GameObject go in s_objects.ToList())
+            for (int pass = 0; pass < 5 && s_objects.Count > 0; pass++)
             {
-                DestroyNow(go);
+                foreach (GameObject go in s_objects.ToList())
+                {
+                    DestroyNow(go);
+                }
             }
             s_objects.Clear();
             s_behaviours.Clear();
