@@ -1,5 +1,5 @@
 // Stand-in for Rewired's Player: its actions are read from the keyboard of the engine stand-in through the enabled
-// maps it holds (player 0 holds the built-in keyboard map, see ReInput). GetButton reads Input.GetKey of the mapped
+// maps it holds (player 0 holds the built-in keyboard maps, see ReInput). GetButton reads Input.GetKey of the mapped
 // key, GetButtonDown Input.GetKeyDown, GetButtonUp Input.GetKeyUp; axes are digital (−1, 0, 1).
 using System.Collections.Generic;
 using System.Linq;
@@ -17,7 +17,7 @@ namespace Rewired
         {
             if (hasKeyboard)
             {
-                m_maps.Add(ReInput.CreateKeyboardMap());
+                m_maps.AddRange(ReInput.CreateKeyboardMaps());
             }
             controllers = new ControllerHelper(this);
         }

@@ -1,5 +1,5 @@
 // Stand-in for Rewired's entry point (ReInput) and for its input configuration, which is made in Rewired's editor
-// and which we don't have: here it is a built-in default, one keyboard map (KeyboardMapTable below), read from the
+// and which we don't have: here it is a built-in default, the keyboard maps of KeyboardMapTable below, read from the
 // keyboard of the engine stand-in (UnityEngine.Input). No joystick is ever connected, so the controller events
 // are never raised. Host-facing (not part of Rewired): DefaultKeyboardMap, KeyForAction, Reset.
 using System;
@@ -12,7 +12,10 @@ namespace Rewired
     public static class ReInput
     {
         /// <summary>
-        /// The built-in input configuration: player 0's keyboard map, in category "Default", action → key.
+        /// The built-in input configuration: player 0's keyboard maps, action → key. The interface keys (Start Button,
+        /// Start Interface Button, Escape Button) are in a map of category "Interface", which stays enabled while the
+        /// game disables the "Default" map to let the player type a name (its help shows Enter and Esc then);
+        /// the others are in category "Default".
         /// Buttons read their key through UnityEngine.Input; an axis is +1 while its positive key is held,
         /// −1 while its negative key is, 0 with neither or both.
         /// <code>
@@ -65,6 +68,11 @@ namespace Rewired
         /// <summary>The category of the built-in keyboard map.</summary>
         public const string DefaultCategory = "Default";
 
+        /// <summary>The category of the keyboard map of the interface keys.</summary>
+        public const string InterfaceCategory = "Interface";
+
+        private static readonly string[] InterfaceActions = { "Start Button", "Start Interface Button", "Escape Button" };
+
         private static readonly PlayerHelper s_players = new PlayerHelper();
 
         internal static readonly Controller Keyboard = new Controller(0, ControllerType.Keyboard, "Keyboard");
@@ -77,7 +85,7 @@ namespace Rewired
         /// <summary>Never raised: no joystick is ever connected here.</summary>
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
 
-        /// <summary>The built-in keyboard map as a list of its bindings (action, key, pole), in table order.</summary>
+        /// <summary>The built-in keyboard maps as one list of their bindings (action, key, pole), in table order.</summary>
         public static IReadOnlyList<ActionElementMap> DefaultKeyboardMap => KeyboardMapTable
             .Select(row => new ActionElementMap(row.action, row.key, row.pole))
             .ToList();
@@ -104,10 +112,14 @@ namespace Rewired
             s_players.ResetMaps();
         }
 
-        internal static ControllerMap CreateKeyboardMap()
+        internal static IEnumerable<ControllerMap> CreateKeyboardMaps()
         {
-            return new ControllerMap(Keyboard, DefaultCategory,
-                KeyboardMapTable.Select(row => new ActionElementMap(row.action, row.key, row.pole)));
+            foreach (string category in new[] { DefaultCategory, InterfaceCategory })
+            {
+                yield return new ControllerMap(Keyboard, category, KeyboardMapTable
+                    .Where(row => InterfaceActions.Contains(row.action) == (category == InterfaceCategory))
+                    .Select(row => new ActionElementMap(row.action, row.key, row.pole)));
+            }
         }
 
         public sealed class PlayerHelper
