@@ -103,6 +103,9 @@ namespace Unwilling.Example
             Build.Set(shadow.gameObject.AddComponent<TextMask>(), "m_textMaskRef", mask);
             Build.Set(text, "m_overText", over);
             Build.Set(text, "m_shadowText", shadow);
+            // Its texts are keys of the table (a name) or, when the table has no such key, the text itself (a line)
+            Build.Set(text, "m_localizedOverText", over.gameObject.AddComponent<Polyglot.LocalizedText>());
+            Build.Set(text, "m_localizedShadowText", shadow.gameObject.AddComponent<Polyglot.LocalizedText>());
             return text;
         }
 

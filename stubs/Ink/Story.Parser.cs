@@ -22,6 +22,8 @@ namespace Ink.Runtime
         private static readonly Regex NameRegex = new Regex(@"^[A-Za-z_]\w*$");
         private static readonly Regex VarRegex = new Regex(@"^(?:VAR|CONST)\s+([A-Za-z_]\w*)\s*=\s*(-?\d+|-?\d*\.\d+|""(?:[^""\\]|\\.)*""|true|false)$");
         private static readonly Regex KnotRegex = new Regex(@"^={2,}\s*([A-Za-z_]\w*)\s*=*$");
+        private static readonly Regex StitchRegex = new Regex(@"^=\s*([A-Za-z_]\w*)\s*$");
+        private static readonly Regex TargetRegex = new Regex(@"^[A-Za-z_]\w*(\.[A-Za-z_]\w*)?$");
         private static readonly Regex AssignRegex = new Regex(@"^([A-Za-z_]\w*)\s*(?:(\+\+|--)|(\+|-)?=(?!=)\s*(.+))$");
 
         // Names used (read or assigned) with their line, checked once all VARs and knots are known.
@@ -36,6 +38,7 @@ namespace Ink.Runtime
         {
             string[] lines = (storyText ?? "").Replace("\r\n", "\n").Split('\n', '\r');
             Block block = new Block();
+            string knot = null;
             for (int i = 0; i < lines.Length; i++)
             {
                 int line = i + 1;
@@ -51,10 +54,16 @@ namespace Ink.Runtime
                 {
                     DeclareVariable(t, line);
                 }
+                else if (StitchRegex.IsMatch(t) && knot != null)
+                {
+                    Flush(block);
+                    block = new Block { name = ReadStitchHeader(knot, t, line) };
+                }
                 else if (t.StartsWith("="))
                 {
                     Flush(block);
                     block = new Block { name = ReadKnotHeader(t, line) };
+                    knot = block.name;
                 }
                 else if (open.ins != null && indent > open.indent)
                 {
@@ -124,6 +133,17 @@ namespace Ink.Runtime
                 throw Error(line, m.Success ? "knot defined twice, or named END or DONE" : "a knot starts with: === knot_name === (no stitches or parameters)");
             }
             return m.Groups[1].Value;
+        }
+
+        // A stitch is laid out as a knot of its own, named by its path "knot.stitch".
+        private string ReadStitchHeader(string knot, string t, int line)
+        {
+            string name = knot + "." + StitchRegex.Match(t).Groups[1].Value;
+            if (m_knots.ContainsKey(name))
+            {
+                throw Error(line, "stitch defined twice in its knot");
+            }
+            return name;
         }
 
         private (Instruction, int, List<Instruction>, string) ReadChoice(string t, int indent, int line, Block block)
@@ -222,7 +242,7 @@ namespace Ink.Runtime
 
         private static string ReadTarget(string s, int line)
         {
-            return NameRegex.IsMatch(s.Trim()) ? s.Trim() : throw Error(line, "a divert reads: -> knot_name (or -> END, -> DONE)");
+            return TargetRegex.IsMatch(s.Trim()) ? s.Trim() : throw Error(line, "a divert reads: -> knot_name, -> knot_name.stitch_name (or -> END, -> DONE)");
         }
 
         // Text with {expression}, {condition: text} and {condition: text|else text} parts.

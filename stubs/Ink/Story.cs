@@ -22,8 +22,14 @@
 //   Lines before the first knot are the top content: a new Story starts there. When it holds no
 //   content (only VARs), the Story starts with canContinue false and the game uses ChoosePathString.
 //   A knot is entered by ChoosePathString("knot_name") or by a divert; each entry adds one to its
-//   visit count. Not supported: stitches ("= name"), knot parameters, INCLUDE, gathers ("- "), tunnels,
+//   visit count. Not supported: knot parameters, INCLUDE, gathers ("- "), tunnels,
 //   threads, glue, tags, temp variables, lists, /* */ comments.
+//
+// STITCHES
+//   = stitch_name              inside a knot, starts a stitch: its lines (and choices) are read as a knot
+//                              of their own, whose path is "knot_name.stitch_name" (ChoosePathString and
+//                              diverts use that full path). A knot's lines before its first stitch are the
+//                              knot's own; entering the knot runs only them.
 //
 // CONTENT LINES (in a knot or in the top content, run in order)
 //   Hello {PLAYER_NAME}, you have {gold + 1} coins.   text: Continue() returns it (trimmed, runs of
