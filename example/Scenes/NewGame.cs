@@ -17,7 +17,7 @@ namespace Unwilling.Example
         {
             Transform root = Build.Rect("New_Game", canvas).transform;
             NewGameView view = root.gameObject.AddComponent<NewGameView>();
-            Build.Set(view, "m_bgImage", Build.Image("New_Game_Background", root, "new_game_background"));
+            Build.Set(view, "m_bgImage", Build.Image("New_Game_Background", root, "new_game_background", 0f));
             Build.Set(view, "m_passportImage", Build.Image("Passport", root, "passport"));
             Build.Set(view, "m_basePassportImage", Build.Group("Passport_Base", root));
 
@@ -70,12 +70,13 @@ namespace Unwilling.Example
             Build.Set(view, "m_saveBox1Mark", Build.Text("Save_Default_Mark", root, "X"));
             Build.Set(view, "m_saveBox2Mark", Build.Text("Save_Anywhere_Mark", root, "X"));
 
-            // The pen that writes, the signature and the seal
-            RectTransform pen = Build.Image("Pen", root, "pen").rectTransform;
+            // The pen that writes, the signature and the seal (the background, the pen and the signature are
+            // drawn by their material and animations, which are not here: they stay blank)
+            RectTransform pen = Build.Image("Pen", root, "pen", 0f).rectTransform;
             pen.gameObject.AddComponent<Animator>();
             Build.Set(view, "m_penRectTrans", pen);
             Build.Set(view, "m_penAnimator", pen.GetComponent<Animator>());
-            Image signature = Build.Image("Signature", root, "signature");
+            Image signature = Build.Image("Signature", root, "signature", 0f);
             Build.Set(view, "m_signImageAnimator", signature.gameObject.AddComponent<Animator>());
             Build.Set(view, "m_townSealImage", Build.Image("Town_Seal", root, "town_seal"));
             Build.Set(view, "m_penNameBoxInitPosition", Build.Rect("Pen_Name", root));

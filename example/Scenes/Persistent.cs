@@ -78,12 +78,15 @@ namespace Unwilling.Example
 
         static partial void BuildDebug(Persistent scene);
 
-        /// <summary>The managers that keep the game's state, each with its data.</summary>
+        /// <summary>
+        /// The managers that keep the game's state, each with its data. (GameSceneManager is not here: InitScript
+        /// makes it, on its own object kept across loads, before this scene loads; a second one would load every
+        /// scene of a saved game twice.)
+        /// </summary>
         private static void BuildManagers(Persistent scene)
         {
             Build.Add<InputRewiredManager>("InputRewiredManager");
             Build.Add<ResetGame>("ResetGame");
-            Build.Add<GameSceneManager>("GameSceneManager");
             Build.Add<SaveGameManager>("SaveGameManager");
             Build.Add<TimedEventsManager>("TimedEventsManager");
             Build.Add<AudioController>("AudioController");

@@ -22,7 +22,7 @@ namespace Unwilling.Example
             Rigidbody2D body = player.AddComponent<Rigidbody2D>();
             body.gravityScale = 0f;
             PolygonCollider2D feet = player.AddComponent<PolygonCollider2D>();
-            feet.points = new[] { new Vector2(-0.3f, 0f), new Vector2(0f, -0.15f), new Vector2(0.3f, 0f), new Vector2(0f, 0.15f) };
+            feet.points = IsometricFeet();
             feet.offset = new Vector2(0f, -0.8f);
             player.AddComponent<IsometricCollider>();
             CharacterMovement movement = player.AddComponent<CharacterMovement>();

@@ -66,7 +66,7 @@ namespace Unwilling.Example
             go.AddComponent<Animator>();
             go.AddComponent<Rigidbody2D>().gravityScale = 0f;
             PolygonCollider2D feet = go.AddComponent<PolygonCollider2D>();
-            feet.points = new[] { new Vector2(-0.3f, 0f), new Vector2(0f, -0.15f), new Vector2(0.3f, 0f), new Vector2(0f, 0.15f) };
+            feet.points = IsometricFeet();
             feet.offset = new Vector2(0f, -0.8f);
             go.AddComponent<IsometricCollider>();
             go.AddComponent<CharacterMovement>();
@@ -78,6 +78,22 @@ namespace Unwilling.Example
             Build.Set(npc, "m_isAlwaysShadow", isAlwaysShadow);
             go.SetActive(true);
             return npc;
+        }
+
+        /// <summary>
+        /// The octagon of a character's feet, as IsometricCollider makes it in the editor (its default height 0.25,
+        /// inner and outer vertices at 0.15 and 0.3), points clockwise from the upper left.
+        /// </summary>
+        public static Vector2[] IsometricFeet()
+        {
+            const float height = 0.25f, inner = 0.15f, outer = 0.3f;
+            return new[]
+            {
+                new Vector2(-outer, outer * -0.5f + height), new Vector2(-inner, inner * -0.5f + height),
+                new Vector2(inner, inner * -0.5f + height), new Vector2(outer, outer * -0.5f + height),
+                new Vector2(outer, outer * 0.5f - height), new Vector2(inner, inner * 0.5f - height),
+                new Vector2(-inner, inner * 0.5f - height), new Vector2(-outer, outer * 0.5f - height)
+            };
         }
     }
 }
