@@ -38,7 +38,6 @@ namespace Unwilling.Example
             // The name: the field where the player types, and its placeholder
             InputField nameField = Build.Rect("Name_Field", root).gameObject.AddComponent<InputField>();
             nameField.textComponent = Build.Text("Name_Text", nameField.transform);
-            nameField.characterLimit = 12;
             nameField.enabled = false;
             Text placeholder = Build.Text("Name_Placeholder", nameField.transform, "", "NEWGAME_NAME_PLACEHOLDER");
             nameField.placeholder = placeholder;
