@@ -130,7 +130,7 @@ namespace Ink.Runtime
             Match m = KnotRegex.Match(t);
             if (!m.Success || m_knots.ContainsKey(m.Groups[1].Value) || m.Groups[1].Value == "END" || m.Groups[1].Value == "DONE")
             {
-                throw Error(line, m.Success ? "knot defined twice, or named END or DONE" : "a knot starts with: === knot_name === (no stitches or parameters)");
+                throw Error(line, m.Success ? "knot defined twice, or named END or DONE" : "a knot starts with: === knot_name === (no parameters), a stitch in a knot with: = stitch_name");
             }
             return m.Groups[1].Value;
         }
