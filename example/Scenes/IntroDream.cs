@@ -21,6 +21,7 @@ namespace Unwilling.Example
             Build.Set(manager, "m_dreamCamera", dream.CameraManager);
             Build.Set(manager, "m_exitDreamStart", "event:/SFX/Exterior/Introduction/ExitDream");
             BuildIntroDreamParts(dream);
+            AddQuadrantParts(dream);
         }
 
         /// <summary>The dream's other parts: its shadows, its places.</summary>

@@ -15,6 +15,7 @@ namespace Unwilling.Example
         public UnityEngine.Camera Camera;
         public CameraManager CameraManager;
         public TransitionManager Transitions;
+        public ArthurHome Home;
     }
 
     public static partial class Scenes

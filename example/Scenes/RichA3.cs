@@ -21,7 +21,9 @@ namespace Unwilling.Example
         {
             Quadrant quadrant = BuildQuadrant("Rich_a3", new Vector2(0f, 0f), new Vector2(30f, 20f));
             ArthurHome home = BuildArthurHome(quadrant, new Vector2(4f, 2f));
+            quadrant.Home = home;
             BuildRichA3Parts(quadrant, home);
+            AddQuadrantParts(quadrant);
         }
 
         /// <summary>Rich_a3's other parts: its streets and exits, its other buildings, its NPCs.</summary>

@@ -14,6 +14,15 @@ namespace Unwilling.Example
     }
 
     /// <summary>
+    /// Marks a method `static void (Quadrant)` that adds its area's objects (NPCs, mission objects, triggers...) to the
+    /// city scenes that it knows by their name; each city scene's builder calls them all at its end.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class QuadrantPartAttribute : Attribute
+    {
+    }
+
+    /// <summary>
     /// Every scene name that the game loads, with the builder that makes its objects (the methods marked [Scene]).
     /// </summary>
     public static partial class Scenes
@@ -25,6 +34,18 @@ namespace Unwilling.Example
                 foreach (SceneAttribute scene in method.GetCustomAttributes<SceneAttribute>())
                 {
                     Engine.RegisterScene(scene.Name, (Action)Delegate.CreateDelegate(typeof(Action), method));
+                }
+            }
+        }
+
+        /// <summary>Lets every area add its objects to a city scene being built.</summary>
+        public static void AddQuadrantParts(Quadrant quadrant)
+        {
+            foreach (MethodInfo method in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (method.IsDefined(typeof(QuadrantPartAttribute)))
+                {
+                    method.Invoke(null, new object[] { quadrant });
                 }
             }
         }
