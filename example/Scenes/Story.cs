@@ -1,0 +1,57 @@
+using Pathfinding;
+using UnityEngine;
+using Unwilling.Character;
+using Unwilling.Environment;
+
+namespace Unwilling.Example
+{
+    public static partial class Scenes
+    {
+        /// <summary>
+        /// The story's characters and mission objects in the city scenes: Lucas in the street before Arthur's house.
+        /// </summary>
+        [QuadrantPart]
+        private static void StoryParts(Quadrant quadrant)
+        {
+            switch (quadrant.Name)
+            {
+                case "Rich_a3":
+                    TalkingNpc("LUCAS", quadrant.Root, new Vector2(3.1f, -1.2f));
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// A character that the player talks to with A: BuildNpc's body, standing (its NpcRoaming, which the end of a
+        /// conversation asks for, stays STANDING), with the trigger around it that the player's interactions look
+        /// for (tag InteractableNPC, on a child of the NPC).
+        /// </summary>
+        public static NpcController TalkingNpc(string name, Transform parent, Vector2 position, string knot = "", bool isAlwaysShadow = false)
+        {
+            NpcController npc = BuildNpc(name, parent, position, knot, isAlwaysShadow);
+            npc.gameObject.SetActive(false);
+            npc.gameObject.AddComponent<Seeker>();
+            Build.Set(npc.gameObject.AddComponent<NpcRoaming>(), "m_roamState", NpcRoaming.RoamState.STANDING);
+            GameObject interaction = Build.Object("Interaction", npc.transform);
+            interaction.tag = "InteractableNPC";
+            CircleCollider2D area = interaction.AddComponent<CircleCollider2D>();
+            area.isTrigger = true;
+            area.radius = 1.2f;
+            area.offset = new Vector2(0f, -0.8f);
+            npc.gameObject.SetActive(true);
+            return npc;
+        }
+
+        /// <summary>A mission object (hidden until its state is "on") under the scene's MissionObjectsManager.</summary>
+        public static MissionObject MissionThing(MissionObjectsManager manager, string name, Vector2 position, string sprite = null)
+        {
+            GameObject go = Build.Object(name, manager.transform, false);
+            go.transform.position = position;
+            go.AddComponent<SpriteRenderer>().sprite = Build.Sprite(sprite ?? name.ToLowerInvariant());
+            MissionObject missionObject = go.AddComponent<MissionObject>();
+            Build.Set(missionObject, "m_missionObjectName", name);
+            Build.AddTo(manager, "m_SceneMissionObjects", missionObject);
+            return missionObject;
+        }
+    }
+}

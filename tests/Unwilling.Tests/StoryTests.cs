@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Linq;
+using Unwilling.Character;
+using Unwilling.Ink;
+using Unwilling.Interior;
+using Unwilling.Missions;
+using Unwilling.Save;
+using Unwilling.Timer;
+using Unwilling.UI.Notebook;
+using Xunit;
+
+namespace Unwilling.Tests
+{
+    /// <summary>Jobs 26-27: conversations with the story's characters, and the missions that change them.</summary>
+    public class StoryTests
+    {
+        [Fact]
+        public void AcceptingLucassWalkChangesTheStoryAndWritesTheNotebook()
+        {
+            using (GameSession game = new GameSession())
+            {
+                NewGameInTheStreet(game);
+                GlobalTime.Instance.SetHourAndMinutes(9, 0);
+                game.Run("wait 0.5", "hold DOWN 1", "wait 0.5", "A", "wait 3");
+                Assert.Contains("\"There you are. I have been waiting for someone to walk with.\"", game.Look());
+
+                game.Run("A", "wait 3", "A", "wait 3");
+                string choices = game.Look();
+                Assert.Contains("\"I will walk them for you.\"", choices);
+                Assert.Contains("\"Not today, Lucas.\"", choices);
+
+                game.Run("A", "wait 1");
+                Assert.Contains("\"Notebook updated\"", game.Look());
+                Assert.Equal("aceptado", InkManager.Instance.GetVarState("lucas_paseo_rico_progreso"));
+                Assert.Equal(3, InkManager.Instance.GetVarState("lucas_paseo_rico_conteo"));
+                NotebookModel.RuntimeNotebookData entry = NotebookModel.Instance.NotebookMissionData.Single();
+                Assert.Equal("lucas_paseo_rico", entry.missionVariable);
+                Assert.Equal("*LUCAS_PASEO_RICO_1", entry.missionDescription);
+                DailyNotesManager.Instance.CheckNewDayNotes();
+                Assert.Equal(new List<string> { "NOTE_LUCAS_PASEO" }, DailyNotesManager.Instance.NotesToReadToday);
+
+                game.Run("wait 2", "A", "wait 3");
+                Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void LucassMissionStartsAtNineAndHeTalksOfHisWalk()
+        {
+            using (GameSession game = new GameSession())
+            {
+                NewGameInTheStreet(game);
+                game.Run("hold DOWN 1", "wait 0.5", "A", "wait 3");
+                Assert.Equal("off", InkManager.Instance.GetVarState("lucas_paseo_rico"));
+                Assert.DoesNotContain("waiting for someone to walk with", game.Look());
+                game.Run("A", "wait 2", "A", "wait 3");
+                Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+
+                GlobalTime.Instance.SetHourAndMinutes(8, 58);
+                game.Run("wait 90");
+                Assert.Equal("on", InkManager.Instance.GetVarState("lucas_paseo_rico"));
+                Assert.Equal("LUCAS_PASEO_RICO", InkDataManager.Instance.GetCharacterActiveInk("LUCAS"));
+                game.Run("A", "wait 3");
+                Assert.Contains("\"There you are. I have been waiting for someone to walk with.\"", game.Look());
+            }
+        }
+
+        /// <summary>A new game, woken in Arthur's bed, then out in the street before his house at 8:05 on day 1.</summary>
+        internal static void NewGameInTheStreet(GameSession game)
+        {
+            game.ToMainMenu();
+            game.Run("A", "wait 3", "A", "wait 3", "type Arthur", "START", "wait 3", "A", "wait 2", "A", "wait 2",
+                "A", "wait 6", "A", "wait 1", "A", "wait 5");
+            for (int i = 0; i < 20 && !GameSession.LoadedScenes.Contains("Rich_a3"); i++)
+            {
+                game.Run("A", "wait 1.5");
+            }
+            game.Run("wait 6");
+            // The house's door is the city's: the player steps out as a save made in the street puts him
+            SaveGameManager.Instance.HasLeftHouse = true;
+            PlayerController.Instance.SetInterior(InteriorManager.InteriorToTransition.EXTERIOR);
+        }
+    }
+}
