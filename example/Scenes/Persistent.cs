@@ -94,6 +94,8 @@ namespace Unwilling.Example
             Build.Add<EndingManager>("EndingManager");
             Build.Add<CityPathfinder>("CityPathfinder");
             Build.Add<ObjectDataManager>("ObjectDataManager");
+            Build.Add<AstarPath>("AstarPath");
+            Build.Add<TheaterBurns>("TheaterBurns");
 
             InkManager ink = Build.Object("InkManager", null, false).AddComponent<InkManager>();
             TextAsset story = Story();

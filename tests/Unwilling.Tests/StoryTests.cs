@@ -6,7 +6,10 @@ using Unwilling.Interior;
 using Unwilling.Missions;
 using Unwilling.Save;
 using Unwilling.Timer;
+using Unwilling.Transitions;
 using Unwilling.UI.Notebook;
+using Unwilling.Utils;
+using UnityEngine;
 using Xunit;
 
 namespace Unwilling.Tests
@@ -80,6 +83,24 @@ namespace Unwilling.Tests
             // The house's door is the city's: the player steps out as a save made in the street puts him
             SaveGameManager.Instance.HasLeftHouse = true;
             PlayerController.Instance.SetInterior(InteriorManager.InteriorToTransition.EXTERIOR);
+        }
+
+        /// <summary>
+        /// To another quadrant as the carriage of the map takes the player (the streets between are the city's):
+        /// the fade, the scene, the player at the place given, free to walk.
+        /// </summary>
+        internal static void Travel(GameSession game, string scene, Vector2 place)
+        {
+            PlayerController.Instance.FreezePlayerPosition();
+            PlayerController.Instance.ResetVariables();
+            TempDataHolder.TeleportActivated = true;
+            TransitionManager.ChangeSceneWithAnimAndSounds(scene, () =>
+            {
+                TransitionManager.ChangeScene();
+                PlayerController.Instance.EnablePlayerFreeRoam();
+                PlayerController.Instance.transform.position = place;
+            });
+            game.Run("wait 4");
         }
     }
 }

@@ -198,13 +198,14 @@ namespace Unwilling.TheaterPlay
 
         private void LaunchWarning()
         {
+            string warning = "PLAY_WARNING_" + m_indexAdvisesTimetableHelper;
             TimedEventsManager.Instance.AddEvent(delegate
             {
                 PlayerController.Instance.StopPlayer();
                 m_attendantCopyNPC.Clear();
                 m_attendantCopyNPC.Add(m_attendantNPC[0]);
 
-                UIManager.Instance.StartConversation(PlayerController.Instance, m_attendantCopyNPC, "PLAY_WARNING_" + m_indexAdvisesTimetableHelper, true, false, delegate
+                UIManager.Instance.StartConversation(PlayerController.Instance, m_attendantCopyNPC, warning, true, false, delegate
                 {
                     UIManager.Instance.ConversationHasEnded();
                     PlayerController.Instance.EnablePlayerFreeRoam();
