@@ -11,6 +11,16 @@ using Unwilling.TheaterPlay;
 
 namespace Unwilling.Example
 {
+    /// <summary>What a building that the player walks into holds.</summary>
+    public sealed class Building
+    {
+        public BoxCollider2D Exterior;
+        public SpriteRenderer Between;
+        public GameObject Interior;
+        public InteriorManager Manager;
+        public InteriorChangeCollider Door;
+    }
+
     public static partial class Scenes
     {
         /// <summary>
@@ -21,60 +31,25 @@ namespace Unwilling.Example
         private static void RichA1()
         {
             Quadrant quadrant = BuildQuadrant("Rich_a1", Vector2.zero, new Vector2(30f, 20f));
-            Transform theater = Build.Object("Opera_Theater", quadrant.Root).transform;
-            theater.position = new Vector3(0f, 6f, 0f);
-
-            SpriteRenderer over = Build.Add<SpriteRenderer>("Theater_Exterior", theater);
-            over.sprite = Build.Sprite("theater_exterior");
-            BoxCollider2D exterior = over.gameObject.AddComponent<BoxCollider2D>();
-            exterior.size = new Vector2(10f, 6f);
-            SpriteRenderer between = Build.Add<SpriteRenderer>("Theater_Between", theater);
-            between.sprite = Build.Sprite("theater_between");
-            between.color = new Color(1f, 1f, 1f, 0f);
-            GameObject lobby = Floor("Interior_Theater_Lobby", theater, "theater_lobby");
-            GameObject environment = Build.Object("Exterior_Environment", quadrant.Root);
-
-            InteriorManager interior = Build.Add<InteriorManager>("InteriorManager_Theater", theater);
-            Build.Set(interior, "m_placeToTransition", InteriorManager.InteriorToTransition.OPERA_THEATER);
-            Build.Set(interior, "m_spriteRendBetween", between);
-            Build.Set(interior, "m_spriteRendOver", over);
-            Build.Set(interior, "m_camManager", quadrant.CameraManager);
-            Build.Set(interior, "m_exteriorEnviromentToDeactiveWhileInAInterior", environment);
-            Build.Set(interior, "m_timetableOfThePlace", Assets.Load<InteriorTimetableDataSO>("Theater_Timetable"));
+            Building theater = BuildBuilding(quadrant, "Theater", "Interior_Theater_Lobby", InteriorManager.InteriorToTransition.OPERA_THEATER,
+                new Vector2(0f, 6f), Assets.Load<InteriorTimetableDataSO>("Theater_Timetable"));
+            GameObject lobby = theater.Interior;
+            Build.Set(theater.Door, "m_enterInteriorMusic", "event:/Music/Interiors/Theater");
 
             // The usher takes the tickets at the door; the attendant calls the play in the lobby
             NpcController usher = TalkingNpc("ATTENDANT", quadrant.Root, new Vector2(2f, 2.6f), "THEATER_USHER", true);
             NpcController attendant = TalkingNpc("ATTENDANT", lobby.transform, new Vector2(-2f, 5f), "THEATER_ATTENDANT", true);
             Build.Set(attendant.GetComponent<NpcRoaming>(), "m_currentInterior", lobby.name);
 
-            GameObject door = Build.Object("Door_Theater", theater);
-            door.transform.position = new Vector3(0f, 2.6f, 0f);
-            BoxCollider2D doorArea = door.AddComponent<BoxCollider2D>();
-            doorArea.isTrigger = true;
-            doorArea.size = new Vector2(2f, 1f);
-            InteriorChangeCollider entry = door.AddComponent<InteriorChangeCollider>();
-            Build.Set(entry, "m_interiorManager", interior);
-            Build.Set(entry, "m_interiorObj1", lobby);
-            Build.Set(entry, "m_exteriorObjCol", exterior);
-            Build.Set(entry, "m_enterDir", IsoVector2.IsoDir.N);
-            Build.Set(entry, "m_exitDir", IsoVector2.IsoDir.S);
-            Build.Set(entry, "m_enterPos", new Vector2(0f, 1.5f));
-            Build.Set(entry, "m_exitPos", new Vector2(0f, -1.2f));
-            Build.Set(entry, "m_center", lobby.transform);
-            Build.Set(entry, "m_rightSideBounds", 5f);
-            Build.Set(entry, "m_leftSideBounds", -5f);
-            Build.Set(entry, "m_topSideBounds", 3f);
-            Build.Set(entry, "m_bottomSideBounds", -3f);
-            Build.Set(entry, "m_npcControllerToTalk", usher);
-            Build.Set(entry, "m_enterInteriorMusic", "event:/Music/Interiors/Theater");
+            Build.Set(theater.Door, "m_npcControllerToTalk", usher);
 
             Thing("taquilla_teatro", quadrant.Root, new Vector2(-3f, 1.6f), "theater_ticket_booth");
 
             TheaterPlayManager play = Build.Add<TheaterPlayManager>("TheaterPlayManager", quadrant.Root);
             Build.Set(play, "m_camera", quadrant.CameraManager);
-            Build.Set(play, "m_exteriorCol", exterior);
+            Build.Set(play, "m_exteriorCol", theater.Exterior);
             Build.Set(play, "m_interior", lobby);
-            Build.Set(play, "m_betweenSprite", between);
+            Build.Set(play, "m_betweenSprite", theater.Between);
             Build.AddTo(play, "m_attendantNPC", attendant);
             JsonUtility.FromJsonOverwrite("{\"m_listOfTimesOfAdvisesAndPlayStarts\":[{\"hours\":19,\"minutes\":30},{\"hours\":19,\"minutes\":45},{\"hours\":19,\"minutes\":55},{\"hours\":20,\"minutes\":0}]," +
                 "\"m_listOfTimesOfAdvisesAndSecondActStarts\":[{\"hours\":21,\"minutes\":15},{\"hours\":21,\"minutes\":25},{\"hours\":21,\"minutes\":30}]}", play);
@@ -134,6 +109,57 @@ namespace Unwilling.Example
             Build.AddTo(manager, "m_furniturePlaces", Vector3.zero);
             director.SetActive(true);
             AddQuadrantParts(show);
+        }
+
+        /// <summary>
+        /// A building that the player walks into: its exterior (whose collider is off while inside), the sprite between,
+        /// its interior, the InteriorManager of its place and the door below it (A inside its trigger goes in or out).
+        /// </summary>
+        public static Building BuildBuilding(Quadrant quadrant, string name, string interiorName, InteriorManager.InteriorToTransition place,
+            Vector2 position, InteriorTimetableDataSO timetable)
+        {
+            Building building = new Building();
+            Transform root = Build.Object(name, quadrant.Root).transform;
+            root.position = position;
+            string sprite = name.ToLowerInvariant();
+
+            SpriteRenderer over = Build.Add<SpriteRenderer>(name + "_Exterior", root);
+            over.sprite = Build.Sprite(sprite + "_exterior");
+            building.Exterior = over.gameObject.AddComponent<BoxCollider2D>();
+            building.Exterior.size = new Vector2(10f, 6f);
+            building.Between = Build.Add<SpriteRenderer>(name + "_Between", root);
+            building.Between.sprite = Build.Sprite(sprite + "_between");
+            building.Between.color = new Color(1f, 1f, 1f, 0f);
+            building.Interior = Floor(interiorName, root, interiorName.ToLowerInvariant());
+
+            building.Manager = Build.Add<InteriorManager>("InteriorManager_" + name, root);
+            Build.Set(building.Manager, "m_placeToTransition", place);
+            Build.Set(building.Manager, "m_spriteRendBetween", building.Between);
+            Build.Set(building.Manager, "m_spriteRendOver", over);
+            Build.Set(building.Manager, "m_camManager", quadrant.CameraManager);
+            Build.Set(building.Manager, "m_exteriorEnviromentToDeactiveWhileInAInterior", Build.Object(name + "_Surroundings", quadrant.Root));
+            Build.Set(building.Manager, "m_timetableOfThePlace", timetable);
+
+            GameObject door = Build.Object("Door_" + name, root, false);
+            door.transform.position = position + new Vector2(0f, -3.4f);
+            BoxCollider2D doorArea = door.AddComponent<BoxCollider2D>();
+            doorArea.isTrigger = true;
+            doorArea.size = new Vector2(2f, 1f);
+            building.Door = door.AddComponent<InteriorChangeCollider>();
+            Build.Set(building.Door, "m_interiorManager", building.Manager);
+            Build.Set(building.Door, "m_interiorObj1", building.Interior);
+            Build.Set(building.Door, "m_exteriorObjCol", building.Exterior);
+            Build.Set(building.Door, "m_enterDir", IsoVector2.IsoDir.N);
+            Build.Set(building.Door, "m_exitDir", IsoVector2.IsoDir.S);
+            Build.Set(building.Door, "m_enterPos", new Vector2(0f, 1.5f));
+            Build.Set(building.Door, "m_exitPos", new Vector2(0f, -1.2f));
+            Build.Set(building.Door, "m_center", building.Interior.transform);
+            Build.Set(building.Door, "m_rightSideBounds", 5f);
+            Build.Set(building.Door, "m_leftSideBounds", -5f);
+            Build.Set(building.Door, "m_topSideBounds", 3f);
+            Build.Set(building.Door, "m_bottomSideBounds", -3f);
+            door.SetActive(true);
+            return building;
         }
 
         private static TimelineAsset Act(string name, float seconds)

@@ -28,7 +28,7 @@ namespace Unwilling.Tests
                 Assert.Contains("\"Good evening. Your ticket, please.\"", game.Look());
                 game.Run("A", "wait 3", "A", "wait 3", "A", "wait 3");
                 Assert.Equal(InteriorManager.InteriorToTransition.OPERA_THEATER, PlayerController.Instance.CurrentInterior);
-                Assert.Contains("[theater_lobby]", game.Look());
+                Assert.Contains("[interior_theater_lobby]", game.Look());
 
                 // The attendant's calls at half past seven, a quarter to eight and five to eight, then the play
                 GlobalTime.Instance.SetHourAndMinutes(19, 29);

@@ -28,8 +28,8 @@ LUCAS: Then another day. Or never; the city doesn't mind.
 
 // Said when the third street is walked (MissionDataManager.CheckPaseoRichNeighbourhood)
 === LUCAS_PASEO_RICO_COMPLETADO ===
-PLAYER: Three streets of the rich quarter. I should tell Lucas what I saw.
 ~ addQuest("lucas_paseo_rico", "*LUCAS_PASEO_RICO_2")
+PLAYER: Three streets of the rich quarter. I should tell Lucas what I saw.
 ~ lucas_paseo_rico = "completado"
 
 === lucas_paseo_rico_NAME ===
@@ -85,6 +85,7 @@ PLAYER: A grimoire bound in skin. The pages are warm.
 
 === ABDUL_GRIMORIO_COGER ===
 ~ addQuest("harriet_ritual", "*HARRIET_RITUAL_2")
+PLAYER: It is heavier than it looks. Time to go home.
 ~ harriet_ritual_resultado = "grimorio"
 
 === harriet_ritual_NAME ===

@@ -18,7 +18,7 @@ namespace Unwilling.Ink
 
         public static bool operator ==(object inkValue, VarTypes varType)
         {
-            return varType != null && varType.IsFulfilledBy(inkValue);
+            return !ReferenceEquals(varType, null) && varType.IsFulfilledBy(inkValue);
         }
 
         public static bool operator !=(object inkValue, VarTypes varType)
