@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Unwilling.Character;
+using Unwilling.Environment;
 using Unwilling.Ink;
 using Unwilling.Interior;
 using Unwilling.Missions;
@@ -8,6 +9,7 @@ using Unwilling.Save;
 using Unwilling.Timer;
 using Unwilling.Transitions;
 using Unwilling.UI.Notebook;
+using Unwilling.UI.Pause;
 using Unwilling.Utils;
 using UnityEngine;
 using Xunit;
@@ -66,6 +68,84 @@ namespace Unwilling.Tests
                 Assert.Equal("LUCAS_PASEO_RICO", InkDataManager.Instance.GetCharacterActiveInk("LUCAS"));
                 game.Run("A", "wait 3");
                 Assert.Contains("\"There you are. I have been waiting for someone to walk with.\"", game.Look());
+            }
+        }
+
+        [Fact]
+        public void MissionsSwitchOnAtTheirStartFailAfterTheirEndAndWaitWhileTheGameIsClosed()
+        {
+            using (GameSession game = new GameSession())
+            {
+                NewGameInTheStreet(game);
+                Assert.Equal("off", InkManager.Instance.GetVarState("lucas_paseo_rico"));
+                Assert.Equal("LUCAS_DEFAULT", InkDataManager.Instance.GetCharacterActiveInk("LUCAS"));
+
+                // An interface closes the game (PauseController.EvCloseGame): the missions wait for it to start again
+                PauseController.EvCloseGame();
+                GlobalTime.Instance.SetHourAndMinutes(9, 0);
+                game.Run("wait 0.5");
+                Assert.Equal("off", InkManager.Instance.GetVarState("lucas_paseo_rico"));
+                PauseController.EvStartGame();
+                game.Run("wait 0.5");
+                Assert.Equal("on", InkManager.Instance.GetVarState("lucas_paseo_rico"));
+                Assert.Equal("LUCAS_PASEO_RICO", InkDataManager.Instance.GetCharacterActiveInk("LUCAS"));
+
+                GlobalTime.Instance.SetHourAndMinutes(19, 59);
+                game.Run("wait 0.5");
+                Assert.Equal("on", InkManager.Instance.GetVarState("lucas_paseo_rico"));
+                GlobalTime.Instance.SetHourAndMinutes(21, 0);
+                game.Run("wait 0.5");
+                Assert.Equal("failed", InkManager.Instance.GetVarState("lucas_paseo_rico"));
+                Assert.Equal("LUCAS_DEFAULT", InkDataManager.Instance.GetCharacterActiveInk("LUCAS"));
+                Assert.Equal("on", InkManager.Instance.GetVarState("harriet_ritual"));
+                Assert.Equal("on", ObjectDataManager.Instance.GetObjectActiveStateData("HARRIET_RITUAL"));
+
+                GlobalTime.Instance.AdvanceOneDay();
+                game.Run("wait 0.5");
+                Assert.Equal("failed", InkManager.Instance.GetVarState("harriet_ritual"));
+                Assert.Null(ObjectDataManager.Instance.GetObjectActiveStateData("HARRIET_RITUAL"));
+            }
+        }
+
+        [Fact]
+        public void AMissionCompletedByTheStoryIsMarkedInTheNotebookAndUndoneWhenTheDayEnds()
+        {
+            using (GameSession game = new GameSession())
+            {
+                NewGameInTheStreet(game);
+                GlobalTime.Instance.SetHourAndMinutes(9, 0);
+                game.Run("wait 0.5");
+                InkManager.Instance.GetFirstStringFromKnot("LUCAS_PASEO_RICO_ACEPTAR");
+                Assert.False(NotebookModel.Instance.NotebookMissionData.Single().isMissionFinished);
+
+                InkManager.Instance.SetVarState("lucas_paseo_rico", "completado");
+                Assert.True(NotebookModel.Instance.NotebookMissionData.Single().isMissionFinished);
+                Assert.Equal("lucas_paseo_rico", MissionDataManager.Instance.MissionsToDeactivateAtTheEndOfTheDay.Single().missionData.name);
+                Assert.Equal("LUCAS_PASEO_RICO", InkDataManager.Instance.GetCharacterActiveInk("LUCAS"));
+
+                // Past its end it is not failed: it was done
+                GlobalTime.Instance.SetHourAndMinutes(21, 0);
+                game.Run("wait 0.5");
+                Assert.Equal("completado", InkManager.Instance.GetVarState("lucas_paseo_rico"));
+
+                MissionDataManager.Instance.DeactivateCompletedMissions();
+                Assert.Equal("LUCAS_DEFAULT", InkDataManager.Instance.GetCharacterActiveInk("LUCAS"));
+                Assert.Empty(MissionDataManager.Instance.MissionsToDeactivateAtTheEndOfTheDay);
+            }
+        }
+
+        [Fact]
+        public void ThePlayOfTheNightLightsTheTheatersEntranceWhileThePlayerIsThere()
+        {
+            using (GameSession game = new GameSession())
+            {
+                NewGameInTheStreet(game);
+                GlobalTime.Instance.SetHourAndMinutes(17, 50);
+                Travel(game, "Rich_a1", new Vector2(-3f, -1f));
+                Assert.DoesNotContain("[theater_entrance_lit]", game.Look());
+                game.Run("wait 8");
+                Assert.Equal("on", InkManager.Instance.GetVarState("theater_play"));
+                Assert.Contains("[theater_entrance_lit]", game.Look());
             }
         }
 
