@@ -139,7 +139,7 @@ namespace Unwilling.Example
                 CommerceObject good = Build.Add<CommerceObject>("Good_" + i, group.transform);
                 good.gameObject.AddComponent<RectTransform>();
                 Build.Set(good, "m_objectImage", Build.Image("Image", good.transform));
-                Build.Set(good, "m_priceHighlightImage", Build.Image("Price_Highlight", good.transform, "commerce_price_highlight"));
+                Build.Set(good, "m_priceHighlightImage", Build.Image("Price_Highlight", good.transform));
                 Text goodName = Build.Text("Name", good.transform);
                 Build.Set(good, "m_nameText", goodName);
                 Build.Set(good, "m_localizedNameText", goodName.gameObject.AddComponent<Polyglot.LocalizedText>());
@@ -149,7 +149,7 @@ namespace Unwilling.Example
                 Build.AddTo(page, "m_commerceObjects", good);
                 if (i < 4)
                 {
-                    Build.AddTo(page, "m_dividers", Build.Image("Divider_" + i, group.transform, "commerce_divider").gameObject);
+                    Build.AddTo(page, "m_dividers", Build.Image("Divider_" + i, group.transform).gameObject);
                 }
             }
             return page;

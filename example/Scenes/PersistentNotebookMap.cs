@@ -67,8 +67,10 @@ namespace Unwilling.Example
                 mission.misionFinishedImg = Build.Sprite("mission_finished");
             }
 
+            NotebookModel model = Manager<NotebookModel>(scene);
+            Build.Set(model, "m_updateNotificationNotebookInterfaceSound", "event:/UI/Notebook/Updated");
             NotebookController controller = Build.Add<NotebookController>("NotebookController", root);
-            Build.Set(controller, "m_notebookModel", Manager<NotebookModel>(scene));
+            Build.Set(controller, "m_notebookModel", model);
             Build.Set(controller, "m_notebookView", view);
             Build.Set(controller, "m_documentScrollText", scroll);
             Build.Set(controller, "m_nextPageNotebookInterfaceSound", "event:/UI/Notebook/Page");
@@ -99,9 +101,9 @@ namespace Unwilling.Example
                 Build.Set(position, "m_frontTokenShine", Build.Image("Shine", token.transform, "map_shine", 0f));
                 Build.AddTo(view, "m_mapPositions", position);
             }
-            Image player = Build.Image("Player_Token", map.transform, "map_player_frame");
+            Image player = Build.Image("Player_Token", map.transform);
             Build.Set(view, "m_characterPositionImage", player.rectTransform);
-            Build.Set(view, "m_characterMapTokenImage", Build.Image("Player_Portrait", player.transform));
+            Build.Set(view, "m_characterMapTokenImage", player);
             Build.Set(view, "m_characterGenderSprites", new[] { Build.Sprite("map_player_male"), Build.Sprite("map_player_female") });
 
             Image names = Build.Image("Places_Panel", root, "map_places_panel");
@@ -161,7 +163,7 @@ namespace Unwilling.Example
             Build.Image("Wallet_Image", wallet.transform, "map_wallet");
             Build.Set(view, "m_moneyWallet", wallet);
             Build.Set(view, "m_moneyAmountText", Build.Text("Money", wallet.transform));
-            CanvasGroup priceTag = Build.Group("Price_Tag", root);
+            CanvasGroup priceTag = Build.Group("Price_Tag", wallet.transform);
             Build.Image("Price_Tag_Image", priceTag.transform, "map_price_tag");
             Build.Set(view, "m_moneyTag", priceTag);
             Build.Set(view, "m_moneyCostTravelingText", Build.Text("Price", priceTag.transform));

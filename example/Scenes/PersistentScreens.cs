@@ -47,7 +47,10 @@ namespace Unwilling.Example
             BuildMap(scene);
         }
 
-        /// <summary>Each document's page images, as many as the story has page knots ("name_PAGE0", "name_PAGE1"...).</summary>
+        /// <summary>
+        /// Each document's page images, as many as the story has page knots ("name_PAGE0", "name_PAGE1"...), and
+        /// their variants for a male Arthur.
+        /// </summary>
         private static void NamePages(DocumentDataSO documents)
         {
             string story = Story().text;
@@ -55,6 +58,7 @@ namespace Unwilling.Example
             {
                 int pages = Regex.Matches(story, "^=+ *" + Regex.Escape(document.documentName) + "_PAGE[0-9]+\\b", RegexOptions.Multiline).Count;
                 document.multipleDocumentSprites = Enumerable.Range(0, pages).Select(i => Build.Sprite(document.documentName + "_page" + i)).ToList();
+                document.alternativeMultipleDocumentSprites = Enumerable.Range(0, pages).Select(i => Build.Sprite(document.documentName + "_page" + i + "_male")).ToList();
                 document.documentSprite = document.multipleDocumentSprites.FirstOrDefault();
             }
         }
