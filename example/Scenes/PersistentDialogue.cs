@@ -103,8 +103,6 @@ namespace Unwilling.Example
             Build.Set(shadow.gameObject.AddComponent<TextMask>(), "m_textMaskRef", mask);
             Build.Set(text, "m_overText", over);
             Build.Set(text, "m_shadowText", shadow);
-            Build.Set(text, "m_localizedOverText", over.gameObject.AddComponent<Polyglot.LocalizedText>());
-            Build.Set(text, "m_localizedShadowText", shadow.gameObject.AddComponent<Polyglot.LocalizedText>());
             return text;
         }
 
