@@ -23,7 +23,7 @@ namespace UnityEngine
                 return cached;
             }
             List<FieldInfo> fields = new List<FieldInfo>();
-            for (Type t = type; t != null && t != typeof(object) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            for (Type t = type; t != null && t != typeof(object) && (t.Assembly != typeof(Object).Assembly || t.IsValueType); t = t.BaseType)
             {
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
