@@ -22,9 +22,11 @@ namespace Unwilling.Example
             Rigidbody2D body = player.AddComponent<Rigidbody2D>();
             body.gravityScale = 0f;
             PolygonCollider2D feet = player.AddComponent<PolygonCollider2D>();
-            feet.points = new[] { new Vector2(-0.3f, 0f), new Vector2(0f, -0.15f), new Vector2(0.3f, 0f), new Vector2(0f, 0.15f) };
+            // The octagon that IsometricCollider makes in the editor (its height, inner and outer vertices), at the feet
+            feet.points = new[] { new Vector2(-0.3f, 0.1f), new Vector2(-0.15f, 0.175f), new Vector2(0.15f, 0.175f), new Vector2(0.3f, 0.1f),
+                new Vector2(0.3f, -0.1f), new Vector2(0.15f, -0.175f), new Vector2(-0.15f, -0.175f), new Vector2(-0.3f, -0.1f) };
             feet.offset = new Vector2(0f, -0.8f);
-            player.AddComponent<IsometricCollider>();
+            Build.Set(player.AddComponent<IsometricCollider>(), "m_offset", feet.offset);
             CharacterMovement movement = player.AddComponent<CharacterMovement>();
             Build.Set(movement, "m_globalSpeed", 4f);
             player.AddComponent<CharacterAnimationController>();

@@ -5,6 +5,7 @@ using UnityEngine;
 using Unwilling.Character;
 using Unwilling.Ink;
 using Unwilling.Inventory;
+using Unwilling.Isometric;
 using Unwilling.Scenes;
 using Unwilling.Timer;
 using Unwilling.UI;
@@ -21,21 +22,33 @@ namespace Unwilling.Tests
     public class ScreensTests
     {
         /// <summary>
-        /// From the start to free roam in the market square, as the carriage leaves the player there: the scene loaded
-        /// by the GameSceneManager, the player where the carriage stops, the game started and its clock running.
+        /// From the start to free roam in the market square: the scene loaded by the GameSceneManager as the
+        /// carriage leaves the player where it stops, or (walkedIn) as the player comes in from Arthur's quarter by
+        /// the street to the south-west; the game started and its clock running.
         /// </summary>
-        internal static GameSession InMarket()
+        internal static GameSession InMarket(bool walkedIn = false)
         {
             GameSession game = new GameSession();
             game.ToMainMenu();
             PauseController.EvStartGame();
-            TempDataHolder.TeleportActivated = true;
+            if (walkedIn)
+            {
+                TempDataHolder.TransitionActivated = true;
+                TempDataHolder.TransitionDirection = IsoVector2.IsoDir.NE;
+            }
+            else
+            {
+                TempDataHolder.TeleportActivated = true;
+            }
             GameSceneManager.Instance.LoadSceneGraphics("Central_b2");
             game.Run("wait 1");
-            PlayerController.Instance.transform.position = MapModel.Instance.MapTeleportDataSO.MapNodes[1].quadrantTeleportPosition;
-            PlayerController.Instance.EnablePlayerFreeRoam();
+            if (!walkedIn)
+            {
+                PlayerController.Instance.transform.position = MapModel.Instance.MapTeleportDataSO.MapNodes[1].quadrantTeleportPosition;
+                PlayerController.Instance.EnablePlayerFreeRoam();
+            }
             GlobalTime.Instance.SetTimePaused(false);
-            game.Run("wait 1");
+            game.Run("wait 2");
             return game;
         }
 
@@ -281,14 +294,16 @@ namespace Unwilling.Tests
         }
 
         [Fact]
-        public void MapTravelsByCarriageWhenTheTripCanBePaid()
+        public void MapListsThePlacesWalkedIntoAndTravelsByCarriage()
         {
-            using (GameSession game = InMarket())
+            using (GameSession game = InMarket(walkedIn: true))
             {
+                Assert.Equal(new List<int> { 0, 1 }, MapModel.Instance.RuntimeMapPlaces);
                 game.Run("B", "wait 3");
                 Assert.Equal(UIManager.UIState.MAP, State);
                 string map = game.Look();
                 Assert.Contains("\"Arthur's street\"", map);
+                Assert.Contains("\"Market square\"", map);
                 Assert.Contains("\"300 £\"", map);
                 Assert.Contains("\"20 £\"", map);
 
@@ -299,6 +314,171 @@ namespace Unwilling.Tests
                 Assert.Equal(MapModel.Instance.MapTeleportDataSO.MapNodes[0].quadrantTeleportPosition, PlayerController.Instance.transform.position);
                 Assert.Contains("[rich_a3_ground]", game.Look());
                 Assert.Contains("event:/SFX/Carriage", FMODUnity.RuntimeManager.OneShots);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void MapRefusesTheTripThatCannotBePaidAndTheOneToWhereThePlayerIs()
+        {
+            using (GameSession game = InMarket(walkedIn: true))
+            {
+                Inventory.Money = 19;
+                game.Run("B", "wait 3", "Y", "wait 2", "A", "wait 4");
+                Assert.Equal(UIManager.UIState.JUST_TEXT, State);
+                Assert.Contains("\"I can't pay the coachman for that trip.\"", game.Look());
+                game.Run("A", "wait 3");
+                Assert.Equal(UIManager.UIState.MAP, State);
+
+                game.Run("DOWN", "wait 2", "A", "wait 4");
+                Assert.Equal(UIManager.UIState.MAP, State);
+                Assert.Contains("\"Market square\"", game.Look());
+                game.Run("B", "wait 3");
+                Assert.Equal(UIManager.UIState.OFF, State);
+                Assert.Equal(19, Inventory.Money);
+                Assert.Equal("Central_b2", GameSceneManager.Instance.ActiveSceneGraphics);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void ShopRefusesWhatIsSoldOutUnaffordableOrOverTheDaysLimit()
+        {
+            using (GameSession game = InMarket())
+            {
+                Inventory.Money = 1000;
+                OpenHarrietShop(game);
+                CommerceModel.ShopDataView shop = GameSession.Field<CommerceModel.ShopDataView>(GameSession.Find<CommerceController>(), "m_shopDataView");
+                int money = 1000;
+                int bought = 0;
+                for (int i = 0; bought < 10; i++)
+                {
+                    CommerceModel.ShopDataView.ShopDataViewObject good = shop.shopObjects[i];
+                    while (good.availableQuantity > 0 && bought < 10)
+                    {
+                        money -= (int)good.buyValue;
+                        bought++;
+                        game.Run("A", "wait 0.5");
+                        Assert.Contains("\"" + money + " £\"", game.Look());
+                    }
+                    if (good.availableQuantity == 0)
+                    {
+                        // Sold out: A buys nothing
+                        game.Run("A", "wait 0.5");
+                        Assert.Contains("\"" + money + " £\"", game.Look());
+                        game.Run("DOWN", "wait 1");
+                    }
+                }
+                // The day's tenth thing bought: no more today
+                game.Run("A", "wait 0.5");
+                Assert.Contains("\"" + money + " £\"", game.Look());
+                game.Run("B", "wait 3");
+                Assert.Equal(money, Inventory.Money);
+                Assert.Equal(10, Inventory.TotalOfItemsBoughtToday);
+                Assert.Equal(10, Inventory.ObjectQuantities.Sum());
+                Assert.Equal(10, CommerceModel.Instance.ObjectsSoldDaily.Count);
+                ReadToTheEnd(game);
+
+                // Not enough money for the spices (66): refused; the candles (7) are bought
+                CommerceController.EvResetCommerce();
+                Inventory.Money = 50;
+                Harriet.objectsData[0].availableQuantity = 3;
+                Harriet.objectsData[9].availableQuantity = 3;
+                game.Run("A", "wait 4", "A", "wait 4", "A", "wait 3", "A", "wait 0.5");
+                Assert.Contains("\"50 £\"", game.Look());
+                for (int i = 0; i < 9; i++)
+                {
+                    game.Run("DOWN", "wait 1");
+                }
+                game.Run("A", "wait 0.5");
+                Assert.Contains("\"43 £\"", game.Look());
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void ShopPricesFollowWallacesMarketAndOnlyWhatIsOwnedIsSold()
+        {
+            using (GameSession game = InMarket())
+            {
+                InkManager.Instance.SetVarState("wallace_mercado", "subir2");
+                OpenHarrietShop(game);
+                Assert.Contains("\"99\"", game.Look());
+                game.Run("X", "wait 2");
+                Assert.Contains("\"90\"", game.Look());
+                game.Run("A", "wait 0.5");
+                Assert.Contains("\"300 £\"", game.Look());
+                game.Run("X", "wait 2", "A", "wait 0.5", "X", "wait 2", "A", "wait 0.5");
+                Assert.Contains("\"291 £\"", game.Look());
+                game.Run("B", "wait 3");
+                Assert.Equal(291, Inventory.Money);
+                Assert.Equal(99f, Inventory.ObjectLastPriceBought[0]);
+                ReadToTheEnd(game);
+
+                InkManager.Instance.SetVarState("wallace_mercado", "bajar3");
+                CommerceModel.ShopDataView shop = CommerceModel.Instance.LoadShop("harriet");
+                Assert.Equal((12f, 13f), (shop.shopObjects[0].sellValue, shop.shopObjects[0].buyValue));
+                Assert.Equal((4f, 4f), (shop.shopObjects[5].sellValue, shop.shopObjects[5].buyValue));
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void CoatGridMovesByRowsPastItsThirdRow()
+        {
+            using (GameSession game = InMarket())
+            {
+                foreach (string item in new[] { "cerillas", "fotografia", "monedero_viejo", "entrada_teatro", "medicina", "lupa", "thomas_club_tarjeta" })
+                {
+                    InkManager.Instance.SetVarState(item + "_item", true);
+                }
+                InventoryController coat = GameSession.Find<InventoryController>();
+                game.Run("Y", "wait 2", "DOWN", "wait 0.5", "DOWN", "wait 0.5");
+                Assert.Equal(6, coat.SelectedObjectIndex);
+                Assert.Contains("[item_pocket_watch]", game.Look());
+                Assert.DoesNotContain("[item_lupa]", game.Look());
+
+                // Down from the third row: the grid moves a row, its watch goes out at the top
+                game.Run("DOWN", "wait 0.5");
+                Assert.Equal(6, coat.SelectedObjectIndex);
+                Assert.Equal(3, GameSession.Field<int>(coat, "m_currentTopLeftCornerItemIndex"));
+                string moved = game.Look();
+                Assert.Contains("[item_lupa]", moved);
+                Assert.Contains("[item_thomas_club_tarjeta]", moved);
+                Assert.DoesNotContain("[item_pocket_watch]", moved);
+
+                // The last row has two things: right stops at the last, down stays
+                game.Run("RIGHT", "wait 0.5", "RIGHT", "wait 0.5", "DOWN", "wait 0.5");
+                Assert.Equal(7, coat.SelectedObjectIndex);
+                Assert.Equal(3, GameSession.Field<int>(coat, "m_currentTopLeftCornerItemIndex"));
+
+                // Up from the top row: the grid moves back, the watch with it
+                game.Run("UP", "wait 0.5", "UP", "wait 0.5", "UP", "wait 0.5");
+                Assert.Equal(1, coat.SelectedObjectIndex);
+                Assert.Equal(0, GameSession.Field<int>(coat, "m_currentTopLeftCornerItemIndex"));
+                Assert.Contains("[item_pocket_watch]", game.Look());
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void NotebookPutsNewMissionsFirstAndFinishedOnesLast()
+        {
+            using (GameSession game = InMarket())
+            {
+                NotebookModel notebook = NotebookModel.Instance;
+                notebook.UpdateMission("harriet_gallina", "*HARRIET_GALLINA_1");
+                notebook.UpdateMission("thomas_puros", "*THOMAS_PUROS_1");
+                notebook.UpdateMission("harriet_gallina", "*HARRIET_GALLINA_1");
+                Assert.Equal(new[] { "thomas_puros", "harriet_gallina" }, notebook.NotebookMissionData.Select(m => m.missionVariable));
+                Assert.Equal("*HARRIET_GALLINA_1", notebook.NotebookMissionData[1].missionDescription);
+
+                // The mission runs from the morning; its variable set to another value marks it finished
+                InkManager.Instance.SetVarState("thomas_puros", "completado");
+                Assert.True(notebook.NotebookMissionData[0].isMissionFinished);
+                Assert.Equal(new[] { "Harriet's chicken", "Thomas's cigars" }, notebook.LoadNotebook().Select(m => m.missionTitle.Trim()));
+                game.Run("X", "wait 3");
+                Assert.Contains("[mission_finished]", game.Look());
                 Assert.Empty(game.Exceptions);
             }
         }
