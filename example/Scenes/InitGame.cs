@@ -37,6 +37,8 @@ namespace Unwilling.Example
 
             VideoPlayer video = Build.Add<VideoPlayer>("Logo_Video");
             video.clip = new VideoClip { name = "cybebex_logo_video", length = 5.0 };
+            video.gameObject.AddComponent<AudioSource>();
+            video.gameObject.AddComponent<InitVideoAudio>();
 
             InitLogos logos = Build.Add<InitLogos>("InitLogos");
             Build.Set(logos, "m_fogCanvasroup", fog);

@@ -93,10 +93,11 @@ namespace Unwilling.Example
             Build.Add<ObjectDataManager>("ObjectDataManager");
 
             InkManager ink = Build.Object("InkManager", null, false).AddComponent<InkManager>();
-            TextAsset story = Story();
-            foreach (string field in new[] { "m_masterInkAsset", "m_masterInkAsset_ES", "m_masterInkAsset_FR", "m_masterInkAsset_IT", "m_masterInkAsset_GR", "m_masterInkAsset_CH", "m_masterInkAsset_KR", "m_masterInkAsset_JP" })
+            string[] languages = { null, "Spanish", "French", "Italian", "Greek", "Chinese", "Korean", "Japanese" };
+            string[] fields = { "m_masterInkAsset", "m_masterInkAsset_ES", "m_masterInkAsset_FR", "m_masterInkAsset_IT", "m_masterInkAsset_GR", "m_masterInkAsset_CH", "m_masterInkAsset_KR", "m_masterInkAsset_JP" };
+            for (int i = 0; i < fields.Length; i++)
             {
-                Build.Set(ink, field, story);
+                Build.Set(ink, fields[i], Story(languages[i]));
             }
             ink.gameObject.SetActive(true);
 
@@ -127,12 +128,16 @@ namespace Unwilling.Example
             Build.Set(danaPain, "m_minutesIngameUntilPainStarts", new List<float> { 60f, 120f, 180f });
         }
 
-        /// <summary>The story: every .ink file of src/Data/Story, as the ink compiler joins a story's includes.</summary>
-        public static TextAsset Story()
+        /// <summary>
+        /// The story: every .ink file of src/Data/Story, as the ink compiler joins a story's includes. A language's
+        /// story takes, for each file, its translation in the language's folder (src/Data/Story/Spanish...) if it has one.
+        /// </summary>
+        public static TextAsset Story(string language = null)
         {
             string folder = Path.Combine(Assets.Folder, "Story");
-            string text = string.Join("\n", Directory.GetFiles(folder, "*.ink").OrderBy(f => f, System.StringComparer.Ordinal).Select(File.ReadAllText));
-            return new TextAsset(text) { name = "Master" };
+            string Translated(string file) => language != null && File.Exists(Path.Combine(folder, language, Path.GetFileName(file))) ? Path.Combine(folder, language, Path.GetFileName(file)) : file;
+            string text = string.Join("\n", Directory.GetFiles(folder, "*.ink").OrderBy(f => f, System.StringComparer.Ordinal).Select(f => File.ReadAllText(Translated(f))));
+            return new TextAsset(text) { name = language == null ? "Master" : "Master_" + language };
         }
 
         /// <summary>The portraits of the dialogue data, known by their character's name.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for Unity's uGUI (UnityEngine.UI, UnityEngine.EventSystems): the components keep their values
 // (a text, a sprite, a colour, an input field's text and focus). Nothing is drawn; Engine.Look lists the
-// texts and images that would be visible (active, enabled, with alpha above 0 through their canvas groups).
+// texts, images and scrollbars (named, with their value) that would be visible (active, enabled, with alpha above 0
+// through their canvas groups, not wholly outside a Mask above them).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -239,10 +240,59 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
+        private float m_verticalNormalizedPosition = 1f;
+
         public RectTransform content { get; set; }
-        public float verticalNormalizedPosition { get; set; } = 1f;
+
+        /// <summary>The visible area: this object's rect when none is set.</summary>
+        public RectTransform viewport { get; set; }
+
+        /// <summary>
+        /// As Unity derives it from where the content stands in the viewport: 1 with the content's top at the
+        /// viewport's top, 0 with its bottom at the viewport's bottom. Setting it moves the content. Without a
+        /// content it is only kept.
+        /// </summary>
+        public float verticalNormalizedPosition
+        {
+            get
+            {
+                if (content == null)
+                {
+                    return m_verticalNormalizedPosition;
+                }
+                VerticalBounds(out float viewMin, out float viewSize, out float contentMin, out float contentSize);
+                if (contentSize <= viewSize)
+                {
+                    return viewMin > contentMin ? 1f : 0f;
+                }
+                return (viewMin - contentMin) / (contentSize - viewSize);
+            }
+            set
+            {
+                m_verticalNormalizedPosition = value;
+                if (content != null)
+                {
+                    VerticalBounds(out float viewMin, out float viewSize, out float contentMin, out float contentSize);
+                    float newContentMin = viewMin - value * (contentSize - viewSize);
+                    content.localPosition += new Vector3(0f, newContentMin - contentMin, 0f);
+                }
+            }
+        }
+
         public float horizontalNormalizedPosition { get; set; }
         public Scrollbar verticalScrollbar { get; set; }
+
+        /// <summary>The viewport's and the content's bottom and height, in the viewport's space.</summary>
+        private void VerticalBounds(out float viewMin, out float viewSize, out float contentMin, out float contentSize)
+        {
+            RectTransform view = viewport != null ? viewport : rectTransform;
+            viewMin = view.rect.y;
+            viewSize = view.rect.height;
+            Vector3 offset = view.InverseTransformPoint(content.position);
+            float scale = Mathf.Abs(content.lossyScale.y / view.lossyScale.y);
+            contentMin = offset.y + content.rect.y * scale;
+            contentSize = content.rect.height * scale;
+        }
     }
 
     public class Dropdown : Selectable
@@ -406,10 +456,43 @@ namespace UnityEngine
             return Mathf.Abs(offset.y) <= camera.orthographicSize && Mathf.Abs(offset.x) <= camera.orthographicSize * camera.aspect;
         }
 
+        /// <summary>Wholly outside the rect of a Mask above it (a mask shows its children only inside its rect).</summary>
+        private static bool Masked(GameObject go)
+        {
+            if (!(go.transform is RectTransform own))
+            {
+                return false;
+            }
+            Vector3 lower = new Vector3(own.rect.x, own.rect.y, 0f);
+            Vector3 upper = lower + new Vector3(own.rect.width, own.rect.height, 0f);
+            for (Transform t = own.m_parent; !ReferenceEquals(t, null); t = t.m_parent)
+            {
+                Mask mask = t.m_gameObject.GetComponent<Mask>();
+                if (mask != null && mask.enabled && t is RectTransform maskRect)
+                {
+                    Vector3 a = maskRect.InverseTransformPoint(own.TransformPoint(lower));
+                    Vector3 b = maskRect.InverseTransformPoint(own.TransformPoint(upper));
+                    Rect area = maskRect.rect;
+                    if (Mathf.Max(a.x, b.x) < area.x || Mathf.Min(a.x, b.x) > area.x + area.width
+                        || Mathf.Max(a.y, b.y) < area.y || Mathf.Min(a.y, b.y) > area.y + area.height)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
         private static string Describe(Component component, GameObject go)
         {
+            if ((component is Graphic || component is Scrollbar) && Masked(go))
+            {
+                return null;
+            }
             switch (component)
             {
+                case Scrollbar bar when bar.enabled && GroupAlpha(go) > 0.01f:
+                    return "[" + go.name + " " + bar.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "]";
                 case Text text when text.enabled && text.text.Trim().Length > 0 && text.color.a * GroupAlpha(go) > 0.01f:
                     return "\"" + text.text.Trim().Replace("\n", " / ") + "\"";
                 case TMPro.TMP_Text tmp when tmp.enabled && tmp.text.Trim().Length > 0 && tmp.color.a * GroupAlpha(go) > 0.01f:
