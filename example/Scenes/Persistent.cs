@@ -83,7 +83,6 @@ namespace Unwilling.Example
         {
             Build.Add<InputRewiredManager>("InputRewiredManager");
             Build.Add<ResetGame>("ResetGame");
-            Build.Add<GameSceneManager>("GameSceneManager");
             Build.Add<SaveGameManager>("SaveGameManager");
             Build.Add<TimedEventsManager>("TimedEventsManager");
             Build.Add<AudioController>("AudioController");
