@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Jobs 8-11 and 14: the options (language, video, sound, credits) kept for the next start, and the hard reset.</summary>
+    /// <summary>Jobs 8-11: the options (language, video, sound, credits), kept for the next start.</summary>
     public class OptionsTests
     {
         /// <summary>From the start to the options menu (main menu option 3), its first row selected.</summary>
@@ -203,20 +203,6 @@ namespace Unwilling.Tests
                 game.Run("wait 12");
                 Assert.DoesNotContain("Credits", GameSession.LoadedScenes);
                 Assert.Contains("\"Press start\"", game.Look());
-            }
-        }
-
-        [Fact]
-        public void HoldingTheSixButtonsReloadsTheGameFromItsFirstScene()
-        {
-            using (GameSession game = new GameSession())
-            {
-                game.Run("wait 16", "hold LB+RB+START+SELECT+L3+R3 0.2", "wait 1");
-                Assert.Contains("Logo_Studio", GameSession.LoadedScenes);
-                Assert.DoesNotContain("Start_Menu", GameSession.LoadedScenes);
-                game.Run("wait 18");
-                Assert.Contains("\"Press start\"", game.Look());
-                Assert.Empty(game.Exceptions);
             }
         }
     }

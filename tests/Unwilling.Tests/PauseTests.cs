@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Job 13: the pause menu in a game (resume, help, save and exit) and the help overlays.</summary>
+    /// <summary>Jobs 13 and 14: the pause menu in a game (resume, help, save and exit), the help overlays, the hard reset.</summary>
     public class PauseTests
     {
         /// <summary>A new game for Ana (saving anywhere or each morning), up to Henry's dream.</summary>
@@ -132,6 +132,20 @@ namespace Unwilling.Tests
                 Assert.DoesNotContain("[document_help_sheet]", game.Look());
                 Assert.Equal(UIManager.UIState.OFF, UIManager.Instance.State);
                 Assert.Equal(1f, Time.timeScale);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void HoldingTheSixButtonsInThePauseReloadsTheGameFromItsFirstScene()
+        {
+            using (GameSession game = new GameSession())
+            {
+                NewGameToTheDream(game, false);
+                game.Run("START", "wait 1", "hold LB+RB+START+SELECT+L3+R3 0.2", "wait 1");
+                Assert.Equal(new[] { "DontDestroyOnLoad", "Logo_Studio" }, GameSession.LoadedScenes);
+                game.Run("wait 18");
+                Assert.Contains("\"Press start\"", game.Look());
                 Assert.Empty(game.Exceptions);
             }
         }

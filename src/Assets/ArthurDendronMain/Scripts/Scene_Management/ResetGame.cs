@@ -67,6 +67,7 @@ namespace Unwilling
 
             if (allKeyCodesPressed)
             {
+                Time.timeScale = 1.0f;
                 SceneManager.LoadScene("Init_Game");
             }
         }
