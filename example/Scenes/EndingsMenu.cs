@@ -8,7 +8,7 @@ namespace Unwilling.Example
     public static partial class Scenes
     {
         /// <summary>The ending ids of the story, in the order of the gallery's sprites and knots.</summary>
-        private static readonly string[] Endings = { "juliet", "julietf", "carromato", "doris", "secreto", "secretof", "harriet", "harrietf", "cthulhu", "saul" };
+        private static readonly string[] EndingIds = { "juliet", "julietf", "carromato", "doris", "secreto", "secretof", "harriet", "harrietf", "cthulhu", "saul" };
 
         /// <summary>
         /// The endings gallery: a book whose pages show, for each ending reached, its picture and title (right page)
@@ -29,7 +29,7 @@ namespace Unwilling.Example
             Build.Set(gallery, "m_endingRightText", Build.Text("Right_Page_Text", book.transform));
             Build.Set(gallery, "m_rightNumberPageText", Build.Text("Right_Page_Number", book.transform));
             Build.Set(gallery, "m_blockedPage", Build.Sprite("ending_blocked_page"));
-            foreach (string ending in Endings)
+            foreach (string ending in EndingIds)
             {
                 Build.AddTo(gallery, "m_listOfAllEndingSprites", Build.Sprite("ending_" + ending));
                 Build.AddTo(gallery, "m_listOfAllEndingKnots", "ENDING_" + ending.ToUpperInvariant());

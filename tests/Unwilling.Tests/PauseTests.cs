@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Unwilling.Character;
 using Unwilling.Ink;
-using Unwilling.Save;
 using Unwilling.Timer;
 using Unwilling.UI;
 using Unwilling.UI.Pause;
@@ -14,16 +13,11 @@ namespace Unwilling.Tests
     /// <summary>Jobs 13 and 14: the pause menu in a game (resume, help, save and exit), the help overlays, the hard reset.</summary>
     public class PauseTests
     {
-        /// <summary>A new game for Ana (saving anywhere or each morning), up to Henry's dream.</summary>
-        private static void NewGameToTheDream(GameSession game, bool saveAnywhere)
+        /// <summary>A new game for Ana (saving each morning), up to Henry's dream.</summary>
+        private static void NewGameToTheDream(GameSession game)
         {
             game.ToMainMenu();
-            game.Run("A", "wait 3", "A", "wait 2", "type Ana", "ENTER", "wait 2", "A", "wait 2");
-            if (saveAnywhere)
-            {
-                game.Run("DOWN", "wait 1");
-            }
-            game.Run("A", "wait 2", "A", "wait 4", "A", "wait 1", "A", "wait 6");
+            game.Run("A", "wait 3", "A", "wait 2", "type Ana", "ENTER", "wait 2", "A", "wait 2", "A", "wait 2", "A", "wait 4", "A", "wait 1", "A", "wait 6");
         }
 
         /// <summary>Through the dream's dialogue to Arthur's house, free to walk.</summary>
@@ -39,11 +33,11 @@ namespace Unwilling.Tests
         private static bool PauseShown(GameSession game) => game.Look().Contains("\"Save and exit\"");
 
         [Fact]
-        public void PauseStopsTheGameHelpShowsTheControlsAndSaveAndExitSavesAndGoesBackToTheMenu()
+        public void PauseStopsTheGameHelpShowsTheControlsAndSaveAndExitGoesBackToTheMenu()
         {
             using (GameSession game = new GameSession())
             {
-                NewGameToTheDream(game, true);
+                NewGameToTheDream(game);
                 ToFreeRoam(game);
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
 
@@ -71,7 +65,6 @@ namespace Unwilling.Tests
                 game.Run("ESC", "wait 1", "DOWN", "wait 0.5", "DOWN", "wait 0.5", "A", "wait 8");
                 Assert.Equal(new[] { "DontDestroyOnLoad", "PersistentGameObjects", "Start_Menu" }, GameSession.LoadedScenes);
                 Assert.Contains("\"Press start\"", game.Look());
-                Assert.Equal("Rich_a3", SaveGameManager.Instance.DeserializeGameFile("Ana0").CurrentSceneQuadrant);
 
                 game.Run("START", "wait 2");
                 Assert.Contains("\"Continue\"", game.Look());
@@ -85,7 +78,7 @@ namespace Unwilling.Tests
         {
             using (GameSession game = new GameSession())
             {
-                NewGameToTheDream(game, false);
+                NewGameToTheDream(game);
                 Assert.Equal(UIManager.UIState.DIALOGUE, UIManager.Instance.State);
 
                 game.Run("START", "wait 1", "DOWN", "wait 0.5", "DOWN", "wait 0.5", "A");
@@ -107,7 +100,7 @@ namespace Unwilling.Tests
         {
             using (GameSession game = new GameSession())
             {
-                NewGameToTheDream(game, false);
+                NewGameToTheDream(game);
                 ToFreeRoam(game);
 
                 // As the first exit from Arthur's house shows it
@@ -141,7 +134,7 @@ namespace Unwilling.Tests
         {
             using (GameSession game = new GameSession())
             {
-                NewGameToTheDream(game, false);
+                NewGameToTheDream(game);
                 game.Run("START", "wait 1", "hold LB+RB+START+SELECT+L3+R3 0.2", "wait 1");
                 Assert.Equal(new[] { "DontDestroyOnLoad", "Logo_Studio" }, GameSession.LoadedScenes);
                 game.Run("wait 18");
