@@ -22,11 +22,9 @@ namespace Unwilling.Example
             Rigidbody2D body = player.AddComponent<Rigidbody2D>();
             body.gravityScale = 0f;
             PolygonCollider2D feet = player.AddComponent<PolygonCollider2D>();
-            // The octagon that IsometricCollider makes in the editor (its height, inner and outer vertices), at the feet
-            feet.points = new[] { new Vector2(-0.3f, 0.1f), new Vector2(-0.15f, 0.175f), new Vector2(0.15f, 0.175f), new Vector2(0.3f, 0.1f),
-                new Vector2(0.3f, -0.1f), new Vector2(0.15f, -0.175f), new Vector2(-0.15f, -0.175f), new Vector2(-0.3f, -0.1f) };
+            feet.points = IsometricFeet();
             feet.offset = new Vector2(0f, -0.8f);
-            Build.Set(player.AddComponent<IsometricCollider>(), "m_offset", feet.offset);
+            player.AddComponent<IsometricCollider>();
             CharacterMovement movement = player.AddComponent<CharacterMovement>();
             Build.Set(movement, "m_globalSpeed", 4f);
             player.AddComponent<CharacterAnimationController>();
