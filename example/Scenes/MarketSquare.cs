@@ -1,5 +1,4 @@
 using UnityEngine;
-using Unwilling.Camera;
 using Unwilling.Environment;
 using Unwilling.Isometric;
 using Unwilling.Transitions;
@@ -9,28 +8,15 @@ namespace Unwilling.Example
     public static partial class Scenes
     {
         /// <summary>
-        /// The market square (a quadrant of the centre): Harriet's stall, and the street back to Arthur's quarter to
-        /// the south-west. Only what the shop and the travel by carriage need.
+        /// The market square (a quadrant of the centre): Harriet's stall, north of where the carriage stops, and the
+        /// street to Arthur's quarter at the south-west. Only what the shop and the map's travels need.
         /// </summary>
         [Scene("Central_b2")]
         private static void MarketSquare()
         {
-            UnityEngine.Camera camera = Build.Add<UnityEngine.Camera>("Main Camera");
-            camera.tag = "MainCamera";
-            camera.orthographic = true;
-            camera.orthographicSize = 5f;
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            CameraManager cameraManager = camera.gameObject.AddComponent<CameraManager>();
-            Build.Set(cameraManager, "m_center", Build.Object("Camera_Center").transform);
-            Build.Set(cameraManager, "m_rightSideBounds", 20f);
-            Build.Set(cameraManager, "m_leftSideBounds", -20f);
-            Build.Set(cameraManager, "m_topSideBounds", 15f);
-            Build.Set(cameraManager, "m_bottomSideBounds", -15f);
+            Quadrant quadrant = BuildQuadrant("Central_b2", new Vector2(0f, 0f), new Vector2(20f, 15f));
 
-            Build.Add<SpriteRenderer>("Market_Ground").sprite = Build.Sprite("central_b2_market_square");
-
-            // Harriet's stall, north of the place where the carriage stops: A facing it opens her shop
-            GameObject stall = Build.Object("Harriet_Stall");
+            GameObject stall = Build.Object("Harriet_Stall", quadrant.Root);
             stall.transform.position = new Vector3(0f, 1.5f, 0f);
             stall.AddComponent<SpriteRenderer>().sprite = Build.Sprite("harriet_stall");
             GameObject counter = Build.Object("Counter", stall.transform);
@@ -40,19 +26,32 @@ namespace Unwilling.Example
             counterCollider.size = new Vector2(3f, 3f);
             Build.Set(counter.AddComponent<InteractableObject>(), "m_objectName", "harriet_stall");
 
-            // The street to Arthur's quarter
-            GameObject exit = Build.Object("Exit_To_Rich_a3");
-            exit.transform.position = new Vector3(-8f, -5f, 0f);
+            Street(quadrant, "Rich_a3", new Vector2(-8f, -5f), IsoVector2.IsoDir.SW);
+            AddQuadrantParts(quadrant);
+        }
+
+        /// <summary>Arthur's quarter: its street to the market square, to the east of the carriage's stop.</summary>
+        [QuadrantPart]
+        private static void StreetToTheMarket(Quadrant quadrant)
+        {
+            if (quadrant.Name == "Rich_a3")
+            {
+                Street(quadrant, "Central_b2", new Vector2(8f, -3f), IsoVector2.IsoDir.NE);
+            }
+        }
+
+        /// <summary>An edge of a quadrant that the player walks through into the next one.</summary>
+        private static void Street(Quadrant quadrant, string targetScene, Vector2 position, IsoVector2.IsoDir direction)
+        {
+            GameObject exit = Build.Object("Street_To_" + targetScene, quadrant.Root);
+            exit.transform.position = position;
             BoxCollider2D exitCollider = exit.AddComponent<BoxCollider2D>();
             exitCollider.isTrigger = true;
             exitCollider.size = new Vector2(1f, 4f);
             SceneChangeCollider sceneChange = exit.AddComponent<SceneChangeCollider>();
-            Build.Set(sceneChange, "m_targetScene", "Rich_a3");
-            Build.Set(sceneChange, "m_direction", IsoVector2.IsoDir.SW);
-
-            TransitionManager transition = Build.Add<TransitionManager>("TransitionManager");
-            Build.AddTo(transition, "m_sceneChangeColliders", sceneChange);
-            Build.Set(transition, "m_sceneCamera", camera);
+            Build.Set(sceneChange, "m_targetScene", targetScene);
+            Build.Set(sceneChange, "m_direction", direction);
+            Build.AddTo(quadrant.Transitions, "m_sceneChangeColliders", sceneChange);
         }
     }
 }

@@ -5,7 +5,6 @@ using UnityEngine;
 using Unwilling.Character;
 using Unwilling.Ink;
 using Unwilling.Inventory;
-using Unwilling.Isometric;
 using Unwilling.Scenes;
 using Unwilling.Timer;
 using Unwilling.UI;
@@ -22,33 +21,37 @@ namespace Unwilling.Tests
     public class ScreensTests
     {
         /// <summary>
-        /// From the start to free roam in the market square: the scene loaded by the GameSceneManager as the
-        /// carriage leaves the player where it stops, or (walkedIn) as the player comes in from Arthur's quarter by
-        /// the street to the south-west; the game started and its clock running.
+        /// From the start to free roam in the market square, as the carriage leaves the player there: the scene
+        /// loaded by the GameSceneManager, the player where the carriage stops, the game started, its clock running.
         /// </summary>
-        internal static GameSession InMarket(bool walkedIn = false)
+        internal static GameSession InMarket()
         {
             GameSession game = new GameSession();
             game.ToMainMenu();
             PauseController.EvStartGame();
-            if (walkedIn)
-            {
-                TempDataHolder.TransitionActivated = true;
-                TempDataHolder.TransitionDirection = IsoVector2.IsoDir.NE;
-            }
-            else
-            {
-                TempDataHolder.TeleportActivated = true;
-            }
+            TempDataHolder.TeleportActivated = true;
             GameSceneManager.Instance.LoadSceneGraphics("Central_b2");
             game.Run("wait 1");
-            if (!walkedIn)
-            {
-                PlayerController.Instance.transform.position = MapModel.Instance.MapTeleportDataSO.MapNodes[1].quadrantTeleportPosition;
-                PlayerController.Instance.EnablePlayerFreeRoam();
-            }
+            PlayerController.Instance.transform.position = MapModel.Instance.MapTeleportDataSO.MapNodes[1].quadrantTeleportPosition;
+            PlayerController.Instance.EnablePlayerFreeRoam();
             GlobalTime.Instance.SetTimePaused(false);
             game.Run("wait 2");
+            return game;
+        }
+
+        /// <summary>A new game for Ana (the first photo and pronoun, saving each morning), through the dream to
+        /// Arthur's house, free to walk.</summary>
+        internal static GameSession AtHome()
+        {
+            GameSession game = new GameSession();
+            game.ToMainMenu();
+            game.Run("A", "wait 3", "A", "wait 3", "type Ana", "START", "wait 3", "A", "wait 2", "A", "wait 2", "A", "wait 6", "A", "wait 1", "A", "wait 5");
+            for (int i = 0; i < 20 && !GameSession.LoadedScenes.Contains("Rich_a3"); i++)
+            {
+                game.Run("A", "wait 1.5");
+            }
+            game.Run("wait 6");
+            Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
             return game;
         }
 
@@ -79,7 +82,7 @@ namespace Unwilling.Tests
         [Fact]
         public void CoatShowsTheThingsAndTheMoneyAndUsesTheSelectedOne()
         {
-            using (GameSession game = InMarket())
+            using (GameSession game = AtHome())
             {
                 game.Run("Y", "wait 2");
                 string coat = game.Look();
@@ -111,7 +114,7 @@ namespace Unwilling.Tests
         [Fact]
         public void ArchiveListsDocumentsAndNewspapersAndOpensThem()
         {
-            using (GameSession game = InMarket())
+            using (GameSession game = AtHome())
             {
                 game.Run("Y", "wait 2", "RIGHT", "wait 0.5", "A", "wait 3");
                 Assert.Equal(UIManager.UIState.PAPERS, State);
@@ -131,7 +134,7 @@ namespace Unwilling.Tests
                 Assert.Equal(1, PlayerPrefs.GetInt("DocumentTutorial"));
                 game.Run("B", "wait 1");
                 Assert.Equal(UIManager.UIState.DOCUMENT, State);
-                Assert.Contains("[carta_henrietta_page0_male]", game.Look());
+                Assert.Contains("[carta_henrietta_page0]", game.Look());
 
                 game.Run("B", "wait 3");
                 Assert.Equal(UIManager.UIState.PAPERS, State);
@@ -146,17 +149,17 @@ namespace Unwilling.Tests
         [Fact]
         public void DocumentPagesComeFromTheStoryAndNewspapersPrintTheDaysPrices()
         {
-            using (GameSession game = InMarket())
+            using (GameSession game = AtHome())
             {
                 PlayerPrefs.SetInt("DocumentTutorial", 1);
                 game.Run("Y", "wait 2", "RIGHT", "wait 0.5", "A", "wait 3", "DOWN", "wait 1", "A", "wait 3", "Y", "wait 1");
                 Assert.Contains("\"Dear Arthur, the house is too quiet since you left. Write to me when you can.\"", game.Look());
                 game.Run("RIGHT", "wait 1");
                 string second = game.Look();
-                Assert.Contains("[carta_henrietta_page1_male]", second);
+                Assert.Contains("[carta_henrietta_page1]", second);
                 Assert.Contains("\"Do not trust the prices at the market this week. Your aunt, Henrietta.\"", second);
                 game.Run("RIGHT", "wait 1", "LEFT", "wait 1", "LEFT", "wait 1");
-                Assert.Contains("[carta_henrietta_page0_male]", game.Look());
+                Assert.Contains("[carta_henrietta_page0]", game.Look());
 
                 game.Run("Y", "wait 1", "B", "wait 3", "RB", "wait 2", "A", "wait 3");
                 Assert.Equal(UIManager.UIState.NEWSPAPER, State);
@@ -294,16 +297,15 @@ namespace Unwilling.Tests
         }
 
         [Fact]
-        public void MapListsThePlacesWalkedIntoAndTravelsByCarriage()
+        public void MapTravelsByCarriageAndListsThePlacesWalkedInto()
         {
-            using (GameSession game = InMarket(walkedIn: true))
+            using (GameSession game = InMarket())
             {
-                Assert.Equal(new List<int> { 0, 1 }, MapModel.Instance.RuntimeMapPlaces);
                 game.Run("B", "wait 3");
                 Assert.Equal(UIManager.UIState.MAP, State);
                 string map = game.Look();
                 Assert.Contains("\"Arthur's street\"", map);
-                Assert.Contains("\"Market square\"", map);
+                Assert.DoesNotContain("\"Market square\"", map);
                 Assert.Contains("\"300 £\"", map);
                 Assert.Contains("\"20 £\"", map);
 
@@ -312,8 +314,15 @@ namespace Unwilling.Tests
                 Assert.Equal(280, InkManager.Instance.GetVarState("dinero"));
                 Assert.Equal("Rich_a3", GameSceneManager.Instance.ActiveSceneGraphics);
                 Assert.Equal(MapModel.Instance.MapTeleportDataSO.MapNodes[0].quadrantTeleportPosition, PlayerController.Instance.transform.position);
-                Assert.Contains("[rich_a3_ground]", game.Look());
+                Assert.Contains("[carriage]", game.Look());
                 Assert.Contains("event:/SFX/Carriage", FMODUnity.RuntimeManager.OneShots);
+
+                // Walked through the street into the market square: a place of the map from now on
+                game.Run("hold RIGHT 2.5", "wait 6");
+                Assert.Equal("Central_b2", GameSceneManager.Instance.ActiveSceneGraphics);
+                Assert.Equal(new List<int> { 0, 1 }, MapModel.Instance.RuntimeMapPlaces);
+                game.Run("B", "wait 3");
+                Assert.Contains("\"Market square\"", game.Look());
                 Assert.Empty(game.Exceptions);
             }
         }
@@ -321,7 +330,7 @@ namespace Unwilling.Tests
         [Fact]
         public void MapRefusesTheTripThatCannotBePaidAndTheOneToWhereThePlayerIs()
         {
-            using (GameSession game = InMarket(walkedIn: true))
+            using (GameSession game = InMarket())
             {
                 Inventory.Money = 19;
                 game.Run("B", "wait 3", "Y", "wait 2", "A", "wait 4");
@@ -329,12 +338,14 @@ namespace Unwilling.Tests
                 Assert.Contains("\"I can't pay the coachman for that trip.\"", game.Look());
                 game.Run("A", "wait 3");
                 Assert.Equal(UIManager.UIState.MAP, State);
+                game.Run("B", "wait 3");
+                Assert.Equal(UIManager.UIState.OFF, State);
 
-                game.Run("DOWN", "wait 2", "A", "wait 4");
+                MapModel.Instance.UnlockMapPlaceToTheMap("Central_b2");
+                game.Run("B", "wait 3", "Y", "wait 2", "DOWN", "wait 2", "A", "wait 4");
                 Assert.Equal(UIManager.UIState.MAP, State);
                 Assert.Contains("\"Market square\"", game.Look());
                 game.Run("B", "wait 3");
-                Assert.Equal(UIManager.UIState.OFF, State);
                 Assert.Equal(19, Inventory.Money);
                 Assert.Equal("Central_b2", GameSceneManager.Instance.ActiveSceneGraphics);
                 Assert.Empty(game.Exceptions);
@@ -426,7 +437,7 @@ namespace Unwilling.Tests
         [Fact]
         public void CoatGridMovesByRowsPastItsThirdRow()
         {
-            using (GameSession game = InMarket())
+            using (GameSession game = AtHome())
             {
                 foreach (string item in new[] { "cerillas", "fotografia", "monedero_viejo", "entrada_teatro", "medicina", "lupa", "thomas_club_tarjeta" })
                 {
