@@ -17,14 +17,15 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Jobs 32-39: the player's screens, opened in free roam in the market square (Central_b2).</summary>
+    /// <summary>Jobs 32-39: the player's screens, opened in free roam in Arthur's house after a new game, or in the
+    /// market square (Central_b2), where Harriet has her stall and the carriage stops.</summary>
     public class ScreensTests
     {
         /// <summary>
         /// From the start to free roam in the market square, as the carriage leaves the player there: the scene
         /// loaded by the GameSceneManager, the player where the carriage stops, the game started, its clock running.
         /// </summary>
-        internal static GameSession InMarket()
+        private static GameSession InMarket()
         {
             GameSession game = new GameSession();
             game.ToMainMenu();
@@ -41,7 +42,7 @@ namespace Unwilling.Tests
 
         /// <summary>A new game for Ana (the first photo and pronoun, saving each morning), through the dream to
         /// Arthur's house, free to walk.</summary>
-        internal static GameSession AtHome()
+        private static GameSession AtHome()
         {
             GameSession game = new GameSession();
             game.ToMainMenu();
@@ -390,7 +391,8 @@ namespace Unwilling.Tests
                 Assert.Equal(10, CommerceModel.Instance.ObjectsSoldDaily.Count);
                 ReadToTheEnd(game);
 
-                // Not enough money for the spices (66): refused; the candles (7) are bought
+                // The next day (its count of things bought starts again): not enough money for the spices (66), refused;
+                // the candles (7) bought
                 CommerceController.EvResetCommerce();
                 Inventory.Money = 50;
                 Harriet.objectsData[0].availableQuantity = 3;
