@@ -144,25 +144,78 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The live components of each exact type, in the order they were added (transforms left out).</summary>
+        private static readonly Dictionary<Type, List<Component>> s_componentsByType = new Dictionary<Type, List<Component>>();
+        private static readonly Dictionary<Type, List<Type>> s_matchingTypes = new Dictionary<Type, List<Type>>();
+
+        private static void Track(Component component)
+        {
+            Type type = component.GetType();
+            if (!s_componentsByType.TryGetValue(type, out List<Component> list))
+            {
+                list = new List<Component>();
+                s_componentsByType[type] = list;
+                s_matchingTypes.Clear();
+            }
+            list.Add(component);
+        }
+
+        private static void Untrack(Component component)
+        {
+            if (s_componentsByType.TryGetValue(component.GetType(), out List<Component> list))
+            {
+                list.Remove(component);
+            }
+        }
+
         internal static IEnumerable<Object> FindObjectsOfType(Type type, bool includeInactive)
         {
-            foreach (GameObject go in AllGameObjects())
+            if (type == typeof(GameObject) || type == typeof(Object))
             {
-                if (!includeInactive && !go.activeInHierarchy)
+                foreach (GameObject go in AllGameObjects())
                 {
-                    continue;
-                }
-                foreach (Component component in go.m_components.ToList())
-                {
-                    if (!component.m_destroyed && type.IsInstanceOfType(component))
+                    if (includeInactive || go.activeInHierarchy)
                     {
-                        yield return component;
+                        yield return go;
                     }
                 }
-                if (type == typeof(GameObject))
+                yield break;
+            }
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                foreach (GameObject go in AllGameObjects())
                 {
-                    yield return go;
+                    if ((includeInactive || go.activeInHierarchy) && type.IsInstanceOfType(go.transform))
+                    {
+                        yield return go.transform;
+                    }
                 }
+                yield break;
+            }
+            if (!s_matchingTypes.TryGetValue(type, out List<Type> matching))
+            {
+                matching = s_componentsByType.Keys.Where(type.IsAssignableFrom).ToList();
+                s_matchingTypes[type] = matching;
+            }
+            List<Component> found = new List<Component>();
+            foreach (Type match in matching)
+            {
+                foreach (Component component in s_componentsByType[match])
+                {
+                    GameObject go = component.m_gameObject;
+                    if (!component.m_destroyed && go.m_scene != null && go.m_scene.isLoaded && (includeInactive || go.activeInHierarchy))
+                    {
+                        found.Add(component);
+                    }
+                }
+            }
+            if (matching.Count > 1)
+            {
+                found.Sort((a, b) => a.m_instanceId.CompareTo(b.m_instanceId));
+            }
+            foreach (Component component in found)
+            {
+                yield return component;
             }
         }
 
@@ -299,6 +352,7 @@ namespace UnityEngine
 
         internal static void OnComponentAdded(Component component)
         {
+            Track(component);
             if (component is MonoBehaviour mb)
             {
                 s_behaviours.Add(mb);
@@ -416,6 +470,7 @@ namespace UnityEngine
         private static void Forget(Component component)
         {
             component.m_destroyed = true;
+            Untrack(component);
             if (component is MonoBehaviour mb)
             {
                 s_behaviours.Remove(mb);
@@ -939,6 +994,8 @@ namespace UnityEngine
                 }
             }
             s_objects.Clear();
+            s_componentsByType.Clear();
+            s_matchingTypes.Clear();
             s_behaviours.Clear();
             s_pendingStart.Clear();
             s_routines.Clear();
