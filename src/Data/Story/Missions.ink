@@ -41,16 +41,17 @@ Lucas asked me to walk three streets of the rich quarter before night.
 === LUCAS_PASEO_RICO_2 ===
 I walked the three streets. The houses watched me back.
 
-// Dana's pain: the poison comes back while the game minutes pass; a sip of the potion calms it.
+// Dana's pain: the poison comes back while the game minutes pass (DanaPainManager names the warnings from the second
+// on); a sip of the potion calms it.
 === DANA_DOLOR_AVISO ===
 PLAYER: A sharp pain in my belly. Dana's tea... It burns.
 
-=== DANA_DOLOR_AVISO_RECURSIVO_1 ===
+=== DANA_DOLOR_AVISO_RECURSIVO_2 ===
 PLAYER: The pain again. I need the potion.
 * [PLAYER: Drink a sip.] -> DANA_POCION_SORBO
 + [PLAYER: Bear it.] -> END
 
-=== DANA_DOLOR_AVISO_RECURSIVO_2 ===
+=== DANA_DOLOR_AVISO_RECURSIVO_3 ===
 PLAYER: It is worse now. My hands shake.
 * [PLAYER: Drink a sip.] -> DANA_POCION_SORBO
 + [PLAYER: Bear it.] -> END
