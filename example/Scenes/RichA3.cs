@@ -19,8 +19,9 @@ namespace Unwilling.Example
         [Scene("Rich_a3")]
         private static void RichA3()
         {
-            Quadrant quadrant = BuildQuadrant("Rich_a3", new Vector2(0f, 0f), new Vector2(30f, 20f));
-            ArthurHome home = BuildArthurHome(quadrant, new Vector2(4f, 2f));
+            // The house stands where its bed is at (-61.94, -32.1), the place where NewDayTransition wakes Arthur after a night in it
+            Quadrant quadrant = BuildQuadrant("Rich_a3", new Vector2(-65f, -34f), new Vector2(30f, 20f));
+            ArthurHome home = BuildArthurHome(quadrant, new Vector2(-61.04f, -32.3f));
             quadrant.Home = home;
             BuildRichA3Parts(quadrant, home);
             AddQuadrantParts(quadrant);

@@ -1,4 +1,5 @@
 // The new day's banner: NewDayTransition shows the first line of NEW_DAY.D<n> and the day's number.
+// (From days 2 to 7 the stitch is the number of the day that begins: D8 is the second Monday.)
 === NEW_DAY ===
 = D1
 Monday
@@ -14,3 +15,5 @@ Friday
 Saturday
 = D7
 Sunday
+= D8
+Monday

@@ -1,0 +1,62 @@
+// The days: tiredness and sleep (NewDayTransition, the bed, the hospital), the notes read the next morning
+// (DailyNotesManager), the interludes (InterludeManager), and the ways out of the story (the city's exit, the
+// last day's bench, the credits).
+
+// The notes of yesterday, one a line (DailyNotesManager writes them each morning)
+VAR notas_new_day = ""
+// The interludes' variables: true while the interlude takes place (InterludeManager)
+VAR interludio_cortejo = false
+VAR interludio_pregonero = false
+
+// At the hours when Arthur is tired (NewDayTransition); the third time he can't go on and sleeps where he is.
+=== ARTHUR_TIRED ===
+~ TIRED += 1
+~ AddDailyNote("I was out until late last night. Tonight I must be in bed before ten.")
+{TIRED == 1: It's getting late. I should go home to bed.}
+{TIRED == 2: I can hardly keep my eyes open. Home, now.}
+{TIRED >= 3: I can't take one more step.}
++ {TIRED >= 3} [Lie down where I am]
+    ~ SleepInTheStreets()
+
+// Arthur's bed: he sleeps in it once he is tired.
+=== Bed_Henry ===
+{TIRED == 0: Henry's old bed. It's too early to sleep.}
+{TIRED > 0: Henry's old bed. At last.}
++ {TIRED > 0} [Go to sleep]
+    ~ SleepInBed()
++ {TIRED > 0} [Not yet]
+
+=== SLEEPING_IN_BED ===
+Arthur sleeps. The city goes on without him until the morning.
+
+=== SLEEP_IN_THE_STREETS ===
+Arthur sleeps where he fell. Someone carries him home before dawn.
+
+=== CIUDAD_SONADA ===
+Arthur dreams of the city. Every street of it is his, and every street is empty.
+
+// The door of the hospital's room: the doctors send Arthur home to sleep.
+=== EXIT_HOSPITAL ===
+NURSE: Not so fast. You need a night's rest before you go anywhere.
+~ SleepInTheHospital()
+
+// What Arthur wrote down yesterday, read as he leaves his house.
+=== NOTAS_NEW_DAY ===
+{notas_new_day == "": Nothing to remember from yesterday.}
+{notas_new_day != "": From my notes: {notas_new_day}}
+
+// The way out of the city, at its edge (Poor_h4).
+=== EXIT_CITY ===
+{ending == "carromato": The caravan waits at the gate. This time I'm leaving.}
+{ending != "carromato" and not final_ciudad_sonada: The road out of the city. I can't leave yet, not like this.}
+{final_ciudad_sonada: The road goes on, but the city goes with me.}
+
+// The bench of the last day: Arthur waits for the one who will leave the city with him.
+=== BANCO_FINAL ===
+The last morning. The bench is cold and the square is empty.
+* [Wait for Juliet]
+    ~ ending = "juliet"
+    ~ credits = true
+* [Leave alone]
+    ~ ending = "julietf"
+    ~ credits = true
