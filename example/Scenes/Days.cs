@@ -5,7 +5,11 @@ namespace Unwilling.Example
 {
     public static partial class Scenes
     {
-        /// <summary>Arthur's house: the bed, where he sleeps once he is tired.</summary>
+        /// <summary>
+        /// The days in the city: Arthur's bed, where he sleeps once he is tired; the town hall's clock across the street
+        /// from his house; and the interludes of the quadrants that have one (their mission objects, off until one
+        /// takes place).
+        /// </summary>
         [QuadrantPart]
         private static void DaysParts(Quadrant quadrant)
         {
@@ -13,6 +17,11 @@ namespace Unwilling.Example
             {
                 case "Rich_a3":
                     Interactable(quadrant.Home.FirstFloor.transform.Find("Bed_Henry").gameObject, "Bed_Henry", new Vector2(1.6f, 1.2f));
+                    TownHallClock(quadrant.Root, quadrant.Home.Exterior.transform.position + new Vector3(6f, 3f, 0f));
+                    Interludes(quadrant.Root, ("INTERLUDIO_CORTEJO", quadrant.Home.Exterior.transform.position + new Vector3(-3f, -3f, 0f)));
+                    break;
+                case "Central_b4":
+                    Interludes(quadrant.Root, ("INTERLUDIO_PREGONERO", new Vector3(96f, -12f, 0f)));
                     break;
             }
         }
@@ -30,6 +39,41 @@ namespace Unwilling.Example
             InteractableObject interactable = go.AddComponent<InteractableObject>();
             interactable.ObjectName = name;
             return interactable;
+        }
+
+        /// <summary>The clock's face and its two hands, which TownHallClock turns by the game's hour and minute.</summary>
+        private static TownHallClock TownHallClock(Transform parent, Vector3 position)
+        {
+            SpriteRenderer face = Build.Add<SpriteRenderer>("Town_Hall_Clock", parent);
+            face.sprite = Build.Sprite("town_hall_clock");
+            face.transform.position = position;
+            SpriteRenderer hours = Build.Add<SpriteRenderer>("Needle_Hours", face.transform);
+            hours.sprite = Build.Sprite("town_hall_clock_needle_hours");
+            SpriteRenderer minutes = Build.Add<SpriteRenderer>("Needle_Minutes", face.transform);
+            minutes.sprite = Build.Sprite("town_hall_clock_needle_minutes");
+            TownHallClock clock = face.gameObject.AddComponent<TownHallClock>();
+            Build.Set(clock, "m_needleHours", hours.transform);
+            Build.Set(clock, "m_needleMinutes", minutes.transform);
+            return clock;
+        }
+
+        /// <summary>
+        /// The scene's interludes (InterludeDataSO names them): each a mission object of its name, inactive until
+        /// InterludeManager sets it on, held by the scene's MissionObjectsManager.
+        /// </summary>
+        private static void Interludes(Transform parent, params (string name, Vector3 position)[] interludes)
+        {
+            MissionObjectsManager manager = Build.Object("Interludes", parent, false).AddComponent<MissionObjectsManager>();
+            foreach ((string name, Vector3 position) in interludes)
+            {
+                GameObject go = Build.Object(name, manager.transform, false);
+                go.transform.position = position;
+                go.AddComponent<SpriteRenderer>().sprite = Build.Sprite(name.ToLowerInvariant());
+                MissionObject missionObject = go.AddComponent<MissionObject>();
+                Build.Set(missionObject, "m_missionObjectName", name);
+                Build.AddTo(manager, "m_SceneMissionObjects", missionObject);
+            }
+            manager.gameObject.SetActive(true);
         }
     }
 }

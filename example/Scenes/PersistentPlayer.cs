@@ -18,7 +18,10 @@ namespace Unwilling.Example
             player.layer = LayerMask.NameToLayer("PlayerCollision");
             player.AddComponent<SpriteRenderer>().sprite = Build.Sprite("arthur");
             player.GetComponent<SpriteRenderer>().sortingLayerName = "Mid-Ground";
-            player.AddComponent<Animator>();
+            // His animations (Arthur's, and Femthur's over them): sitting down and standing up call back as they end
+            RuntimeAnimatorController arthur = Clips(("Sit_Down_Back_Lat", 0.5f, "SitAnimationCompleteCallback"), ("Sit_Down_Front_Lat", 0.5f, "SitAnimationCompleteCallback"),
+                ("Stand_Up_Back_Lat", 0.5f, "StandAnimationCompleteCallback"), ("Stand_Up_Front_Lat", 0.5f, "StandAnimationCompleteCallback"));
+            player.AddComponent<Animator>().runtimeAnimatorController = arthur;
             Rigidbody2D body = player.AddComponent<Rigidbody2D>();
             body.gravityScale = 0f;
             PolygonCollider2D feet = player.AddComponent<PolygonCollider2D>();
@@ -27,7 +30,7 @@ namespace Unwilling.Example
             player.AddComponent<IsometricCollider>();
             CharacterMovement movement = player.AddComponent<CharacterMovement>();
             Build.Set(movement, "m_globalSpeed", 4f);
-            player.AddComponent<CharacterAnimationController>();
+            Build.Set(player.AddComponent<CharacterAnimationController>(), "m_femthurAnimator", new AnimatorOverrideController { name = "Femthur", runtimeAnimatorController = arthur });
             CharacterAudioController steps = player.AddComponent<CharacterAudioController>();
             Build.Set(steps, "m_steppingSoundNameExt", "event:/SFX/Steps/Exterior");
             Build.Set(steps, "m_steppingSoundNameInt", "event:/SFX/Steps/Interior");
