@@ -58,7 +58,7 @@ namespace Unwilling.Example
             Build.Set(interior, "m_camManager", quadrant.CameraManager);
 
             GameObject door = Build.Object("Hospital_Room_Door", quadrant.Root, false);
-            door.transform.position = new Vector3(159.5f, 13f, 0f);
+            door.transform.position = new Vector3(159.4f, 14.2f, 0f);
             door.AddComponent<SpriteRenderer>().sprite = Build.Sprite("hospital_room_door");
             BoxCollider2D doorArea = door.AddComponent<BoxCollider2D>();
             doorArea.size = new Vector2(1.2f, 1.2f);

@@ -60,7 +60,7 @@ namespace Unwilling.Example
             exit.transform.position = new Vector3(-8f, -88f, 0f);
             exit.AddComponent<SpriteRenderer>().sprite = Build.Sprite("city_exit_road");
             BoxCollider2D road = exit.AddComponent<BoxCollider2D>();
-            road.size = new Vector2(3f, 2f);
+            road.size = new Vector2(8f, 2f);
             road.isTrigger = true;
             exit.AddComponent<ExitTheCityTrigger>();
             exit.SetActive(true);

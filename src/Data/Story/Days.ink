@@ -30,14 +30,14 @@ VAR interludio_pregonero = false
 Arthur sleeps. The city goes on without him until the morning.
 
 === SLEEP_IN_THE_STREETS ===
-Arthur sleeps where he fell. Someone carries him home before dawn.
+Arthur sleeps. He wakes at home, and can't remember the way back.
 
 === CIUDAD_SONADA ===
 Arthur dreams of the city. Every street of it is his, and every street is empty.
 
 // The door of the hospital's room: the doctors send Arthur home to sleep.
 === EXIT_HOSPITAL ===
-NURSE: Not so fast. You need a night's rest before you go anywhere.
+The nurse stops me at the door: not before a night's rest.
 ~ SleepInTheHospital()
 
 // What Arthur wrote down yesterday, read as he leaves his house.
