@@ -20,7 +20,7 @@ namespace Unwilling.Example
         private static void RichA3()
         {
             // The house stands where its bed is at (-61.94, -32.1), the place where NewDayTransition wakes Arthur after a night in it
-            Quadrant quadrant = BuildQuadrant("Rich_a3", new Vector2(-65f, -34f), new Vector2(30f, 20f));
+            Quadrant quadrant = BuildQuadrant("Rich_a3", new Vector2(-30f, -15f), new Vector2(45f, 25f));
             ArthurHome home = BuildArthurHome(quadrant, new Vector2(-61.04f, -32.3f));
             quadrant.Home = home;
             BuildRichA3Parts(quadrant, home);
