@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -13,6 +14,9 @@ namespace Unwilling.Example
     {
         public const string FirstScene = "Init_Game";
 
+        /// <summary>The game's static fields (its events, cross-scene flags, NewDayTransition's sleeping state...) as a new process has them.</summary>
+        private static Dictionary<FieldInfo, object> s_firstValues;
+
         public static void Start(string dataPath = null)
         {
             Reset(dataPath);
@@ -21,8 +25,8 @@ namespace Unwilling.Example
         }
 
         /// <summary>
-        /// What a new process would have: the engine and the plug-ins reset, and the game's static events and
-        /// cross-scene flags back to their first values.
+        /// What a new process would have: the engine and the plug-ins reset, and the game's static events, cross-scene
+        /// flags and other static fields back to their first values.
         /// </summary>
         public static void Reset(string dataPath = null)
         {
@@ -36,16 +40,18 @@ namespace Unwilling.Example
             Rewired.ReInput.Reset();
             Application.version = "1.0";
 
-            Assembly game = typeof(Unwilling.ResetGame).Assembly;
-            foreach (Type type in game.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+            // Read once, at the start, before the game runs (reading a type's static field gives the values of its initializer)
+            if (s_firstValues == null)
             {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    if (!field.IsLiteral && !field.IsInitOnly && (typeof(Delegate).IsAssignableFrom(field.FieldType) || type == typeof(Unwilling.Utils.TempDataHolder)))
-                    {
-                        field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-                    }
-                }
+                Assembly game = typeof(Unwilling.ResetGame).Assembly;
+                s_firstValues = game.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+                    .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly)
+                    .ToDictionary(f => f, f => f.GetValue(null));
+            }
+            foreach (KeyValuePair<FieldInfo, object> first in s_firstValues)
+            {
+                first.Key.SetValue(null, first.Value);
             }
         }
     }
