@@ -16,7 +16,8 @@ namespace Unwilling.Example
             switch (quadrant.Name)
             {
                 case "Rich_a3":
-                    TalkingNpc("LUCAS", quadrant.Root, new Vector2(3.1f, -1.2f));
+                    // In the street below Arthur's bed, the other side of the house's front wall
+                    TalkingNpc("LUCAS", quadrant.Root, (Vector2)quadrant.Home.Bed.transform.position + new Vector2(0f, -3.4f));
                     break;
             }
         }
