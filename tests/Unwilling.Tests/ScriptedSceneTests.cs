@@ -2,6 +2,7 @@ using UnityEngine;
 using Unwilling.Character;
 using Unwilling.Ink;
 using Unwilling.Interior;
+using Unwilling.Missions;
 using Unwilling.Timer;
 using Unwilling.UI.Notebook;
 using Xunit;
@@ -66,6 +67,49 @@ namespace Unwilling.Tests
                 Assert.DoesNotContain("Ancient_Lair", GameSession.LoadedScenes);
                 Assert.Equal(InteriorManager.InteriorToTransition.CHURCH, PlayerController.Instance.CurrentInterior);
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+            }
+        }
+
+        [Fact]
+        public void OnTheFourteenthNightTheTheaterBurnsBeforeThePlayersEyes()
+        {
+            using (GameSession game = new GameSession())
+            {
+                StoryTests.NewGameInTheStreet(game);
+                GlobalTime.Instance.DebugAdvanceDay(14);
+                GlobalTime.Instance.SetHourAndMinutes(22, 50);
+                StoryTests.Travel(game, "Rich_a1", new Vector2(-3f, -1f));
+                Assert.DoesNotContain("[theater_fire_crowd]", game.Look());
+
+                // Arthur's tiredness speaks first; at eleven the fire
+                for (int i = 0; i < 8 && !game.Look().Contains("The theater is burning!"); i++)
+                {
+                    game.Run("A", "wait 3");
+                }
+                Assert.Contains("\"Bells, and a red glow over the rich quarter. The theater is burning!\"", game.Look());
+                game.Run("wait 3", "A", "wait 3");
+                Assert.Contains("[theater_fire_crowd]", game.Look());
+                Assert.Equal(true, InkManager.Instance.GetVarState("theater_transition"));
+                Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+            }
+        }
+
+        [Fact]
+        public void DanasPoisonHurtsAfterAnHourAndASipOfThePotionCalmsIt()
+        {
+            using (GameSession game = new GameSession())
+            {
+                StoryTests.NewGameInTheStreet(game);
+                InkManager.Instance.SetVarState("dana_envenenado", true);
+                game.Run("wait 58");
+                Assert.DoesNotContain("The pain again", game.Look());
+                game.Run("wait 6");
+                Assert.Contains("\"The pain again. I need the potion.\"", game.Look());
+
+                game.Run("A", "wait 3", "A", "wait 3");
+                Assert.Equal(0, DanaPainManager.Instance.IndexOfRecursiveAdvise);
+                Assert.True(DanaPainManager.Instance.SecondsPassed < 600f);
+                Assert.Equal(true, InkManager.Instance.GetVarState("dana_envenenado"));
             }
         }
     }
