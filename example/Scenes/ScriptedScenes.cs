@@ -3,6 +3,7 @@ using UnityEngine.Playables;
 using Unwilling.Character;
 using Unwilling.Environment;
 using Unwilling.Interior;
+using Unwilling.Isometric;
 using Unwilling.Missions;
 using Unwilling.ScriptableObjects;
 
@@ -18,7 +19,7 @@ namespace Unwilling.Example
         private static void CentralA2()
         {
             Quadrant quadrant = BuildQuadrant("Central_a2", Vector2.zero, new Vector2(30f, 20f));
-            Building church = BuildBuilding(quadrant, "Church", "Interior_Church", InteriorManager.InteriorToTransition.CHURCH,
+            Venue church = BuildVenue(quadrant, "Church", "Interior_Church", InteriorManager.InteriorToTransition.CHURCH,
                 new Vector2(0f, 6f), Assets.Load<InteriorTimetableDataSO>("Church_Timetable"));
             BoxCollider2D tower = Build.Add<BoxCollider2D>("Church_Tower", church.Manager.transform.parent);
             tower.size = new Vector2(2f, 2f);
@@ -35,6 +36,7 @@ namespace Unwilling.Example
 
             MissionObjectsManager missionObjects = Build.Add<MissionObjectsManager>("MissionObjectsManager", quadrant.Root);
             MissionNpc(missionObjects, "MYLES_SATURDAY", "MYLES", new Vector2(3f, 1f));
+            Street(quadrant, "Central_c2", new Vector2(10f, 4f), IsoVector2.IsoDir.NE);
             AddQuadrantParts(quadrant);
         }
 
@@ -47,7 +49,7 @@ namespace Unwilling.Example
         {
             Quadrant lair = BuildQuadrant("Ancient_Lair", new Vector2(78f, 95f), new Vector2(20f, 15f));
             lair.CameraManager.ClampPosToBounds = false;
-            Building elevator = BuildBuilding(lair, "Ancient_Elevator", "Interior_Ancient_Elevator", InteriorManager.InteriorToTransition.CHURCH,
+            Venue elevator = BuildVenue(lair, "Ancient_Elevator", "Interior_Ancient_Elevator", InteriorManager.InteriorToTransition.CHURCH,
                 new Vector2(88f, 88f), Assets.Load<InteriorTimetableDataSO>("Church_Timetable"));
             // The player rides down standing in the elevator's doorway
             elevator.Door.transform.position = new Vector3(88f, 88f, 0f);
@@ -63,8 +65,8 @@ namespace Unwilling.Example
             Build.Set(manager, "m_shadowCoverSoggoth", cover);
             Build.Set(manager, "m_inkVarToCheck", "verdad_sirviente");
             Build.Set(manager, "m_inkVarToCheckSoggoth", "verdad_soggoth");
-            Build.Set(manager, "m_npcServantShadow", TalkingNpc("SERVANT", lair.Root, new Vector2(90f, 83.5f), "SIRVIENTE_SOMBRA", true));
-            Build.Set(manager, "m_npcSoggoth", TalkingNpc("MASTER", lair.Root, new Vector2(72f, 95f), "SOGGOTH", true));
+            Build.Set(manager, "m_npcServantShadow", StoryNpc("SERVANT", lair.Root, new Vector2(90f, 83.5f), "SIRVIENTE_SOMBRA", true));
+            Build.Set(manager, "m_npcSoggoth", StoryNpc("MASTER", lair.Root, new Vector2(72f, 95f), "SOGGOTH", true));
             Build.Set(manager, "m_betweenSprite", elevator.Between);
             Build.Set(manager, "m_interior", elevator.Interior);
             Build.Set(manager, "m_elevatorInterior", elevator.Door);
@@ -101,10 +103,11 @@ namespace Unwilling.Example
             MissionThing(missionObjects, "BIG_CROWD_POOR", new Vector2(0f, 6f), "crowd_poor_big");
             MissionThing(missionObjects, "SMALL_CROWD_POOR", new Vector2(-4f, 4f), "crowd_poor_small");
             MissionNpc(missionObjects, "MYLES_SATURDAY", "MYLES", new Vector2(2f, 5f));
+            Street(quadrant, "Central_d3", new Vector2(8f, 5f), IsoVector2.IsoDir.NE);
             AddQuadrantParts(quadrant);
         }
 
-        /// <summary>The alley where Myles corners August.</summary>
+        /// <summary>The alley where Myles corners August, at the crossing of the centre's streets.</summary>
         [Scene("Central_c2")]
         private static void CentralC2()
         {
@@ -112,6 +115,9 @@ namespace Unwilling.Example
             MissionObjectsManager missionObjects = Build.Add<MissionObjectsManager>("MissionObjectsManager", quadrant.Root);
             MissionNpc(missionObjects, "August_acorralado", "AUGUST", new Vector2(-2f, 3f));
             MissionThing(missionObjects, "August_ded", new Vector2(-2f, 3f), "august_dead");
+            Street(quadrant, "Central_b2", new Vector2(-8f, 5f), IsoVector2.IsoDir.NW);
+            Street(quadrant, "Central_a2", new Vector2(-8f, -5f), IsoVector2.IsoDir.SW);
+            Street(quadrant, "Central_d3", new Vector2(8f, -5f), IsoVector2.IsoDir.SE);
             AddQuadrantParts(quadrant);
         }
 
@@ -123,13 +129,15 @@ namespace Unwilling.Example
             MissionObjectsManager missionObjects = Build.Add<MissionObjectsManager>("MissionObjectsManager", quadrant.Root);
             MissionNpc(missionObjects, "HARRIET_UNDER_ARREST", "HARRIET", new Vector2(3f, 2f));
             MissionThing(missionObjects, "CAMA", new Vector2(-4f, 4f), "august_bed").gameObject.SetActive(true);
+            Street(quadrant, "Central_c2", new Vector2(-8f, 5f), IsoVector2.IsoDir.NW);
+            Street(quadrant, "Poor_d2", new Vector2(-8f, -5f), IsoVector2.IsoDir.SW);
             AddQuadrantParts(quadrant);
         }
 
         /// <summary>A character that a mission brings into the scene (a mission object, hidden until its state is "on").</summary>
         private static NpcController MissionNpc(MissionObjectsManager manager, string objectName, string name, Vector2 position)
         {
-            NpcController npc = TalkingNpc(name, manager.transform, position);
+            NpcController npc = StoryNpc(name, manager.transform, position);
             npc.gameObject.SetActive(false);
             npc.gameObject.name = objectName;
             MissionObject missionObject = npc.gameObject.AddComponent<MissionObject>();

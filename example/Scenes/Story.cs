@@ -2,13 +2,15 @@ using Pathfinding;
 using UnityEngine;
 using Unwilling.Character;
 using Unwilling.Environment;
+using Unwilling.Isometric;
 
 namespace Unwilling.Example
 {
     public static partial class Scenes
     {
         /// <summary>
-        /// The story's characters and mission objects in the city scenes: Lucas in the street before Arthur's house.
+        /// The story's parts of the city scenes of others: Lucas in the street before Arthur's house, the street from
+        /// Arthur's quarter to the theater's (north-west), and the market square's street to the centre (south-east).
         /// </summary>
         [QuadrantPart]
         private static void StoryParts(Quadrant quadrant)
@@ -17,7 +19,11 @@ namespace Unwilling.Example
             {
                 case "Rich_a3":
                     // In the street below Arthur's bed, the other side of the house's front wall
-                    TalkingNpc("LUCAS", quadrant.Root, (Vector2)quadrant.Home.Bed.transform.position + new Vector2(0f, -3.4f));
+                    StoryNpc("LUCAS", quadrant.Root, (Vector2)quadrant.Home.Bed.transform.position + new Vector2(0f, -3.4f));
+                    Street(quadrant, "Rich_a1", (Vector2)quadrant.Home.Exterior.transform.position + new Vector2(-6f, 6f), IsoVector2.IsoDir.NW);
+                    break;
+                case "Central_b2":
+                    Street(quadrant, "Central_c2", new Vector2(8f, -5f), IsoVector2.IsoDir.SE);
                     break;
             }
         }
@@ -27,7 +33,7 @@ namespace Unwilling.Example
         /// conversation asks for, stays STANDING), with the trigger around it that the player's interactions look
         /// for (tag InteractableNPC, on a child of the NPC).
         /// </summary>
-        public static NpcController TalkingNpc(string name, Transform parent, Vector2 position, string knot = "", bool isAlwaysShadow = false)
+        public static NpcController StoryNpc(string name, Transform parent, Vector2 position, string knot = "", bool isAlwaysShadow = false)
         {
             NpcController npc = BuildNpc(name, parent, position, knot, isAlwaysShadow);
             npc.gameObject.SetActive(false);

@@ -12,7 +12,7 @@ using Unwilling.TheaterPlay;
 namespace Unwilling.Example
 {
     /// <summary>What a building that the player walks into holds.</summary>
-    public sealed class Building
+    public sealed class Venue
     {
         public BoxCollider2D Exterior;
         public SpriteRenderer Between;
@@ -31,14 +31,14 @@ namespace Unwilling.Example
         private static void RichA1()
         {
             Quadrant quadrant = BuildQuadrant("Rich_a1", Vector2.zero, new Vector2(30f, 20f));
-            Building theater = BuildBuilding(quadrant, "Theater", "Interior_Theater_Lobby", InteriorManager.InteriorToTransition.OPERA_THEATER,
+            Venue theater = BuildVenue(quadrant, "Theater", "Interior_Theater_Lobby", InteriorManager.InteriorToTransition.OPERA_THEATER,
                 new Vector2(0f, 6f), Assets.Load<InteriorTimetableDataSO>("Theater_Timetable"));
             GameObject lobby = theater.Interior;
             Build.Set(theater.Door, "m_enterInteriorMusic", "event:/Music/Interiors/Theater");
 
             // The usher takes the tickets at the door; the attendant calls the play in the lobby
-            NpcController usher = TalkingNpc("ATTENDANT", quadrant.Root, new Vector2(2f, 2.6f), "THEATER_USHER", true);
-            NpcController attendant = TalkingNpc("ATTENDANT", lobby.transform, new Vector2(-2f, 5f), "THEATER_ATTENDANT", true);
+            NpcController usher = StoryNpc("ATTENDANT", quadrant.Root, new Vector2(2f, 2.6f), "THEATER_USHER", true);
+            NpcController attendant = StoryNpc("ATTENDANT", lobby.transform, new Vector2(-2f, 5f), "THEATER_ATTENDANT", true);
             Build.Set(attendant.GetComponent<NpcRoaming>(), "m_currentInterior", lobby.name);
 
             Build.Set(theater.Door, "m_npcControllerToTalk", usher);
@@ -58,6 +58,7 @@ namespace Unwilling.Example
             MissionThing(missionObjects, "THEATER_ENTRANCE", new Vector2(0f, 3.2f), "theater_entrance_lit");
             MissionThing(missionObjects, "THEATER_FIRE", new Vector2(0f, 6f), "theater_fire");
             MissionThing(missionObjects, "THEATER_FIRE_CROWD", new Vector2(-6f, -3f), "theater_fire_crowd");
+            Street(quadrant, "Rich_a3", new Vector2(10f, -6f), IsoVector2.IsoDir.SE);
             AddQuadrantParts(quadrant);
         }
 
@@ -73,7 +74,7 @@ namespace Unwilling.Example
             SpriteRenderer between = Build.Add<SpriteRenderer>("Theater_Show_Between", show.Root);
             between.sprite = Build.Sprite("theater_show_between");
             GameObject hall = Floor("Interior_Theater_Show", show.Root, "theater_show");
-            NpcController attendant = TalkingNpc("ATTENDANT", hall.transform, seat + new Vector2(-2f, -1f), "THEATER_ATTENDANT", true);
+            NpcController attendant = StoryNpc("ATTENDANT", hall.transform, seat + new Vector2(-2f, -1f), "THEATER_ATTENDANT", true);
             Build.Set(attendant.GetComponent<NpcRoaming>(), "m_currentInterior", hall.name);
 
             GameObject stage = Build.Object("Stage", hall.transform);
@@ -115,10 +116,10 @@ namespace Unwilling.Example
         /// A building that the player walks into: its exterior (whose collider is off while inside), the sprite between,
         /// its interior, the InteriorManager of its place and the door below it (A inside its trigger goes in or out).
         /// </summary>
-        public static Building BuildBuilding(Quadrant quadrant, string name, string interiorName, InteriorManager.InteriorToTransition place,
+        public static Venue BuildVenue(Quadrant quadrant, string name, string interiorName, InteriorManager.InteriorToTransition place,
             Vector2 position, InteriorTimetableDataSO timetable)
         {
-            Building building = new Building();
+            Venue building = new Venue();
             Transform root = Build.Object(name, quadrant.Root).transform;
             root.position = position;
             string sprite = name.ToLowerInvariant();

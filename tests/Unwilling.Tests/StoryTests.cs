@@ -36,7 +36,7 @@ namespace Unwilling.Tests
 
                 game.Run("A", "wait 1");
                 Assert.Contains("\"Notebook updated\"", game.Look());
-                Assert.Equal("aceptado", InkManager.Instance.GetVarState("lucas_paseo_rico_progreso"));
+                Assert.Equal("enproceso", InkManager.Instance.GetVarState("lucas_paseo_rico_progreso"));
                 Assert.Equal(3, InkManager.Instance.GetVarState("lucas_paseo_rico_conteo"));
                 NotebookModel.RuntimeNotebookData entry = NotebookModel.Instance.NotebookMissionData.Single();
                 Assert.Equal("lucas_paseo_rico", entry.missionVariable);
@@ -174,12 +174,11 @@ namespace Unwilling.Tests
             PlayerController.Instance.FreezePlayerPosition();
             PlayerController.Instance.ResetVariables();
             TempDataHolder.TeleportActivated = true;
-            TransitionManager.ChangeSceneWithAnimAndSounds(scene, () =>
+            TransitionManager.ChangeSceneWithAnimAndSounds(scene, () => TransitionManager.ChangeScene(() =>
             {
-                TransitionManager.ChangeScene();
                 PlayerController.Instance.EnablePlayerFreeRoam();
                 PlayerController.Instance.transform.position = place;
-            });
+            }));
             game.Run("wait 4");
         }
     }

@@ -15,7 +15,7 @@ LUCAS: Walk three streets of the rich quarter and tell me what you see. Nobody l
 + [PLAYER: Not today, Lucas.] -> LUCAS_PASEO_RICO_RECHAZAR
 
 === LUCAS_PASEO_RICO_ACEPTAR ===
-~ lucas_paseo_rico_progreso = "aceptado"
+~ lucas_paseo_rico_progreso = "enproceso"
 ~ lucas_paseo_rico_conteo = 3
 ~ addQuest("lucas_paseo_rico", "*LUCAS_PASEO_RICO_1")
 ~ AddDailyNote("NOTE_LUCAS_PASEO")
