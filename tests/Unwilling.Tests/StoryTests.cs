@@ -46,6 +46,13 @@ namespace Unwilling.Tests
 
                 game.Run("wait 2", "A", "wait 3");
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+
+                // The notebook has the walk, unread
+                game.Run("X", "wait 3");
+                string notebook = game.Look();
+                Assert.Contains("\"Lucas's walk\"", notebook);
+                Assert.Contains("\"Lucas asked me to walk three streets of the rich quarter before night.\"", notebook);
+                Assert.Contains("[notebook_unread]", notebook);
                 Assert.Empty(game.Exceptions);
             }
         }
@@ -59,8 +66,10 @@ namespace Unwilling.Tests
                 game.Run("hold DOWN 1", "wait 0.5", "A", "wait 3");
                 Assert.Equal("off", InkManager.Instance.GetVarState("lucas_paseo_rico"));
                 Assert.DoesNotContain("waiting for someone to walk with", game.Look());
-                game.Run("A", "wait 2", "A", "wait 3");
+                // B leaves the chat at once
+                game.Run("B", "wait 2");
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+                Assert.DoesNotContain("[dialogue_background]", game.Look());
 
                 GlobalTime.Instance.SetHourAndMinutes(8, 58);
                 game.Run("wait 90");
