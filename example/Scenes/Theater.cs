@@ -37,11 +37,9 @@ namespace Unwilling.Example
             Build.Set(theater.Door, "m_enterInteriorMusic", "event:/Music/Interiors/Theater");
 
             // The usher takes the tickets at the door; the attendant calls the play in the lobby
-            NpcController usher = StoryNpc("ATTENDANT", quadrant.Root, new Vector2(2f, 2.6f), "THEATER_USHER", true);
+            Build.Set(theater.Door, "m_npcControllerToTalk", StoryNpc("ATTENDANT", quadrant.Root, new Vector2(2f, 2.6f), "THEATER_USHER", true));
             NpcController attendant = StoryNpc("ATTENDANT", lobby.transform, new Vector2(-2f, 5f), "THEATER_ATTENDANT", true);
             Build.Set(attendant.GetComponent<NpcRoaming>(), "m_currentInterior", lobby.name);
-
-            Build.Set(theater.Door, "m_npcControllerToTalk", usher);
 
             Thing("taquilla_teatro", quadrant.Root, new Vector2(-3f, 1.6f), "theater_ticket_booth");
 
