@@ -18,8 +18,8 @@ namespace Unwilling.Example
             switch (quadrant.Name)
             {
                 case "Rich_a3":
-                    // In the street below Arthur's bed, the other side of the house's front wall
-                    StoryNpc("LUCAS", quadrant.Root, (Vector2)quadrant.Home.Bed.transform.position + new Vector2(0f, -3.4f));
+                    // In the street, a few steps south of the house's door
+                    StoryNpc("LUCAS", quadrant.Root, (Vector2)quadrant.Home.Exterior.transform.position + new Vector2(-0.45f, -5.2f));
                     Street(quadrant, "Rich_a1", (Vector2)quadrant.Home.Exterior.transform.position + new Vector2(-6f, 6f), IsoVector2.IsoDir.NW);
                     break;
                 case "Central_b2":

@@ -26,7 +26,7 @@ namespace Unwilling.Tests
             {
                 NewGameInTheStreet(game);
                 GlobalTime.Instance.SetHourAndMinutes(9, 0);
-                game.Run("wait 0.5", "hold DOWN 1", "wait 0.5", "A", "wait 3");
+                game.Run("wait 0.5", "hold DOWN 1.45", "wait 0.5", "A", "wait 3");
                 Assert.Contains("\"There you are. I have been waiting for someone to walk with.\"", game.Look());
 
                 game.Run("A", "wait 3", "A", "wait 3");
@@ -63,7 +63,7 @@ namespace Unwilling.Tests
             using (GameSession game = new GameSession())
             {
                 NewGameInTheStreet(game);
-                game.Run("hold DOWN 1", "wait 0.5", "A", "wait 3");
+                game.Run("hold DOWN 1.45", "wait 0.5", "A", "wait 3");
                 Assert.Equal("off", InkManager.Instance.GetVarState("lucas_paseo_rico"));
                 Assert.DoesNotContain("waiting for someone to walk with", game.Look());
                 // B leaves the chat at once

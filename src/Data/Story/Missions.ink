@@ -92,9 +92,6 @@ PLAYER: It is heavier than it looks. Time to go home.
 === harriet_ritual_NAME ===
 Harriet's ritual
 
-=== HARRIET_RITUAL_1 ===
-Harriet wants me at three places of the city at night.
-
 === HARRIET_RITUAL_2 ===
 I took the grimoire from the hut of Abdul.
 
