@@ -55,7 +55,7 @@ namespace Unwilling.Tests
             {
                 game.Run("wait 0.5");
             }
-            Assert.Contains(text, game.Look());
+            Assert.True(game.Look().Contains(text), "Not on screen: " + text + "\n" + game.Look());
         }
 
         /// <summary>Presses A (a second apart) until the screen shows the text.</summary>
@@ -65,7 +65,7 @@ namespace Unwilling.Tests
             {
                 game.Run("A", "wait 1");
             }
-            Assert.Contains(text, game.Look());
+            Assert.True(game.Look().Contains(text), "Not on screen: " + text + "\n" + game.Look());
         }
 
         /// <summary>Presses A until the text on screen is read and the player walks again.</summary>
@@ -79,17 +79,26 @@ namespace Unwilling.Tests
         }
 
         /// <summary>Turns from where he wakes to the bed beside him, says yes to sleep, and goes through the night
-        /// (A on every text) until the next day has begun.</summary>
-        public static void SleepInBed(GameSession game)
+        /// (A on every text) until the next day has begun; returns the screens seen on the way.</summary>
+        public static string SleepInBed(GameSession game)
+        {
+            game.Run("hold LEFT 0.1", "wait 0.5");
+            return Night(game);
+        }
+
+        /// <summary>Presses A a second apart until the next day has begun; returns the screens seen on the way.</summary>
+        public static string Night(GameSession game)
         {
             int day = GlobalTime.Instance.GameDay;
-            game.Run("hold LEFT 0.1", "wait 0.5");
+            string seen = "";
             for (int i = 0; i < 40 && GlobalTime.Instance.GameDay == day; i++)
             {
                 game.Run("A", "wait 1");
+                seen += game.Look();
             }
             Assert.Equal(day + 1, GlobalTime.Instance.GameDay);
             game.Run("wait 2");
+            return seen;
         }
 
         public static SaveGameData Autosave => SaveGameManager.Instance.DeserializeGameFile(PlayerPrefs.GetString("CurrentSave"));

@@ -40,10 +40,11 @@ Arthur dreams of the city. Every street of it is his, and every street is empty.
 The nurse stops me at the door: not before a night's rest.
 ~ SleepInTheHospital()
 
-// What Arthur wrote down yesterday, read as he leaves his house.
+// What Arthur wrote down yesterday, read as he leaves his house in the morning.
 === NOTAS_NEW_DAY ===
-{notas_new_day == "": Nothing to remember from yesterday.}
-{notas_new_day != "": From my notes: {notas_new_day}}
+{notas_new_day == "" and day == 1: My first day in the city. Everything is still to be written.}
+{notas_new_day == "" and day > 1: Nothing in my notes from yesterday.}
+{notas_new_day != "": From my notes of yesterday: {notas_new_day}}
 
 // The way out of the city, at its edge (Poor_h4).
 === EXIT_CITY ===
