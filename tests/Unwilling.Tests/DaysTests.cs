@@ -7,7 +7,9 @@ using Unwilling.Environment;
 using Unwilling.Ink;
 using Unwilling.Interlude;
 using Unwilling.Inventory;
+using Unwilling.Interior;
 using Unwilling.Save;
+using Unwilling.Scenes;
 using Unwilling.Timer;
 using Unwilling.Transitions;
 using Unwilling.UI;
@@ -260,6 +262,140 @@ namespace Unwilling.Tests
                 Assert.Equal(false, Day.Ink("interludio_cortejo"));
                 Assert.DoesNotContain("[interludio_cortejo]", game.Look());
                 Assert.Empty(Day.Failures(game));
+            }
+        }
+
+        [Fact]
+        public void TheBannerNamesTheDayThatBeginsFromAMondayAndTheDayThatALoadedMorningIs()
+        {
+            using (GameSession game = Day.AtHome())
+            {
+                // Days 2 to 7 are counted to the day that begins, later days by the week
+                GlobalTime.Instance.DebugAdvanceDay(7);
+                Day.At(game, 22);
+                Day.Read(game);
+                Assert.Contains("\"Monday 8\"", Day.SleepInBed(game));
+                GlobalTime.Instance.DebugAdvanceDay(13);
+                Day.At(game, 22);
+                Day.Read(game);
+                Assert.Contains("\"Sunday 14\"", Day.SleepInBed(game));
+
+                // The morning's save, continued from the menu, shows its own day
+                game.Run("START", "wait 2", "DOWN", "wait 1", "DOWN", "wait 1", "A", "wait 12");
+                game.ToMainMenu();
+                string seen = "";
+                for (int i = 0; i < 8; i++)
+                {
+                    game.Run(i == 0 ? "A" : "wait 0", "wait 1");
+                    seen += game.Look();
+                }
+                Assert.Contains("\"Sunday 14\"", seen);
+                Assert.Equal(14, GlobalTime.Instance.GameDay);
+            }
+        }
+
+        [Fact]
+        public void TheSaturdayIsThePoorsOrTheRichsByWhomArthurIsCloserToAboveSixty()
+        {
+            using (GameSession game = Day.AtHome())
+            {
+                foreach ((int myles, int wallace, string saturday) in new[] { (70, 50, "pobre"), (50, 70, "rico"), (58, 50, "neutro") })
+                {
+                    GlobalTime.Instance.DebugAdvanceDay(19);
+                    InkManager.Instance.SetVarState("sabado", "");
+                    InkManager.Instance.SetVarState("RSHIP_MYLES", myles);
+                    InkManager.Instance.SetVarState("RSHIP_WALLACE", wallace);
+                    Day.At(game, 22);
+                    Day.Read(game);
+                    Day.SleepInBed(game);
+                    Assert.Equal(20, GlobalTime.Instance.GameDay);
+                    Assert.Equal(saturday, Day.Ink("sabado"));
+                }
+            }
+        }
+
+        [Fact]
+        public void AwayFromHomeArthurSleepsWhereTheTirednessOrTheHospitalLeavesHimAndWakesInHisBed()
+        {
+            using (GameSession game = Day.AtHome())
+            {
+                // In the hospital's quadrant: tired at ten and at eleven, at a quarter to twelve he can't go on
+                GameSceneManager.Instance.LoadSceneGraphics("Central_b4");
+                game.Run("wait 1");
+                PlayerController.Instance.SetInterior(InteriorManager.InteriorToTransition.EXTERIOR);
+                PlayerController.Instance.transform.position = new Vector3(96f, -14f, 0f);
+                foreach ((int hour, int minute) in new[] { (22, 0), (23, 0) })
+                {
+                    Day.At(game, hour, minute);
+                    Day.Read(game);
+                }
+                Day.At(game, 23, 45);
+                Day.See(game, "\"I can't take one more step.\"");
+                Day.ReadUntil(game, "\"Lie down where I am\"");
+                Assert.Contains("\"Arthur sleeps. He wakes at home, and can't remember the way back.\"", Day.Night(game));
+                Assert.Contains("event:/SFX/Sleep/Street", FMODUnity.RuntimeManager.OneShots);
+                Assert.Equal("Rich_a3", GameSceneManager.Instance.ActiveSceneGraphics);
+                Assert.True(Vector2.Distance(GameSession.Find<PlayerInitPlacer>().transform.position, PlayerController.Instance.GetPlayerPosition()) < 0.001f);
+                Assert.Equal(InteriorManager.InteriorToTransition.ARTHUR_HOME, PlayerController.Instance.CurrentInterior);
+
+                // Taken to the hospital (as after a beating): the time stands still there, and the nurse sends him to bed
+                NewDayTransition.EvTriggerWakeUpHospital();
+                game.Run("wait 5");
+                Assert.Equal("Hospital_Room", GameSceneManager.Instance.ActiveSceneGraphics);
+                Assert.True(GlobalTime.Instance.IsTimePaused);
+                game.Run("hold RIGHT 0.6", "wait 0.5", "A", "wait 2");
+                Day.See(game, "\"The nurse stops me at the door: not before a night's rest.\"");
+                Assert.Contains("\"Wednesday 3\"", Day.Night(game));
+                Assert.Equal("Rich_a3", GameSceneManager.Instance.ActiveSceneGraphics);
+                Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+                Assert.Equal(3, Day.Autosave.GameDay);
+                Assert.Empty(Day.Failures(game));
+            }
+        }
+
+        [Fact]
+        public void AfterADreamTheStoryInterludeComesFirstThenARandomOneByAChanceThatGrowsButNeverOnAForbiddenDay()
+        {
+            using (GameSession game = Day.AtHome())
+            {
+                InterludeManager interludes = InterludeManager.Instance;
+                Assert.Empty(interludes.ActiveInterludes);
+                Assert.Equal(0.25f, interludes.ChanceForAnInterludeToSpawn);
+
+                // After the dream of the seventh night (Monday 8 begins): none on a Monday
+                GlobalTime.Instance.DebugAdvanceDay(7);
+                interludes.CheckActivateInterlude();
+                Assert.Empty(interludes.ActiveInterludes);
+                Assert.Equal(0.25f, interludes.ChanceForAnInterludeToSpawn);
+
+                // After the eighth: the story's, on the ninth
+                GlobalTime.Instance.DebugAdvanceDay(8);
+                interludes.CheckActivateInterlude();
+                Assert.Equal("INTERLUDIO_CORTEJO", Assert.Single(interludes.ActiveInterludes).interludeData.interludeName);
+                Assert.Equal(true, Day.Ink("interludio_cortejo"));
+
+                // Seen on its day, it is over the next; then only the random one is left, more likely each time it doesn't come
+                GlobalTime.Instance.DebugAdvanceDay(9);
+                game.Run("wait 0.1");
+                Assert.True(interludes.HasInterludeBeenSeen);
+                GlobalTime.Instance.DebugAdvanceDay(10);
+                game.Run("wait 0.1");
+                Assert.Empty(interludes.ActiveInterludes);
+                Assert.Equal(false, Day.Ink("interludio_cortejo"));
+                float chance = interludes.ChanceForAnInterludeToSpawn;
+                for (int i = 0; i < 4 && interludes.ActiveInterludes.Count == 0; i++)
+                {
+                    interludes.CheckActivateInterlude();
+                    if (interludes.ActiveInterludes.Count == 0)
+                    {
+                        Assert.Equal(Mathf.Min(1f, chance + 0.25f), interludes.ChanceForAnInterludeToSpawn);
+                        chance = interludes.ChanceForAnInterludeToSpawn;
+                    }
+                }
+                Assert.Equal("INTERLUDIO_PREGONERO", Assert.Single(interludes.ActiveInterludes).interludeData.interludeName);
+                Assert.Equal(11, interludes.ActiveInterludes[0].day);
+                Assert.Equal(0.25f, interludes.ChanceForAnInterludeToSpawn);
+                Assert.Equal(true, Day.Ink("interludio_pregonero"));
             }
         }
     }
