@@ -9,12 +9,12 @@ namespace Unwilling.Example
 {
     /// <summary>
     /// The typed commands: a button name presses it for a frame; `hold BUTTON[+BUTTON...] SECONDS` holds buttons;
-    /// `type TEXT` types into the focused input field; `wait SECONDS` runs frames; `look` prints the screen;
-    /// `quit` ends. Lines starting with # are comments.
+    /// `type TEXT` types into the focused input field; `key KEY` presses a key of the keyboard (Unity's KeyCode name)
+    /// for a frame; `wait SECONDS` runs frames; `look` prints the screen; `quit` ends. Lines starting with # are comments.
     /// </summary>
     public class Commands
     {
-        public const string Help = "A B X Y START SELECT ENTER ESC UP DOWN LEFT RIGHT LB RB L3 R3 | hold BUTTON[+BUTTON...] SECONDS | type TEXT | wait SECONDS | look | quit";
+        public const string Help = "A B X Y START SELECT ENTER ESC UP DOWN LEFT RIGHT LB RB L3 R3 | hold BUTTON[+BUTTON...] SECONDS | type TEXT | key KEY | wait SECONDS | look | quit";
 
         /// <summary>The keys of each button: the keyboard's (as the game's input map has them) and the pad's.</summary>
         public static readonly Dictionary<string, KeyCode[]> Buttons = new Dictionary<string, KeyCode[]>(StringComparer.OrdinalIgnoreCase)
@@ -82,6 +82,16 @@ namespace Unwilling.Example
                     break;
                 case "hold":
                     Hold(argument);
+                    break;
+                case "key":
+                    if (Enum.TryParse(argument, true, out KeyCode key) && key != KeyCode.None)
+                    {
+                        Press(new[] { key }, 1);
+                    }
+                    else
+                    {
+                        m_output.WriteLine("Unknown key '" + argument + "' (a KeyCode name: F1, Tab, Space...).");
+                    }
                     break;
                 case "quit":
                     m_quit = true;

@@ -181,12 +181,17 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>A clip, known here by its name, its length and its events (the methods it calls on its object).</summary>
+    /// <summary>
+    /// A clip, known here by its name, its length, its events (the methods it calls on its object) and the sprite
+    /// that it shows on its object's SpriteRenderer (its sprite keyframes, reduced to one; none leaves the sprite).
+    /// </summary>
     public sealed class AnimationClip : Motion
     {
         private readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
 
         public float length { get; set; } = 1f;
+
+        public Sprite sprite { get; set; }
 
         public AnimationEvent[] events
         {
@@ -220,6 +225,9 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+
+        /// <summary>The state that the animator plays when it starts (its state machine's default state); none when empty.</summary>
+        public string defaultState { get; set; } = "";
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -309,6 +317,10 @@ namespace UnityEngine
             m_clip = FindClip(m_state);
             m_stateTime = normalizedTime * (m_clip?.length ?? 1f);
             m_nextEvent = 0;
+            if (m_clip?.sprite != null && GetComponent<SpriteRenderer>() != null)
+            {
+                GetComponent<SpriteRenderer>().sprite = m_clip.sprite;
+            }
         }
 
         /// <summary>Runs the state's clip on by the frame's time, firing the events that it passes.</summary>
@@ -317,6 +329,10 @@ namespace UnityEngine
             if (!isActiveAndEnabled)
             {
                 return;
+            }
+            if (m_state.Length == 0 && !string.IsNullOrEmpty(runtimeAnimatorController?.defaultState))
+            {
+                Enter(runtimeAnimatorController.defaultState, 0f);
             }
             m_stateTime += (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
             AnimationClip clip = m_clip;

@@ -340,11 +340,16 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>The alpha of the canvas groups above the object; 0 under a disabled canvas, which is not drawn.</summary>
         private static float GroupAlpha(GameObject go)
         {
             float alpha = 1f;
             for (Transform t = go.transform; !ReferenceEquals(t, null); t = t.m_parent)
             {
+                if (t.m_gameObject.GetComponents<Canvas>().Any(c => !c.enabled))
+                {
+                    return 0f;
+                }
                 foreach (CanvasGroup group in t.m_gameObject.GetComponents<CanvasGroup>())
                 {
                     if (group.enabled)
