@@ -108,8 +108,11 @@ namespace Unwilling.Example
             JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Assets.Folder, "Ink_Data.json")), inkData);
 
             RoamingDataManager roaming = Build.Add<RoamingDataManager>("RoamingDataManager");
-            Build.Set(roaming, "m_NPCPrefabsDataSO", Assets.Load<PrefabsNPCDataSO>("Prefabs_NPC_Data"));
+            PrefabsNPCDataSO npcPrefabs = Assets.Load<PrefabsNPCDataSO>("Prefabs_NPC_Data");
+            NpcPrefabs(npcPrefabs);
+            Build.Set(roaming, "m_NPCPrefabsDataSO", npcPrefabs);
             Build.Set(roaming, "m_NPCRoamingDataSO", Assets.Load<RoamingNPCDataSO>("Roaming_NPC_Data"));
+            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Assets.Folder, "Roaming_Data.json")), roaming);
 
             Build.Set(Build.Add<MissionDataManager>("MissionDataManager"), "m_missionDataSO", scene.Missions);
             Build.Set(Build.Add<NotebookModel>("NotebookModel"), "m_missionsDataSO", scene.Missions);

@@ -1,12 +1,14 @@
 // Stand-in for the A* Pathfinding Project (Pathfinding): the Seeker component, which asks for a path and
-// answers through pathCallback. With no graph here, the answer is the straight path from start to end; it
-// comes in the Seeker's Update on the frame after the request, as the real one answers later.
+// answers through pathCallback. With no graph here, the answer is the path that the game's isometric grid
+// graph gives on open ground: along one of its diagonals (the isometric directions), then straight along
+// an axis, to the end; it comes in the Seeker's Update on the frame after the request, as the real one answers later.
 using System;
 using UnityEngine;
 
 namespace Pathfinding
 {
-    /// <summary>Adjusts the ends of the paths that a Seeker answers with.</summary>
+    /// <summary>Adjusts the ends of the paths that a Seeker answers with (each Seeker has its own, copied with it).</summary>
+    [Serializable]
     public class StartEndModifier
     {
         /// <summary>When set, gives the start point of the path (called when the path is answered).</summary>
@@ -64,11 +66,32 @@ namespace Pathfinding
             ABPath answer = m_pending;
             m_pending = null;
             Vector3 start = startEndModifier?.adjustStartPoint != null ? startEndModifier.adjustStartPoint() : m_pendingStart;
-            answer.vectorPath.Add(start);
-            answer.vectorPath.Add(m_pendingEnd);
-            answer.path.Add(new PointNode(start));
-            answer.path.Add(new PointNode(m_pendingEnd));
+            foreach (Vector3 point in new[] { start, Corner(start, m_pendingEnd), m_pendingEnd })
+            {
+                if (answer.vectorPath.Count == 0 || (point - answer.vectorPath[answer.vectorPath.Count - 1]).sqrMagnitude > 1e-6f)
+                {
+                    answer.vectorPath.Add(point);
+                    answer.path.Add(new PointNode(point));
+                }
+            }
+            if (answer.vectorPath.Count == 1)
+            {
+                answer.vectorPath.Add(m_pendingEnd);
+                answer.path.Add(new PointNode(m_pendingEnd));
+            }
             pathCallback?.Invoke(answer);
+        }
+
+        /// <summary>
+        /// Where a grid path turns: the end of the stretch along the isometric diagonal (cos 30°, 0.5) that leaves
+        /// only a horizontal or a vertical stretch to the end.
+        /// </summary>
+        private static Vector3 Corner(Vector3 start, Vector3 end)
+        {
+            Vector3 delta = end - start;
+            float cos30 = Mathf.Cos(30f * Mathf.Deg2Rad);
+            float steps = Mathf.Min(Mathf.Abs(delta.y) / 0.5f, Mathf.Abs(delta.x) / cos30);
+            return start + new Vector3(Mathf.Sign(delta.x) * cos30 * steps, Mathf.Sign(delta.y) * 0.5f * steps, 0f);
         }
     }
 }
