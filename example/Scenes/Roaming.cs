@@ -96,10 +96,10 @@ namespace Unwilling.Example
             Build.Set(manager, "m_maxConcurrentPoliceShadows", 2);
             Build.Set(manager, "m_minPoliceShadowsAlreadyInScene", 1);
             Build.Set(manager, "m_maxPoliceShadowsAlreadyInScene", 2);
-            Build.Set(manager, "m_shadowNpcGameObject", ShadowPrefab("NPC_Stranger", "STRANGER_RICH"));
-            Build.Set(manager, "m_shadowCentralNpcGameObject", ShadowPrefab("NPC_Stranger", "STRANGER_CENTRAL"));
-            Build.Set(manager, "m_shadowPoorNpcGameObject", ShadowPrefab("NPC_Stranger", "STRANGER_POOR"));
-            Build.Set(manager, "m_shadowPoliceNpcGameObject", ShadowPrefab("NPC_Policeman", "POLICEMAN"));
+            Build.Set(manager, "m_shadowNpcGameObject", ShadowPrefab("NPC_Stranger", "STRANGER", "STRANGER_RICH"));
+            Build.Set(manager, "m_shadowCentralNpcGameObject", ShadowPrefab("NPC_Stranger", "STRANGER", "STRANGER_CENTRAL"));
+            Build.Set(manager, "m_shadowPoorNpcGameObject", ShadowPrefab("NPC_Stranger", "STRANGER", "STRANGER_POOR"));
+            Build.Set(manager, "m_shadowPoliceNpcGameObject", ShadowPrefab("NPC_Policeman", "POLICEMAN", "POLICEMAN"));
             manager.gameObject.SetActive(true);
         }
 
@@ -130,10 +130,10 @@ namespace Unwilling.Example
         }
 
         /// <summary>A shadow of the city: always in its shadow form, with the knot that its talk starts from.</summary>
-        private static GameObject ShadowPrefab(string objectName, string name)
+        private static GameObject ShadowPrefab(string objectName, string name, string knot)
         {
             string sprite = name == "POLICEMAN" ? "npc_policeman_shadow" : "npc_shadow";
-            return NpcPrefab(objectName, name, name, true, sprite, null, null);
+            return NpcPrefab(objectName, name, knot, true, sprite, null, null);
         }
 
         /// <summary>

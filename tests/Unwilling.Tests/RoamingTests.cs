@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Unwilling.Character;
+using Unwilling.Environment;
+using Unwilling.Ink;
+using Unwilling.Interior;
+using Unwilling.Pathfinder;
+using Unwilling.ScriptableObjects;
+using Unwilling.Timer;
+using Xunit;
+
+namespace Unwilling.Tests
+{
+    /// <summary>Jobs 40-43: the NPCs' routines and the shadows, the city's pathfinding, shadows until met, the debug overlays.</summary>
+    public class RoamingTests
+    {
+        /// <summary>A new game for Ana, through Henry's dream, until she wakes in Arthur's house at eight.</summary>
+        private static void WakeInRichA3(GameSession game)
+        {
+            game.ToMainMenu();
+            game.Run("A", "wait 3", "A", "wait 2", "type Ana", "ENTER", "wait 2", "A", "wait 2", "A", "wait 2", "A", "wait 4", "A", "wait 1", "A", "wait 6");
+            for (int i = 0; i < 12 && !GameSession.LoadedScenes.Contains("Rich_a3"); i++)
+            {
+                game.Run("A", "wait 2");
+            }
+            game.Run("wait 5");
+        }
+
+        /// <summary>Out of the house, on the street south of it.</summary>
+        private static void StepOutside(GameSession game)
+        {
+            PlayerController.Instance.SetInterior(InteriorManager.InteriorToTransition.EXTERIOR);
+            PlayerController.Instance.transform.position = new Vector3(4f, -4f, 0f);
+            InteriorChangeCollider.EvCharacterHasMoved.Invoke();
+            game.Run("wait 0.5");
+        }
+
+        /// <summary>The NPC of the routines that the street's AreaRoamManager has brought in (null before it comes).</summary>
+        private static NpcRoaming Npc(string name)
+        {
+            List<NpcRoaming> characters = GameSession.Field<List<NpcRoaming>>(GameSession.Find<AreaRoamManager>(), "m_npcCharacters");
+            return characters.FirstOrDefault(n => n.GetComponent<NpcController>().GetNpcName() == name);
+        }
+
+        private static Vector2 Node(string name) => GameObject.Find(name).transform.position;
+
+        private static Vector2 Feet(NpcRoaming npc) => (Vector2)npc.transform.position + npc.GetColliderOffset();
+
+        /// <summary>Runs the game until the clock shows that time.</summary>
+        private static void WaitUntil(GameSession game, int hour, int minute)
+        {
+            while (GlobalTime.Instance.GameHours * 60 + GlobalTime.Instance.GameMinutes < hour * 60 + minute)
+            {
+                game.Run("wait 0.5");
+            }
+        }
+
+        [Fact]
+        public void NpcsKeepTheirRoutinesInRichA3()
+        {
+            using (GameSession game = new GameSession())
+            {
+                WakeInRichA3(game);
+                // Saul waits at the fountain until half past eight: he is there when the street loads
+                NpcRoaming saul = Npc("SAUL");
+                Assert.Equal(Node("Node_FOUNTAIN") - saul.GetColliderOffset(), (Vector2)saul.transform.position);
+                Assert.Equal(NpcRoaming.RoamState.STANDING, saul.GetRoamState());
+                Assert.Null(Npc("GILES"));
+
+                // Giles comes from Rich_a2 to the corner at 8:20: he enters by the north-east at 8:14
+                WaitUntil(game, 8, 15);
+                NpcRoaming giles = Npc("GILES");
+                Assert.True(Vector2.Distance(Node("Node_Exit_NE"), Feet(giles)) < 2.5f);
+                Assert.Equal(NpcRoaming.RoamState.ENTERING_TO_POINT, giles.GetRoamState());
+                WaitUntil(game, 8, 23);
+                Assert.True(Vector2.Distance(Node("Node_CORNER"), Feet(giles)) < 0.5f);
+                Assert.Equal(NpcController.NpcState.STOP, giles.GetComponent<NpcController>().GetNpcState());
+
+                // Saul leaves at 8:24 for his house, and goes in
+                WaitUntil(game, 8, 31);
+                Assert.False(saul.gameObject.activeSelf);
+                Assert.True(Vector2.Distance(Node("Node_House_DOOR"), Feet(saul)) < 1.5f);
+
+                // Giles goes back to Rich_a2 at 8:49, by the north-east
+                WaitUntil(game, 8, 58);
+                Assert.False(giles.gameObject.activeSelf);
+                Assert.True(Vector2.Distance(Node("Node_Exit_NE"), Feet(giles)) < 1f);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+        [Fact]
+        public void AnNpcCrossingTheStreetGoesFromTheQuadrantItLeftToTheNextOnItsWay()
+        {
+            using (GameSession game = new GameSession())
+            {
+                WakeInRichA3(game);
+                // Lloyd goes from Rich_a2 to Rich_a4 by 8:20: the city's route crosses Rich_a3, where he has five minutes
+                WaitUntil(game, 8, 10);
+                NpcRoaming lloyd = Npc("LLOYD");
+                Assert.True(Vector2.Distance(Node("Node_Exit_NE"), Feet(lloyd)) < 3f);
+                Assert.Equal(NpcRoaming.RoamState.EXITING_TO_POINT, lloyd.GetRoamState());
+                WaitUntil(game, 8, 26);
+                Assert.False(lloyd.gameObject.activeSelf);
+                Assert.True(Vector2.Distance(Node("Node_Exit_SW"), Feet(lloyd)) < 1f);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void AShadowTakesItsFormWhenThePlayerWhoKnowsItComesNear()
+        {
+            using (GameSession game = new GameSession())
+            {
+                WakeInRichA3(game);
+                StepOutside(game);
+                // A stranger has told Ana about old Saul (STRANGER_RICH): she knows him when she sees him
+                InkManager.Instance.SetVarState("DESCRIPCION_SAUL", true);
+                NpcController saul = Npc("SAUL").GetComponent<NpcController>();
+                Assert.Contains("[npc_shadow]", game.Look());
+                Assert.True(saul.IsInShadowForm());
+
+                game.Run("hold LEFT 1");
+                Assert.False(saul.IsInShadowForm());
+                Assert.Equal(false, InkManager.Instance.GetVarState("SOMBRA_SAUL"));
+                Assert.Contains("event:/SFX/Shadow/Transformation", FMODUnity.RuntimeManager.OneShots);
+                Assert.Contains("[shadow_transformation]", game.Look());
+                game.Run("wait 1");
+                Assert.Contains("[npc_saul]", game.Look());
+                Assert.DoesNotContain("[shadow_transformation]", game.Look());
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void AShadowStaysOneUntilThePlayerKnowsItAndSeesItOrTheStoryNamesIt()
+        {
+            using (GameSession game = new GameSession())
+            {
+                WakeInRichA3(game);
+                NpcController saul = Npc("SAUL").GetComponent<NpcController>();
+                // Known, but seen from inside the house: still a shadow
+                InkManager.Instance.SetVarState("DESCRIPCION_SAUL", true);
+                PlayerController.Instance.transform.position = saul.transform.position + new Vector3(1f, 0f, 0f);
+                game.Run("wait 1");
+                Assert.True(saul.IsInShadowForm());
+
+                // Outside, near him, but not described: still a shadow
+                InkManager.Instance.SetVarState("DESCRIPCION_SAUL", false);
+                StepOutside(game);
+                PlayerController.Instance.transform.position = saul.transform.position + new Vector3(1f, 0f, 0f);
+                game.Run("wait 1");
+                Assert.True(saul.IsInShadowForm());
+                Assert.Equal(true, InkManager.Instance.GetVarState("SOMBRA_SAUL"));
+
+                // The story names him (SOMBRA_SAUL false): he takes his form wherever the player is
+                PlayerController.Instance.transform.position = new Vector3(20f, 10f, 0f);
+                InkManager.Instance.SetVarState("SOMBRA_SAUL", false);
+                game.Run("wait 2");
+                Assert.False(saul.IsInShadowForm());
+                Assert.Equal("npc_saul", saul.GetComponent<SpriteRenderer>().sprite.name);
+            }
+        }
+
+        [Fact]
+        public void ShadowsWalkTheStreetAndPolicemenOnlyOnceWallaceHasAskedForThem()
+        {
+            using (GameSession game = new GameSession())
+            {
+                WakeInRichA3(game);
+                Assert.Contains(Shadows(), s => s.GetNpcName() == "STRANGER");
+                Assert.DoesNotContain(Shadows(), s => s.GetNpcName() == "POLICEMAN");
+            }
+            using (GameSession game = new GameSession())
+            {
+                game.ToMainMenu();
+                InkManager.Instance.SetVarState("wallace_mejorar", "policia");
+                WakeInRichA3(game);
+                Assert.Contains(Shadows(), s => s.GetNpcName() == "POLICEMAN");
+                Assert.All(Shadows(), s => Assert.True(s.IsAlwaysInShadowForm()));
+            }
+        }
+
+        private static NpcController[] Shadows() => UnityEngine.Object.FindObjectsOfType<NpcController>().Where(n => n.transform.parent.name == "Roaming_Shadows").ToArray();
+
+        [Fact]
+        public void CityRoutesGoThroughTheNeighboursAndAPlaceThatCantBeReachedIsAnError()
+        {
+            using (GameSession game = new GameSession())
+            {
+                List<CityNodesDataSO.CityNode> city = new List<CityNodesDataSO.CityNode>
+                {
+                    Quadrant("Rich_a2", "Rich_a3"),
+                    Quadrant("Rich_a3", "Rich_a2", "Rich_a4", "Rich_b3"),
+                    Quadrant("Rich_a4", "Rich_a3", "Rich_b4"),
+                    Quadrant("Rich_b3", "Rich_a3", "Rich_b4"),
+                    Quadrant("Rich_b4", "Rich_a4", "Rich_b3"),
+                    Quadrant("Island")
+                };
+                CityPathfinder pathfinder = CityPathfinder.Instance;
+                Assert.Equal(new[] { "Rich_a2", "Rich_a3", "Rich_a4", "Rich_b4" }, pathfinder.SearchAndReturnPath(city, "Rich_a2*FOUNTAIN", "Rich_b4*INTERIOR*0*ROAM"));
+                Assert.Equal(new[] { "Rich_a3" }, pathfinder.SearchAndReturnPath(city, "Rich_a3*FOUNTAIN", "Rich_a3*HOUSE*DOOR"));
+                Exception error = Assert.Throws<Exception>(() => pathfinder.SearchAndReturnPath(city, "Rich_a2", "Island*DOCK"));
+                Assert.Equal("A path couldn't be found in CityPathfinder from:Rich_a2 to: Island*DOCK", error.Message);
+            }
+        }
+
+        private static CityNodesDataSO.CityNode Quadrant(string name, params string[] neighbours)
+        {
+            CityNodesDataSO.CityNode node = new CityNodesDataSO.CityNode { quadrantName = name };
+            node.quadrantNeighbours.AddRange(neighbours.Select(n => new CityNodesDataSO.CityNode.CityNodeNeighbours { name = n }));
+            return node;
+        }
+
+        [Fact]
+        public void TheRoutineIndexIsTheFirstPlaceWhoseHourHasNotCome()
+        {
+            using (GameSession game = new GameSession())
+            {
+                WakeInRichA3(game);
+                RoamingNPCDataSO.RoamingNPCData routine = Unwilling.Example.Assets.Load<RoamingNPCDataSO>("Roaming_NPC_Data").GetRoamingDataFromName("GILES_DEFAULT");
+                MethodInfo index = typeof(AreaRoamManager).GetMethod("CharacterTimeTableIndex", BindingFlags.Instance | BindingFlags.NonPublic);
+                int At(int hour, int minute)
+                {
+                    GlobalTime.Instance.SetHourAndMinutes(hour, minute);
+                    return (int)index.Invoke(GameSession.Find<AreaRoamManager>(), new object[] { routine, hour, minute });
+                }
+                // 0:00 Rich_a2, 8:20 the corner, 9:00 Rich_a2, 23:59 Rich_a2
+                Assert.Equal(1, At(0, 0));
+                Assert.Equal(1, At(8, 19));
+                Assert.Equal(2, At(8, 20));
+                Assert.Equal(3, At(9, 0));
+                Assert.Equal(4, At(23, 59));
+            }
+        }
+
+        [Fact]
+        public void DebugOverlaysOpenWithTheirKeysInADevelopmentRun()
+        {
+            System.Environment.SetEnvironmentVariable("UNWILLING_DEBUG", "1");
+            try
+            {
+                using (GameSession game = new GameSession())
+                {
+                    game.ToMainMenu();
+                    Assert.DoesNotContain("\"Day: 1\"", game.Look());
+                    game.Run("key F1", "wait 1");
+                    string screen = game.Look();
+                    Assert.Contains("\"Day: 1\"", screen);
+                    Assert.Contains("\"8\"", screen);
+                    Assert.Contains("\"[30]\"", screen);
+
+                    game.Run("key F2", "wait 0.5");
+                    Assert.Contains("\"D1 08:10 Saul at the fountain\"", game.Look());
+                    game.Run("key F1", "key F2", "wait 0.5");
+                    Assert.DoesNotContain("\"Day: 1\"", game.Look());
+                    Assert.DoesNotContain("\"Load\"", game.Look());
+                }
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("UNWILLING_DEBUG", null);
+            }
+        }
+
+        [Fact]
+        public void DebugKeysDoNothingWhereTheDebugManagerDoesNotAllowThem()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.ToMainMenu();
+                game.Run("key F1", "key F2", "wait 1");
+                Assert.DoesNotContain("\"Day: 1\"", game.Look());
+                Assert.DoesNotContain("\"Load\"", game.Look());
+            }
+        }
+    }
+}
