@@ -18,16 +18,20 @@ namespace Unwilling.Example
             player.layer = LayerMask.NameToLayer("PlayerCollision");
             player.AddComponent<SpriteRenderer>().sprite = Build.Sprite("arthur");
             player.GetComponent<SpriteRenderer>().sortingLayerName = "Mid-Ground";
-            player.AddComponent<Animator>();
+            // The clips of sitting down and standing up tell the animation controller that they have ended
+            RuntimeAnimatorController arthur = Clips(
+                ("Sit_Down_Back_Lat", 0.5f, "SitAnimationCompleteCallback"), ("Sit_Down_Front_Lat", 0.5f, "SitAnimationCompleteCallback"),
+                ("Stand_Up_Back_Lat", 0.5f, "StandAnimationCompleteCallback"), ("Stand_Up_Front_Lat", 0.5f, "StandAnimationCompleteCallback"));
+            player.AddComponent<Animator>().runtimeAnimatorController = arthur;
             Rigidbody2D body = player.AddComponent<Rigidbody2D>();
             body.gravityScale = 0f;
             PolygonCollider2D feet = player.AddComponent<PolygonCollider2D>();
             feet.points = IsometricFeet();
             feet.offset = new Vector2(0f, -0.8f);
-            player.AddComponent<IsometricCollider>();
+            Build.Set(player.AddComponent<IsometricCollider>(), "m_offset", feet.offset);
             CharacterMovement movement = player.AddComponent<CharacterMovement>();
             Build.Set(movement, "m_globalSpeed", 4f);
-            player.AddComponent<CharacterAnimationController>();
+            Build.Set(player.AddComponent<CharacterAnimationController>(), "m_femthurAnimator", new AnimatorOverrideController { runtimeAnimatorController = arthur });
             CharacterAudioController steps = player.AddComponent<CharacterAudioController>();
             Build.Set(steps, "m_steppingSoundNameExt", "event:/SFX/Steps/Exterior");
             Build.Set(steps, "m_steppingSoundNameInt", "event:/SFX/Steps/Interior");

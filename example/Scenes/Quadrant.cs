@@ -3,6 +3,7 @@ using UnityEngine;
 using Unwilling.Camera;
 using Unwilling.Character;
 using Unwilling.Isometric;
+using Unwilling.ScriptableObjects;
 using Unwilling.Transitions;
 
 namespace Unwilling.Example
@@ -37,6 +38,7 @@ namespace Unwilling.Example
             cameraObject.transform.position = new Vector3(center.x, center.y, -10f);
             quadrant.Camera = cameraObject.AddComponent<UnityEngine.Camera>();
             quadrant.CameraManager = cameraObject.AddComponent<CameraManager>();
+            Build.Set(quadrant.CameraManager, "m_camDataRef", Assets.Load<CameraDataSO>("Camera_Data"));
             Build.Set(quadrant.CameraManager, "m_center", ground.transform);
             Build.Set(quadrant.CameraManager, "m_rightSideBounds", halfSize.x);
             Build.Set(quadrant.CameraManager, "m_leftSideBounds", -halfSize.x);
@@ -69,7 +71,7 @@ namespace Unwilling.Example
             PolygonCollider2D feet = go.AddComponent<PolygonCollider2D>();
             feet.points = IsometricFeet();
             feet.offset = new Vector2(0f, -0.8f);
-            go.AddComponent<IsometricCollider>();
+            Build.Set(go.AddComponent<IsometricCollider>(), "m_offset", feet.offset);
             go.AddComponent<CharacterMovement>();
             go.AddComponent<CharacterAnimationController>();
             NpcController npc = go.AddComponent<NpcController>();

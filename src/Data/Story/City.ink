@@ -1,0 +1,33 @@
+// The city's streets: what Arthur thinks of the things he looks at (a knot named as the object), the doors that
+// don't let him in (a knot named as the place) and the places that send him out when they close (PLACE_KICK).
+
+=== BUZON_ARTHUR ===
+My letterbox. Empty, as every morning since Henry's death.
+
+=== TUMBA_MASCOTA ===
+"Here lies Biscuit, a good dog." Even the dogs of this district have marble.
+
+=== VITRINA_ANTIGUEDADES ===
+Clocks, compasses, a stuffed owl. Everything here belonged to someone who is gone.
+
+=== EMILY_HOUSE ===
+Locked. Emily doesn't open to strangers.
+
+=== GAIL_ANTIQUES ===
+The antiques shop is closed.
+
+=== GAIL_ANTIQUES_KICK ===
+GAIL: We are closing, dear. Come back tomorrow.
+
+=== THOMAS_SHOP ===
+Closed. The sign on the door says it opens at half past nine.
+
+=== THOMAS_SHOP_KICK ===
+THOMAS: Closing time. Out you go.
+
+=== STRANGER_RICH_A3 ===
+STRANGER: Another grey morning in the finest street of the city.
+* [PLAYER: Did you know Henry?]
+    STRANGER: Everybody knew the doctor. Nobody asks about him any more.
+* [PLAYER: Good morning.]
+    STRANGER: Is it?
