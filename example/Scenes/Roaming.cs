@@ -28,12 +28,34 @@ namespace Unwilling.Example
             {
                 "Rich_a3", new RoamArea
                 {
-                    Center = new Vector2(-3f, -3f),
-                    CenterSize = new Vector2(6f, 4f),
-                    Exits = new[] { (IsoVector2.IsoDir.NE, new Vector2(14f, 5f)), (IsoVector2.IsoDir.SW, new Vector2(-14f, -7f)) },
-                    Places = new[] { ("FOUNTAIN", new Vector2(-3f, -2f)), ("CORNER", new Vector2(1f, -3f)) },
-                    ShadowSpawns = new[] { new Vector2(-5f, -4f), new Vector2(-1f, -4f) },
-                    Houses = new[] { ("DOOR", IsoVector2.IsoDir.NE, new Vector2(-7f, 0f)) }
+                    Center = new Vector2(0f, -5f),
+                    CenterSize = new Vector2(8f, 4f),
+                    Exits = new[] { (IsoVector2.IsoDir.NE, new Vector2(23f, -3f)), (IsoVector2.IsoDir.SW, new Vector2(-14f, -8f)), (IsoVector2.IsoDir.SE, new Vector2(14f, -8f)) },
+                    Places = new[] { ("FOUNTAIN", new Vector2(-2f, -4f)), ("CORNER", new Vector2(9f, -3f)) },
+                    ShadowSpawns = new[] { new Vector2(-3f, -6f), new Vector2(3f, -6f) },
+                    Houses = new[] { ("EMILY_DOOR", IsoVector2.IsoDir.N, new Vector2(-6f, -0.6f)) }
+                }
+            },
+            {
+                "Rich_a4", new RoamArea
+                {
+                    Center = new Vector2(0f, 0f),
+                    CenterSize = new Vector2(6f, 2f),
+                    Exits = new[] { (IsoVector2.IsoDir.NE, new Vector2(9f, 4f)) },
+                    Places = new (string, Vector2)[0],
+                    ShadowSpawns = new[] { new Vector2(-2f, 0f), new Vector2(2f, 0f) },
+                    Houses = new (string, IsoVector2.IsoDir, Vector2)[0]
+                }
+            },
+            {
+                "Rich_c1", new RoamArea
+                {
+                    Center = new Vector2(0f, -1f),
+                    CenterSize = new Vector2(8f, 2f),
+                    Exits = new[] { (IsoVector2.IsoDir.NW, new Vector2(-14f, 2f)), (IsoVector2.IsoDir.SE, new Vector2(14f, -6f)) },
+                    Places = new (string, Vector2)[0],
+                    ShadowSpawns = new[] { new Vector2(-3f, -1f), new Vector2(3f, -1f) },
+                    Houses = new (string, IsoVector2.IsoDir, Vector2)[0]
                 }
             }
         };
@@ -87,8 +109,9 @@ namespace Unwilling.Example
             Build.Set(manager, "m_maxShadowsAlreadyInScene", 3);
             Build.Set(manager, "m_minTimeForShadowToAppear", 10f);
             Build.Set(manager, "m_maxTimeForShadowToAppear", 20f);
-            Build.Set(manager, "m_chanceShadowEnterFromHouse", 30f);
-            Build.Set(manager, "m_chanceShadowExitIntoHouse", 30f);
+            // Shadows come from houses and go into them only where there are houses
+            Build.Set(manager, "m_chanceShadowEnterFromHouse", area.Houses.Length > 0 ? 30f : 0f);
+            Build.Set(manager, "m_chanceShadowExitIntoHouse", area.Houses.Length > 0 ? 30f : 0f);
             Build.Set(manager, "m_chanceShadowStaysRoaming", 50f);
             Build.Set(manager, "m_chanceRichShadowSpawn", quadrant.Name.StartsWith("Rich") ? 100 : 0);
             Build.Set(manager, "m_chanceCentralShadowSpawn", quadrant.Name.StartsWith("Central") ? 100 : 0);

@@ -29,13 +29,11 @@ namespace Unwilling.Tests
             game.Run("wait 5");
         }
 
-        /// <summary>Out of the house, on the street south of it.</summary>
+        /// <summary>To the door of Arthur's house and out (A), then A to close the help that shows the first time.</summary>
         private static void StepOutside(GameSession game)
         {
-            PlayerController.Instance.SetInterior(InteriorManager.InteriorToTransition.EXTERIOR);
-            PlayerController.Instance.transform.position = new Vector3(4f, -4f, 0f);
-            InteriorChangeCollider.EvCharacterHasMoved.Invoke();
-            game.Run("wait 0.5");
+            game.Run("hold RIGHT 0.22", "hold DOWN 0.6", "A", "wait 3", "A", "wait 1");
+            Assert.Equal("EXTERIOR", PlayerController.Instance.InteriorName);
         }
 
         /// <summary>The NPC of the routines that the street's AreaRoamManager has brought in (null before it comes).</summary>
@@ -70,24 +68,24 @@ namespace Unwilling.Tests
                 Assert.Equal(NpcRoaming.RoamState.STANDING, saul.GetRoamState());
                 Assert.Null(Npc("GILES"));
 
-                // Giles comes from Rich_a2 to the corner at 8:20: he enters by the north-east at 8:14
+                // Giles comes from his shop in Rich_c1 to the corner at 8:20: he enters by the south-east at 8:14
                 WaitUntil(game, 8, 15);
                 NpcRoaming giles = Npc("GILES");
-                Assert.True(Vector2.Distance(Node("Node_Exit_NE"), Feet(giles)) < 2.5f);
+                Assert.True(Vector2.Distance(Node("Node_Exit_SE"), Feet(giles)) < 2.5f);
                 Assert.Equal(NpcRoaming.RoamState.ENTERING_TO_POINT, giles.GetRoamState());
                 WaitUntil(game, 8, 23);
                 Assert.True(Vector2.Distance(Node("Node_CORNER"), Feet(giles)) < 0.5f);
                 Assert.Equal(NpcController.NpcState.STOP, giles.GetComponent<NpcController>().GetNpcState());
 
-                // Saul leaves at 8:24 for his house, and goes in
+                // Saul leaves at 8:24 for Emily's house, and goes in
                 WaitUntil(game, 8, 31);
                 Assert.False(saul.gameObject.activeSelf);
-                Assert.True(Vector2.Distance(Node("Node_House_DOOR"), Feet(saul)) < 1.5f);
+                Assert.True(Vector2.Distance(Node("Node_House_EMILY_DOOR"), Feet(saul)) < 1.5f);
 
-                // Giles goes back to Rich_a2 at 8:49, by the north-east
+                // Giles goes back to his shop at 8:49, by the south-east
                 WaitUntil(game, 8, 58);
                 Assert.False(giles.gameObject.activeSelf);
-                Assert.True(Vector2.Distance(Node("Node_Exit_NE"), Feet(giles)) < 1f);
+                Assert.True(Vector2.Distance(Node("Node_Exit_SE"), Feet(giles)) < 1f);
                 Assert.Empty(game.Exceptions);
             }
         }
@@ -97,12 +95,12 @@ namespace Unwilling.Tests
             using (GameSession game = new GameSession())
             {
                 WakeInRichA3(game);
-                // Lloyd goes from Rich_a2 to Rich_a4 by 8:20: the city's route crosses Rich_a3, where he has five minutes
+                // Lloyd goes from Rich_a1 to Rich_a4 by 8:20: the city's route crosses Rich_a3, where he has five minutes
                 WaitUntil(game, 8, 10);
                 NpcRoaming lloyd = Npc("LLOYD");
                 Assert.True(Vector2.Distance(Node("Node_Exit_NE"), Feet(lloyd)) < 3f);
                 Assert.Equal(NpcRoaming.RoamState.EXITING_TO_POINT, lloyd.GetRoamState());
-                WaitUntil(game, 8, 26);
+                WaitUntil(game, 8, 32);
                 Assert.False(lloyd.gameObject.activeSelf);
                 Assert.True(Vector2.Distance(Node("Node_Exit_SW"), Feet(lloyd)) < 1f);
                 Assert.Empty(game.Exceptions);
@@ -140,23 +138,20 @@ namespace Unwilling.Tests
             using (GameSession game = new GameSession())
             {
                 WakeInRichA3(game);
-                NpcController saul = Npc("SAUL").GetComponent<NpcController>();
-                // Known, but seen from inside the house: still a shadow
-                InkManager.Instance.SetVarState("DESCRIPCION_SAUL", true);
-                PlayerController.Instance.transform.position = saul.transform.position + new Vector3(1f, 0f, 0f);
-                game.Run("wait 1");
-                Assert.True(saul.IsInShadowForm());
-
-                // Outside, near him, but not described: still a shadow
-                InkManager.Instance.SetVarState("DESCRIPCION_SAUL", false);
                 StepOutside(game);
-                PlayerController.Instance.transform.position = saul.transform.position + new Vector3(1f, 0f, 0f);
-                game.Run("wait 1");
+                NpcController saul = Npc("SAUL").GetComponent<NpcController>();
+                // Near him, but not described: still a shadow
+                game.Run("hold LEFT 1");
                 Assert.True(saul.IsInShadowForm());
                 Assert.Equal(true, InkManager.Instance.GetVarState("SOMBRA_SAUL"));
 
+                // Described, near him, but in another place (inside a house): still a shadow
+                PlayerController.Instance.SetInterior(InteriorManager.InteriorToTransition.EMILY_HOUSE, "Interior_EMILY_HOUSE");
+                InkManager.Instance.SetVarState("DESCRIPCION_SAUL", true);
+                game.Run("wait 1");
+                Assert.True(saul.IsInShadowForm());
+
                 // The story names him (SOMBRA_SAUL false): he takes his form wherever the player is
-                PlayerController.Instance.transform.position = new Vector3(20f, 10f, 0f);
                 InkManager.Instance.SetVarState("SOMBRA_SAUL", false);
                 game.Run("wait 2");
                 Assert.False(saul.IsInShadowForm());
@@ -190,28 +185,14 @@ namespace Unwilling.Tests
         {
             using (GameSession game = new GameSession())
             {
-                List<CityNodesDataSO.CityNode> city = new List<CityNodesDataSO.CityNode>
-                {
-                    Quadrant("Rich_a2", "Rich_a3"),
-                    Quadrant("Rich_a3", "Rich_a2", "Rich_a4", "Rich_b3"),
-                    Quadrant("Rich_a4", "Rich_a3", "Rich_b4"),
-                    Quadrant("Rich_b3", "Rich_a3", "Rich_b4"),
-                    Quadrant("Rich_b4", "Rich_a4", "Rich_b3"),
-                    Quadrant("Island")
-                };
+                List<CityNodesDataSO.CityNode> city = Unwilling.Example.Assets.Load<CityNodesDataSO>("City_Nodes_Data").CityNodes;
+                city.Add(new CityNodesDataSO.CityNode { quadrantName = "Island" });
                 CityPathfinder pathfinder = CityPathfinder.Instance;
-                Assert.Equal(new[] { "Rich_a2", "Rich_a3", "Rich_a4", "Rich_b4" }, pathfinder.SearchAndReturnPath(city, "Rich_a2*FOUNTAIN", "Rich_b4*INTERIOR*0*ROAM"));
-                Assert.Equal(new[] { "Rich_a3" }, pathfinder.SearchAndReturnPath(city, "Rich_a3*FOUNTAIN", "Rich_a3*HOUSE*DOOR"));
-                Exception error = Assert.Throws<Exception>(() => pathfinder.SearchAndReturnPath(city, "Rich_a2", "Island*DOCK"));
-                Assert.Equal("A path couldn't be found in CityPathfinder from:Rich_a2 to: Island*DOCK", error.Message);
+                Assert.Equal(new[] { "Rich_a4", "Rich_a3", "Rich_c1", "Central_a2", "Central_b2" }, pathfinder.SearchAndReturnPath(city, "Rich_a4", "Central_b2*INTERIOR*0*ROAM"));
+                Assert.Equal(new[] { "Rich_a3" }, pathfinder.SearchAndReturnPath(city, "Rich_a3*FOUNTAIN", "Rich_a3*HOUSE*EMILY_DOOR"));
+                Exception error = Assert.Throws<Exception>(() => pathfinder.SearchAndReturnPath(city, "Island*DOCK", "Rich_a3"));
+                Assert.Equal("A path couldn't be found in CityPathfinder from:Island*DOCK to: Rich_a3", error.Message);
             }
-        }
-
-        private static CityNodesDataSO.CityNode Quadrant(string name, params string[] neighbours)
-        {
-            CityNodesDataSO.CityNode node = new CityNodesDataSO.CityNode { quadrantName = name };
-            node.quadrantNeighbours.AddRange(neighbours.Select(n => new CityNodesDataSO.CityNode.CityNodeNeighbours { name = n }));
-            return node;
         }
 
         [Fact]
@@ -227,7 +208,7 @@ namespace Unwilling.Tests
                     GlobalTime.Instance.SetHourAndMinutes(hour, minute);
                     return (int)index.Invoke(GameSession.Find<AreaRoamManager>(), new object[] { routine, hour, minute });
                 }
-                // 0:00 Rich_a2, 8:20 the corner, 9:00 Rich_a2, 23:59 Rich_a2
+                // 0:00 Rich_c1, 8:20 the corner, 9:00 Rich_c1, 23:59 Rich_c1
                 Assert.Equal(1, At(0, 0));
                 Assert.Equal(1, At(8, 19));
                 Assert.Equal(2, At(8, 20));
