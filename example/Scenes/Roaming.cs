@@ -124,6 +124,12 @@ namespace Unwilling.Example
             Build.Set(manager, "m_shadowPoorNpcGameObject", ShadowPrefab("NPC_Stranger", "STRANGER", "STRANGER_POOR"));
             Build.Set(manager, "m_shadowPoliceNpcGameObject", ShadowPrefab("NPC_Policeman", "POLICEMAN", "POLICEMAN"));
             manager.gameObject.SetActive(true);
+
+            if (quadrant.Name == "Rich_a3")
+            {
+                // A neighbour by Arthur's door, who knows old Saul
+                TalkingNpc("STRANGER", quadrant.Root, new Vector2(6f, -0.4f), "STRANGER_RICH", true);
+            }
         }
 
         private static AreaNode Node(string name, Transform parent, Vector2 position, AreaNode.NodeType type, string nodeName, IsoVector2.IsoDir direction, AreaRoamManager manager, string list)
@@ -140,15 +146,16 @@ namespace Unwilling.Example
         }
 
         /// <summary>
-        /// The prefabs of the NPCs of the routines (Prefabs_NPC_Data), each a character in its shadow form that takes
-        /// its own once met.
+        /// The prefabs of the NPCs of the routines (Prefabs_NPC_Data), each a character in its shadow form (its own
+        /// silhouette) that takes its own once met.
         /// </summary>
         public static void NpcPrefabs(PrefabsNPCDataSO data)
         {
             GameObject transformation = ShadowTransformationPrefab();
             foreach (PrefabsNPCDataSO.NPCPrefabData npc in data.NpcPrefabData)
             {
-                npc.NPCPrefab = NpcPrefab("NPC_" + npc.name, npc.name, "", false, "npc_shadow", transformation, "npc_" + npc.name.ToLowerInvariant());
+                string sprite = "npc_" + npc.name.ToLowerInvariant();
+                npc.NPCPrefab = NpcPrefab("NPC_" + npc.name, npc.name, "", false, sprite + "_shadow", transformation, sprite);
             }
         }
 
