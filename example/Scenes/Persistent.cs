@@ -107,6 +107,8 @@ namespace Unwilling.Example
             InkDataManager inkData = Build.Add<InkDataManager>("InkDataManager");
             JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Assets.Folder, "Ink_Data.json")), inkData);
 
+            // The A* graph that each city scene's AreaRoamManager loads its own cached graph into
+            Build.Add<AstarPath>("AstarPath");
             RoamingDataManager roaming = Build.Add<RoamingDataManager>("RoamingDataManager");
             PrefabsNPCDataSO npcPrefabs = Assets.Load<PrefabsNPCDataSO>("Prefabs_NPC_Data");
             NpcPrefabs(npcPrefabs);

@@ -61,8 +61,8 @@ namespace Unwilling.Example
         };
 
         /// <summary>
-        /// A city scene's AreaRoamManager, with the A* graph object that it swaps its cache into, its nodes, and the
-        /// shadows it sends around (a citizen of the district, and a policeman when Wallace has asked for more police).
+        /// A city scene's AreaRoamManager, with its nodes and the shadows it sends around (a citizen of the district,
+        /// and a policeman when Wallace has asked for more police).
         /// </summary>
         [QuadrantPart]
         private static void RoamingParts(Quadrant quadrant)
@@ -72,7 +72,6 @@ namespace Unwilling.Example
                 return;
             }
             Transform root = Build.Object("Roaming", quadrant.Root).transform;
-            Build.Add<AstarPath>("A*", root);
             AreaRoamManager manager = Build.Object("AreaRoamManager", root, false).AddComponent<AreaRoamManager>();
             Build.Set(manager, "m_cityNodesDataSO", Assets.Load<CityNodesDataSO>("City_Nodes_Data"));
 
