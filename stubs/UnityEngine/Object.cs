@@ -438,6 +438,7 @@ namespace UnityEngine
         internal bool m_awoken;
         internal bool m_started;
         internal bool m_onEnableCalled;
+        internal object m_messages;
 
         public bool useGUILayout { get; set; } = true;
 

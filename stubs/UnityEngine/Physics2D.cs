@@ -12,14 +12,69 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
 
-        public Vector2 offset { get; set; }
+        private Vector2 m_offset;
+        private List<Vector2[]> m_cachedPaths;
+        private Vector3 m_cachedPosition;
+        private Quaternion m_cachedRotation;
+        private Vector3 m_cachedScale;
+        private int m_cachedShape = -1;
+        internal int m_shape;
+        internal Vector2 m_min;
+        internal Vector2 m_max;
+
+        public Vector2 offset
+        {
+            get { return m_offset; }
+            set
+            {
+                m_offset = value;
+                m_shape++;
+            }
+        }
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
         public bool usedByComposite { get; set; }
 
         /// <summary>The collider's outline in world space (a circle as a polygon).</summary>
-        internal virtual List<Vector2[]> WorldPaths() => new List<Vector2[]>();
+        internal virtual List<Vector2[]> ComputeWorldPaths() => new List<Vector2[]>();
+
+        /// <summary>The outline in world space, worked out again only when the shape or the transform has changed;
+        /// its bounding box in m_min and m_max.</summary>
+        internal List<Vector2[]> WorldPaths()
+        {
+            Transform t = transform;
+            Vector3 position = t.position;
+            Quaternion rotation = t.rotation;
+            Vector3 scale = t.lossyScale;
+            if (m_cachedPaths == null || m_cachedShape != m_shape || !position.Equals(m_cachedPosition) || !rotation.Equals(m_cachedRotation) || !scale.Equals(m_cachedScale))
+            {
+                m_cachedPaths = ComputeWorldPaths();
+                m_cachedShape = m_shape;
+                m_cachedPosition = position;
+                m_cachedRotation = rotation;
+                m_cachedScale = scale;
+                m_min = new Vector2(float.PositiveInfinity, float.PositiveInfinity);
+                m_max = new Vector2(float.NegativeInfinity, float.NegativeInfinity);
+                foreach (Vector2[] path in m_cachedPaths)
+                {
+                    foreach (Vector2 point in path)
+                    {
+                        m_min = new Vector2(Math.Min(m_min.x, point.x), Math.Min(m_min.y, point.y));
+                        m_max = new Vector2(Math.Max(m_max.x, point.x), Math.Max(m_max.y, point.y));
+                    }
+                }
+            }
+            return m_cachedPaths;
+        }
+
+        /// <summary>Whether the bounding boxes of the two outlines meet (both worked out first).</summary>
+        internal static bool BoxesMeet(Collider2D a, Collider2D b)
+        {
+            a.WorldPaths();
+            b.WorldPaths();
+            return a.m_min.x <= b.m_max.x && a.m_max.x >= b.m_min.x && a.m_min.y <= b.m_max.y && a.m_max.y >= b.m_min.y;
+        }
 
         internal bool IsLive => !m_destroyed && m_enabled && m_gameObject.activeInHierarchy && !m_gameObject.m_isPlaceholder;
 
@@ -54,9 +109,19 @@ namespace UnityEngine
 
     public sealed class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        private Vector2 m_size = Vector2.one;
 
-        internal override List<Vector2[]> WorldPaths()
+        public Vector2 size
+        {
+            get { return m_size; }
+            set
+            {
+                m_size = value;
+                m_shape++;
+            }
+        }
+
+        internal override List<Vector2[]> ComputeWorldPaths()
         {
             Vector2 h = size * 0.5f;
             Vector2[] corners =
@@ -70,9 +135,19 @@ namespace UnityEngine
 
     public sealed class CircleCollider2D : Collider2D
     {
-        public float radius { get; set; } = 0.5f;
+        private float m_radius = 0.5f;
 
-        internal override List<Vector2[]> WorldPaths()
+        public float radius
+        {
+            get { return m_radius; }
+            set
+            {
+                m_radius = value;
+                m_shape++;
+            }
+        }
+
+        internal override List<Vector2[]> ComputeWorldPaths()
         {
             Vector3 scale = transform.lossyScale;
             float r = radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
@@ -104,6 +179,7 @@ namespace UnityEngine
                     m_paths.Add(null);
                 }
                 m_paths[0] = (Vector2[])value.Clone();
+                m_shape++;
             }
         }
 
@@ -120,6 +196,7 @@ namespace UnityEngine
                 {
                     m_paths.RemoveRange(value, m_paths.Count - value);
                 }
+                m_shape++;
             }
         }
 
@@ -129,9 +206,10 @@ namespace UnityEngine
         {
             pathCount = Math.Max(pathCount, index + 1);
             m_paths[index] = (Vector2[])points.Clone();
+            m_shape++;
         }
 
-        internal override List<Vector2[]> WorldPaths()
+        internal override List<Vector2[]> ComputeWorldPaths()
         {
             return m_paths.Where(p => p.Length > 0).Select(p => p.Select(v => (Vector2)transform.TransformPoint(v + offset)).ToArray()).ToList();
         }
@@ -236,7 +314,14 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (Geometry.Raycast(collider.WorldPaths(), origin, dir, distance, out float hitDistance, out Vector2 normal))
+                List<Vector2[]> paths = collider.WorldPaths();
+                Vector2 end = origin + dir * Math.Min(distance, 1e6f);
+                if (Math.Max(origin.x, end.x) < collider.m_min.x || Math.Min(origin.x, end.x) > collider.m_max.x
+                    || Math.Max(origin.y, end.y) < collider.m_min.y || Math.Min(origin.y, end.y) > collider.m_max.y)
+                {
+                    continue;
+                }
+                if (Geometry.Raycast(paths, origin, dir, distance, out float hitDistance, out Vector2 normal))
                 {
                     hits.Add(new RaycastHit2D
                     {
@@ -266,7 +351,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (Geometry.Overlap(shape, other.WorldPaths()))
+                if (Collider2D.BoxesMeet(collider, other) && Geometry.Overlap(shape, other.WorldPaths()))
                 {
                     results[count++] = other;
                 }
@@ -294,6 +379,7 @@ namespace UnityEngine
             }
 
             List<Collider2D> colliders = LiveColliders().ToList();
+            Rigidbody2D[] bodies = colliders.Select(c => c.attachedRigidbody).ToArray();
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {
@@ -304,12 +390,12 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    Rigidbody2D bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
+                    Rigidbody2D bodyA = bodies[i], bodyB = bodies[j];
                     if ((bodyA == null && bodyB == null) || (bodyA != null && bodyA == bodyB))
                     {
                         continue;
                     }
-                    if (Geometry.Overlap(a.WorldPaths(), b.WorldPaths()))
+                    if (Collider2D.BoxesMeet(a, b) && Geometry.Overlap(a.WorldPaths(), b.WorldPaths()))
                     {
                         now.Add(a.m_instanceId < b.m_instanceId ? (a, b) : (b, a));
                     }

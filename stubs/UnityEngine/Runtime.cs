@@ -146,7 +146,7 @@ namespace UnityEngine
 
         /// <summary>The live components of each exact type, in the order they were added (transforms left out).</summary>
         private static readonly Dictionary<Type, List<Component>> s_componentsByType = new Dictionary<Type, List<Component>>();
-        private static readonly Dictionary<Type, List<Type>> s_matchingTypes = new Dictionary<Type, List<Type>>();
+        private static readonly Dictionary<Type, List<Component>> s_matchingTypes = new Dictionary<Type, List<Component>>();
 
         private static void Track(Component component)
         {
@@ -155,16 +155,16 @@ namespace UnityEngine
             {
                 list = new List<Component>();
                 s_componentsByType[type] = list;
-                s_matchingTypes.Clear();
             }
             list.Add(component);
+            s_matchingTypes.Clear();
         }
 
         private static void Untrack(Component component)
         {
-            if (s_componentsByType.TryGetValue(component.GetType(), out List<Component> list))
+            if (s_componentsByType.TryGetValue(component.GetType(), out List<Component> list) && list.Remove(component))
             {
-                list.Remove(component);
+                s_matchingTypes.Clear();
             }
         }
 
@@ -192,26 +192,20 @@ namespace UnityEngine
                 }
                 yield break;
             }
-            if (!s_matchingTypes.TryGetValue(type, out List<Type> matching))
+            if (!s_matchingTypes.TryGetValue(type, out List<Component> candidates))
             {
-                matching = s_componentsByType.Keys.Where(type.IsAssignableFrom).ToList();
-                s_matchingTypes[type] = matching;
+                candidates = s_componentsByType.Where(pair => type.IsAssignableFrom(pair.Key)).SelectMany(pair => pair.Value).ToList();
+                candidates.Sort((a, b) => a.m_instanceId.CompareTo(b.m_instanceId));
+                s_matchingTypes[type] = candidates;
             }
             List<Component> found = new List<Component>();
-            foreach (Type match in matching)
+            foreach (Component component in candidates)
             {
-                foreach (Component component in s_componentsByType[match])
+                GameObject go = component.m_gameObject;
+                if (!component.m_destroyed && go.m_scene != null && go.m_scene.isLoaded && (includeInactive || go.activeInHierarchy))
                 {
-                    GameObject go = component.m_gameObject;
-                    if (!component.m_destroyed && go.m_scene != null && go.m_scene.isLoaded && (includeInactive || go.activeInHierarchy))
-                    {
-                        found.Add(component);
-                    }
+                    found.Add(component);
                 }
-            }
-            if (matching.Count > 1)
-            {
-                found.Sort((a, b) => a.m_instanceId.CompareTo(b.m_instanceId));
             }
             foreach (Component component in found)
             {
@@ -222,6 +216,11 @@ namespace UnityEngine
         #endregion
 
         #region Messages
+
+        private static Messages MessagesOf(MonoBehaviour mb)
+        {
+            return (Messages)(mb.m_messages ?? (mb.m_messages = MessagesOf(mb.GetType())));
+        }
 
         private static Messages MessagesOf(Type type)
         {
@@ -282,7 +281,7 @@ namespace UnityEngine
                 return;
             }
             mb.m_awoken = true;
-            Call(mb, MessagesOf(mb.GetType()).Awake);
+            Call(mb, MessagesOf(mb).Awake);
         }
 
         private static void Enable(MonoBehaviour mb)
@@ -296,7 +295,7 @@ namespace UnityEngine
             {
                 s_pendingStart.Add(mb);
             }
-            Call(mb, MessagesOf(mb.GetType()).OnEnable);
+            Call(mb, MessagesOf(mb).OnEnable);
         }
 
         private static void Disable(MonoBehaviour mb)
@@ -306,7 +305,7 @@ namespace UnityEngine
                 return;
             }
             mb.m_onEnableCalled = false;
-            Call(mb, MessagesOf(mb.GetType()).OnDisable);
+            Call(mb, MessagesOf(mb).OnDisable);
         }
 
         private static bool Deferred(GameObject go) => s_deferActivation > 0 && go.m_scene == s_buildScene;
@@ -429,7 +428,7 @@ namespace UnityEngine
                     {
                         if (mb.m_awoken && !mb.m_destroyed)
                         {
-                            Call(mb, MessagesOf(mb.GetType()).OnDestroy);
+                            Call(mb, MessagesOf(mb).OnDestroy);
                         }
                     }
                     if (!ReferenceEquals(go.transform.m_parent, null))
@@ -455,7 +454,7 @@ namespace UnityEngine
                         Disable(single);
                         if (single.m_awoken)
                         {
-                            Call(single, MessagesOf(single.GetType()).OnDestroy);
+                            Call(single, MessagesOf(single).OnDestroy);
                         }
                     }
                     Forget(component);
@@ -869,7 +868,7 @@ namespace UnityEngine
                 {
                     s_pendingStart.Remove(mb);
                     mb.m_started = true;
-                    Call(mb, MessagesOf(mb.GetType()).Start);
+                    Call(mb, MessagesOf(mb).Start);
                 }
             }
         }
@@ -878,7 +877,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in s_behaviours.ToList())
             {
-                MethodInfo method = select(MessagesOf(mb.GetType()));
+                MethodInfo method = select(MessagesOf(mb));
                 if (method != null && mb.m_started && mb.m_enabled && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy)
                 {
                     Call(mb, method);
@@ -939,7 +938,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    Messages messages = MessagesOf(mb.GetType());
+                    Messages messages = MessagesOf(mb);
                     Call(mb, kind == 0 ? messages.OnTriggerEnter2D : kind == 1 ? messages.OnTriggerStay2D : messages.OnTriggerExit2D, other);
                 }
             }
@@ -975,7 +974,7 @@ namespace UnityEngine
             {
                 if (!mb.m_destroyed && mb.m_awoken)
                 {
-                    Call(mb, MessagesOf(mb.GetType()).OnApplicationQuit);
+                    Call(mb, MessagesOf(mb).OnApplicationQuit);
                 }
             }
         }
