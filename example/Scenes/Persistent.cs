@@ -107,9 +107,14 @@ namespace Unwilling.Example
             InkDataManager inkData = Build.Add<InkDataManager>("InkDataManager");
             JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Assets.Folder, "Ink_Data.json")), inkData);
 
+            // The A* graph that each city scene's AreaRoamManager loads its own cached graph into
+            Build.Add<AstarPath>("AstarPath");
             RoamingDataManager roaming = Build.Add<RoamingDataManager>("RoamingDataManager");
-            Build.Set(roaming, "m_NPCPrefabsDataSO", Assets.Load<PrefabsNPCDataSO>("Prefabs_NPC_Data"));
+            PrefabsNPCDataSO npcPrefabs = Assets.Load<PrefabsNPCDataSO>("Prefabs_NPC_Data");
+            NpcPrefabs(npcPrefabs);
+            Build.Set(roaming, "m_NPCPrefabsDataSO", npcPrefabs);
             Build.Set(roaming, "m_NPCRoamingDataSO", Assets.Load<RoamingNPCDataSO>("Roaming_NPC_Data"));
+            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Assets.Folder, "Roaming_Data.json")), roaming);
 
             Build.Set(Build.Add<MissionDataManager>("MissionDataManager"), "m_missionDataSO", scene.Missions);
             Build.Set(Build.Add<NotebookModel>("NotebookModel"), "m_missionsDataSO", scene.Missions);

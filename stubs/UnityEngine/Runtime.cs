@@ -144,31 +144,83 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The live components of each exact type, in the order they were added (transforms left out).</summary>
+        private static readonly Dictionary<Type, List<Component>> s_componentsByType = new Dictionary<Type, List<Component>>();
+        private static readonly Dictionary<Type, List<Component>> s_matchingTypes = new Dictionary<Type, List<Component>>();
+
+        private static void Track(Component component)
+        {
+            Type type = component.GetType();
+            if (!s_componentsByType.TryGetValue(type, out List<Component> list))
+            {
+                list = new List<Component>();
+                s_componentsByType[type] = list;
+            }
+            list.Add(component);
+            s_matchingTypes.Clear();
+        }
+
+        private static void Untrack(Component component)
+        {
+            if (s_componentsByType.TryGetValue(component.GetType(), out List<Component> list) && list.Remove(component))
+            {
+                s_matchingTypes.Clear();
+            }
+        }
+
         internal static IEnumerable<Object> FindObjectsOfType(Type type, bool includeInactive)
         {
-            foreach (GameObject go in AllGameObjects())
+            if (type == typeof(GameObject) || type == typeof(Object))
             {
-                if (!includeInactive && !go.activeInHierarchy)
+                foreach (GameObject go in AllGameObjects())
                 {
-                    continue;
-                }
-                foreach (Component component in go.m_components.ToList())
-                {
-                    if (!component.m_destroyed && type.IsInstanceOfType(component))
+                    if (includeInactive || go.activeInHierarchy)
                     {
-                        yield return component;
+                        yield return go;
                     }
                 }
-                if (type == typeof(GameObject))
+                yield break;
+            }
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                foreach (GameObject go in AllGameObjects())
                 {
-                    yield return go;
+                    if ((includeInactive || go.activeInHierarchy) && type.IsInstanceOfType(go.transform))
+                    {
+                        yield return go.transform;
+                    }
                 }
+                yield break;
+            }
+            if (!s_matchingTypes.TryGetValue(type, out List<Component> candidates))
+            {
+                candidates = s_componentsByType.Where(pair => type.IsAssignableFrom(pair.Key)).SelectMany(pair => pair.Value).ToList();
+                candidates.Sort((a, b) => a.m_instanceId.CompareTo(b.m_instanceId));
+                s_matchingTypes[type] = candidates;
+            }
+            List<Component> found = new List<Component>();
+            foreach (Component component in candidates)
+            {
+                GameObject go = component.m_gameObject;
+                if (!component.m_destroyed && go.m_scene != null && go.m_scene.isLoaded && (includeInactive || go.activeInHierarchy))
+                {
+                    found.Add(component);
+                }
+            }
+            foreach (Component component in found)
+            {
+                yield return component;
             }
         }
 
         #endregion
 
         #region Messages
+
+        private static Messages MessagesOf(MonoBehaviour mb)
+        {
+            return (Messages)(mb.m_messages ?? (mb.m_messages = MessagesOf(mb.GetType())));
+        }
 
         private static Messages MessagesOf(Type type)
         {
@@ -229,7 +281,7 @@ namespace UnityEngine
                 return;
             }
             mb.m_awoken = true;
-            Call(mb, MessagesOf(mb.GetType()).Awake);
+            Call(mb, MessagesOf(mb).Awake);
         }
 
         private static void Enable(MonoBehaviour mb)
@@ -243,7 +295,7 @@ namespace UnityEngine
             {
                 s_pendingStart.Add(mb);
             }
-            Call(mb, MessagesOf(mb.GetType()).OnEnable);
+            Call(mb, MessagesOf(mb).OnEnable);
         }
 
         private static void Disable(MonoBehaviour mb)
@@ -253,7 +305,7 @@ namespace UnityEngine
                 return;
             }
             mb.m_onEnableCalled = false;
-            Call(mb, MessagesOf(mb.GetType()).OnDisable);
+            Call(mb, MessagesOf(mb).OnDisable);
         }
 
         private static bool Deferred(GameObject go) => s_deferActivation > 0 && go.m_scene == s_buildScene;
@@ -299,6 +351,7 @@ namespace UnityEngine
 
         internal static void OnComponentAdded(Component component)
         {
+            Track(component);
             if (component is MonoBehaviour mb)
             {
                 s_behaviours.Add(mb);
@@ -375,7 +428,7 @@ namespace UnityEngine
                     {
                         if (mb.m_awoken && !mb.m_destroyed)
                         {
-                            Call(mb, MessagesOf(mb.GetType()).OnDestroy);
+                            Call(mb, MessagesOf(mb).OnDestroy);
                         }
                     }
                     if (!ReferenceEquals(go.transform.m_parent, null))
@@ -401,7 +454,7 @@ namespace UnityEngine
                         Disable(single);
                         if (single.m_awoken)
                         {
-                            Call(single, MessagesOf(single.GetType()).OnDestroy);
+                            Call(single, MessagesOf(single).OnDestroy);
                         }
                     }
                     Forget(component);
@@ -416,6 +469,7 @@ namespace UnityEngine
         private static void Forget(Component component)
         {
             component.m_destroyed = true;
+            Untrack(component);
             if (component is MonoBehaviour mb)
             {
                 s_behaviours.Remove(mb);
@@ -814,7 +868,7 @@ namespace UnityEngine
                 {
                     s_pendingStart.Remove(mb);
                     mb.m_started = true;
-                    Call(mb, MessagesOf(mb.GetType()).Start);
+                    Call(mb, MessagesOf(mb).Start);
                 }
             }
         }
@@ -823,7 +877,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in s_behaviours.ToList())
             {
-                MethodInfo method = select(MessagesOf(mb.GetType()));
+                MethodInfo method = select(MessagesOf(mb));
                 if (method != null && mb.m_started && mb.m_enabled && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy)
                 {
                     Call(mb, method);
@@ -884,7 +938,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    Messages messages = MessagesOf(mb.GetType());
+                    Messages messages = MessagesOf(mb);
                     Call(mb, kind == 0 ? messages.OnTriggerEnter2D : kind == 1 ? messages.OnTriggerStay2D : messages.OnTriggerExit2D, other);
                 }
             }
@@ -920,7 +974,7 @@ namespace UnityEngine
             {
                 if (!mb.m_destroyed && mb.m_awoken)
                 {
-                    Call(mb, MessagesOf(mb.GetType()).OnApplicationQuit);
+                    Call(mb, MessagesOf(mb).OnApplicationQuit);
                 }
             }
         }
@@ -939,6 +993,8 @@ namespace UnityEngine
                 }
             }
             s_objects.Clear();
+            s_componentsByType.Clear();
+            s_matchingTypes.Clear();
             s_behaviours.Clear();
             s_pendingStart.Clear();
             s_routines.Clear();
