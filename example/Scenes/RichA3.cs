@@ -19,12 +19,16 @@ namespace Unwilling.Example
         [Scene("Rich_a3")]
         private static void RichA3()
         {
-            // The house stands where its bed is at (-61.94, -32.1), the place where NewDayTransition wakes Arthur after a night in it
-            Quadrant quadrant = BuildQuadrant("Rich_a3", new Vector2(-30f, -15f), new Vector2(45f, 25f));
-            ArthurHome home = BuildArthurHome(quadrant, new Vector2(-61.04f, -32.3f));
+            Quadrant quadrant = BuildQuadrant("Rich_a3", new Vector2(0f, 0f), new Vector2(30f, 20f));
+            ArthurHome home = BuildArthurHome(quadrant, new Vector2(4f, 2f));
             quadrant.Home = home;
             BuildRichA3Parts(quadrant, home);
             AddQuadrantParts(quadrant);
+
+            // The quadrant stands where its bed is at (-61.94, -32.1), the place where NewDayTransition wakes Arthur after a night in it
+            Vector3 offset = new Vector3(-61.94f, -32.1f, 0f) - home.Bed.transform.position;
+            quadrant.Root.position += offset;
+            quadrant.Camera.transform.position += offset;
         }
 
         /// <summary>Rich_a3's other parts: its streets and exits, its other buildings, its NPCs.</summary>

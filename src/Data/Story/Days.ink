@@ -35,15 +35,20 @@ Arthur sleeps. He wakes at home, and can't remember the way back.
 === CIUDAD_SONADA ===
 Arthur dreams of the city. Every street of it is his, and every street is empty.
 
+// Saturday night (day 20, half past nine): everyone is called to the market square (NewDayTransition)
+=== SABADO_ESTAS_FUERA ===
+The bells ring all over the city. Everyone is called to the market square.
+
+=== SABADO_ESTAS_EN_MEDIO ===
+The crowd of the poor quarter carries Arthur along to the market square.
+
 // The door of the hospital's room: the doctors send Arthur home to sleep.
 === EXIT_HOSPITAL ===
 The nurse stops me at the door: not before a night's rest.
 ~ SleepInTheHospital()
 
-// What Arthur wrote down yesterday, read as he leaves his house in the morning.
+// What Arthur wrote down yesterday, read as he leaves his house in the morning (nothing when he wrote nothing).
 === NOTAS_NEW_DAY ===
-{notas_new_day == "" and day == 1: My first day in the city. Everything is still to be written.}
-{notas_new_day == "" and day > 1: Nothing in my notes from yesterday.}
 {notas_new_day != "": From my notes of yesterday: {notas_new_day}}
 
 // The way out of the city, at its edge (Poor_h4).
