@@ -256,6 +256,13 @@ namespace Unwilling.Tests
                 Assert.Equal(true, Day.Ink("interludio_cortejo"));
                 Assert.Contains("[interludio_cortejo]", game.Look());
 
+                // Read at the door as he leaves the house
+                game.Run("hold RIGHT 0.22", "hold DOWN 0.6", "A", "wait 3");
+                Day.See(game, "\"From my notes of yesterday: " + note + "\"");
+                Day.Read(game);
+                Assert.False(DailyNotesManager.Instance.HasNotesToRead);
+                Assert.Equal("EXTERIOR", PlayerController.Instance.InteriorName);
+
                 // It is over at nine; seen, it never comes again
                 game.Run("wait 62");
                 Assert.Empty(InterludeManager.Instance.ActiveInterludes);
