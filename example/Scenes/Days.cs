@@ -16,7 +16,7 @@ namespace Unwilling.Example
             switch (quadrant.Name)
             {
                 case "Rich_a3":
-                    Interactable(quadrant.Home.FirstFloor.transform.Find("Bed_Henry").gameObject, "Bed_Henry", new Vector2(1.6f, 1.2f));
+                    Usable(quadrant.Home.FirstFloor.transform.Find("Bed_Henry").gameObject, "Bed_Henry", new Vector2(1.6f, 1.2f));
                     TownHallClock(quadrant.Root, quadrant.Home.Exterior.transform.position + new Vector3(6f, 3f, 0f));
                     Interludes(quadrant.Root, ("INTERLUDIO_CORTEJO", quadrant.Home.Exterior.transform.position + new Vector3(-3f, -3f, 0f)));
                     break;
@@ -27,10 +27,10 @@ namespace Unwilling.Example
         }
 
         /// <summary>
-        /// Makes an object of the scene one that the player looks at and uses with A: the trigger around it, where the
-        /// player stands to use it, and the name of its description (its Ink knot).
+        /// Makes an object already in the scene one that the player looks at and uses with A: the trigger around it,
+        /// where the player stands to use it, and the name of its description (its Ink knot).
         /// </summary>
-        public static InteractableObject Interactable(GameObject go, string name, Vector2 size)
+        public static InteractableObject Usable(GameObject go, string name, Vector2 size)
         {
             go.tag = "InteractableObject";
             BoxCollider2D area = go.AddComponent<BoxCollider2D>();

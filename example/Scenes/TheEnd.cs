@@ -22,14 +22,8 @@ namespace Unwilling.Example
             Build.Set(placer, "mainCamera", quadrant.Camera);
             Build.Set(placer, "m_betweenSprite", Build.Add<SpriteRenderer>("Square_Between", quadrant.Root));
 
-            // The bench, north-east of the player: he sits on it facing south-west
-            GameObject bench = Build.Object("Bench", quadrant.Root, false);
-            bench.transform.position = placer.transform.position + new Vector3(0.7f, 0.4f, 0f);
-            bench.AddComponent<SpriteRenderer>().sprite = Build.Sprite("last_day_bench");
-            InteractableObject seat = Interactable(bench, "silla", new Vector2(1.4f, 1f));
-            seat.BottomPlaceToSit = InteractableObject.PlacesItCanBeSat.SouthToWest;
-            Build.Set(seat, "m_sitBottomTeleport", new Vector2(-0.1f, -0.1f));
-            bench.SetActive(true);
+            // The bench, north-east of where he wakes: he sits on it facing south-west
+            Bench(quadrant.Root, (Vector2)placer.transform.position + new Vector2(1.2f, 0.9f));
             AddQuadrantParts(quadrant);
         }
 
