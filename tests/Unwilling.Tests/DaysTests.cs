@@ -104,9 +104,6 @@ namespace Unwilling.Tests
         }
 
         public static SaveGameData Autosave => SaveGameManager.Instance.DeserializeGameFile(PlayerPrefs.GetString("CurrentSave"));
-
-        /// <summary>Exceptions of the run but the market's random purchase at noon, which finds no shop in this data.</summary>
-        public static IEnumerable<string> Failures(GameSession game) => game.Exceptions.Where(e => !e.Contains("CommerceModel.BuyOneRandomItem"));
     }
 
     /// <summary>Jobs 23-25 and 31: the clock; tiredness, sleep and the new day; deferred events; daily notes and interludes.</summary>
@@ -186,7 +183,7 @@ namespace Unwilling.Tests
                 Assert.Equal(2, save.GameDay);
                 Assert.Equal(8 * 3600f, save.DayTime);
                 Assert.False(save.PlayerHasLeftHouse);
-                Assert.Empty(Day.Failures(game));
+                Assert.Empty(game.Exceptions);
             }
         }
 
@@ -268,7 +265,7 @@ namespace Unwilling.Tests
                 Assert.Empty(InterludeManager.Instance.ActiveInterludes);
                 Assert.Equal(false, Day.Ink("interludio_cortejo"));
                 Assert.DoesNotContain("[interludio_cortejo]", game.Look());
-                Assert.Empty(Day.Failures(game));
+                Assert.Empty(game.Exceptions);
             }
         }
 
@@ -356,7 +353,7 @@ namespace Unwilling.Tests
                 Assert.Equal("Rich_a3", GameSceneManager.Instance.ActiveSceneGraphics);
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
                 Assert.Equal(3, Day.Autosave.GameDay);
-                Assert.Empty(Day.Failures(game));
+                Assert.Empty(game.Exceptions);
             }
         }
 

@@ -53,7 +53,7 @@ namespace Unwilling.Tests
                 }
                 game.Run("wait 6", "A", "wait 3", "UP", "wait 0.5", "UP", "wait 0.5", "A", "wait 3", "RIGHT", "wait 2");
                 Assert.True(game.Look().Contains("\"Ana / Arthur and Juliet left the city together.\""), game.Look());
-                Assert.Empty(Day.Failures(game));
+                Assert.Empty(game.Exceptions);
             }
         }
 
@@ -88,7 +88,7 @@ namespace Unwilling.Tests
                 Assert.Equal(UIManager.UIState.CREDITS, Day.UI);
                 Assert.Equal("carromato", PlayerPrefs.GetString("Ending0"));
                 Assert.False(PlayerPrefs.HasKey("Ending1"));
-                Assert.Empty(Day.Failures(game));
+                Assert.Empty(game.Exceptions);
             }
         }
     }
