@@ -84,7 +84,7 @@ namespace Unwilling.Tests
         /// (A on every text) until the next day has begun; returns the screens seen on the way.</summary>
         public static string SleepInBed(GameSession game)
         {
-            game.Run("hold LEFT 0.1", "wait 0.5");
+            game.Run("hold UP+LEFT 0.1", "wait 0.5");
             return Night(game);
         }
 
@@ -163,7 +163,7 @@ namespace Unwilling.Tests
                 Day.Read(game);
                 Assert.Equal(1, Day.Ink("TIRED"));
 
-                game.Run("hold LEFT 0.1", "wait 0.5");
+                game.Run("hold UP+LEFT 0.1", "wait 0.5");
                 Day.ReadUntil(game, "\"Go to sleep\"");
                 Day.ReadUntil(game, "\"Arthur sleeps. The city goes on without him until the morning.\"");
                 Assert.Contains("event:/SFX/Sleep/Home", FMODUnity.RuntimeManager.OneShots);
@@ -194,7 +194,7 @@ namespace Unwilling.Tests
             {
                 // Ten o'clock strikes while Arthur looks at his bed: he is tired once that text is read
                 GlobalTime.Instance.SetHourAndMinutes(21, 58.5f);
-                game.Run("hold LEFT 0.1", "wait 0.5", "A", "wait 3");
+                game.Run("hold UP+LEFT 0.1", "wait 0.5", "A", "wait 3");
                 Assert.Equal(22, GlobalTime.Instance.GameHours);
                 Assert.Contains("\"Henry's old bed. It's too early to sleep.\"", game.Look());
                 Assert.Equal(0, Day.Ink("TIRED"));
