@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Pathfinding;
 using UnityEngine;
 using Unwilling.Character;
@@ -52,10 +53,11 @@ namespace Unwilling.Example
 
         /// <summary>
         /// The edges of a quadrant: the four sides of the diamond around its center, along the isometric axes (at 30°,
-        /// as the characters walk), walls but for a gap in the middle of each side, where the exit of that direction
-        /// goes. A gap is closed by a block named "Closed_" + direction until an exit opens it.
+        /// as the characters walk), walls but for a gap in each side, where the exit of that direction goes: in the
+        /// middle of the side, or moved along it (west to east) by the shift given for its direction. A gap is closed
+        /// by a block named "Closed_" + direction until an exit opens it.
         /// </summary>
-        public static void Edges(Quadrant quadrant, Vector2 center, float halfWidth)
+        public static void Edges(Quadrant quadrant, Vector2 center, float halfWidth, params (IsoVector2.IsoDir direction, float shift)[] shifts)
         {
             Transform edges = Build.Object("Edges", quadrant.Root).transform;
             float halfHeight = halfWidth * Mathf.Tan(30f * Mathf.Deg2Rad);
@@ -67,7 +69,8 @@ namespace Unwilling.Example
                 (IsoVector2.IsoDir.SW, west, south), (IsoVector2.IsoDir.SE, south, east)
             })
             {
-                Vector2 middle = (from + to) / 2f, along = (to - from).normalized;
+                Vector2 along = (to - from).normalized;
+                Vector2 middle = (from + to) / 2f + along * shifts.Where(g => g.direction == direction).Sum(g => g.shift);
                 EdgeWall("Edge_" + direction + "_1", edges, from, middle - along * 2.5f);
                 EdgeWall("Edge_" + direction + "_2", edges, middle + along * 2.5f, to);
                 EdgeWall("Closed_" + direction, edges, middle - along * 2.5f, middle + along * 2.5f);

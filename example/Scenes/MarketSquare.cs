@@ -30,13 +30,13 @@ namespace Unwilling.Example
             AddQuadrantParts(quadrant);
         }
 
-        /// <summary>Arthur's quarter: its street to the market square, to the east of the carriage's stop.</summary>
+        /// <summary>Arthur's quarter: its street to the market square, at its north-east edge.</summary>
         [QuadrantPart]
         private static void StreetToTheMarket(Quadrant quadrant)
         {
             if (quadrant.Name == "Rich_a3")
             {
-                Street(quadrant, "Central_b2", new Vector2(8f, -3f), IsoVector2.IsoDir.NE);
+                Exit(quadrant, "Central_b2", IsoVector2.IsoDir.NE);
             }
         }
 

@@ -11,7 +11,8 @@ namespace Unwilling.Example
     {
         /// <summary>
         /// Rich_a3's streets: the walls of Arthur's house and its door, the edges of the quadrant with the exits to
-        /// the animals' cemetery (south-west) and to Rich_c1 (south-east), where the district's music starts, the
+        /// the animals' cemetery (south-west) and to Rich_c1 (south-east) (the market square's, north-east, and the
+        /// theater's, north-west, are their scenes' parts), where the district's music starts, the
         /// letterbox, Emily's house (locked without her key) with a window to look through, a man in the street,
         /// pigeons and a rat in the square, and a bench.
         /// </summary>
@@ -25,7 +26,8 @@ namespace Unwilling.Example
             InteriorWalls(home.FirstFloor.transform, home.Exterior.transform.position, home.Exterior.GetComponent<BoxCollider2D>().size);
             Door(home.Interior, home.FirstFloor, home.Exterior, new Vector2(4f, 0f), new Vector2(4f, 2f), "event:/Music/Interior/ArthurHome");
 
-            Edges(quadrant, Vector2.zero, 30f);
+            // The street to the market square leaves from the north of the quadrant, beyond the houses
+            Edges(quadrant, Vector2.zero, 30f, (IsoVector2.IsoDir.NE, -6f));
             Exit(quadrant, "Rich_a4", IsoVector2.IsoDir.SW);
             Exit(quadrant, "Rich_c1", IsoVector2.IsoDir.SE);
             InitMusic(root, new Vector2(4f, -1.6f), new Vector2(5f, 1.6f));

@@ -319,7 +319,7 @@ namespace Unwilling.Tests
                 Assert.Contains("event:/SFX/Carriage", FMODUnity.RuntimeManager.OneShots);
 
                 // Walked through the street into the market square: a place of the map from now on
-                game.Run("hold RIGHT 2.5", "wait 6");
+                game.Run("hold UP 2.4", "hold RIGHT+UP 3.5", "wait 6");
                 Assert.Equal("Central_b2", GameSceneManager.Instance.ActiveSceneGraphics);
                 Assert.Equal(new List<int> { 0, 1 }, MapModel.Instance.RuntimeMapPlaces);
                 game.Run("B", "wait 3");
