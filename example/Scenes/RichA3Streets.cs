@@ -10,7 +10,7 @@ namespace Unwilling.Example
     public static partial class Scenes
     {
         /// <summary>
-        /// Rich_a3's streets: the walls of Arthur's house and its door, the edges of the quadrant with the exits to
+        /// Rich_a3's streets: the walls of Arthur's house and its door, Henrietta's letter and the newspaper in it, the edges of the quadrant with the exits to
         /// the animals' cemetery (south-west) and to Rich_c1 (south-east) (the market square's, north-east, and the
         /// theater's, north-west, are their scenes' parts), where the district's music starts, the
         /// letterbox, Emily's house (locked without her key) with a window to look through, a man in the street,
@@ -27,6 +27,10 @@ namespace Unwilling.Example
             Door(home.Interior, home.FirstFloor, home.Exterior, new Vector2(4f, 0f), new Vector2(4f, 2f), "event:/Music/Interior/ArthurHome");
 
             // The street to the market square leaves from the north of the quadrant, beyond the houses
+            // In the house: Henrietta's letter on the desk, the day's newspaper by the door
+            Interactable("carta_henrietta", home.FirstFloor.transform, new Vector2(6f, 3.2f), new Vector2(1f, 0.4f), "desk_letter").IsImageDocument = true;
+            Interactable("journal_dia_1", home.FirstFloor.transform, new Vector2(5.6f, 0.8f), Vector2.zero, "newspaper").IsNewspaperDocument = true;
+
             Edges(quadrant, Vector2.zero, 30f, (IsoVector2.IsoDir.NE, -6f));
             Exit(quadrant, "Rich_a4", IsoVector2.IsoDir.SW);
             Exit(quadrant, "Rich_c1", IsoVector2.IsoDir.SE);
