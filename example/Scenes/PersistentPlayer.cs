@@ -58,7 +58,8 @@ namespace Unwilling.Example
             {
                 List<Sprite> sprites = new List<Sprite>();
                 List<Sprite> pushed = new List<Sprite>();
-                foreach (string button in new[] { "x", "a", "b", "y", "select", "b_travel", "y_document", "b_close" })
+                // As HudButtons reads them: X, A, B (the map), Y (the coat), Y in a document (read), B in a document (close)
+                foreach (string button in new[] { "x", "a", "b", "y", "y_document", "b_close" })
                 {
                     sprites.Add(Build.Sprite("button_" + kind + "_" + button));
                     pushed.Add(Build.Sprite("button_" + kind + "_" + button + "_pushed"));

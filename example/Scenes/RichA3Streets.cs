@@ -13,8 +13,8 @@ namespace Unwilling.Example
         /// Rich_a3's streets: the walls of Arthur's house and its door, Henrietta's letter and the newspaper in it, the edges of the quadrant with the exits to
         /// the animals' cemetery (south-west) and to Rich_c1 (south-east) (the market square's, north-east, and the
         /// theater's, north-west, are their scenes' parts), where the district's music starts, the
-        /// letterbox, Emily's house (locked without her key) with a window to look through, a man in the street,
-        /// pigeons and a rat in the square, and a bench.
+        /// letterbox, Emily's house (locked without her key) with a window to look through, a man in the street, a
+        /// bench in the square, and pigeons and a rat on the way to Rich_c1.
         /// </summary>
         static partial void BuildRichA3Parts(Quadrant quadrant, ArthurHome home)
         {
@@ -53,15 +53,21 @@ namespace Unwilling.Example
 
             TalkingNpc("STRANGER", root, new Vector2(-12f, -3f), "STRANGER_RICH_A3", true);
 
-            Transform square = Build.Object("Square", root).transform;
-            Bench(square, new Vector2(-6f, -7f));
-            foreach (Vector2 position in new[] { new Vector2(-9f, -6f), new Vector2(-8.2f, -6.5f) })
+            Bench(Build.Object("Square", root).transform, new Vector2(-6f, -7f));
+
+            // On the way to the shopping street: pigeons and a rat, that keep there half a minute unless someone comes
+            Transform street = Build.Object("Street_South_East", root).transform;
+            foreach (Vector2 position in new[] { new Vector2(12.5f, -7f), new Vector2(13.3f, -7.4f) })
             {
-                PidgeonController pigeon = Animal<PidgeonController>("Pigeon", "pigeon", square, position, 2f, ("Start_Flight_34_f", 0.3f, "StartFlying"));
+                PidgeonController pigeon = Animal<PidgeonController>("Pigeon", "pigeon", street, position, 2f, ("Start_Flight_34_f", 0.3f, "StartFlying"));
                 pigeon.gameObject.AddComponent<IsometricMovingObject>();
+                Build.Set(pigeon, "m_minTimeToEscape", 25);
+                Build.Set(pigeon, "m_maxTimeToEscape", 30);
                 Build.Set(pigeon, "m_distToDestroy", 6f);
             }
-            RatController rat = Animal<RatController>("Rat", "rat", square, new Vector2(10f, -6f), 1.5f);
+            RatController rat = Animal<RatController>("Rat", "rat", street, new Vector2(10f, -6f), 1.5f);
+            Build.Set(rat, "m_minTimeToEscape", 25);
+            Build.Set(rat, "m_maxTimeToEscape", 30);
             Build.Set(rat, "m_dirToEscape", IsoVector2.IsoDir.SE);
             Build.Set(rat, "m_distToDestroy", 4f);
         }

@@ -229,6 +229,178 @@ namespace Unwilling.Tests
             }
         }
 
+        [Fact]
+        public void BuildingsLetThePlayerInByTheirKeysAndHoursAndSendHimOutWhenTheyClose()
+        {
+            using (GameSession game = InTheStreet())
+            {
+                // Emily's door: locked without her key, open with it
+                game.Run("hold LEFT 2.6", "hold UP 0.2", "A", "wait 1");
+                Assert.Contains("\"Locked. Emily doesn't open to strangers.\"", game.Look());
+                ReadToTheEnd(game);
+                InkManager.Instance.SetVarState("llave_emily", true);
+                game.Run("hold DOWN 0.2", "hold UP 0.3", "A", "wait 2");
+                Assert.Equal(InteriorManager.InteriorToTransition.EMILY_HOUSE, Player.CurrentInterior);
+                Assert.Equal("Interior_EMILY_HOUSE", InkManager.Instance.GetVarState("WHERE_ARTHUR"));
+                Assert.Contains("[emily_house_floor]", game.Look());
+                game.Run("hold DOWN 0.3", "A", "wait 2");
+                Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
+                Assert.DoesNotContain("[emily_house_floor]", game.Look());
+
+                // In the shopping street at a quarter past eight: Thomas's shop opens at half past nine
+                game.Run("hold DOWN 0.3", "hold RIGHT 2.55", "hold RIGHT+DOWN 4", "wait 3", "hold DOWN 1.9", "hold RIGHT 3.65", "hold UP 0.2", "A", "wait 1");
+                Assert.Equal("Rich_c1", GameSceneManager.Instance.ActiveSceneGraphics);
+                Assert.Equal(8, GlobalTime.Instance.GameHours);
+                Assert.Contains("\"Closed. The sign on the door says it opens at half past nine.\"", game.Look());
+                Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
+                ReadToTheEnd(game);
+
+                // Gail's antiques are open from eight: in, with its customers and its music
+                game.Run("hold LEFT 2.5", "hold UP 0.2", "A", "wait 2");
+                Assert.Equal(InteriorManager.InteriorToTransition.GAIL_ANTIQUES, Player.CurrentInterior);
+                string inside = game.Look();
+                Assert.Contains("[gail_antiques_floor]", inside);
+                Assert.Contains("[shadow_customer_", inside);
+                Assert.True(Music("event:/Music/Interior/Antiques").Playing);
+                Assert.True(Music("event:/Music/MainMusic").Paused);
+
+                // At eight in the evening Gail closes, and sends him out
+                GlobalTime.Instance.SetHourAndMinutes(19f, 59.9f);
+                game.Run("wait 2");
+                Assert.Equal(UIManager.UIState.JUST_TEXT, State);
+                Assert.Contains("\"We are closing, dear. Come back tomorrow.\"", game.Look());
+                ReadToTheEnd(game);
+                game.Run("wait 1");
+                Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
+                Assert.True(Feet.y < 1f);
+                Assert.DoesNotContain("[gail_antiques_floor]", game.Look());
+                Assert.False(Music("event:/Music/Interior/Antiques").Playing);
+                Assert.False(Music("event:/Music/MainMusic").Paused);
+                Assert.Equal(PlayerController.PlayerState.FREE_ROAM, Player.State);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheCameraFollowsThePlayerWithinTheInteriorsAndTheExteriorsBounds()
+        {
+            using (GameSession game = InTheStreet())
+            {
+                Transform camera = UnityEngine.Camera.main.transform;
+
+                // Back into the house: the camera keeps within the interior's bounds (center (4, 2), ±10 by ±6, less
+                // the 8.9 by 5 of its half view) as the player goes from wall to wall
+                game.Run("hold UP 0.2", "A", "wait 2", "hold RIGHT 1", "wait 2");
+                Assert.Equal(InteriorManager.InteriorToTransition.ARTHUR_HOME, Player.CurrentInterior);
+                Assert.Equal(6.5f, Feet.x, 1);
+                Assert.Equal(4f + 10f - 5f * 16f / 9f, camera.position.x, 2);
+                game.Run("hold LEFT 2", "wait 2");
+                Assert.Equal(1.5f, Feet.x, 1);
+                Assert.Equal(4f - 10f + 5f * 16f / 9f, camera.position.x, 2);
+                Assert.InRange(camera.position.y, 1f, 3f);
+
+                // Out again: it follows him in the street, a step ahead, and stops at the quadrant's bounds (±30)
+                game.Run("hold RIGHT 0.6", "hold DOWN 1", "A", "wait 2");
+                Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
+                Assert.InRange(Vector2.Distance(camera.position, Feet), 0f, 1.2f);
+                game.Run("hold RIGHT 6", "wait 2");
+                Assert.True(Feet.x > 27f);
+                Assert.Equal(30f - 5f * 16f / 9f, camera.position.x, 2);
+                Assert.Equal(-10f, camera.position.z);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheHudShowsTheControllersButtonsAndLightsAWhenSomethingIsAtHand()
+        {
+            using (GameSession game = AtHome())
+            {
+                HudButtons hud = GameSession.Find<HudButtons>();
+                Image a = GameSession.Field<Image>(hud, "m_A_ButtonSelectedOverlay"), b = GameSession.Field<Image>(hud, "m_B_Button");
+                // The keyboard's buttons with their keys (X = A, A = S, B = D, Y = W); B (the map) dimmed indoors
+                string screen = game.Look();
+                foreach (string button in new[] { "x", "a", "b", "y" })
+                {
+                    Assert.Contains("[button_keyboard_" + button + "]", screen);
+                }
+                Assert.Contains("\"A\"\n  \"S\"\n  \"D\"\n  \"W\"", screen.Replace("\r", ""));
+                Assert.Equal(0.3f, b.color.a, 2);
+
+                // Facing the letter on the desk, A lights up; it goes out away from it
+                game.Run("hold UP 0.35", "hold RIGHT 0.8", "wait 0.5");
+                Assert.Equal(1f, a.color.a, 2);
+                Assert.Contains("[button_selected]", game.Look());
+                game.Run("hold LEFT 0.5", "wait 0.5");
+                Assert.Equal(0f, a.color.a, 2);
+
+                // Reading the letter: Y reads it, B closes it; back to the coat and the map after
+                game.Run("hold RIGHT 0.5", "A", "wait 2", "A", "wait 2");
+                Assert.Equal(UIManager.UIState.DOCUMENT, State);
+                screen = game.Look();
+                Assert.Contains("[button_keyboard_y_document]", screen);
+                Assert.Contains("[button_keyboard_b_close]", screen);
+                game.Run("B", "wait 2");
+                Assert.Contains("[button_keyboard_y]", game.Look());
+                game.Run("hold DOWN 0.8", "hold LEFT 0.3", "hold DOWN 0.3", "A", "wait 3", "A", "wait 2");
+                Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
+                Assert.Equal(1f, b.color.a, 2);
+
+                // A pad's buttons when one is taken up: its icons, no keys
+                InputRewiredManager.EvChangeInterfaceButtons(InputRewiredManager.InterfaceState.XBOX);
+                game.Run("wait 0.5");
+                screen = game.Look();
+                Assert.Contains("[button_xbox_a]", screen);
+                Assert.DoesNotContain("[button_keyboard_a]", screen);
+                Assert.DoesNotContain("\"S\"", screen);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheMusicFollowsThePlayerAndTheStreetReactsToHim()
+        {
+            using (GameSession game = AtHome())
+            {
+                // The district's music starts at the door the first time out, on the day's number
+                Assert.DoesNotContain(RuntimeManager.Instances, i => i.Path == "event:/Music/MainMusic");
+                game.Run("hold DOWN 0.6", "hold RIGHT 0.3", "A", "wait 3", "A", "wait 1");
+                InstanceRecord main = Music("event:/Music/MainMusic");
+                Assert.True(main.Playing);
+                Assert.Equal(1f, main.Parameters["Day"]);
+                Assert.Contains("event:/SFX/Steps/Exterior", RuntimeManager.OneShots);
+
+                // In the house its own music, the district's paused, the inside's snapshot; out, the district's again
+                game.Run("hold UP 0.2", "A", "wait 2");
+                Assert.True(Music("event:/Music/Interior/ArthurHome").Playing);
+                Assert.True(main.Paused);
+                Assert.True(Music("snapshot:/InsideBuilding").Playing);
+                game.Run("hold DOWN 0.5", "A", "wait 2");
+                Assert.False(Music("event:/Music/Interior/ArthurHome").Playing);
+                Assert.False(main.Paused);
+                Assert.False(Music("snapshot:/InsideBuilding").Playing);
+
+                // The rat runs and the pigeons fly off when he comes near, and are gone
+                game.Run("hold RIGHT+DOWN 2.8");
+                Assert.Equal("Run_34f", In<RatController>("Rat").GetComponent<Animator>().CurrentState);
+                Assert.All(Object.FindObjectsOfType<PidgeonController>(), p => Assert.Equal("Start_Flight_34_f", p.GetComponent<Animator>().CurrentState));
+                game.Run("wait 1.5");
+                Assert.Empty(Object.FindObjectsOfType<PidgeonController>());
+
+                // In the shopping street, Thomas's windows light up as his shop opens (Gail's already are)
+                game.Run("hold RIGHT+DOWN 1.2", "wait 3");
+                Assert.Equal("Rich_c1", GameSceneManager.Instance.ActiveSceneGraphics);
+                List<SpriteRenderer> thomas = In<TurnLightsOnAndOff>("THOMAS_SHOP").GetComponentsInChildren<SpriteRenderer>().Where(r => r.name.StartsWith("Shop_Window_Light")).ToList();
+                Assert.All(thomas, light => Assert.Equal(0f, light.color.a));
+                Assert.All(In<TurnLightsOnAndOff>("GAIL_ANTIQUES").GetComponentsInChildren<SpriteRenderer>().Where(r => r.name.StartsWith("Shop_Window_Light")),
+                    light => Assert.Equal(1f, light.color.a));
+                GlobalTime.Instance.SetHourAndMinutes(9f, 28.9f);
+                game.Run("wait 4");
+                Assert.All(thomas, light => Assert.Equal(1f, light.color.a));
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
         #endregion
     }
 }
