@@ -402,5 +402,193 @@ namespace Unwilling.Tests
         }
 
         #endregion
+
+        #region Rules
+
+        [Fact]
+        public void IsoVector2TurnsVectorsIntoTheEightDirectionsAndBack()
+        {
+            IsoVector2.IsoDir[] directions = { IsoVector2.IsoDir.N, IsoVector2.IsoDir.NE, IsoVector2.IsoDir.E, IsoVector2.IsoDir.SE,
+                IsoVector2.IsoDir.S, IsoVector2.IsoDir.SW, IsoVector2.IsoDir.W, IsoVector2.IsoDir.NW };
+            foreach (IsoVector2.IsoDir direction in directions)
+            {
+                Vector2 iso = IsoVector2.GetVectorFromDirection(direction);
+                Assert.Equal(direction, IsoVector2.GetDirectionFromVector(iso));
+                Assert.Equal(direction, IsoVector2.GetEuclideanDirectionFromVector(IsoVector2.GetEuclideanVectorFromDirection(direction)));
+                Assert.Equal(direction, IsoVector2.GetDirectionFromString(direction.ToString()));
+                Assert.Equal(direction, IsoVector2.GetOppositeDir(IsoVector2.GetOppositeDir(direction)));
+                Assert.Equal(0f, (iso + IsoVector2.GetVectorFromDirection(IsoVector2.GetOppositeDir(direction))).magnitude, 5);
+            }
+            // The isometric diagonals lie at 30° from the horizontal
+            Assert.Equal(30f, Vector2.Angle(Vector2.right, IsoVector2.NE), 3);
+            // Any vector: the nearest of the eight isometric ones; of the sixteen euclidean ones, the in-betweens
+            // (north-north-east...) counted as the main direction next to them
+            Assert.Equal(IsoVector2.IsoDir.NE, IsoVector2.GetDirectionFromVector(new Vector2(1f, 1f).normalized));
+            Assert.Equal(IsoVector2.IsoDir.N, IsoVector2.GetDirectionFromVector(new Vector2(0.1f, 1f).normalized));
+            Assert.Equal(IsoVector2.IsoDir.N, IsoVector2.GetEuclideanDirectionFromVector(new Vector2(0.4f, 1f).normalized));
+            Assert.Equal(IsoVector2.IsoDir.E, IsoVector2.GetEuclideanDirectionFromVector(new Vector2(1f, -0.35f).normalized));
+            Assert.Equal(IsoVector2.IsoDir.SW, IsoVector2.GetAnimationDirectionFromVector(new Vector2(-1f, -1f).normalized));
+            // No vector, no name: no direction
+            Assert.Equal(IsoVector2.IsoDir.Zero, IsoVector2.GetDirectionFromVector(Vector2.zero));
+            Assert.Equal(IsoVector2.IsoDir.Zero, IsoVector2.GetDirectionFromString("north"));
+            Assert.Equal(Vector2.zero, IsoVector2.GetVectorFromDirection(IsoVector2.IsoDir.Zero));
+        }
+
+        [Fact]
+        public void APlaceIsOpenByItsDaysHoursUnlessTheMarketOrTheStoryClosesIt()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.ToMainMenu();
+                GameSceneManager.Instance.LoadSceneGraphics("Rich_c1");
+                game.Run("wait 1");
+                InteriorChangeCollider door = In<InteriorChangeCollider>("Door_THOMAS_SHOP");
+                InteriorManager shop = In<InteriorManager>("THOMAS_SHOP");
+                MethodInfo isOpen = typeof(InteriorChangeCollider).GetMethod("IsInteriorOpen", BindingFlags.Instance | BindingFlags.NonPublic);
+                bool OpenAt(int day, int hours, float minutes)
+                {
+                    GlobalTime.Instance.DebugAdvanceDay(day);
+                    GlobalTime.Instance.SetHourAndMinutes(hours, minutes);
+                    return (bool)isOpen.Invoke(door, null);
+                }
+
+                // Thomas's shop: from half past nine to seven
+                Assert.False(OpenAt(1, 9, 29));
+                Assert.True(OpenAt(1, 9, 30));
+                Assert.True(OpenAt(1, 18, 59));
+                Assert.False(OpenAt(1, 19, 0));
+                // When it opens again later at night (his club's timetable): from ten on
+                shop.TimetableOfThePlace = Unwilling.Example.Assets.Load<InteriorTimetableDataSO>("Interior_Timetable_Thomas_Shop_Club");
+                Assert.False(OpenAt(1, 21, 59));
+                Assert.True(OpenAt(1, 22, 0));
+                // Gail's antiques: not on Sundays; nor the week's market closure from Wednesday, while Wallace closes it
+                shop.TimetableOfThePlace = Unwilling.Example.Assets.Load<InteriorTimetableDataSO>("Interior_Timetable_Gail_Antiques");
+                Assert.True(OpenAt(6, 12, 0));
+                Assert.False(OpenAt(7, 12, 0));
+                InkManager.Instance.SetVarState("wallace_mercado", "cerrado1");
+                Assert.False(OpenAt(17, 12, 0));
+                Assert.True(OpenAt(18, 12, 0));
+                InkManager.Instance.SetVarState("wallace_mercado", "cerradosemana");
+                Assert.False(OpenAt(18, 12, 0));
+                InkManager.Instance.SetVarState("wallace_mercado", "");
+                // Harriet's shop: closed when the bloody week is stopped; open at night on day 13 once her hen is found
+                InteriorTimetableDataSO harriet = ScriptableObject.CreateInstance<InteriorTimetableDataSO>();
+                harriet.InitList();
+                JsonUtility.FromJsonOverwrite("{\"m_interiorName\":" + (int)InteriorManager.InteriorToTransition.HARRIET_SHOP + "}", harriet);
+                shop.TimetableOfThePlace = harriet;
+                Assert.False(OpenAt(13, 23, 0));
+                InkManager.Instance.SetVarState("harriet_gallina", "completado");
+                Assert.True(OpenAt(13, 23, 0));
+                InkManager.Instance.SetVarState("semana_sangre_progreso", "detenida");
+                Assert.False(OpenAt(2, 12, 0));
+                // A place without a timetable is always open
+                shop.TimetableOfThePlace = null;
+                Assert.True(OpenAt(2, 3, 0));
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheNextQuadrantPlacesThePlayerAtTheOppositeEdgeAtTheSameOffsetElseAtItsFirstExit()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.ToMainMenu();
+                AudioController.Instance.ChangeMusicTo("event:/Music/MainMusic", AudioController.MusicState.RICHMUSIC);
+                // Where he was along the edge he left by, from -1 to 1, with the exits' entry distance of 2: in the
+                // isometric axes, he comes out at the same point along the opposite edge
+                foreach (float offset in new[] { -0.75f, 0.5f })
+                {
+                    Enter("Rich_c1", IsoVector2.IsoDir.SE, 0, offset);
+                    SceneChangeCollider exit = Object.FindObjectsOfType<SceneChangeCollider>().Single();
+                    Assert.Equal(IsoVector2.IsoDir.NW, exit.GetDirection());
+                    Vector2 moved = Feet - (Vector2)exit.transform.position;
+                    float along = moved.x / (2f * Mathf.Cos(30f * Mathf.Deg2Rad)) + moved.y;
+                    Assert.Equal(2f * offset, along, 1);
+                    Assert.False(TempDataHolder.TransitionActivated);
+                }
+                Assert.Equal("EXTERIOR", InkManager.Instance.GetVarState("WHERE_ARTHUR"));
+
+                // No exit of that index: the first one of the scene (Rich_a3's south-west exit)
+                Enter("Rich_a3", IsoVector2.IsoDir.NW, 1, 0f);
+                SceneChangeCollider first = GameSession.Field<List<SceneChangeCollider>>(Object.FindObjectOfType<TransitionManager>(), "m_sceneChangeColliders")[0];
+                Assert.Equal(IsoVector2.IsoDir.SW, first.GetDirection());
+                Assert.InRange(Vector2.Distance(Feet, first.transform.position), 0.5f, 1.5f);
+
+                // The district's music and where Arthur is, for the story
+                Enter("Rich_a4", IsoVector2.IsoDir.SW, 0, 0f);
+                Assert.Equal("Exterior_Cemetery", InkManager.Instance.GetVarState("WHERE_ARTHUR"));
+                Assert.Equal(0f, Music("event:/Music/MainMusic").Parameters["Barrio"]);
+                Enter("Central_b2", IsoVector2.IsoDir.NE, 0, 0f);
+                Assert.Equal(1f, Music("event:/Music/MainMusic").Parameters["Barrio"]);
+                Assert.Contains(1, MapModel.Instance.RuntimeMapPlaces);
+                Assert.Empty(game.Exceptions);
+
+                void Enter(string scene, IsoVector2.IsoDir leftBy, int index, float offset)
+                {
+                    TempDataHolder.TransitionActivated = true;
+                    TempDataHolder.TransitionDirection = leftBy;
+                    TempDataHolder.TransitionDirectionIndex = index;
+                    TempDataHolder.PlayerPosOffsetTransition = offset;
+                    GameSceneManager.Instance.LoadSceneGraphics(scene);
+                    game.Run("wait 4");
+                    Assert.Equal(scene, GameSceneManager.Instance.ActiveSceneGraphics);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheMusicGoesFromTheDistrictToInteriorsDialoguesAndEventsAndBack()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.ToMainMenu();
+                AudioController audio = AudioController.Instance;
+                audio.ChangeMusicTo("event:/Music/MainMusic", AudioController.MusicState.RICHMUSIC);
+                InstanceRecord main = Music("event:/Music/MainMusic");
+                Assert.True(main.Playing);
+
+                // An interior pauses the district's music and plays its own; a conversation in it pauses that one
+                audio.ChangeMusicTo("event:/Music/Interior/Antiques", AudioController.MusicState.INTERIORMUSIC);
+                InstanceRecord antiques = Music("event:/Music/Interior/Antiques");
+                Assert.True(main.Paused);
+                Assert.True(antiques.Playing);
+                audio.ChangeMusicTo("event:/Music/Dialogue", AudioController.MusicState.DIALOGUE);
+                Assert.True(antiques.Paused);
+                Assert.True(Music("event:/Music/Dialogue").Playing);
+
+                // After the conversation, indoors, the interior's music again
+                PlayerController.Instance.SetInterior(InteriorManager.InteriorToTransition.GAIL_ANTIQUES, "Interior_GAIL_ANTIQUES");
+                audio.ChangeToPreviousMusicFromDialogue();
+                Assert.False(Music("event:/Music/Dialogue").Playing);
+                Assert.False(antiques.Paused);
+                Assert.True(main.Paused);
+
+                // The same state again changes nothing (another interior's music waits for the street between them)
+                int instances = RuntimeManager.Instances.Count;
+                audio.ChangeMusicTo("event:/Music/Interior/Thomas", AudioController.MusicState.INTERIORMUSIC);
+                Assert.Equal(instances, RuntimeManager.Instances.Count);
+                Assert.True(antiques.Playing);
+
+                // Back in the street: the district's music goes on where it was
+                audio.ReturnToMainMusic();
+                Assert.False(antiques.Playing);
+                Assert.True(main.Playing);
+                Assert.False(main.Paused);
+
+                // An event's music (a window, a bench) over it, then back; a path that names no event changes nothing
+                audio.ChangeMusicTo("event:/Music/Window", AudioController.MusicState.EVENTMUSIC);
+                Assert.True(main.Paused);
+                audio.ReturnToMainMusic();
+                Assert.False(Music("event:/Music/Window").Playing);
+                Assert.False(main.Paused);
+                instances = RuntimeManager.Instances.Count;
+                audio.ChangeMusicTo("", AudioController.MusicState.CONTEMPLATE);
+                Assert.Equal(instances, RuntimeManager.Instances.Count);
+                Assert.Contains(game.Log, l => l.Contains("Event not valid"));
+            }
+        }
+
+        #endregion
     }
 }
