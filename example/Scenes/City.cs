@@ -21,6 +21,27 @@ namespace Unwilling.Example
     }
 
     /// <summary>
+    /// What the sprite keys of an animation clip do in Unity: while its animator is in one of the states named here,
+    /// the object's sprite is that state's one; in any other state it is its own sprite.
+    /// </summary>
+    public sealed class StateSprites : MonoBehaviour
+    {
+        public Dictionary<string, Sprite> Sprites = new Dictionary<string, Sprite>();
+
+        private Sprite m_ownSprite;
+
+        private void Start()
+        {
+            m_ownSprite = GetComponent<SpriteRenderer>().sprite;
+        }
+
+        private void LateUpdate()
+        {
+            GetComponent<SpriteRenderer>().sprite = Sprites.TryGetValue(GetComponent<Animator>().CurrentState, out Sprite sprite) ? sprite : m_ownSprite;
+        }
+    }
+
+    /// <summary>
     /// The parts that the city scenes are made of: walls, the edges of a quadrant and its exits, buildings with their
     /// interiors and doors, the objects that the player interacts with, benches, and the music triggers.
     /// </summary>
@@ -86,8 +107,9 @@ namespace Unwilling.Example
         }
 
         /// <summary>
-        /// An exit in the gap of an edge (see Edges), just beyond it: walking into it takes the player to the target
-        /// scene, whose exit of the opposite direction with the same index places him at the same point of its gap.
+        /// An exit in the gap of an edge (see Edges), just beyond it, where the street goes on: walking into it takes
+        /// the player to the target scene, whose exit of the opposite direction with the same index places him at the
+        /// same point of its gap.
         /// </summary>
         public static SceneChangeCollider Exit(Quadrant quadrant, string target, IsoVector2.IsoDir direction, int index = 0)
         {
@@ -103,6 +125,7 @@ namespace Unwilling.Example
             }
             SceneChangeCollider exit = Trigger<SceneChangeCollider>("Exit_" + direction + "_" + target, quadrant.Root, gap + outwards * 0.6f, new Vector2(5f, 0.4f));
             exit.transform.rotation = rotation;
+            Build.Add<SpriteRenderer>("Street_To_" + target, exit.transform).sprite = Build.Sprite("street_to_" + target.ToLowerInvariant());
             Build.Set(exit, "m_targetScene", target);
             Build.Set(exit, "m_direction", direction);
             Build.Set(exit, "m_matchingEntranceIndex", index);
@@ -250,7 +273,8 @@ namespace Unwilling.Example
 
         /// <summary>
         /// Someone standing in the street who talks when the player presses A facing him: a character (BuildNpc) who
-        /// blocks the way, with the area tagged InteractableNPC where the player reaches him.
+        /// blocks the way, with the area tagged InteractableNPC where the player reaches him, and the trigger on his
+        /// feet that pushes him aside if the player ends up on them.
         /// </summary>
         public static NpcController TalkingNpc(string name, Transform parent, Vector2 position, string knot, bool isAlwaysShadow)
         {
@@ -264,6 +288,8 @@ namespace Unwilling.Example
             CircleCollider2D circle = area.AddComponent<CircleCollider2D>();
             circle.radius = 1.2f;
             circle.isTrigger = true;
+            // Where the player would stand on his feet, the character is pushed aside
+            Trigger<CharacterSuperposition>("Feet_Overlap", npc.transform, position + new Vector2(0f, -0.8f), new Vector2(0.4f, 0.2f));
             return npc;
         }
 

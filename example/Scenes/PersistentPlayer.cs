@@ -23,6 +23,9 @@ namespace Unwilling.Example
                 ("Sit_Down_Back_Lat", 0.5f, "SitAnimationCompleteCallback"), ("Sit_Down_Front_Lat", 0.5f, "SitAnimationCompleteCallback"),
                 ("Stand_Up_Back_Lat", 0.5f, "StandAnimationCompleteCallback"), ("Stand_Up_Front_Lat", 0.5f, "StandAnimationCompleteCallback"));
             player.AddComponent<Animator>().runtimeAnimatorController = arthur;
+            StateSprites seated = player.AddComponent<StateSprites>();
+            seated.Sprites["Sit_Down_Back_Lat"] = Build.Sprite("arthur_seated_back");
+            seated.Sprites["Sit_Down_Front_Lat"] = Build.Sprite("arthur_seated_front");
             Rigidbody2D body = player.AddComponent<Rigidbody2D>();
             body.gravityScale = 0f;
             PolygonCollider2D feet = player.AddComponent<PolygonCollider2D>();
@@ -35,7 +38,6 @@ namespace Unwilling.Example
             CharacterAudioController steps = player.AddComponent<CharacterAudioController>();
             Build.Set(steps, "m_steppingSoundNameExt", "event:/SFX/Steps/Exterior");
             Build.Set(steps, "m_steppingSoundNameInt", "event:/SFX/Steps/Interior");
-            player.AddComponent<CharacterSuperposition>();
             scene.Player = player.AddComponent<PlayerController>();
             player.SetActive(true);
         }

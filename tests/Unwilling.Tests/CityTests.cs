@@ -173,6 +173,7 @@ namespace Unwilling.Tests
                 Assert.Equal(PlayerController.PlayerState.SIT, Player.State);
                 Assert.Equal(new Vector2(-6f, -6.5f), Feet);
                 Assert.Equal("Sit_Down_Back_Lat", Player.GetComponent<Animator>().CurrentState);
+                Assert.Contains("[arthur_seated_back]", game.Look());
                 game.Run("B", "wait 1");
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, Player.State);
                 Assert.Equal("Stand_Up_Back_Lat", Player.GetComponent<Animator>().CurrentState);
