@@ -14,7 +14,7 @@ namespace Unwilling.Example
         /// the animals' cemetery (south-west) and to Rich_c1 (south-east) (the market square's, north-east, and the
         /// theater's, north-west, are their scenes' parts), where the district's music starts, the
         /// letterbox, Emily's house (locked without her key) with a window to look through, a man in the street, a
-        /// bench in the square, and pigeons and a rat on the way to Rich_c1.
+        /// bench and a cat in the square, and pigeons and a rat on the way to Rich_c1.
         /// </summary>
         static partial void BuildRichA3Parts(Quadrant quadrant, ArthurHome home)
         {
@@ -53,7 +53,23 @@ namespace Unwilling.Example
 
             TalkingNpc("STRANGER", root, new Vector2(-12f, -3f), "STRANGER_RICH_A3", true);
 
-            Bench(Build.Object("Square", root).transform, new Vector2(-6f, -7f));
+            Transform square = Build.Object("Square", root).transform;
+            Bench(square, new Vector2(-6f, -7f));
+            // A cat somewhere in the square, each time the player comes
+            EnviromentShadowAndAnimalsGroupActivator cats = Build.Add<EnviromentShadowAndAnimalsGroupActivator>("Cats", square);
+            foreach (Vector2 position in new[] { new Vector2(-4f, -6f), new Vector2(-9f, -8f), new Vector2(-7f, -4.5f) })
+            {
+                GameObject cat = Build.Object("Cat", cats.transform, false);
+                Build.Add<SpriteRenderer>("Cat_Sprite", cat.transform).sprite = Build.Sprite("cat");
+                cat.transform.position = position;
+                Build.AddTo(cats, "m_groupsToActivate", cat);
+            }
+            // Behind Emily's house Arthur's silhouette shows through it
+            BoundBoxTouching behind = Build.Add<BoundBoxTouching>("Behind_Emily_House", emily.Interior.transform);
+            PolygonCollider2D behindArea = behind.gameObject.AddComponent<PolygonCollider2D>();
+            behindArea.points = new[] { new Vector2(-3f, 2f), new Vector2(3f, 2f), new Vector2(3f, 4.5f), new Vector2(-3f, 4.5f) };
+            behindArea.isTrigger = true;
+            Build.Set(behind, "farDistance", 2f);
 
             // On the way to the shopping street: pigeons and a rat, that keep there half a minute unless someone comes
             Transform street = Build.Object("Street_South_East", root).transform;

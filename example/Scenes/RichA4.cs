@@ -10,7 +10,8 @@ namespace Unwilling.Example
     {
         /// <summary>
         /// Rich_a4, the animals' cemetery on the cliff: its exit back to Rich_a3 (north-east), a grave, a bench to
-        /// contemplate the sea and the lighthouse from, the seagulls of the shore and the sound of the sea along it.
+        /// contemplate the sea and the lighthouse from, the seagulls of the shore and the sound of the sea along it, and
+        /// the cliff's edge that Arthur turns back from.
         /// </summary>
         [Scene("Rich_a4")]
         private static void RichA4()
@@ -50,6 +51,10 @@ namespace Unwilling.Example
                 Build.Add<BezierPoint>("Point", spline).transform.position = new Vector2(x, -11.5f - x * 0.577f);
             }
             Build.Set(sea, "FMODStudioEventEmitter", Build.Object("Sea_Emitter", sea.transform).transform);
+            // The cliff's edge: Arthur steps back from it
+            TurnAroundPlayerWhenEnter cliff = Trigger<TurnAroundPlayerWhenEnter>("Cliff_Edge", root, new Vector2(-6f, -7.5f), new Vector2(8f, 0.8f));
+            Build.Set(cliff, "m_movePlayerInDir", IsoVector2.IsoDir.NE);
+            Build.Set(cliff, "inkKnotTarget", "ACANTILADO");
             AddQuadrantParts(quadrant);
         }
     }

@@ -197,6 +197,14 @@ namespace Unwilling.Tests
                 Assert.InRange(camera.orthographicSize, 5f, 5.2f);
                 Assert.False(Music("event:/Music/Contemplate").Playing);
                 Assert.False(Music("event:/Music/MainMusic").Paused);
+
+                // Down to the cliff's edge: he thinks better of it and steps back, free to go on
+                game.Run("hold LEFT 0.5", "hold DOWN 1.8", "wait 1");
+                Assert.Contains("\"The cliff drops straight into the sea. Better not to go any closer.\"", game.Look());
+                ReadToTheEnd(game);
+                game.Run("wait 1");
+                Assert.InRange(Feet.y, -6.8f, -5f);
+                Assert.Equal(PlayerController.PlayerState.FREE_ROAM, Player.State);
                 Assert.Empty(game.Exceptions);
             }
         }
@@ -248,7 +256,7 @@ namespace Unwilling.Tests
                 Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
                 Assert.DoesNotContain("[emily_house_floor]", game.Look());
 
-                // In the shopping street at a quarter past eight: Thomas's shop opens at half past nine
+                // In the shopping street at a quarter past eight: Thomas's shop opens at half past nine...
                 game.Run("hold DOWN 0.3", "hold RIGHT 2.55", "hold RIGHT+DOWN 4", "wait 3", "hold DOWN 1.9", "hold RIGHT 3.65", "hold UP 0.2", "A", "wait 1");
                 Assert.Equal("Rich_c1", GameSceneManager.Instance.ActiveSceneGraphics);
                 Assert.Equal(8, GlobalTime.Instance.GameHours);
@@ -256,8 +264,23 @@ namespace Unwilling.Tests
                 Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
                 ReadToTheEnd(game);
 
+                // At half past nine it is open; his club, at its back, wants Thomas's card
+                GlobalTime.Instance.SetHourAndMinutes(9f, 30f);
+                game.Run("hold DOWN 0.2", "hold UP 0.3", "A", "wait 2", "hold UP 2", "A", "wait 1");
+                Assert.Equal(InteriorManager.InteriorToTransition.THOMAS_SHOP, Player.CurrentInterior);
+                Assert.Equal(UIManager.UIState.DIALOGUE, State);
+                Assert.Contains("\"Members only. No card, no club.\"", game.Look());
+                ReadToTheEnd(game);
+                InkManager.Instance.SetVarState("thomas_club_tarjeta_item", true);
+                game.Run("hold DOWN 0.2", "hold UP 0.3", "A", "wait 2");
+                Assert.Equal(InteriorManager.InteriorToTransition.TOPHATS_CLUB, Player.CurrentInterior);
+                Assert.Equal("Interior_TOPHATS_CLUB", InkManager.Instance.GetVarState("WHERE_ARTHUR"));
+                Assert.Contains("[tophats_club_floor]", game.Look());
+                game.Run("hold UP 0.5", "A", "wait 2", "hold DOWN 1", "A", "wait 2");
+                Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
+
                 // Gail's antiques are open from eight: in, with its customers and its music
-                game.Run("hold LEFT 2.5", "hold UP 0.2", "A", "wait 2");
+                game.Run("hold LEFT 2.5", "hold UP 0.5", "A", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.GAIL_ANTIQUES, Player.CurrentInterior);
                 string inside = game.Look();
                 Assert.Contains("[gail_antiques_floor]", inside);
@@ -398,6 +421,14 @@ namespace Unwilling.Tests
                 GlobalTime.Instance.SetHourAndMinutes(9f, 28.9f);
                 game.Run("wait 4");
                 Assert.All(thomas, light => Assert.Equal(1f, light.color.a));
+
+                // When Gail's alley is lit (some nights, as the grille tells the story), Arthur notices it going by
+                Assert.Equal(false, InkManager.Instance.GetVarState("gail_seguir_iluminado"));
+                InkManager.Instance.SetVarState("gail_seguir_iluminado", true);
+                game.Run("hold DOWN 1.9", "wait 1");
+                Assert.Contains("\"There is a light in Gail's alley, at this hour.\"", game.Look());
+                ReadToTheEnd(game);
+                Assert.Equal(PlayerController.PlayerState.FREE_ROAM, Player.State);
                 Assert.Empty(game.Exceptions);
             }
         }

@@ -31,3 +31,12 @@ STRANGER: Another grey morning in the finest street of the city.
     STRANGER: Everybody knew the doctor. Nobody asks about him any more.
 * [PLAYER: Good morning.]
     STRANGER: Is it?
+
+=== TOPHATS_CLUB_PUERTA ===
+{thomas_club == "on": STRANGER: A night of the club. Mr Thomas lets everyone in tonight.|STRANGER: Members only. No card, no club.}
+
+=== ACANTILADO ===
+The cliff drops straight into the sea. Better not to go any closer.
+
+=== CALLEJON_GAIL ===
+There is a light in Gail's alley, at this hour.

@@ -28,6 +28,7 @@ public class StartDialogueArea : MonoBehaviour
             // Start conversation, once it is completed continue moving
             Singleton<UIManager>.Instance.StartInteraction(Singleton<PlayerController>.Instance, prefabClass, () =>
             {
+                Singleton<UIManager>.Instance.JustTextHasEnded();
                 Singleton<PlayerController>.Instance.EnablePlayerFreeRoam();
                 Singleton<GlobalTime>.Instance.SetTimePaused(false);
             });

@@ -27,6 +27,7 @@ public class TurnAroundPlayerWhenEnter : MonoBehaviour
             // Start conversation, once it is completed continue moving
             Singleton<UIManager>.Instance.StartInteraction(Singleton<PlayerController>.Instance, prefabClass, () =>
             {
+                Singleton<UIManager>.Instance.JustTextHasEnded();
                 Singleton<PlayerController>.Instance.MovePlayerDistInDir(1.5f, IsoVector2.GetVectorFromDirection(m_movePlayerInDir), null);
                 Singleton<GlobalTime>.Instance.SetTimePaused(false);
             });
