@@ -152,7 +152,9 @@ namespace Unwilling.Tests
                 // The man in the street: a conversation, the player choosing what to ask
                 game.Run("hold DOWN 0.85", "hold LEFT 2", "A", "wait 1");
                 Assert.Equal(UIManager.UIState.DIALOGUE, State);
-                Assert.Contains("\"Another grey morning in the finest street of the city.\"", game.Look());
+                string talk = game.Look();
+                Assert.Contains("\"Another grey morning in the finest street of the city.\"", talk);
+                Assert.Contains("[button_b_0]", talk);
                 game.Run("A", "wait 1", "A", "wait 1");
                 Assert.Contains("\"Did you know Henry?\"", game.Look());
                 game.Run("A", "wait 1", "A", "wait 2");
