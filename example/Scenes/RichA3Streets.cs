@@ -36,10 +36,10 @@ namespace Unwilling.Example
             Exit(quadrant, "Rich_c1", IsoVector2.IsoDir.SE);
             InitMusic(root, new Vector2(4f, -1.6f), new Vector2(5f, 1.6f));
 
-            Interactable("BUZON_ARTHUR", root, new Vector2(8.2f, -0.8f), new Vector2(0.6f, 0.4f));
+            Interactable("BUZON_ARTHUR", root, new Vector2(2.6f, -0.45f), new Vector2(0.6f, 0.4f));
 
             Building emily = BuildBuilding(quadrant, InteriorManager.InteriorToTransition.EMILY_HOUSE, new Vector2(-6f, 2f), new Vector2(6f, 4f), null, "event:/Music/Interior/Emily");
-            InteractableObject window = Interactable("VENTANA_EMILY", root, new Vector2(-3.8f, -0.1f), Vector2.zero, "window_emily");
+            InteractableObject window = Interactable("VENTANA_EMILY", root, new Vector2(-3.8f, 0.3f), Vector2.zero, "window_emily");
             WindowView view = Build.Add<WindowView>("Window_View_Emily", emily.Interior.transform);
             Build.Set(view, "m_windowOpenedMusic", "event:/Music/Window");
             List<SpriteRenderer> inside = Lights(view.transform, "Window_View_Emily_Room", new Vector2(-3.8f, 1.5f));

@@ -30,7 +30,7 @@ namespace Unwilling.Example
                 {
                     Center = new Vector2(0f, -5f),
                     CenterSize = new Vector2(8f, 4f),
-                    Exits = new[] { (IsoVector2.IsoDir.NE, new Vector2(23f, -3f)), (IsoVector2.IsoDir.SW, new Vector2(-14f, -8f)), (IsoVector2.IsoDir.SE, new Vector2(14f, -8f)) },
+                    Exits = new[] { (IsoVector2.IsoDir.NE, new Vector2(9.4f, 11f)), (IsoVector2.IsoDir.NW, new Vector2(-14.6f, 8f)), (IsoVector2.IsoDir.SW, new Vector2(-14f, -8f)), (IsoVector2.IsoDir.SE, new Vector2(14f, -8f)) },
                     Places = new[] { ("FOUNTAIN", new Vector2(-2f, -4f)), ("CORNER", new Vector2(9f, -3f)) },
                     ShadowSpawns = new[] { new Vector2(-3f, -6f), new Vector2(3f, -6f) },
                     Houses = new[] { ("EMILY_DOOR", IsoVector2.IsoDir.N, new Vector2(-6f, -0.6f)) }

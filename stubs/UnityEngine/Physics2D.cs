@@ -1,7 +1,10 @@
 // Stand-in for Unity's 2D physics: box, circle and polygon colliders as shapes in world space, raycasts and
 // overlaps against them, rigid bodies that move by their velocity (and gravity), and the trigger messages
 // (OnTriggerEnter2D/Stay/Exit) for overlapping pairs where one is a trigger and one has a Rigidbody2D.
-// There is no collision response: the game stops its characters with its own raycasts.
+// There is no collision response: the game stops its characters with its own raycasts. Only, as the frames here
+// are longer than Unity's physics steps (1/30 s, not 1/50), a dynamic body's move that would take its solid
+// colliders into a solid collider without a body is cut to the axis that stays clear, as Unity's solver would stop
+// it there (else a character's last step, once its raycasts have stopped looking, could end inside a wall).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -374,7 +377,7 @@ namespace UnityEngine
                 }
                 if (body.velocity != Vector2.zero)
                 {
-                    body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
+                    body.transform.position += ClearStep(body, body.velocity * Time.deltaTime);
                 }
             }
 
@@ -422,6 +425,39 @@ namespace UnityEngine
                 Runtime.SendTrigger(a, b, kind);
                 Runtime.SendTrigger(b, a, kind);
             }
+        }
+
+        /// <summary>
+        /// A dynamic body's step, or the part of it along one axis, that brings none of its solid colliders into a
+        /// solid collider without a body that it was clear of; nothing if neither does.
+        /// </summary>
+        private static Vector3 ClearStep(Rigidbody2D body, Vector2 step)
+        {
+            List<Collider2D> own = body.bodyType != RigidbodyType2D.Dynamic ? new List<Collider2D>()
+                : body.GetComponentsInChildren<Collider2D>().Where(c => c.IsLive && !c.isTrigger && c.attachedRigidbody == body).ToList();
+            if (own.Count == 0)
+            {
+                return step;
+            }
+            List<Collider2D> walls = LiveColliders().Where(c => !c.isTrigger && c.attachedRigidbody == null).ToList();
+            foreach (Vector2 tried in new[] { step, new Vector2(step.x, 0f), new Vector2(0f, step.y) })
+            {
+                if (tried != Vector2.zero && !own.Any(c => walls.Any(wall => Enters(c, wall, tried))))
+                {
+                    return tried;
+                }
+            }
+            return Vector3.zero;
+        }
+
+        /// <summary>Whether the collider, moved by the step, would overlap the wall that it doesn't overlap now.</summary>
+        private static bool Enters(Collider2D collider, Collider2D wall, Vector2 step)
+        {
+            List<Vector2[]> moved = collider.WorldPaths().Select(path => path.Select(p => p + step).ToArray()).ToList();
+            wall.WorldPaths();
+            bool boxesMeet = collider.m_min.x + Math.Min(step.x, 0f) <= wall.m_max.x && collider.m_max.x + Math.Max(step.x, 0f) >= wall.m_min.x
+                && collider.m_min.y + Math.Min(step.y, 0f) <= wall.m_max.y && collider.m_max.y + Math.Max(step.y, 0f) >= wall.m_min.y;
+            return boxesMeet && Geometry.Overlap(moved, wall.WorldPaths()) && !Geometry.Overlap(collider.WorldPaths(), wall.WorldPaths());
         }
 
         internal static void Reset()

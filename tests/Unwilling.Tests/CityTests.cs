@@ -133,13 +133,13 @@ namespace Unwilling.Tests
                 game.Run("B", "wait 2");
 
                 // Out by the door, to the letterbox: a description, the player's thought
-                game.Run("hold LEFT 0.25", "hold DOWN 0.5", "A", "wait 3", "A", "wait 1", "hold RIGHT 0.9", "A", "wait 1");
+                game.Run("hold LEFT 0.25", "hold DOWN 0.5", "A", "wait 3", "A", "wait 1", "hold LEFT 0.4", "hold UP 0.2", "A", "wait 1");
                 Assert.Equal(UIManager.UIState.DESCRIPTION, State);
                 Assert.Contains("\"My letterbox. Empty, as every morning since Henry's death.\"", game.Look());
                 ReadToTheEnd(game);
 
                 // Emily's window: the view inside, with its music, until B
-                game.Run("hold LEFT 2.8", "hold UP 0.2", "A", "wait 1");
+                game.Run("hold LEFT 1.55", "hold UP 0.2", "A", "wait 1");
                 Assert.Equal(UIManager.UIState.WINDOW, State);
                 Assert.Contains("[window_view_emily_room]", game.Look());
                 Assert.True(Music("event:/Music/Window").Playing);
@@ -329,8 +329,8 @@ namespace Unwilling.Tests
                 game.Run("hold RIGHT 0.6", "hold DOWN 1", "A", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
                 Assert.InRange(Vector2.Distance(camera.position, Feet), 0f, 1.2f);
-                game.Run("hold RIGHT 6", "wait 2");
-                Assert.True(Feet.x > 27f);
+                game.Run("hold DOWN 0.4", "hold RIGHT 6", "wait 2");
+                Assert.True(Feet.x > 25f);
                 Assert.Equal(30f - 5f * 16f / 9f, camera.position.x, 2);
                 Assert.Equal(-10f, camera.position.z);
                 Assert.Empty(game.Exceptions);

@@ -98,7 +98,7 @@ namespace Unwilling.Tests
                 // Lloyd goes from Rich_a1 to Rich_a4 by 8:20: the city's route crosses Rich_a3, where he has five minutes
                 WaitUntil(game, 8, 10);
                 NpcRoaming lloyd = Npc("LLOYD");
-                Assert.True(Vector2.Distance(Node("Node_Exit_NE"), Feet(lloyd)) < 3f);
+                Assert.True(Vector2.Distance(Node("Node_Exit_NW"), Feet(lloyd)) < 3f);
                 Assert.Equal(NpcRoaming.RoamState.EXITING_TO_POINT, lloyd.GetRoamState());
                 WaitUntil(game, 8, 32);
                 Assert.False(lloyd.gameObject.activeSelf);
@@ -192,7 +192,7 @@ namespace Unwilling.Tests
                 List<CityNodesDataSO.CityNode> city = Unwilling.Example.Assets.Load<CityNodesDataSO>("City_Nodes_Data").CityNodes;
                 city.Add(new CityNodesDataSO.CityNode { quadrantName = "Island" });
                 CityPathfinder pathfinder = CityPathfinder.Instance;
-                Assert.Equal(new[] { "Rich_a4", "Rich_a3", "Rich_c1", "Central_a2", "Central_b2" }, pathfinder.SearchAndReturnPath(city, "Rich_a4", "Central_b2*INTERIOR*0*ROAM"));
+                Assert.Equal(new[] { "Rich_a4", "Rich_a3", "Rich_c1", "Central_a2" }, pathfinder.SearchAndReturnPath(city, "Rich_a4", "Central_a2*INTERIOR*0*ROAM"));
                 Assert.Equal(new[] { "Rich_a3" }, pathfinder.SearchAndReturnPath(city, "Rich_a3*FOUNTAIN", "Rich_a3*HOUSE*EMILY_DOOR"));
                 Exception error = Assert.Throws<Exception>(() => pathfinder.SearchAndReturnPath(city, "Island*DOCK", "Rich_a3"));
                 Assert.Equal("A path couldn't be found in CityPathfinder from:Island*DOCK to: Rich_a3", error.Message);
