@@ -21,27 +21,6 @@ namespace Unwilling.Example
     }
 
     /// <summary>
-    /// What the sprite keys of an animation clip do in Unity: while its animator is in one of the states named here,
-    /// the object's sprite is that state's one; in any other state it is its own sprite.
-    /// </summary>
-    public sealed class StateSprites : MonoBehaviour
-    {
-        public Dictionary<string, Sprite> Sprites = new Dictionary<string, Sprite>();
-
-        private Sprite m_ownSprite;
-
-        private void Start()
-        {
-            m_ownSprite = GetComponent<SpriteRenderer>().sprite;
-        }
-
-        private void LateUpdate()
-        {
-            GetComponent<SpriteRenderer>().sprite = Sprites.TryGetValue(GetComponent<Animator>().CurrentState, out Sprite sprite) ? sprite : m_ownSprite;
-        }
-    }
-
-    /// <summary>
     /// The parts that the city scenes are made of: walls, the edges of a quadrant and its exits, buildings with their
     /// interiors and doors, the objects that the player interacts with, benches, and the music triggers.
     /// </summary>

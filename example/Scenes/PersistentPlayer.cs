@@ -22,10 +22,11 @@ namespace Unwilling.Example
             RuntimeAnimatorController arthur = Clips(
                 ("Sit_Down_Back_Lat", 0.5f, "SitAnimationCompleteCallback"), ("Sit_Down_Front_Lat", 0.5f, "SitAnimationCompleteCallback"),
                 ("Stand_Up_Back_Lat", 0.5f, "StandAnimationCompleteCallback"), ("Stand_Up_Front_Lat", 0.5f, "StandAnimationCompleteCallback"));
+            foreach (AnimationClip clip in arthur.animationClips)
+            {
+                clip.sprite = Build.Sprite(clip.name.StartsWith("Sit_Down_Back") ? "arthur_seated_back" : clip.name.StartsWith("Sit_Down") ? "arthur_seated_front" : "arthur");
+            }
             player.AddComponent<Animator>().runtimeAnimatorController = arthur;
-            StateSprites seated = player.AddComponent<StateSprites>();
-            seated.Sprites["Sit_Down_Back_Lat"] = Build.Sprite("arthur_seated_back");
-            seated.Sprites["Sit_Down_Front_Lat"] = Build.Sprite("arthur_seated_front");
             Rigidbody2D body = player.AddComponent<Rigidbody2D>();
             body.gravityScale = 0f;
             PolygonCollider2D feet = player.AddComponent<PolygonCollider2D>();
