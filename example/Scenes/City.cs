@@ -121,9 +121,9 @@ namespace Unwilling.Example
 
         /// <summary>
         /// A building: its exterior sprite on a solid base (center ± size/2), the dark "between" sprite that hides the
-        /// street around the interior, the cover of the change between them, the floor
-        /// of its interior (off until the player enters) with its four walls, its InteriorManager and a door in the
-        /// middle of its lower side. The interior's camera stays around the building's center.
+        /// street around the interior, the cover of the change between them, the floor of its interior (off until the
+        /// player enters) with its four walls, its InteriorManager and a door in the middle of its lower side. The
+        /// interior's camera stays around the building's center.
         /// </summary>
         public static Building BuildBuilding(Quadrant quadrant, InteriorManager.InteriorToTransition place, Vector2 center, Vector2 size,
             InteriorTimetableDataSO timetable = null, string music = null)
@@ -308,7 +308,7 @@ namespace Unwilling.Example
             return none;
         }
 
-        /// <summary>A timetable of a place: each of the 21 days opens and closes at the same hours.</summary>
+        /// <summary>A place's timetable, its hours on each of the 21 days, from its asset in src/Data.</summary>
         public static InteriorTimetableDataSO Timetable(string asset)
         {
             return Assets.Load<InteriorTimetableDataSO>(asset);

@@ -10,11 +10,11 @@ namespace Unwilling.Example
     public static partial class Scenes
     {
         /// <summary>
-        /// Rich_a3's streets: the walls of Arthur's house and its door, Henrietta's letter and the newspaper in it, the edges of the quadrant with the exits to
-        /// the animals' cemetery (south-west) and to Rich_c1 (south-east) (the market square's, north-east, and the
-        /// theater's, north-west, are their scenes' parts), where the district's music starts, the
-        /// letterbox, Emily's house (locked without her key) with a window to look through, a man in the street, a
-        /// bench and a cat in the square, and pigeons and a rat on the way to Rich_c1.
+        /// Rich_a3's streets: the walls of Arthur's house and its door, Henrietta's letter and the newspaper in it; the
+        /// edges of the quadrant with the exits to the animals' cemetery (south-west) and to Rich_c1 (south-east) (the
+        /// market square's, north-east, and the theater's, north-west, are their scenes' parts); where the district's
+        /// music starts; the letterbox; Emily's house (locked without her key) with a window to look through; a man in
+        /// the street; a bench and a cat in the square; pigeons and a rat on the way to Rich_c1.
         /// </summary>
         static partial void BuildRichA3Parts(Quadrant quadrant, ArthurHome home)
         {
@@ -26,11 +26,11 @@ namespace Unwilling.Example
             InteriorWalls(home.FirstFloor.transform, home.Exterior.transform.position, home.Exterior.GetComponent<BoxCollider2D>().size);
             Door(home.Interior, home.FirstFloor, home.Exterior, new Vector2(4f, 0f), new Vector2(4f, 2f), "event:/Music/Interior/ArthurHome");
 
-            // The street to the market square leaves from the north of the quadrant, beyond the houses
             // In the house: Henrietta's letter on the desk, the day's newspaper by the door
             Interactable("carta_henrietta", home.FirstFloor.transform, new Vector2(6f, 3.2f), new Vector2(1f, 0.4f), "desk_letter").IsImageDocument = true;
             Interactable("journal_dia_1", home.FirstFloor.transform, new Vector2(5.6f, 0.8f), Vector2.zero, "newspaper").IsNewspaperDocument = true;
 
+            // The street to the market square leaves from the north of the quadrant, beyond the houses
             Edges(quadrant, Vector2.zero, 30f, (IsoVector2.IsoDir.NE, -6f));
             Exit(quadrant, "Rich_a4", IsoVector2.IsoDir.SW);
             Exit(quadrant, "Rich_c1", IsoVector2.IsoDir.SE);
