@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Pathfinding;
 using UnityEngine;
 using Unwilling.Character;
@@ -52,10 +53,11 @@ namespace Unwilling.Example
 
         /// <summary>
         /// The edges of a quadrant: the four sides of the diamond around its center, along the isometric axes (at 30°,
-        /// as the characters walk), walls but for a gap in the middle of each side, where the exit of that direction
-        /// goes. A gap is closed by a block named "Closed_" + direction until an exit opens it.
+        /// as the characters walk), walls but for a gap in each side, where the exit of that direction goes: in the
+        /// middle of the side, or moved along it (west to east) by the shift given for its direction. A gap is closed
+        /// by a block named "Closed_" + direction until an exit opens it.
         /// </summary>
-        public static void Edges(Quadrant quadrant, Vector2 center, float halfWidth)
+        public static void Edges(Quadrant quadrant, Vector2 center, float halfWidth, params (IsoVector2.IsoDir direction, float shift)[] shifts)
         {
             Transform edges = Build.Object("Edges", quadrant.Root).transform;
             float halfHeight = halfWidth * Mathf.Tan(30f * Mathf.Deg2Rad);
@@ -67,7 +69,8 @@ namespace Unwilling.Example
                 (IsoVector2.IsoDir.SW, west, south), (IsoVector2.IsoDir.SE, south, east)
             })
             {
-                Vector2 middle = (from + to) / 2f, along = (to - from).normalized;
+                Vector2 along = (to - from).normalized;
+                Vector2 middle = (from + to) / 2f + along * shifts.Where(g => g.direction == direction).Sum(g => g.shift);
                 EdgeWall("Edge_" + direction + "_1", edges, from, middle - along * 2.5f);
                 EdgeWall("Edge_" + direction + "_2", edges, middle + along * 2.5f, to);
                 EdgeWall("Closed_" + direction, edges, middle - along * 2.5f, middle + along * 2.5f);
@@ -83,8 +86,9 @@ namespace Unwilling.Example
         }
 
         /// <summary>
-        /// An exit in the gap of an edge (see Edges), just beyond it: walking into it takes the player to the target
-        /// scene, whose exit of the opposite direction with the same index places him at the same point of its gap.
+        /// An exit in the gap of an edge (see Edges), just beyond it, where the street goes on: walking into it takes
+        /// the player to the target scene, whose exit of the opposite direction with the same index places him at the
+        /// same point of its gap.
         /// </summary>
         public static SceneChangeCollider Exit(Quadrant quadrant, string target, IsoVector2.IsoDir direction, int index = 0)
         {
@@ -100,6 +104,7 @@ namespace Unwilling.Example
             }
             SceneChangeCollider exit = Trigger<SceneChangeCollider>("Exit_" + direction + "_" + target, quadrant.Root, gap + outwards * 0.6f, new Vector2(5f, 0.4f));
             exit.transform.rotation = rotation;
+            Build.Add<SpriteRenderer>("Street_To_" + target, exit.transform).sprite = Build.Sprite("street_to_" + target.ToLowerInvariant());
             Build.Set(exit, "m_targetScene", target);
             Build.Set(exit, "m_direction", direction);
             Build.Set(exit, "m_matchingEntranceIndex", index);
@@ -116,9 +121,9 @@ namespace Unwilling.Example
 
         /// <summary>
         /// A building: its exterior sprite on a solid base (center ± size/2), the dark "between" sprite that hides the
-        /// street around the interior, the cover of the change between them, the floor
-        /// of its interior (off until the player enters) with its four walls, its InteriorManager and a door in the
-        /// middle of its lower side. The interior's camera stays around the building's center.
+        /// street around the interior, the cover of the change between them, the floor of its interior (off until the
+        /// player enters) with its four walls, its InteriorManager and a door in the middle of its lower side. The
+        /// interior's camera stays around the building's center.
         /// </summary>
         public static Building BuildBuilding(Quadrant quadrant, InteriorManager.InteriorToTransition place, Vector2 center, Vector2 size,
             InteriorTimetableDataSO timetable = null, string music = null)
@@ -247,7 +252,8 @@ namespace Unwilling.Example
 
         /// <summary>
         /// Someone standing in the street who talks when the player presses A facing him: a character (BuildNpc) who
-        /// blocks the way, with the area tagged InteractableNPC where the player reaches him.
+        /// blocks the way, with the area tagged InteractableNPC where the player reaches him, and the trigger on his
+        /// feet that pushes him aside if the player ends up on them.
         /// </summary>
         public static NpcController TalkingNpc(string name, Transform parent, Vector2 position, string knot, bool isAlwaysShadow)
         {
@@ -261,6 +267,8 @@ namespace Unwilling.Example
             CircleCollider2D circle = area.AddComponent<CircleCollider2D>();
             circle.radius = 1.2f;
             circle.isTrigger = true;
+            // Where the player would stand on his feet, the character is pushed aside
+            Trigger<CharacterSuperposition>("Feet_Overlap", npc.transform, position + new Vector2(0f, -0.8f), new Vector2(0.4f, 0.2f));
             return npc;
         }
 
@@ -300,7 +308,7 @@ namespace Unwilling.Example
             return none;
         }
 
-        /// <summary>A timetable of a place: each of the 21 days opens and closes at the same hours.</summary>
+        /// <summary>A place's timetable, its hours on each of the 21 days, from its asset in src/Data.</summary>
         public static InteriorTimetableDataSO Timetable(string asset)
         {
             return Assets.Load<InteriorTimetableDataSO>(asset);

@@ -22,6 +22,10 @@ namespace Unwilling.Example
             RuntimeAnimatorController arthur = Clips(
                 ("Sit_Down_Back_Lat", 0.5f, "SitAnimationCompleteCallback"), ("Sit_Down_Front_Lat", 0.5f, "SitAnimationCompleteCallback"),
                 ("Stand_Up_Back_Lat", 0.5f, "StandAnimationCompleteCallback"), ("Stand_Up_Front_Lat", 0.5f, "StandAnimationCompleteCallback"));
+            foreach (AnimationClip clip in arthur.animationClips)
+            {
+                clip.sprite = Build.Sprite(clip.name.StartsWith("Sit_Down_Back") ? "arthur_seated_back" : clip.name.StartsWith("Sit_Down") ? "arthur_seated_front" : "arthur");
+            }
             player.AddComponent<Animator>().runtimeAnimatorController = arthur;
             Rigidbody2D body = player.AddComponent<Rigidbody2D>();
             body.gravityScale = 0f;
@@ -35,7 +39,6 @@ namespace Unwilling.Example
             CharacterAudioController steps = player.AddComponent<CharacterAudioController>();
             Build.Set(steps, "m_steppingSoundNameExt", "event:/SFX/Steps/Exterior");
             Build.Set(steps, "m_steppingSoundNameInt", "event:/SFX/Steps/Interior");
-            player.AddComponent<CharacterSuperposition>();
             scene.Player = player.AddComponent<PlayerController>();
             player.SetActive(true);
         }
@@ -58,7 +61,8 @@ namespace Unwilling.Example
             {
                 List<Sprite> sprites = new List<Sprite>();
                 List<Sprite> pushed = new List<Sprite>();
-                foreach (string button in new[] { "x", "a", "b", "y", "select", "b_travel", "y_document", "b_close" })
+                // As HudButtons reads them: X, A, B (the map), Y (the coat), Y in a document (read), B in a document (close)
+                foreach (string button in new[] { "x", "a", "b", "y", "y_document", "b_close" })
                 {
                     sprites.Add(Build.Sprite("button_" + kind + "_" + button));
                     pushed.Add(Build.Sprite("button_" + kind + "_" + button + "_pushed"));
