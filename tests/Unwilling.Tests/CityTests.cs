@@ -34,6 +34,9 @@ namespace Unwilling.Tests
 
         private static Vector2 Feet => Player.GetPlayerPosition();
 
+        /// <summary>Where Rich_a3 stands (where its bed is where the game's code wakes Arthur): its places are from there.</summary>
+        private static Vector2 Origin => GameObject.Find("Rich_a3").transform.position;
+
         private static UIManager.UIState State => UIManager.Instance.State;
 
         /// <summary>A new game for Ana, through the dream, free to walk in Arthur's house (by his bed, at 8:00).</summary>
@@ -55,7 +58,7 @@ namespace Unwilling.Tests
         private static GameSession InTheStreet()
         {
             GameSession game = AtHome();
-            game.Run("hold DOWN 0.6", "hold RIGHT 0.3", "A", "wait 3", "A", "wait 1");
+            game.Run("hold DOWN 0.6", "hold RIGHT 0.3", "A", "wait 4", "A", "wait 1");
             Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
             Assert.Equal(UIManager.UIState.OFF, State);
             return game;
@@ -107,7 +110,7 @@ namespace Unwilling.Tests
 
                 // The south wall of the house stops him, his feet against it
                 game.Run("hold DOWN 2");
-                Assert.InRange(Feet.y, 0.15f, 0.35f);
+                Assert.InRange(Feet.y - Origin.y, 0.15f, 0.35f);
                 Assert.Equal(Vector2.zero, Player.GetComponent<Rigidbody2D>().velocity);
                 Assert.Contains("event:/SFX/Steps/Interior", RuntimeManager.OneShots);
                 Assert.Empty(game.Exceptions);
@@ -133,7 +136,7 @@ namespace Unwilling.Tests
                 game.Run("B", "wait 2");
 
                 // Out by the door, to the letterbox: a description, the player's thought
-                game.Run("hold LEFT 0.25", "hold DOWN 0.5", "A", "wait 3", "A", "wait 1", "hold LEFT 0.4", "hold UP 0.2", "A", "wait 1");
+                game.Run("hold LEFT 0.25", "hold DOWN 0.5", "A", "wait 4", "A", "wait 1", "hold LEFT 0.4", "hold UP 0.2", "A", "wait 1");
                 Assert.Equal(UIManager.UIState.DESCRIPTION, State);
                 Assert.Contains("\"My letterbox. Empty, as every morning since Henry's death.\"", game.Look());
                 ReadToTheEnd(game);
@@ -173,7 +176,7 @@ namespace Unwilling.Tests
                 // The bench of the square, from above: he sits on it facing north-east
                 game.Run("hold LEFT 2.5", "hold DOWN 1.5", "A", "wait 1");
                 Assert.Equal(PlayerController.PlayerState.SIT, Player.State);
-                Assert.Equal(new Vector2(-6f, -6.5f), Feet);
+                Assert.InRange(Vector2.Distance(Origin + new Vector2(-6f, -6.5f), Feet), 0f, 0.001f);
                 Assert.Equal("Sit_Down_Back_Lat", Player.GetComponent<Animator>().CurrentState);
                 Assert.Contains("[arthur_seated_back]", game.Look());
                 game.Run("B", "wait 1");
@@ -318,20 +321,20 @@ namespace Unwilling.Tests
                 // the 8.9 by 5 of its half view) as the player goes from wall to wall
                 game.Run("hold UP 0.2", "A", "wait 2", "hold RIGHT 1", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.ARTHUR_HOME, Player.CurrentInterior);
-                Assert.Equal(6.5f, Feet.x, 1);
-                Assert.Equal(4f + 10f - 5f * 16f / 9f, camera.position.x, 2);
+                Assert.Equal(6.5f, Feet.x - Origin.x, 1);
+                Assert.Equal(4f + 10f - 5f * 16f / 9f, camera.position.x - Origin.x, 2);
                 game.Run("hold LEFT 2", "wait 2");
-                Assert.Equal(1.5f, Feet.x, 1);
-                Assert.Equal(4f - 10f + 5f * 16f / 9f, camera.position.x, 2);
-                Assert.InRange(camera.position.y, 1f, 3f);
+                Assert.Equal(1.5f, Feet.x - Origin.x, 1);
+                Assert.Equal(4f - 10f + 5f * 16f / 9f, camera.position.x - Origin.x, 2);
+                Assert.InRange(camera.position.y - Origin.y, 1f, 3f);
 
                 // Out again: it follows him in the street, a step ahead, and stops at the quadrant's bounds (±30)
                 game.Run("hold RIGHT 0.6", "hold DOWN 1", "A", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
                 Assert.InRange(Vector2.Distance(camera.position, Feet), 0f, 1.2f);
                 game.Run("hold DOWN 0.4", "hold RIGHT 6", "wait 2");
-                Assert.True(Feet.x > 25f);
-                Assert.Equal(30f - 5f * 16f / 9f, camera.position.x, 2);
+                Assert.True(Feet.x - Origin.x > 25f);
+                Assert.Equal(30f - 5f * 16f / 9f, camera.position.x - Origin.x, 2);
                 Assert.Equal(-10f, camera.position.z);
                 Assert.Empty(game.Exceptions);
             }
@@ -357,18 +360,18 @@ namespace Unwilling.Tests
                 game.Run("hold UP 0.35", "hold RIGHT 0.8", "wait 0.5");
                 Assert.Equal(1f, a.color.a, 2);
                 Assert.Contains("[button_selected]", game.Look());
-                game.Run("hold LEFT 0.5", "wait 0.5");
+                game.Run("hold DOWN 0.3", "wait 0.5");
                 Assert.Equal(0f, a.color.a, 2);
 
                 // Reading the letter: Y reads it, B closes it; back to the coat and the map after
-                game.Run("hold RIGHT 0.5", "A", "wait 2", "A", "wait 2");
+                game.Run("hold UP 0.3", "hold RIGHT 0.1", "A", "wait 2", "A", "wait 2");
                 Assert.Equal(UIManager.UIState.DOCUMENT, State);
                 screen = game.Look();
                 Assert.Contains("[button_keyboard_y_document]", screen);
                 Assert.Contains("[button_keyboard_b_close]", screen);
                 game.Run("B", "wait 2");
                 Assert.Contains("[button_keyboard_y]", game.Look());
-                game.Run("hold DOWN 0.8", "hold LEFT 0.3", "hold DOWN 0.3", "A", "wait 3", "A", "wait 2");
+                game.Run("hold DOWN 0.8", "hold LEFT 0.3", "hold DOWN 0.3", "A", "wait 4", "A", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
                 Assert.Equal(1f, b.color.a, 2);
 
@@ -390,7 +393,7 @@ namespace Unwilling.Tests
             {
                 // The district's music starts at the door the first time out, on the day's number
                 Assert.DoesNotContain(RuntimeManager.Instances, i => i.Path == "event:/Music/MainMusic");
-                game.Run("hold DOWN 0.6", "hold RIGHT 0.3", "A", "wait 3", "A", "wait 1");
+                game.Run("hold DOWN 0.6", "hold RIGHT 0.3", "A", "wait 4", "A", "wait 1");
                 InstanceRecord main = Music("event:/Music/MainMusic");
                 Assert.True(main.Playing);
                 Assert.Equal(1f, main.Parameters["Day"]);
