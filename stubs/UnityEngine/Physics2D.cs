@@ -1,7 +1,10 @@
 // Stand-in for Unity's 2D physics: box, circle and polygon colliders as shapes in world space, raycasts and
 // overlaps against them, rigid bodies that move by their velocity (and gravity), and the trigger messages
 // (OnTriggerEnter2D/Stay/Exit) for overlapping pairs where one is a trigger and one has a Rigidbody2D.
-// There is no collision response: the game stops its characters with its own raycasts.
+// There is no collision response: the game stops its characters with its own raycasts. Only, as the frames here
+// are longer than Unity's physics steps (1/30 s, not 1/50), a dynamic body's move that would take its solid
+// colliders into a solid collider without a body is cut to the axis that stays clear, as Unity's solver would stop
+// it there (else a character's last step, once its raycasts have stopped looking, could end inside a wall).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,14 +15,69 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
 
-        public Vector2 offset { get; set; }
+        private Vector2 m_offset;
+        private List<Vector2[]> m_cachedPaths;
+        private Vector3 m_cachedPosition;
+        private Quaternion m_cachedRotation;
+        private Vector3 m_cachedScale;
+        private int m_cachedShape = -1;
+        internal int m_shape;
+        internal Vector2 m_min;
+        internal Vector2 m_max;
+
+        public Vector2 offset
+        {
+            get { return m_offset; }
+            set
+            {
+                m_offset = value;
+                m_shape++;
+            }
+        }
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
         public bool usedByComposite { get; set; }
 
         /// <summary>The collider's outline in world space (a circle as a polygon).</summary>
-        internal virtual List<Vector2[]> WorldPaths() => new List<Vector2[]>();
+        internal virtual List<Vector2[]> ComputeWorldPaths() => new List<Vector2[]>();
+
+        /// <summary>The outline in world space, worked out again only when the shape or the transform has changed;
+        /// its bounding box in m_min and m_max.</summary>
+        internal List<Vector2[]> WorldPaths()
+        {
+            Transform t = transform;
+            Vector3 position = t.position;
+            Quaternion rotation = t.rotation;
+            Vector3 scale = t.lossyScale;
+            if (m_cachedPaths == null || m_cachedShape != m_shape || !position.Equals(m_cachedPosition) || !rotation.Equals(m_cachedRotation) || !scale.Equals(m_cachedScale))
+            {
+                m_cachedPaths = ComputeWorldPaths();
+                m_cachedShape = m_shape;
+                m_cachedPosition = position;
+                m_cachedRotation = rotation;
+                m_cachedScale = scale;
+                m_min = new Vector2(float.PositiveInfinity, float.PositiveInfinity);
+                m_max = new Vector2(float.NegativeInfinity, float.NegativeInfinity);
+                foreach (Vector2[] path in m_cachedPaths)
+                {
+                    foreach (Vector2 point in path)
+                    {
+                        m_min = new Vector2(Math.Min(m_min.x, point.x), Math.Min(m_min.y, point.y));
+                        m_max = new Vector2(Math.Max(m_max.x, point.x), Math.Max(m_max.y, point.y));
+                    }
+                }
+            }
+            return m_cachedPaths;
+        }
+
+        /// <summary>Whether the bounding boxes of the two outlines meet (both worked out first).</summary>
+        internal static bool BoxesMeet(Collider2D a, Collider2D b)
+        {
+            a.WorldPaths();
+            b.WorldPaths();
+            return a.m_min.x <= b.m_max.x && a.m_max.x >= b.m_min.x && a.m_min.y <= b.m_max.y && a.m_max.y >= b.m_min.y;
+        }
 
         internal bool IsLive => !m_destroyed && m_enabled && m_gameObject.activeInHierarchy && !m_gameObject.m_isPlaceholder;
 
@@ -54,9 +112,19 @@ namespace UnityEngine
 
     public sealed class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        private Vector2 m_size = Vector2.one;
 
-        internal override List<Vector2[]> WorldPaths()
+        public Vector2 size
+        {
+            get { return m_size; }
+            set
+            {
+                m_size = value;
+                m_shape++;
+            }
+        }
+
+        internal override List<Vector2[]> ComputeWorldPaths()
         {
             Vector2 h = size * 0.5f;
             Vector2[] corners =
@@ -70,9 +138,19 @@ namespace UnityEngine
 
     public sealed class CircleCollider2D : Collider2D
     {
-        public float radius { get; set; } = 0.5f;
+        private float m_radius = 0.5f;
 
-        internal override List<Vector2[]> WorldPaths()
+        public float radius
+        {
+            get { return m_radius; }
+            set
+            {
+                m_radius = value;
+                m_shape++;
+            }
+        }
+
+        internal override List<Vector2[]> ComputeWorldPaths()
         {
             Vector3 scale = transform.lossyScale;
             float r = radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
@@ -104,6 +182,7 @@ namespace UnityEngine
                     m_paths.Add(null);
                 }
                 m_paths[0] = (Vector2[])value.Clone();
+                m_shape++;
             }
         }
 
@@ -120,6 +199,7 @@ namespace UnityEngine
                 {
                     m_paths.RemoveRange(value, m_paths.Count - value);
                 }
+                m_shape++;
             }
         }
 
@@ -129,9 +209,10 @@ namespace UnityEngine
         {
             pathCount = Math.Max(pathCount, index + 1);
             m_paths[index] = (Vector2[])points.Clone();
+            m_shape++;
         }
 
-        internal override List<Vector2[]> WorldPaths()
+        internal override List<Vector2[]> ComputeWorldPaths()
         {
             return m_paths.Where(p => p.Length > 0).Select(p => p.Select(v => (Vector2)transform.TransformPoint(v + offset)).ToArray()).ToList();
         }
@@ -236,7 +317,14 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (Geometry.Raycast(collider.WorldPaths(), origin, dir, distance, out float hitDistance, out Vector2 normal))
+                List<Vector2[]> paths = collider.WorldPaths();
+                Vector2 end = origin + dir * Math.Min(distance, 1e6f);
+                if (Math.Max(origin.x, end.x) < collider.m_min.x || Math.Min(origin.x, end.x) > collider.m_max.x
+                    || Math.Max(origin.y, end.y) < collider.m_min.y || Math.Min(origin.y, end.y) > collider.m_max.y)
+                {
+                    continue;
+                }
+                if (Geometry.Raycast(paths, origin, dir, distance, out float hitDistance, out Vector2 normal))
                 {
                     hits.Add(new RaycastHit2D
                     {
@@ -266,7 +354,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (Geometry.Overlap(shape, other.WorldPaths()))
+                if (Collider2D.BoxesMeet(collider, other) && Geometry.Overlap(shape, other.WorldPaths()))
                 {
                     results[count++] = other;
                 }
@@ -289,11 +377,12 @@ namespace UnityEngine
                 }
                 if (body.velocity != Vector2.zero)
                 {
-                    body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
+                    body.transform.position += ClearStep(body, body.velocity * Time.deltaTime);
                 }
             }
 
             List<Collider2D> colliders = LiveColliders().ToList();
+            Rigidbody2D[] bodies = colliders.Select(c => c.attachedRigidbody).ToArray();
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {
@@ -304,12 +393,12 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    Rigidbody2D bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
+                    Rigidbody2D bodyA = bodies[i], bodyB = bodies[j];
                     if ((bodyA == null && bodyB == null) || (bodyA != null && bodyA == bodyB))
                     {
                         continue;
                     }
-                    if (Geometry.Overlap(a.WorldPaths(), b.WorldPaths()))
+                    if (Collider2D.BoxesMeet(a, b) && Geometry.Overlap(a.WorldPaths(), b.WorldPaths()))
                     {
                         now.Add(a.m_instanceId < b.m_instanceId ? (a, b) : (b, a));
                     }
@@ -336,6 +425,39 @@ namespace UnityEngine
                 Runtime.SendTrigger(a, b, kind);
                 Runtime.SendTrigger(b, a, kind);
             }
+        }
+
+        /// <summary>
+        /// A dynamic body's step, or the part of it along one axis, that brings none of its solid colliders into a
+        /// solid collider without a body that it was clear of; nothing if neither does.
+        /// </summary>
+        private static Vector3 ClearStep(Rigidbody2D body, Vector2 step)
+        {
+            List<Collider2D> own = body.bodyType != RigidbodyType2D.Dynamic ? new List<Collider2D>()
+                : body.GetComponentsInChildren<Collider2D>().Where(c => c.IsLive && !c.isTrigger && c.attachedRigidbody == body).ToList();
+            if (own.Count == 0)
+            {
+                return step;
+            }
+            List<Collider2D> walls = LiveColliders().Where(c => !c.isTrigger && c.attachedRigidbody == null).ToList();
+            foreach (Vector2 tried in new[] { step, new Vector2(step.x, 0f), new Vector2(0f, step.y) })
+            {
+                if (tried != Vector2.zero && !own.Any(c => walls.Any(wall => Enters(c, wall, tried))))
+                {
+                    return tried;
+                }
+            }
+            return Vector3.zero;
+        }
+
+        /// <summary>Whether the collider, moved by the step, would overlap the wall that it doesn't overlap now.</summary>
+        private static bool Enters(Collider2D collider, Collider2D wall, Vector2 step)
+        {
+            List<Vector2[]> moved = collider.WorldPaths().Select(path => path.Select(p => p + step).ToArray()).ToList();
+            wall.WorldPaths();
+            bool boxesMeet = collider.m_min.x + Math.Min(step.x, 0f) <= wall.m_max.x && collider.m_max.x + Math.Max(step.x, 0f) >= wall.m_min.x
+                && collider.m_min.y + Math.Min(step.y, 0f) <= wall.m_max.y && collider.m_max.y + Math.Max(step.y, 0f) >= wall.m_min.y;
+            return boxesMeet && Geometry.Overlap(moved, wall.WorldPaths()) && !Geometry.Overlap(collider.WorldPaths(), wall.WorldPaths());
         }
 
         internal static void Reset()
