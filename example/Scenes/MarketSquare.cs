@@ -1,7 +1,6 @@
 using UnityEngine;
 using Unwilling.Environment;
 using Unwilling.Isometric;
-using Unwilling.Transitions;
 
 namespace Unwilling.Example
 {
@@ -9,7 +8,8 @@ namespace Unwilling.Example
     {
         /// <summary>
         /// The market square (a quadrant of the centre): Harriet's stall, north of where the carriage stops, and the
-        /// street to Arthur's quarter at the south-west. Only what the shop and the map's travels need.
+        /// street to Arthur's quarter at the south-west. Only what the shop and the map's travels need. The square's
+        /// middle is at (73.54, 149.48), where NewDayTransition puts Arthur for the Saturday's gathering.
         /// </summary>
         [Scene("Central_b2")]
         private static void MarketSquare()
@@ -26,8 +26,13 @@ namespace Unwilling.Example
             counterCollider.size = new Vector2(3f, 3f);
             Build.Set(counter.AddComponent<InteractableObject>(), "m_objectName", "harriet_stall");
 
-            Street(quadrant, "Rich_a3", new Vector2(-8f, -5f), IsoVector2.IsoDir.SW);
+            Edges(quadrant, Vector2.zero, 20f);
+            Exit(quadrant, "Rich_a3", IsoVector2.IsoDir.SW);
             AddQuadrantParts(quadrant);
+
+            Vector3 offset = new Vector3(73.54f, 149.48f, 0f);
+            quadrant.Root.position += offset;
+            quadrant.Camera.transform.position += offset;
         }
 
         /// <summary>Arthur's quarter: its street to the market square, at its north-east edge.</summary>
@@ -38,20 +43,6 @@ namespace Unwilling.Example
             {
                 Exit(quadrant, "Central_b2", IsoVector2.IsoDir.NE);
             }
-        }
-
-        /// <summary>An edge of a quadrant that the player walks through into the next one.</summary>
-        private static void Street(Quadrant quadrant, string targetScene, Vector2 position, IsoVector2.IsoDir direction)
-        {
-            GameObject exit = Build.Object("Street_To_" + targetScene, quadrant.Root);
-            exit.transform.position = position;
-            BoxCollider2D exitCollider = exit.AddComponent<BoxCollider2D>();
-            exitCollider.isTrigger = true;
-            exitCollider.size = new Vector2(1f, 4f);
-            SceneChangeCollider sceneChange = exit.AddComponent<SceneChangeCollider>();
-            Build.Set(sceneChange, "m_targetScene", targetScene);
-            Build.Set(sceneChange, "m_direction", direction);
-            Build.AddTo(quadrant.Transitions, "m_sceneChangeColliders", sceneChange);
         }
     }
 }

@@ -3,7 +3,6 @@ using UnityEngine.Playables;
 using Unwilling.Character;
 using Unwilling.Environment;
 using Unwilling.Interior;
-using Unwilling.Isometric;
 using Unwilling.Missions;
 using Unwilling.ScriptableObjects;
 
@@ -18,7 +17,7 @@ namespace Unwilling.Example
         [Scene("Central_a2")]
         private static void CentralA2()
         {
-            Quadrant quadrant = BuildQuadrant("Central_a2", Vector2.zero, new Vector2(30f, 20f));
+            Quadrant quadrant = StoryQuadrant("Central_a2");
             Venue church = BuildVenue(quadrant, "Church", "Interior_Church", InteriorManager.InteriorToTransition.CHURCH,
                 new Vector2(0f, 6f), Assets.Load<InteriorTimetableDataSO>("Church_Timetable"));
             BoxCollider2D tower = Build.Add<BoxCollider2D>("Church_Tower", church.Manager.transform.parent);
@@ -36,7 +35,7 @@ namespace Unwilling.Example
 
             MissionObjectsManager missionObjects = Build.Add<MissionObjectsManager>("MissionObjectsManager", quadrant.Root);
             MissionNpc(missionObjects, "MYLES_SATURDAY", "MYLES", new Vector2(3f, 1f));
-            Street(quadrant, "Central_c2", new Vector2(10f, 4f), IsoVector2.IsoDir.NE);
+            LayoutExits(quadrant, "Central_c2");
             AddQuadrantParts(quadrant);
         }
 
@@ -97,13 +96,13 @@ namespace Unwilling.Example
         [Scene("Poor_d2")]
         private static void PoorD2()
         {
-            Quadrant quadrant = BuildQuadrant("Poor_d2", Vector2.zero, new Vector2(30f, 20f));
+            Quadrant quadrant = StoryQuadrant("Poor_d2");
             MissionObjectsManager missionObjects = Build.Add<MissionObjectsManager>("MissionObjectsManager", quadrant.Root);
             MissionNpc(missionObjects, "HARRIET_RITUAL", "HARRIET", new Vector2(0f, 2f));
             MissionThing(missionObjects, "BIG_CROWD_POOR", new Vector2(0f, 6f), "crowd_poor_big");
             MissionThing(missionObjects, "SMALL_CROWD_POOR", new Vector2(-4f, 4f), "crowd_poor_small");
             MissionNpc(missionObjects, "MYLES_SATURDAY", "MYLES", new Vector2(2f, 5f));
-            Street(quadrant, "Central_d3", new Vector2(8f, 5f), IsoVector2.IsoDir.NE);
+            LayoutExits(quadrant, "Central_d3");
             AddQuadrantParts(quadrant);
         }
 
@@ -111,13 +110,11 @@ namespace Unwilling.Example
         [Scene("Central_c2")]
         private static void CentralC2()
         {
-            Quadrant quadrant = BuildQuadrant("Central_c2", Vector2.zero, new Vector2(30f, 20f));
+            Quadrant quadrant = StoryQuadrant("Central_c2");
             MissionObjectsManager missionObjects = Build.Add<MissionObjectsManager>("MissionObjectsManager", quadrant.Root);
             MissionNpc(missionObjects, "August_acorralado", "AUGUST", new Vector2(-2f, 3f));
             MissionThing(missionObjects, "August_ded", new Vector2(-2f, 3f), "august_dead");
-            Street(quadrant, "Central_b2", new Vector2(-8f, 5f), IsoVector2.IsoDir.NW);
-            Street(quadrant, "Central_a2", new Vector2(-8f, -5f), IsoVector2.IsoDir.SW);
-            Street(quadrant, "Central_d3", new Vector2(8f, -5f), IsoVector2.IsoDir.SE);
+            LayoutExits(quadrant, "Central_b2", "Central_a2", "Central_d3");
             AddQuadrantParts(quadrant);
         }
 
@@ -125,12 +122,11 @@ namespace Unwilling.Example
         [Scene("Central_d3")]
         private static void CentralD3()
         {
-            Quadrant quadrant = BuildQuadrant("Central_d3", Vector2.zero, new Vector2(30f, 20f));
+            Quadrant quadrant = StoryQuadrant("Central_d3");
             MissionObjectsManager missionObjects = Build.Add<MissionObjectsManager>("MissionObjectsManager", quadrant.Root);
             MissionNpc(missionObjects, "HARRIET_UNDER_ARREST", "HARRIET", new Vector2(3f, 2f));
             MissionThing(missionObjects, "CAMA", new Vector2(-4f, 4f), "august_bed").gameObject.SetActive(true);
-            Street(quadrant, "Central_c2", new Vector2(-8f, 5f), IsoVector2.IsoDir.NW);
-            Street(quadrant, "Poor_d2", new Vector2(-8f, -5f), IsoVector2.IsoDir.SW);
+            LayoutExits(quadrant, "Central_c2", "Poor_d2");
             AddQuadrantParts(quadrant);
         }
 

@@ -1,16 +1,17 @@
+using System.Linq;
 using Pathfinding;
 using UnityEngine;
 using Unwilling.Character;
 using Unwilling.Environment;
-using Unwilling.Isometric;
+using Unwilling.ScriptableObjects;
 
 namespace Unwilling.Example
 {
     public static partial class Scenes
     {
         /// <summary>
-        /// The story's parts of the city scenes of others: Lucas in the street before Arthur's house, the street from
-        /// Arthur's quarter to the theater's (north-west), and the market square's street to the centre (south-east).
+        /// The story's parts of the city scenes of others: Lucas in the street before Arthur's house, the exit from
+        /// Arthur's quarter to the theater's (north-west), and the market square's exit to the centre (south-east).
         /// </summary>
         [QuadrantPart]
         private static void StoryParts(Quadrant quadrant)
@@ -20,11 +21,29 @@ namespace Unwilling.Example
                 case "Rich_a3":
                     // In the street, a few steps south of the house's door
                     StoryNpc("LUCAS", quadrant.Root, (Vector2)quadrant.Home.Exterior.transform.position + new Vector2(-0.45f, -5.2f));
-                    Street(quadrant, "Rich_a1", (Vector2)quadrant.Home.Exterior.transform.position + new Vector2(-6f, 6f), IsoVector2.IsoDir.NW);
+                    LayoutExits(quadrant, "Rich_a1");
                     break;
                 case "Central_b2":
-                    Street(quadrant, "Central_c2", new Vector2(8f, -5f), IsoVector2.IsoDir.SE);
+                    LayoutExits(quadrant, "Central_c2");
                     break;
+            }
+        }
+
+        /// <summary>A quadrant of the story's places: its base (BuildQuadrant) inside the edges of a city's quadrant.</summary>
+        public static Quadrant StoryQuadrant(string name)
+        {
+            Quadrant quadrant = BuildQuadrant(name, Vector2.zero, new Vector2(30f, 20f));
+            Edges(quadrant, Vector2.zero, 24f);
+            return quadrant;
+        }
+
+        /// <summary>The exits of a quadrant to the neighbours given, each in the edge where the city's layout (City_Nodes_Data) has it.</summary>
+        public static void LayoutExits(Quadrant quadrant, params string[] neighbours)
+        {
+            CityNodesDataSO.CityNode node = Assets.Load<CityNodesDataSO>("City_Nodes_Data").CityNodes.Single(n => n.quadrantName == quadrant.Name);
+            foreach (string neighbour in neighbours)
+            {
+                Exit(quadrant, neighbour, node.quadrantNeighbours.Single(n => n.name == neighbour).direction);
             }
         }
 

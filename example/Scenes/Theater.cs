@@ -30,7 +30,7 @@ namespace Unwilling.Example
         [Scene("Rich_a1")]
         private static void RichA1()
         {
-            Quadrant quadrant = BuildQuadrant("Rich_a1", Vector2.zero, new Vector2(30f, 20f));
+            Quadrant quadrant = StoryQuadrant("Rich_a1");
             Venue theater = BuildVenue(quadrant, "Theater", "Interior_Theater_Lobby", InteriorManager.InteriorToTransition.OPERA_THEATER,
                 new Vector2(0f, 6f), Assets.Load<InteriorTimetableDataSO>("Theater_Timetable"));
             GameObject lobby = theater.Interior;
@@ -56,7 +56,7 @@ namespace Unwilling.Example
             MissionThing(missionObjects, "THEATER_ENTRANCE", new Vector2(0f, 3.2f), "theater_entrance_lit");
             MissionThing(missionObjects, "THEATER_FIRE", new Vector2(0f, 6f), "theater_fire");
             MissionThing(missionObjects, "THEATER_FIRE_CROWD", new Vector2(-6f, -3f), "theater_fire_crowd");
-            Street(quadrant, "Rich_a3", new Vector2(10f, -6f), IsoVector2.IsoDir.SE);
+            LayoutExits(quadrant, "Rich_a3");
             AddQuadrantParts(quadrant);
         }
 

@@ -3,6 +3,7 @@ using Unwilling.Character;
 using Unwilling.Ink;
 using Unwilling.Interior;
 using Unwilling.Missions;
+using Unwilling.Scenes;
 using Unwilling.Timer;
 using Unwilling.UI.Notebook;
 using Xunit;
@@ -56,7 +57,7 @@ namespace Unwilling.Tests
                 game.Run("wait 36");
                 Assert.Contains("\"You came at last. The master waits below. Follow me.\"", game.Look());
                 Assert.Equal(true, InkManager.Instance.GetVarState("verdad_sirviente"));
-                game.Run("A", "wait 22");
+                game.Run("A", "wait 24");
                 Assert.Contains("\"Henry came too. He did not understand.\"", game.Look());
                 game.Run("A", "wait 3");
                 Assert.Equal("start", InkManager.Instance.GetVarState("helper_pause_truth"));
@@ -90,6 +91,27 @@ namespace Unwilling.Tests
                 game.Run("wait 3", "A", "wait 3");
                 Assert.Contains("[theater_fire_crowd]", game.Look());
                 Assert.Equal(true, InkManager.Instance.GetVarState("theater_transition"));
+                Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+            }
+        }
+
+        [Fact]
+        public void OnTheTwentiethNightTheBellsCallArthurToTheMarketSquare()
+        {
+            using (GameSession game = new GameSession())
+            {
+                StoryTests.NewGameInTheStreet(game);
+                GlobalTime.Instance.DebugAdvanceDay(20);
+                GlobalTime.Instance.SetHourAndMinutes(21, 29);
+                game.Run("wait 4");
+                Assert.Contains("\"The bells ring all over the city. Everyone is called to the market square.\"", game.Look());
+                game.Run("A", "wait 3");
+
+                // Where the game's code puts him: in the square, before Harriet's stall
+                Assert.Equal("Central_b2", GameSceneManager.Instance.ActiveSceneGraphics);
+                Assert.InRange(Vector2.Distance(GameObject.Find("Harriet_Stall").transform.position, PlayerController.Instance.transform.position), 0f, 2f);
+                Assert.Contains("[harriet_stall]", game.Look());
+                Assert.Equal("fundidoon", InkManager.Instance.GetVarState("sabado_rico_helper"));
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
             }
         }

@@ -5,9 +5,10 @@ using Unwilling.Environment;
 using Unwilling.Ink;
 using Unwilling.Interior;
 using Unwilling.Missions;
-using Unwilling.Save;
+using Unwilling.Scenes;
 using Unwilling.Timer;
 using Unwilling.Transitions;
+using Unwilling.UI;
 using Unwilling.UI.Notebook;
 using Unwilling.UI.Pause;
 using Unwilling.Utils;
@@ -26,7 +27,7 @@ namespace Unwilling.Tests
             {
                 NewGameInTheStreet(game);
                 GlobalTime.Instance.SetHourAndMinutes(9, 0);
-                game.Run("wait 0.5", "hold DOWN 1.45", "wait 0.5", "A", "wait 3");
+                game.Run("wait 0.5", "hold DOWN 0.5", "wait 0.5", "A", "wait 3");
                 Assert.Contains("\"There you are. I have been waiting for someone to walk with.\"", game.Look());
 
                 game.Run("A", "wait 3", "A", "wait 3");
@@ -53,6 +54,11 @@ namespace Unwilling.Tests
                 Assert.Contains("\"Lucas's walk\"", notebook);
                 Assert.Contains("\"Lucas asked me to walk three streets of the rich quarter before night.\"", notebook);
                 Assert.Contains("[notebook_unread]", notebook);
+
+                // A street of the rich quarter walked: west below Emily's house, north, then north-west into the theater's
+                game.Run("B", "wait 2", "hold UP 0.4", "hold LEFT 3.8", "hold UP 2", "hold UP+LEFT 1.5", "wait 4");
+                Assert.Equal("Rich_a1", GameSceneManager.Instance.ActiveSceneGraphics);
+                Assert.Equal(2, InkManager.Instance.GetVarState("lucas_paseo_rico_conteo"));
                 Assert.Empty(game.Exceptions);
             }
         }
@@ -63,7 +69,7 @@ namespace Unwilling.Tests
             using (GameSession game = new GameSession())
             {
                 NewGameInTheStreet(game);
-                game.Run("hold DOWN 1.45", "wait 0.5", "A", "wait 3");
+                game.Run("hold DOWN 0.5", "wait 0.5", "A", "wait 3");
                 Assert.Equal("off", InkManager.Instance.GetVarState("lucas_paseo_rico"));
                 Assert.DoesNotContain("waiting for someone to walk with", game.Look());
                 // B leaves the chat at once
@@ -150,7 +156,7 @@ namespace Unwilling.Tests
             {
                 NewGameInTheStreet(game);
                 GlobalTime.Instance.SetHourAndMinutes(17, 50);
-                Travel(game, "Rich_a1", new Vector2(-3f, -1f));
+                Travel(game, "Rich_a1", new Vector2(-3f, 0f));
                 Assert.DoesNotContain("[theater_entrance_lit]", game.Look());
                 game.Run("wait 8");
                 Assert.Equal("on", InkManager.Instance.GetVarState("theater_play"));
@@ -158,7 +164,29 @@ namespace Unwilling.Tests
             }
         }
 
-        /// <summary>A new game, woken in Arthur's bed, then out in the street before his house at 8:05 on day 1.</summary>
+        [Fact]
+        public void ATextOnAKnotThatTheStoryLacksEndsAsATalkEndsAndItsEventRunsOnce()
+        {
+            using (GameSession game = new GameSession())
+            {
+                NewGameInTheStreet(game);
+                int runs = 0;
+                TimedEventsManager.Instance.AddEvent(() =>
+                {
+                    // A second run would be the text's end calling the event again from within it
+                    if (++runs == 1)
+                    {
+                        UIManager.Instance.StartJustText("NO_SUCH_KNOT");
+                    }
+                });
+                game.Run("wait 3");
+                Assert.Equal(1, runs);
+                Assert.Equal(UIManager.UIState.OFF, UIManager.Instance.State);
+                Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+            }
+        }
+
+        /// <summary>A new game, woken in Arthur's bed, then out by his house's door into the street at 8:06 on day 1.</summary>
         internal static void NewGameInTheStreet(GameSession game)
         {
             game.ToMainMenu();
@@ -168,10 +196,9 @@ namespace Unwilling.Tests
             {
                 game.Run("A", "wait 1.5");
             }
-            game.Run("wait 6");
-            // The house's door is the city's: the player steps out as a save made in the street puts him
-            SaveGameManager.Instance.HasLeftHouse = true;
-            PlayerController.Instance.SetInterior(InteriorManager.InteriorToTransition.EXTERIOR);
+            // To the door and out (A), then A closes the controls' sheet shown the first time
+            game.Run("wait 6", "hold DOWN 0.6", "hold RIGHT 0.3", "A", "wait 4", "A", "wait 1");
+            Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, PlayerController.Instance.CurrentInterior);
         }
 
         /// <summary>

@@ -18,11 +18,11 @@ namespace Unwilling.Tests
             {
                 StoryTests.NewGameInTheStreet(game);
                 GlobalTime.Instance.SetHourAndMinutes(18, 0);
-                StoryTests.Travel(game, "Rich_a1", new Vector2(-3f, -1f));
+                StoryTests.Travel(game, "Rich_a1", new Vector2(-3f, 0f));
                 Assert.Contains("[theater_entrance_lit]", game.Look());
 
                 // The booth sells the ticket; the usher takes it at the door
-                game.Run("hold UP 0.9", "wait 0.5", "A", "wait 3", "A", "wait 3", "A", "wait 3");
+                game.Run("hold UP 0.5", "wait 0.5", "A", "wait 3", "A", "wait 3", "A", "wait 3");
                 Assert.Equal(true, InkManager.Instance.GetVarState("entrada_teatro"));
                 game.Run("hold RIGHT 0.9", "hold UP 0.3", "wait 0.5", "A", "wait 3");
                 Assert.Contains("\"Good evening. Your ticket, please.\"", game.Look());

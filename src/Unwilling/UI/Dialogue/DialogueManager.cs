@@ -200,13 +200,7 @@ namespace Unwilling.UI.Dialogue
             m_activeSide = SpeakerSide.NONE;
             m_currentSpeaker = storyType == StoryType.DESCRIPTION || m_rightSpeaker == string.Empty ? m_leftSpeaker : m_rightSpeaker;
 
-            if (!string.IsNullOrEmpty(knot) && !Singleton<InkManager>.Instance.GoToKnot(knot))
-            {
-                m_isStoryRunning = false;
-                callback?.Invoke();
-                return;
-            }
-
+            bool hasKnot = string.IsNullOrEmpty(knot) || Singleton<InkManager>.Instance.GoToKnot(knot);
             m_isStoryRunning = true;
             int storyId = m_storyId;
 
@@ -217,6 +211,12 @@ namespace Unwilling.UI.Dialogue
             {
                 if (storyId != m_storyId)
                 {
+                    return;
+                }
+                if (!hasKnot)
+                {
+                    // A knot that the story lacks: the talk ends as one without lines does
+                    EndStory();
                     return;
                 }
                 if (m_allowInstantExit)
