@@ -94,6 +94,7 @@ namespace Unwilling.Example
             Build.Add<EndingManager>("EndingManager");
             Build.Add<CityPathfinder>("CityPathfinder");
             Build.Add<ObjectDataManager>("ObjectDataManager");
+            Build.Add<TheaterBurns>("TheaterBurns");
 
             InkManager ink = Build.Object("InkManager", null, false).AddComponent<InkManager>();
             string[] languages = { null, "Spanish", "French", "Italian", "Greek", "Chinese", "Korean", "Japanese" };
