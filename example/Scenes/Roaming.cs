@@ -48,6 +48,17 @@ namespace Unwilling.Example
                 }
             },
             {
+                "Rich_a1", new RoamArea
+                {
+                    Center = new Vector2(6f, -3f),
+                    CenterSize = new Vector2(6f, 2f),
+                    Exits = new[] { (IsoVector2.IsoDir.SE, new Vector2(12.5f, -4f)) },
+                    Places = new (string, Vector2)[0],
+                    ShadowSpawns = new[] { new Vector2(4f, -3f), new Vector2(8f, -3f) },
+                    Houses = new (string, IsoVector2.IsoDir, Vector2)[0]
+                }
+            },
+            {
                 "Rich_c1", new RoamArea
                 {
                     Center = new Vector2(0f, -1f),

@@ -8,6 +8,7 @@ using Unwilling.Interior;
 using Unwilling.Isometric;
 using Unwilling.ScriptableObjects;
 using Unwilling.TheaterPlay;
+using Unwilling.UI;
 
 namespace Unwilling.Example
 {
@@ -19,6 +20,44 @@ namespace Unwilling.Example
         public GameObject Interior;
         public InteriorManager Manager;
         public InteriorChangeCollider Door;
+    }
+
+    /// <summary>
+    /// Stands for the dialogue track at the top of the play's timelines (engine scene data): when the director's time
+    /// on an act passes the track's clip, the timeline waits while the act's conversation runs with the attendant, as
+    /// the director's own conversations do, and goes on when it ends; the player stays in his seat.
+    /// </summary>
+    public sealed class TheaterActDialogue : MonoBehaviour
+    {
+        [SerializeField] private PlayableDirector m_director;
+        [SerializeField] private List<NpcController> m_attendantNPC = new List<NpcController>();
+        [SerializeField] private List<string> m_acts = new List<string>();
+        [SerializeField] private List<string> m_actKnots = new List<string>();
+        [SerializeField] private float m_clipStart;
+
+        private PlayableAsset m_actStarted;
+
+        private void Update()
+        {
+            if (m_director.state != PlayState.Playing || m_director.playableAsset == m_actStarted || m_director.time < m_clipStart)
+            {
+                return;
+            }
+            m_actStarted = m_director.playableAsset;
+            int act = m_acts.IndexOf(m_actStarted.name);
+            if (act < 0)
+            {
+                return;
+            }
+            m_director.Pause();
+            PlayerController.Instance.StopPlayer();
+            UIManager.Instance.StartConversation(PlayerController.Instance, m_attendantNPC, m_actKnots[act], true, false, delegate
+            {
+                UIManager.Instance.ConversationInCinematicHasEnded();
+                PlayerController.Instance.StopPlayer();
+                m_director.Resume();
+            });
+        }
     }
 
     public static partial class Scenes
@@ -58,6 +97,13 @@ namespace Unwilling.Example
             MissionThing(missionObjects, "THEATER_FIRE_CROWD", new Vector2(-6f, -3f), "theater_fire_crowd");
             LayoutExits(quadrant, "Rich_a3");
             AddQuadrantParts(quadrant);
+
+            // The roaming's theater door (where the thrown-out player stands) and the node in the lobby where the
+            // player stands after the first act
+            AreaRoamManager roaming = quadrant.Root.GetComponentInChildren<AreaRoamManager>(true);
+            Build.AddTo(roaming, "m_interiorEntries", theater.Door);
+            Node("Node_Theater_Entrance", roaming.transform.parent, new Vector2(0f, 4.1f), AreaNode.NodeType.TELEPORT, "THEATER_ENTRANCE",
+                IsoVector2.IsoDir.N, roaming, "m_teleportHelpers");
         }
 
         /// <summary>
@@ -106,6 +152,12 @@ namespace Unwilling.Example
             Build.AddTo(manager, "m_furniturefirstScene", firstSceneProps);
             Build.AddTo(manager, "m_furnitureSecondScene", secondSceneProps.transform);
             Build.AddTo(manager, "m_furniturePlaces", Vector3.zero);
+            TheaterActDialogue dialogueTrack = director.AddComponent<TheaterActDialogue>();
+            Build.Set(dialogueTrack, "m_director", director.GetComponent<PlayableDirector>());
+            Build.AddTo(dialogueTrack, "m_attendantNPC", attendant);
+            Build.Set(dialogueTrack, "m_acts", new List<string> { "First_Act", "Second_Act" });
+            Build.Set(dialogueTrack, "m_actKnots", new List<string> { "ACT_1_PLAY", "ACT_2_PLAY" });
+            Build.Set(dialogueTrack, "m_clipStart", 20f);
             director.SetActive(true);
             AddQuadrantParts(show);
         }

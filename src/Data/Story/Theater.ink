@@ -25,7 +25,7 @@ ATTENDANT: The play begins at eight. I will call you.
 
 // The attendant's calls in the lobby (TheaterPlayManager), then the play
 === PLAY_WARNING_0 ===
-ATTENDANT: Ladies and gentlemen, the play begins in half an hour.
+{pause_helper == "parto": ATTENDANT: The intermission is ending, ladies and gentlemen.|ATTENDANT: Ladies and gentlemen, the play begins in half an hour.}
 
 === PLAY_WARNING_1 ===
 ATTENDANT: A quarter of an hour, ladies and gentlemen.
@@ -38,6 +38,23 @@ ATTENDANT: To your seats, please. The curtain rises.
 
 === START_ACT_2 ===
 ATTENDANT: The second act begins. To your seats, please.
+
+// The acts (the dialogue track of each act's timeline in Theater_Play): the seated player dozes off or interrupts
+=== ACT_1_PLAY ===
+PLAYER: The King speaks and speaks from his palace of Carcosa. The seat is soft, the hall warm and dark.
+PLAYER: My eyes are closing...
+* [PLAYER: Let them close.]
+    ~ pause_helper = "perfecto"
+    ~ teatro_interrupcion = "dormir"
+    PLAYER: Only for a moment.
+* [PLAYER: Shout at the actors to wake up the play.]
+    ~ teatro_interrupcion = "echar"
+    ATTENDANT: Sir! You are disturbing the play. Out, at once.
+
+=== ACT_2_PLAY ===
+PLAYER: By the lake of Hali, Cassilda sings, and the masks come off. All but one.
+~ pause_helper = "fin"
+PLAYER: The stranger wears no mask. That is his face.
 
 === END_ACT_1_PLAY ===
 ATTENDANT: Intermission. The second act begins at half past nine.

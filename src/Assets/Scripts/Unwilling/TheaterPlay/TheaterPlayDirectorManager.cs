@@ -204,7 +204,7 @@ namespace Unwilling.TheaterPlay
                         FadeTransition.FadeFromBlackCallback(delegate
                         {
                             PlayerController.Instance.EnablePlayerFreeRoam();
-                            UIManager.Instance.ConversationHasEnded();
+                            UIManager.Instance.ConversationInCinematicHasEnded();
                             GlobalTime.Instance.SetTimePaused(false);
 
                             m_timerToStartSecondAct = true;
@@ -306,6 +306,7 @@ namespace Unwilling.TheaterPlay
                         TransitionManager.ChangeScene();
 
                         GlobalTime.Instance.SetHourAndMinutes(20, 00);
+                        GlobalTime.Instance.SetTimePaused(false);
                     });
 
                 });
