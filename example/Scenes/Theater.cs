@@ -24,8 +24,9 @@ namespace Unwilling.Example
 
     /// <summary>
     /// Stands for the dialogue track at the top of the play's timelines (engine scene data): when the director's time
-    /// on an act passes the track's clip, the timeline waits while the act's conversation runs with the attendant, as
-    /// the director's own conversations do, and goes on when it ends; the player stays in his seat.
+    /// on an act passes the track's clip, the timeline waits while the act's conversation runs (the player beside the
+    /// attendant, through the UIManager as the director's own conversations), and goes on when it ends; the player
+    /// stays in his seat.
     /// </summary>
     public sealed class TheaterActDialogue : MonoBehaviour
     {
@@ -51,7 +52,7 @@ namespace Unwilling.Example
             }
             m_director.Pause();
             PlayerController.Instance.StopPlayer();
-            UIManager.Instance.StartConversation(PlayerController.Instance, m_attendantNPC, m_actKnots[act], true, false, delegate
+            UIManager.Instance.StartConversation(PlayerController.Instance, m_attendantNPC, m_actKnots[act], false, false, delegate
             {
                 UIManager.Instance.ConversationInCinematicHasEnded();
                 PlayerController.Instance.StopPlayer();
