@@ -39,25 +39,10 @@ namespace Unwilling.Tests
 
         private static UIManager.UIState State => UIManager.Instance.State;
 
-        /// <summary>A new game for Ana, through the dream, free to walk in Arthur's house (by his bed, at 8:00).</summary>
-        private static GameSession AtHome()
-        {
-            GameSession game = new GameSession();
-            game.ToMainMenu();
-            game.Run("A", "wait 3", "A", "wait 3", "type Ana", "START", "wait 3", "A", "wait 2", "A", "wait 2", "A", "wait 6", "A", "wait 1", "A", "wait 5");
-            for (int i = 0; i < 20 && !GameSession.LoadedScenes.Contains("Rich_a3"); i++)
-            {
-                game.Run("A", "wait 1.5");
-            }
-            game.Run("wait 6");
-            Assert.Equal(PlayerController.PlayerState.FREE_ROAM, Player.State);
-            return game;
-        }
-
         /// <summary>Out of the house by its door, the first time (the controls sheet shown, then closed): at (4, -1.2).</summary>
         private static GameSession InTheStreet()
         {
-            GameSession game = AtHome();
+            GameSession game = Day.AtHome();
             game.Run("hold DOWN 0.6", "hold RIGHT 0.3", "A", "wait 4", "A", "wait 1");
             Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
             Assert.Equal(UIManager.UIState.OFF, State);
@@ -83,7 +68,7 @@ namespace Unwilling.Tests
         [Fact]
         public void WalkingGoesInEightIsometricDirectionsAtTheCodesSpeedUntilAWall()
         {
-            using (GameSession game = AtHome())
+            using (GameSession game = Day.AtHome())
             {
                 CharacterAnimationController animation = Player.GetComponent<CharacterAnimationController>();
                 List<IsoVector2.IsoDir> faced = new List<IsoVector2.IsoDir>();
@@ -120,7 +105,7 @@ namespace Unwilling.Tests
         [Fact]
         public void ANearATargetOpensItsDocumentNewspaperDescriptionWindowOrConversation()
         {
-            using (GameSession game = AtHome())
+            using (GameSession game = Day.AtHome())
             {
                 // Henrietta's letter on the desk: a document (the first one shows the document's help first)
                 game.Run("hold UP 0.35", "hold RIGHT 0.8", "A", "wait 2", "A", "wait 2");
@@ -343,7 +328,7 @@ namespace Unwilling.Tests
         [Fact]
         public void TheHudShowsTheControllersButtonsAndLightsAWhenSomethingIsAtHand()
         {
-            using (GameSession game = AtHome())
+            using (GameSession game = Day.AtHome())
             {
                 HudButtons hud = GameSession.Find<HudButtons>();
                 Image a = GameSession.Field<Image>(hud, "m_A_ButtonSelectedOverlay"), b = GameSession.Field<Image>(hud, "m_B_Button");
@@ -389,7 +374,7 @@ namespace Unwilling.Tests
         [Fact]
         public void TheMusicFollowsThePlayerAndTheStreetReactsToHim()
         {
-            using (GameSession game = AtHome())
+            using (GameSession game = Day.AtHome())
             {
                 // The district's music starts at the door the first time out, on the day's number
                 Assert.DoesNotContain(RuntimeManager.Instances, i => i.Path == "event:/Music/MainMusic");

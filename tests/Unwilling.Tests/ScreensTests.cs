@@ -40,22 +40,6 @@ namespace Unwilling.Tests
             return game;
         }
 
-        /// <summary>A new game for Ana (the first photo and pronoun, saving each morning), through the dream to
-        /// Arthur's house, free to walk.</summary>
-        private static GameSession AtHome()
-        {
-            GameSession game = new GameSession();
-            game.ToMainMenu();
-            game.Run("A", "wait 3", "A", "wait 3", "type Ana", "START", "wait 3", "A", "wait 2", "A", "wait 2", "A", "wait 6", "A", "wait 1", "A", "wait 5");
-            for (int i = 0; i < 20 && !GameSession.LoadedScenes.Contains("Rich_a3"); i++)
-            {
-                game.Run("A", "wait 1.5");
-            }
-            game.Run("wait 6");
-            Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
-            return game;
-        }
-
         private static UIManager.UIState State => UIManager.Instance.State;
 
         private static InventoryModel Inventory => InventoryModel.Instance;
@@ -83,7 +67,7 @@ namespace Unwilling.Tests
         [Fact]
         public void CoatShowsTheThingsAndTheMoneyAndUsesTheSelectedOne()
         {
-            using (GameSession game = AtHome())
+            using (GameSession game = Day.AtHome())
             {
                 game.Run("Y", "wait 2");
                 string coat = game.Look();
@@ -115,7 +99,7 @@ namespace Unwilling.Tests
         [Fact]
         public void ArchiveListsDocumentsAndNewspapersAndOpensThem()
         {
-            using (GameSession game = AtHome())
+            using (GameSession game = Day.AtHome())
             {
                 game.Run("Y", "wait 2", "RIGHT", "wait 0.5", "A", "wait 3");
                 Assert.Equal(UIManager.UIState.PAPERS, State);
@@ -150,7 +134,7 @@ namespace Unwilling.Tests
         [Fact]
         public void DocumentPagesComeFromTheStoryAndNewspapersPrintTheDaysPrices()
         {
-            using (GameSession game = AtHome())
+            using (GameSession game = Day.AtHome())
             {
                 PlayerPrefs.SetInt("DocumentTutorial", 1);
                 game.Run("Y", "wait 2", "RIGHT", "wait 0.5", "A", "wait 3", "DOWN", "wait 1", "A", "wait 3", "Y", "wait 1");
@@ -439,7 +423,7 @@ namespace Unwilling.Tests
         [Fact]
         public void CoatGridMovesByRowsPastItsThirdRow()
         {
-            using (GameSession game = AtHome())
+            using (GameSession game = Day.AtHome())
             {
                 foreach (string item in new[] { "cerillas", "fotografia", "monedero_viejo", "entrada_teatro", "medicina", "lupa", "thomas_club_tarjeta" })
                 {
