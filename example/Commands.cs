@@ -10,11 +10,23 @@ namespace Unwilling.Example
     /// <summary>
     /// The typed commands: a button name presses it for a frame; `hold BUTTON[+BUTTON...] SECONDS` holds buttons;
     /// `type TEXT` types into the focused input field; `key KEY` presses a key of the keyboard (Unity's KeyCode name)
-    /// for a frame; `wait SECONDS` runs frames; `look` prints the screen; `quit` ends. Lines starting with # are comments.
+    /// for a frame; `pad KIND` plugs in a pad, `pad BUTTON` presses its button; `click TEXT` clicks the mouse on a visible
+    /// text; `wait SECONDS` runs frames; `look` prints the screen; `quit` ends. Lines starting with # are comments.
     /// </summary>
     public class Commands
     {
-        public const string Help = "A B X Y START SELECT ENTER ESC UP DOWN LEFT RIGHT LB RB L3 R3 | hold BUTTON[+BUTTON...] SECONDS | type TEXT | key KEY | wait SECONDS | look | quit";
+        public const string Help = "A B X Y START SELECT ENTER ESC UP DOWN LEFT RIGHT LB RB L3 R3 | hold BUTTON[+BUTTON...] SECONDS | type TEXT | key KEY | pad xbox|sony|nintendo | pad BUTTON | click TEXT | wait SECONDS | look | quit";
+
+        /// <summary>The pads that `pad KIND` plugs in, by the names that their drivers give (InputRewiredManager tells them apart by these).</summary>
+        public static readonly Dictionary<string, string> Pads = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "xbox", "xbox controller" },
+            { "sony", "Sony DualShock 4" },
+            { "nintendo", "Joy-Con (R)" }
+        };
+
+        /// <summary>A pad's buttons in Unity's order: `pad A` presses joystick button 0, `pad R3` button 9.</summary>
+        public static readonly string[] PadButtons = { "A", "B", "X", "Y", "LB", "RB", "SELECT", "START", "L3", "R3" };
 
         /// <summary>The keys of each button: the keyboard's (as the game's input map has them) and the pad's.</summary>
         public static readonly Dictionary<string, KeyCode[]> Buttons = new Dictionary<string, KeyCode[]>(StringComparer.OrdinalIgnoreCase)
@@ -93,6 +105,16 @@ namespace Unwilling.Example
                         m_output.WriteLine("Unknown key '" + argument + "' (a KeyCode name: F1, Tab, Space...).");
                     }
                     break;
+                case "pad":
+                    Pad(argument);
+                    break;
+                case "click":
+                    if (!Engine.Click(argument))
+                    {
+                        m_output.WriteLine("Nothing on screen shows '" + argument + "' to click.");
+                    }
+                    Engine.Step();
+                    break;
                 case "quit":
                     m_quit = true;
                     break;
@@ -134,6 +156,25 @@ namespace Unwilling.Example
                 keys.AddRange(buttonKeys);
             }
             Press(keys, Math.Max(1, Mathf.CeilToInt(seconds / Engine.FrameTime - 0.001f)));
+        }
+
+        /// <summary>`pad KIND` plugs in a pad of that kind (in place of the one plugged in); `pad BUTTON` presses its button.</summary>
+        private void Pad(string argument)
+        {
+            int button = Array.FindIndex(PadButtons, b => b.Equals(argument, StringComparison.OrdinalIgnoreCase));
+            if (Pads.TryGetValue(argument, out string name))
+            {
+                Rewired.ReInput.ConnectJoystick(name);
+                Engine.Step();
+            }
+            else if (button >= 0 && UnityEngine.Input.GetJoystickNames().Length > 0)
+            {
+                Press(new[] { KeyCode.Joystick1Button0 + button }, 1);
+            }
+            else
+            {
+                m_output.WriteLine("Usage: pad xbox|sony|nintendo (plugs one in), then pad BUTTON (" + string.Join(" ", PadButtons) + ")");
+            }
         }
 
         /// <summary>Holds the keys for the frames given, then runs the frame that releases them.</summary>

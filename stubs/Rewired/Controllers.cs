@@ -1,5 +1,6 @@
-// Stand-in for Rewired's controllers and maps (see ReInput for the built-in configuration): the one controller here
-// is the keyboard of the engine stand-in; a ControllerMap holds its bindings of actions to keys.
+// Stand-in for Rewired's controllers and maps (see ReInput for the built-in configuration): the controllers here
+// are the keyboard of the engine stand-in and the joystick that the host plugs in; a ControllerMap holds a
+// controller's bindings of actions to keys (a pad's buttons are keys of UnityEngine.Input too).
 using System;
 using System.Collections.Generic;
 using System.Linq;

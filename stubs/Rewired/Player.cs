@@ -1,6 +1,7 @@
-// Stand-in for Rewired's Player: its actions are read from the keyboard of the engine stand-in through the enabled
-// maps it holds (player 0 holds the built-in keyboard maps, see ReInput). GetButton reads Input.GetKey of the mapped
-// key, GetButtonDown Input.GetKeyDown, GetButtonUp Input.GetKeyUp; axes are digital (−1, 0, 1).
+// Stand-in for Rewired's Player: its actions are read from the keyboard (and the pad's buttons) of the engine
+// stand-in through the enabled maps it holds (player 0 holds the built-in keyboard maps, and the pad maps while a
+// joystick is plugged in, see ReInput). GetButton reads Input.GetKey of the mapped key, GetButtonDown
+// Input.GetKeyDown, GetButtonUp Input.GetKeyUp; axes are digital (−1, 0, 1).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -11,13 +12,13 @@ namespace Rewired
     {
         private static readonly HashSet<string> s_reportedUnknownActions = new HashSet<string>();
 
-        private readonly List<ControllerMap> m_maps = new List<ControllerMap>();
+        internal readonly List<ControllerMap> m_maps = new List<ControllerMap>();
 
         internal Player(bool hasKeyboard)
         {
             if (hasKeyboard)
             {
-                m_maps.AddRange(ReInput.CreateKeyboardMaps());
+                m_maps.AddRange(ReInput.CreateMaps(ReInput.Keyboard, ReInput.KeyboardMapTable));
             }
             controllers = new ControllerHelper(this);
         }
@@ -41,7 +42,7 @@ namespace Rewired
             return Mathf.Clamp(value, -1f, 1f);
         }
 
-        /// <summary>The keyboard while a key of the action is held (in an enabled map); else an empty list.</summary>
+        /// <summary>The controllers (keyboard, then pad) holding a key of the action in an enabled map; else an empty list.</summary>
         public IList<InputActionSourceData> GetCurrentInputSources(string actionName)
         {
             List<InputActionSourceData> sources = new List<InputActionSourceData>();

@@ -1,7 +1,8 @@
 // Stand-in for Rewired's entry point (ReInput) and for its input configuration, which is made in Rewired's editor
 // and which we don't have: here it is a built-in default, the keyboard maps of KeyboardMapTable below, read from the
-// keyboard of the engine stand-in (UnityEngine.Input). No joystick is ever connected, so the controller events
-// are never raised. Host-facing (not part of Rewired): DefaultKeyboardMap, KeyForAction, Reset.
+// keyboard of the engine stand-in (UnityEngine.Input), and the pad maps of PadMapTable for the one joystick that the
+// host plugs in (ConnectJoystick), read from its buttons there. Host-facing (not part of Rewired): DefaultKeyboardMap,
+// KeyForAction, ConnectJoystick, Reset.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,7 +41,7 @@ namespace Rewired
         ///                                       compares its inspector field with; mapped like Interact Button)
         /// </code>
         /// </summary>
-        private static readonly (string action, KeyCode key, Pole pole)[] KeyboardMapTable =
+        internal static readonly (string action, KeyCode key, Pole pole)[] KeyboardMapTable =
         {
             ("Interact Button", KeyCode.S, Pole.Positive),
             ("Cancel Button", KeyCode.D, Pole.Positive),
@@ -65,6 +66,24 @@ namespace Rewired
             ("Interaction Button", KeyCode.S, Pole.Positive)
         };
 
+        /// <summary>
+        /// The built-in pad maps: action → the joystick's button, numbered as Unity numbers a pad's (the game's other
+        /// input map, Crazy_Chickens' InputManager, has them so): A 0, B 1, X 2, Y 3, LB 4, RB 5, Back 6, Start 7.
+        /// The first joystick's buttons are read through UnityEngine.Input as KeyCode.Joystick1Button0 on.
+        /// </summary>
+        private static readonly (string action, KeyCode key, Pole pole)[] PadMapTable =
+        {
+            ("Interact Button", KeyCode.Joystick1Button0, Pole.Positive),
+            ("Cancel Button", KeyCode.Joystick1Button1, Pole.Positive),
+            ("Notebook Button", KeyCode.Joystick1Button2, Pole.Positive),
+            ("Inventory Button", KeyCode.Joystick1Button3, Pole.Positive),
+            ("Start Button", KeyCode.Joystick1Button7, Pole.Positive),
+            ("Select Button", KeyCode.Joystick1Button6, Pole.Positive),
+            ("Right Bumper", KeyCode.Joystick1Button5, Pole.Positive),
+            ("Left Bumper", KeyCode.Joystick1Button4, Pole.Positive),
+            ("Interaction Button", KeyCode.Joystick1Button0, Pole.Positive)
+        };
+
         /// <summary>The category of the built-in keyboard map.</summary>
         public const string DefaultCategory = "Default";
 
@@ -77,12 +96,15 @@ namespace Rewired
 
         internal static readonly Controller Keyboard = new Controller(0, ControllerType.Keyboard, "Keyboard");
 
+        /// <summary>The joystick plugged in (id 0, the first of UnityEngine.Input's joysticks); null with none.</summary>
+        private static Controller s_joystick;
+
         public static PlayerHelper players => s_players;
 
-        /// <summary>Never raised: no joystick is ever connected here.</summary>
+        /// <summary>Raised when the host plugs a joystick in.</summary>
         public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
 
-        /// <summary>Never raised: no joystick is ever connected here.</summary>
+        /// <summary>Raised when the joystick is unplugged (another one plugged in its place).</summary>
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
 
         /// <summary>The built-in keyboard maps as one list of their bindings (action, key, pole), in table order.</summary>
@@ -106,17 +128,49 @@ namespace Rewired
         /// <summary>Whether the configuration has this action.</summary>
         internal static bool HasAction(string action) => KeyboardMapTable.Any(row => row.action == action);
 
-        /// <summary>Enables every map again (the game disables the keyboard map while the player types a name).</summary>
+        /// <summary>
+        /// Plugs in a joystick of that name (UnityEngine.Input.GetJoystickNames answers it), with player 0's pad maps,
+        /// in place of the one plugged in (which is unplugged first); the controller events are raised as Rewired does.
+        /// </summary>
+        public static void ConnectJoystick(string name)
+        {
+            Player player = s_players.GetPlayer(0);
+            if (s_joystick != null)
+            {
+                Controller unplugged = s_joystick;
+                player.m_maps.RemoveAll(m => m.controller == unplugged);
+                s_joystick = null;
+                Input.s_joystickNames = new string[0];
+                ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(unplugged));
+            }
+            s_joystick = new Controller(0, ControllerType.Joystick, name);
+            Input.s_joystickNames = new[] { name };
+            player.m_maps.AddRange(CreateMaps(s_joystick, PadMapTable));
+            ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(s_joystick));
+        }
+
+        /// <summary>
+        /// A new start: every map enabled again (the game disables the keyboard map while the player types a name), no
+        /// joystick plugged in, and no handler left on the controller events.
+        /// </summary>
         public static void Reset()
         {
             s_players.ResetMaps();
+            if (s_joystick != null)
+            {
+                s_players.GetPlayer(0).m_maps.RemoveAll(m => m.controller == s_joystick);
+                s_joystick = null;
+            }
+            Input.s_joystickNames = new string[0];
+            ControllerConnectedEvent = null;
+            ControllerDisconnectedEvent = null;
         }
 
-        internal static IEnumerable<ControllerMap> CreateKeyboardMaps()
+        internal static IEnumerable<ControllerMap> CreateMaps(Controller controller, (string action, KeyCode key, Pole pole)[] table)
         {
             foreach (string category in new[] { DefaultCategory, InterfaceCategory })
             {
-                yield return new ControllerMap(Keyboard, category, KeyboardMapTable
+                yield return new ControllerMap(controller, category, table
                     .Where(row => InterfaceActions.Contains(row.action) == (category == InterfaceCategory))
                     .Select(row => new ActionElementMap(row.action, row.key, row.pole)));
             }

@@ -335,7 +335,10 @@ namespace UnityEngine
 
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
-        public static string[] GetJoystickNames() => new string[0];
+        /// <summary>The joysticks plugged in (the Rewired stand-in plugs one in for the host).</summary>
+        internal static string[] s_joystickNames = new string[0];
+
+        public static string[] GetJoystickNames() => (string[])s_joystickNames.Clone();
     }
 
     public class Screen

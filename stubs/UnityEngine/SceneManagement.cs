@@ -99,7 +99,8 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
-            SceneData scene = Runtime.FindLoadedScene(sceneName);
+            // The first loaded of that name, as Unity unloads
+            SceneData scene = Runtime.s_scenes.FirstOrDefault(s => s.isLoaded && s.name == sceneName);
             if (scene == null)
             {
                 Debug.LogError("Scene to unload is invalid: " + sceneName);

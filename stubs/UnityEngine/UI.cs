@@ -1,7 +1,7 @@
 // Stand-in for Unity's uGUI (UnityEngine.UI, UnityEngine.EventSystems): the components keep their values
 // (a text, a sprite, a colour, an input field's text and focus). Nothing is drawn; Engine.Look lists the
 // texts, images and scrollbars (named, with their value) that would be visible (active, enabled, with alpha above 0
-// through their canvas groups, not wholly outside a Mask above them).
+// through their canvas groups, not wholly outside a Mask above them); Engine.Click is a mouse click on one of those texts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -336,6 +336,32 @@ namespace UnityEngine.UI
         public void ClearOptions() => options.Clear();
 
         public void RefreshShownValue() { }
+
+        /// <summary>The open list: a text for each option, under the dropdown; null while it is closed.</summary>
+        internal GameObject m_list;
+
+        /// <summary>Opens the list of the options, as a click on the dropdown does.</summary>
+        public void Show()
+        {
+            if (m_list != null)
+            {
+                return;
+            }
+            m_list = new GameObject("Dropdown List", typeof(RectTransform));
+            m_list.transform.SetParent(transform, false);
+            foreach (OptionData option in options)
+            {
+                GameObject item = new GameObject("Item: " + option.text, typeof(RectTransform), typeof(Text));
+                item.transform.SetParent(m_list.transform, false);
+                item.GetComponent<Text>().text = option.text;
+            }
+        }
+
+        public void Hide()
+        {
+            Destroy(m_list);
+            m_list = null;
+        }
     }
 
     public abstract class LayoutGroup : UIBehaviour
@@ -388,6 +414,41 @@ namespace UnityEngine
                 field.text += c;
             }
             return true;
+        }
+
+        /// <summary>
+        /// A click of the mouse on a visible text: an option of an open dropdown is chosen (its value set) and the list
+        /// closes; else the button under the text is pressed (onClick), or the dropdown under it opens. False if no
+        /// visible text shows it.
+        /// </summary>
+        public static bool Click(string text)
+        {
+            List<Text> shown = Object.FindObjectsOfType<Text>().Where(t => t.text.Trim() == text && Describe(t, t.gameObject) != null).ToList();
+            foreach (Text option in shown)
+            {
+                Dropdown dropdown = option.GetComponentInParent<Dropdown>();
+                if (dropdown != null && dropdown.m_list != null && option.transform.parent == dropdown.m_list.transform)
+                {
+                    dropdown.value = option.transform.GetSiblingIndex();
+                    dropdown.Hide();
+                    return true;
+                }
+            }
+            foreach (Text label in shown)
+            {
+                Selectable target = label.GetComponentInParent<Selectable>();
+                if (target is Button button && button.interactable)
+                {
+                    button.onClick.Invoke();
+                    return true;
+                }
+                if (target is Dropdown dropdown && dropdown.interactable)
+                {
+                    dropdown.Show();
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>The alpha of the canvas groups above the object; 0 under a disabled canvas, which is not drawn.</summary>

@@ -10,7 +10,6 @@ using Unwilling.Character;
 using Unwilling.Environment;
 using Unwilling.Hud;
 using Unwilling.Ink;
-using Unwilling.Input;
 using Unwilling.Interior;
 using Unwilling.Isometric;
 using Unwilling.Scenes;
@@ -360,13 +359,16 @@ namespace Unwilling.Tests
                 Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
                 Assert.Equal(1f, b.color.a, 2);
 
-                // A pad's buttons when one is taken up: its icons, no keys
-                InputRewiredManager.EvChangeInterfaceButtons(InputRewiredManager.InterfaceState.XBOX);
-                game.Run("wait 0.5");
+                // A pad plugged in shows its icons, no keys; a key of the keyboard brings them back, a button of the pad its own
+                game.Run("pad sony", "wait 0.5");
                 screen = game.Look();
-                Assert.Contains("[button_xbox_a]", screen);
+                Assert.Contains("[button_sony_a]", screen);
                 Assert.DoesNotContain("[button_keyboard_a]", screen);
                 Assert.DoesNotContain("\"S\"", screen);
+                game.Run("X", "wait 0.5");
+                Assert.Contains("[button_keyboard_a]", game.Look());
+                game.Run("pad X", "wait 0.5");
+                Assert.Contains("[button_sony_x]", game.Look());
                 Assert.Empty(game.Exceptions);
             }
         }

@@ -251,6 +251,30 @@ namespace Unwilling.Tests
         }
 
         [Fact]
+        public void TheMissionLoaderChosenWithTheMouseLoadsItsDayHourStoryAndQuadrant()
+        {
+            System.Environment.SetEnvironmentVariable("UNWILLING_DEBUG", "1");
+            try
+            {
+                using (GameSession game = new GameSession())
+                {
+                    WakeInRichA3(game);
+                    game.Run("key F2", "wait 0.5", "click D1 08:10 Saul at the fountain", "click D5 08:00 Police in the streets", "click Load", "wait 4");
+                    Assert.Equal(5, GlobalTime.Instance.GameDay);
+                    Assert.Equal(8, GlobalTime.Instance.GameHours);
+                    Assert.Equal("policia", InkManager.Instance.GetVarState("wallace_mejorar"));
+                    // The old Rich_a3 unloaded, the new one loaded with its policemen
+                    Assert.Equal(new[] { "Rich_a3" }, GameSession.LoadedScenes.Where(s => s == "Rich_a3"));
+                    Assert.Contains(Shadows(), s => s.GetNpcName() == "POLICEMAN");
+                }
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("UNWILLING_DEBUG", null);
+            }
+        }
+
+        [Fact]
         public void DebugKeysDoNothingWhereTheDebugManagerDoesNotAllowThem()
         {
             using (GameSession game = new GameSession())
