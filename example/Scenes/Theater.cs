@@ -8,7 +8,6 @@ using Unwilling.Interior;
 using Unwilling.Isometric;
 using Unwilling.ScriptableObjects;
 using Unwilling.TheaterPlay;
-using Unwilling.UI;
 
 namespace Unwilling.Example
 {
@@ -20,45 +19,6 @@ namespace Unwilling.Example
         public GameObject Interior;
         public InteriorManager Manager;
         public InteriorChangeCollider Door;
-    }
-
-    /// <summary>
-    /// Stands for the dialogue track at the top of the play's timelines (engine scene data): when the director's time
-    /// on an act passes the track's clip, the timeline waits while the act's conversation runs (the player beside the
-    /// attendant, through the UIManager as the director's own conversations), and goes on when it ends; the player
-    /// stays in his seat.
-    /// </summary>
-    public sealed class TheaterActDialogue : MonoBehaviour
-    {
-        [SerializeField] private PlayableDirector m_director;
-        [SerializeField] private List<NpcController> m_attendantNPC = new List<NpcController>();
-        [SerializeField] private List<string> m_acts = new List<string>();
-        [SerializeField] private List<string> m_actKnots = new List<string>();
-        [SerializeField] private float m_clipStart;
-
-        private PlayableAsset m_actStarted;
-
-        private void Update()
-        {
-            if (m_director.state != PlayState.Playing || m_director.playableAsset == m_actStarted || m_director.time < m_clipStart)
-            {
-                return;
-            }
-            m_actStarted = m_director.playableAsset;
-            int act = m_acts.IndexOf(m_actStarted.name);
-            if (act < 0)
-            {
-                return;
-            }
-            m_director.Pause();
-            PlayerController.Instance.StopPlayer();
-            UIManager.Instance.StartConversation(PlayerController.Instance, m_attendantNPC, m_actKnots[act], false, false, delegate
-            {
-                UIManager.Instance.ConversationInCinematicHasEnded();
-                PlayerController.Instance.StopPlayer();
-                m_director.Resume();
-            });
-        }
     }
 
     public static partial class Scenes
