@@ -44,6 +44,11 @@ namespace Unwilling.Tests
                 game.Run("A", "wait 10");
                 Assert.Contains("Hospital_Room", GameSession.LoadedScenes);
                 Assert.Equal(2, GlobalTime.Instance.GameDay);
+
+                // The next night has no play: the theater's entrance is dark
+                GlobalTime.Instance.SetHourAndMinutes(21, 0);
+                StoryTests.Travel(game, "Rich_a1", new Vector2(-3f, 0f));
+                Assert.DoesNotContain("[theater_entrance_lit]", game.Look());
                 Assert.Empty(game.Exceptions);
             }
         }

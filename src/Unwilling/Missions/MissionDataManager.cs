@@ -191,12 +191,11 @@ namespace Unwilling.Missions
         }
 
         /// <summary>
-        /// The play is on: the theater's entrance shows, now and whenever its scene loads.
+        /// The play is on: the theater's entrance shows now (the mission's own object state shows it whenever its
+        /// scene loads, until the play's night is over).
         /// </summary>
         private void OpenEntranceTheater()
         {
-            ObjectDataManager.Instance.SetObjectDefaultStateData(TheaterEntrance);
-            ObjectDataManager.Instance.SetObjectStateData(TheaterEntrance, "on");
             MissionObjectsManager.EvActivateObject?.Invoke(TheaterEntrance);
         }
 
