@@ -56,6 +56,7 @@ namespace Unwilling.Example
         {
             NpcController npc = BuildNpc(name, parent, position, knot, isAlwaysShadow);
             npc.gameObject.SetActive(false);
+            npc.gameObject.layer = Solid;
             npc.gameObject.AddComponent<Seeker>();
             Build.Set(npc.gameObject.AddComponent<NpcRoaming>(), "m_roamState", NpcRoaming.RoamState.STANDING);
             GameObject interaction = Build.Object("Interaction", npc.transform);
