@@ -268,11 +268,15 @@ namespace Unwilling.Tests
                 game.ToMainMenu();
                 NewGame(game, "Ana");
                 WakeUp(game);
+                // Out of the house before leaving the game: the next new game starts at home all the same
+                game.Run("hold DOWN 0.6", "hold RIGHT 0.3", "A", "wait 4", "A", "wait 1");
                 SaveAndExit(game);
                 game.Run("A", "wait 2");
                 NewGame(game, "Bob");
                 Assert.Equal("Bob1", PlayerPrefs.GetString("CurrentSave"));
                 Assert.Equal(2, PlayerPrefs.GetInt("SaveIndexAux"));
+                WakeUp(game);
+                Assert.Equal("Rich_a3", Read(game, "Bob1").CurrentSceneQuadrant);
                 File.SetLastWriteTimeUtc(Path.Combine(game.DataPath, "Ana0.sav"), DateTime.UtcNow.AddMinutes(-1));
                 return Keep(game);
             }

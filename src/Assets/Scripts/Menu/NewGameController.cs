@@ -546,6 +546,7 @@ namespace Unwilling.Menu
             SaveGameManager.Instance.CanSaveAnywhere = m_canSaveAnywhere;
             SaveGameManager.Instance.IsPlayerMale = m_maleGenderSelected;
             SaveGameManager.Instance.PlayerPronoun = m_playerPronounChoosen.ToString();
+            SaveGameManager.Instance.HasLeftHouse = false;
 
             
             AnalyticsEvent.Custom("new_game_started", new Dictionary<string, object>
