@@ -165,6 +165,8 @@ namespace Unwilling.Tests
 
                 game.Run("hold UP+LEFT 0.1", "wait 0.5");
                 Day.ReadUntil(game, "\"Go to sleep\"");
+                // Eleven strikes while he chooses: that tiredness is for tonight, not for the morning
+                Day.At(game, 23);
                 Day.ReadUntil(game, "\"Arthur sleeps. The city goes on without him until the morning.\"");
                 Assert.Contains("event:/SFX/Sleep/Home", FMODUnity.RuntimeManager.OneShots);
                 Day.ReadUntil(game, "\"Tuesday 2\"");
@@ -174,6 +176,7 @@ namespace Unwilling.Tests
                 Assert.Equal(8, GlobalTime.Instance.GameHours);
                 Assert.False(GlobalTime.Instance.IsTimePaused);
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+                Assert.Equal(UIManager.UIState.OFF, Day.UI);
                 Assert.True(Vector2.Distance(GameSession.Find<PlayerInitPlacer>().transform.position, PlayerController.Instance.GetPlayerPosition()) < 0.001f);
                 Assert.Equal(2, Day.Ink("day"));
                 Assert.Equal(0, Day.Ink("TIRED"));

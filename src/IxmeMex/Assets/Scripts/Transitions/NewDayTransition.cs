@@ -643,6 +643,7 @@ namespace Unwilling.Transitions
 
         private void NewDayBegins()
         {
+            TimedEventsManager.Instance.ResetEvents();
             UIManager.Instance.JustTextHasEnded();
 
             Singleton<SaveGameManager>.Instance.HasLeftHouse = false;
