@@ -10,7 +10,8 @@ namespace Unwilling.Example
     /// <summary>
     /// The typed commands: a button name presses it for a frame; `hold BUTTON[+BUTTON...] SECONDS` holds buttons;
     /// `type TEXT` types into the focused input field; `key KEY` presses a key of the keyboard (Unity's KeyCode name)
-    /// for a frame; `wait SECONDS` runs frames; `look` prints the screen; `quit` ends. Lines starting with # are comments.
+    /// for a frame; `wait SECONDS` runs frames; `look` prints the screen and the sounds heard; `quit` ends. Lines
+    /// starting with # are comments.
     /// </summary>
     public class Commands
     {
@@ -65,7 +66,7 @@ namespace Unwilling.Example
             {
                 case "look":
                     string screen = Engine.Look();
-                    m_output.Write(screen.Length > 0 ? screen : "(nothing on screen)\n");
+                    m_output.Write((screen.Length > 0 ? screen : "(nothing on screen)\n") + Sound());
                     break;
                 case "wait":
                     if (TryParseSeconds(argument, out float seconds))
@@ -144,6 +145,14 @@ namespace Unwilling.Example
                 Engine.Press(key, frames);
             }
             Engine.RunFrames(frames + 1);
+        }
+
+        /// <summary>The line that ends `look`: the FMOD events heard (started, not paused), with the "Barrio" of the district's music.</summary>
+        private static string Sound()
+        {
+            IEnumerable<string> heard = FMODUnity.RuntimeManager.Instances.Where(i => i.Playing && !i.Paused)
+                .Select(i => i.Path + (i.Parameters.TryGetValue("Barrio", out float barrio) ? " (Barrio " + barrio + ")" : ""));
+            return "sound: " + (heard.Any() ? string.Join(", ", heard) : "none") + "\n";
         }
 
         private bool TryParseSeconds(string text, out float seconds)
