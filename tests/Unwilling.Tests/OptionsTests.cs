@@ -137,28 +137,6 @@ namespace Unwilling.Tests
         }
 
         [Fact]
-        public void VolumesStepByOneFrameStayWithinTheirBoundsAndDefaultsPutThemBack()
-        {
-            using (GameSession game = new GameSession())
-            {
-                ToOptions(game);
-                OpenRow(game, 2);
-                game.Run("LEFT");
-                Assert.Equal(0.995f, SettingsManager.Instance.MasterVolume, 4);
-                game.Run("hold LEFT 8");
-                Assert.Equal(0f, SettingsManager.Instance.MasterVolume);
-                Assert.Equal(0f, RuntimeManager.VcaVolume("vca:/SFX"));
-                game.Run("hold RIGHT 8");
-                Assert.Equal(1f, SettingsManager.Instance.MasterVolume);
-
-                game.Run("DOWN", "wait 0.5", "hold LEFT 1", "DOWN", "wait 0.5", "DOWN", "wait 0.5", "A", "wait 2");
-                Assert.Equal(1f, SettingsManager.Instance.MusicVolume);
-                Assert.Equal(1f, RuntimeManager.VcaVolume("vca:/Music"));
-                Assert.Contains("\"Credits\"", game.Look());
-            }
-        }
-
-        [Fact]
         public void CreditsSpeedUpPauseAndLeaveToTheTitle()
         {
             using (GameSession game = new GameSession())

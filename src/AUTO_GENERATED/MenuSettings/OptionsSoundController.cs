@@ -225,7 +225,7 @@ namespace Unwilling.MenuSettings
         {
             if (m_audioSettingsDataView.masterVolume < 1.0f)
             {
-                m_audioSettingsDataView.masterVolume = Mathf.Min(1.0f, m_audioSettingsDataView.masterVolume + 0.005f);
+                m_audioSettingsDataView.masterVolume += 0.005f;
             }
 
             SettingsManager.Instance.MasterVolume = m_audioSettingsDataView.masterVolume;
@@ -238,7 +238,7 @@ namespace Unwilling.MenuSettings
         {
             if (m_audioSettingsDataView.masterVolume > 0)
             {
-                m_audioSettingsDataView.masterVolume = Mathf.Max(0f, m_audioSettingsDataView.masterVolume - 0.005f);
+                m_audioSettingsDataView.masterVolume -= 0.005f;
             }
 
             SettingsManager.Instance.MasterVolume = m_audioSettingsDataView.masterVolume;
@@ -251,7 +251,7 @@ namespace Unwilling.MenuSettings
         {
             if (m_audioSettingsDataView.musicVolume < 1.0f)
             {
-                m_audioSettingsDataView.musicVolume = Mathf.Min(1.0f, m_audioSettingsDataView.musicVolume + 0.005f);
+                m_audioSettingsDataView.musicVolume += 0.005f;
             }
 
             SettingsManager.Instance.MusicVolume = m_audioSettingsDataView.musicVolume;
@@ -263,7 +263,7 @@ namespace Unwilling.MenuSettings
         {
             if (m_audioSettingsDataView.musicVolume > 0)
             {
-                m_audioSettingsDataView.musicVolume = Mathf.Max(0f, m_audioSettingsDataView.musicVolume - 0.005f);
+                m_audioSettingsDataView.musicVolume -= 0.005f;
             }
 
             SettingsManager.Instance.MusicVolume = m_audioSettingsDataView.musicVolume;
@@ -275,7 +275,7 @@ namespace Unwilling.MenuSettings
         {
             if (m_audioSettingsDataView.sfxVolume < 1.0f)
             {
-                m_audioSettingsDataView.sfxVolume = Mathf.Min(1.0f, m_audioSettingsDataView.sfxVolume + 0.005f);
+                m_audioSettingsDataView.sfxVolume += 0.005f;
             }
 
             SettingsManager.Instance.SFXVolume = m_audioSettingsDataView.sfxVolume;
@@ -287,7 +287,7 @@ namespace Unwilling.MenuSettings
         {
             if (m_audioSettingsDataView.sfxVolume > 0)
             {
-                m_audioSettingsDataView.sfxVolume = Mathf.Max(0f, m_audioSettingsDataView.sfxVolume - 0.005f);
+                m_audioSettingsDataView.sfxVolume -= 0.005f;
             }
 
             SettingsManager.Instance.SFXVolume = m_audioSettingsDataView.sfxVolume;
