@@ -24,13 +24,11 @@ namespace Unwilling.Scenes
         protected GameSceneManager() { }
 
         /// <summary>
-        /// The city's quadrant scenes, by their scene names.
+        /// The city's quadrant scenes that the missions take the player to, by their scene names.
         /// </summary>
         public enum Scene
         {
-            Rich_a1, Rich_a3, Rich_a4, Rich_c1,
-            Central_a2, Central_b2, Central_b4, Central_c2, Central_d3, Central_e4, Central_e5, Central_g7,
-            Poor_a2, Poor_b2, Poor_b3, Poor_c2, Poor_c3, Poor_d2, Poor_d3, Poor_e3, Poor_f4, Poor_g3, Poor_g4, Poor_g5, Poor_h4
+            Central_c2, Central_d3, Poor_d2
         }
 
         public enum SortingLayerNames
