@@ -15,7 +15,7 @@ namespace Unwilling.Example
         public const string FirstScene = "Init_Game";
 
         /// <summary>The game's static fields (its events, cross-scene flags, NewDayTransition's sleeping state...) as a new process has them.</summary>
-        private static Dictionary<FieldInfo, object> s_firstValues;
+        private static Dictionary<FieldInfo, object> m_firstValues;
 
         public static void Start(string dataPath = null)
         {
@@ -41,15 +41,15 @@ namespace Unwilling.Example
             Application.version = "1.0";
 
             // Read once, at the start, before the game runs (reading a type's static field gives the values of its initializer)
-            if (s_firstValues == null)
+            if (m_firstValues == null)
             {
                 Assembly game = typeof(Unwilling.ResetGame).Assembly;
-                s_firstValues = game.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+                m_firstValues = game.GetTypes().Where(t => !t.IsGenericTypeDefinition)
                     .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     .Where(f => !f.IsLiteral && !f.IsInitOnly)
                     .ToDictionary(f => f, f => f.GetValue(null));
             }
-            foreach (KeyValuePair<FieldInfo, object> first in s_firstValues)
+            foreach (KeyValuePair<FieldInfo, object> first in m_firstValues)
             {
                 first.Key.SetValue(null, first.Value);
             }

@@ -38,7 +38,7 @@ namespace Unwilling.Missions
         /// The Ink values after which the story has moved a character for good (dead, arrested, fled, hidden on Saturday):
         /// from then on the missions leave that character's roaming as it is.
         /// </summary>
-        private static readonly string[][] s_storyRoamingChanges =
+        private static readonly string[][] m_storyRoamingChanges =
         {
             new[] { "SAUL", "harriet_matar_saul", "completado" },
             new[] { "HARRIET", "semana_sangre", "detener" },
@@ -134,11 +134,11 @@ namespace Unwilling.Missions
         }
 
         /// <summary>
-        /// Whether the story has moved the character for good (see s_storyRoamingChanges), so that the missions don't.
+        /// Whether the story has moved the character for good (see m_storyRoamingChanges), so that the missions don't.
         /// </summary>
         private bool HasCharacterRoamingStateChanged(string characterName)
         {
-            foreach (string[] change in s_storyRoamingChanges)
+            foreach (string[] change in m_storyRoamingChanges)
             {
                 if (change[0] == characterName &&
                     string.Equals(InkManager.Instance.GetVarState(change[1])?.ToString(), change[2], StringComparison.OrdinalIgnoreCase))

@@ -19,38 +19,38 @@ namespace Unwilling.UDebug
         [SerializeField]
         private KeyCode m_playerSprintKey = KeyCode.LeftShift;
 
-        private static DebugManager s_activeDebugManager;
+        private static DebugManager m_activeDebugManager;
 
         public bool CanUseDebug => m_canUseDebug;
 
-        private static bool IsDebugAllowed => s_activeDebugManager != null && s_activeDebugManager.m_canUseDebug;
+        private static bool IsDebugAllowed => m_activeDebugManager != null && m_activeDebugManager.m_canUseDebug;
 
         private void Awake()
         {
-            s_activeDebugManager = this;
+            m_activeDebugManager = this;
         }
 
         private void OnDestroy()
         {
-            if (s_activeDebugManager == this)
+            if (m_activeDebugManager == this)
             {
-                s_activeDebugManager = null;
+                m_activeDebugManager = null;
             }
         }
 
         public static bool InputToggleTimeCanvas()
         {
-            return IsDebugAllowed && UnityEngine.Input.GetKeyDown(s_activeDebugManager.m_toggleTimeCanvasKey);
+            return IsDebugAllowed && UnityEngine.Input.GetKeyDown(m_activeDebugManager.m_toggleTimeCanvasKey);
         }
 
         public static bool InputToggleMissionDebugger()
         {
-            return IsDebugAllowed && UnityEngine.Input.GetKeyDown(s_activeDebugManager.m_toggleMissionDebuggerKey);
+            return IsDebugAllowed && UnityEngine.Input.GetKeyDown(m_activeDebugManager.m_toggleMissionDebuggerKey);
         }
 
         public static bool InputPlayerSprint()
         {
-            return IsDebugAllowed && UnityEngine.Input.GetKey(s_activeDebugManager.m_playerSprintKey);
+            return IsDebugAllowed && UnityEngine.Input.GetKey(m_activeDebugManager.m_playerSprintKey);
         }
     }
 }

@@ -8,33 +8,33 @@ namespace Unwilling.Utils
     /// </summary>
     public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
-        private static T s_instance;
+        private static T m_instance;
 
         public static T Instance
         {
             get
             {
-                if (s_instance == null)
+                if (m_instance == null)
                 {
-                    s_instance = FindObjectOfType<T>();
+                    m_instance = FindObjectOfType<T>();
 
-                    if (s_instance == null)
+                    if (m_instance == null)
                     {
                         GameObject singleton = new GameObject(typeof(T).Name);
                         DontDestroyOnLoad(singleton);
-                        s_instance = singleton.AddComponent<T>();
+                        m_instance = singleton.AddComponent<T>();
                     }
                 }
 
-                return s_instance;
+                return m_instance;
             }
         }
 
         protected virtual void OnDestroy()
         {
-            if (s_instance == this)
+            if (m_instance == this)
             {
-                s_instance = null;
+                m_instance = null;
             }
         }
     }

@@ -52,7 +52,7 @@ namespace Unwilling.UI.Dialogue
         public static Action EvItemObtained;
         public static Action EvFixDialogue;
 
-        private UIAnimComplete storyEndedCallback;
+        private UIAnimComplete m_storyEndedCallback;
 
         #endregion
 
@@ -193,7 +193,7 @@ namespace Unwilling.UI.Dialogue
         {
             m_storyId++;
             m_storyType = storyType;
-            storyEndedCallback = callback;
+            m_storyEndedCallback = callback;
             m_allowInstantExit = allowInstantExit;
             m_exitAllowedFrame = int.MaxValue;
             m_canChoose = false;
@@ -344,8 +344,8 @@ namespace Unwilling.UI.Dialogue
             m_exitAllowedFrame = int.MaxValue;
             m_storyId++;
 
-            UIAnimComplete callback = storyEndedCallback;
-            storyEndedCallback = null;
+            UIAnimComplete callback = m_storyEndedCallback;
+            m_storyEndedCallback = null;
 
             m_dialogueView.HideDialogueInterface(() =>
             {

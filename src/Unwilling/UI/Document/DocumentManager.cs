@@ -25,7 +25,7 @@ namespace Unwilling.UI.Document
     {
         private const string DocumentTutorialKey = "DocumentTutorial";
 
-        private UIAnimComplete docClosedCallback;
+        private UIAnimComplete m_docClosedCallback;
 
         #region Variables
 
@@ -91,7 +91,7 @@ namespace Unwilling.UI.Document
 
         public void ShowDocument(string documentName, UIAnimComplete callback = null)
         {
-            docClosedCallback = callback;
+            m_docClosedCallback = callback;
             m_docState = DocumentState.IDLE;
             m_currentDocumentName = documentName;
             m_currentDocumentPage = 0;
@@ -234,7 +234,7 @@ namespace Unwilling.UI.Document
             m_bgImage.DOFade(0f, m_fadeDuration).OnComplete(() =>
             {
                 HudButtons.EvSetFreeRoamHud();
-                docClosedCallback?.Invoke();
+                m_docClosedCallback?.Invoke();
             });
         }
 

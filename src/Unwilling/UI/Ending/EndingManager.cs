@@ -25,7 +25,7 @@ namespace Unwilling.UI.Ending
         private const string MainMenuScene = "Start_Menu";
 
         /// <summary>The endings of the story, as EndingManagerCanvas knows them.</summary>
-        private static readonly string[] s_endings = { "juliet", "julietf", "carromato", "doris", "secreto", "secretof", "harriet", "harrietf", "cthulhu", "saul" };
+        private static readonly string[] m_endings = { "juliet", "julietf", "carromato", "doris", "secreto", "secretof", "harriet", "harrietf", "cthulhu", "saul" };
 
         private bool m_isEndingLaunched;
 
@@ -76,12 +76,12 @@ namespace Unwilling.UI.Ending
         private string GetEndingReached()
         {
             string ending = InkManager.Instance.GetVarState("ending")?.ToString();
-            if (Array.IndexOf(s_endings, ending) < 0 && Convert.ToBoolean(InkManager.Instance.GetVarState("final_ciudad_sonada")))
+            if (Array.IndexOf(m_endings, ending) < 0 && Convert.ToBoolean(InkManager.Instance.GetVarState("final_ciudad_sonada")))
             {
                 ending = "secreto";
             }
 
-            if (Array.IndexOf(s_endings, ending) < 0)
+            if (Array.IndexOf(m_endings, ending) < 0)
             {
                 Debug.LogWarning("The story reached no known ending: " + ending);
                 return null;
