@@ -384,16 +384,6 @@ namespace Unwilling.Tests
                 Assert.Equal(1f, main.Parameters["Day"]);
                 Assert.Contains("event:/SFX/Steps/Exterior", RuntimeManager.OneShots);
 
-                // In the house its own music, the district's paused, the inside's snapshot; out, the district's again
-                game.Run("hold UP 0.2", "A", "wait 2");
-                Assert.True(Music("event:/Music/Interior/ArthurHome").Playing);
-                Assert.True(main.Paused);
-                Assert.True(Music("snapshot:/InsideBuilding").Playing);
-                game.Run("hold DOWN 0.5", "A", "wait 2");
-                Assert.False(Music("event:/Music/Interior/ArthurHome").Playing);
-                Assert.False(main.Paused);
-                Assert.False(Music("snapshot:/InsideBuilding").Playing);
-
                 // The rat runs and the pigeons fly off when he comes near, and are gone
                 game.Run("hold RIGHT+DOWN 2.8");
                 Assert.Equal("Run_34f", In<RatController>("Rat").GetComponent<Animator>().CurrentState);

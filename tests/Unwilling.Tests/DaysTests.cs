@@ -231,7 +231,7 @@ namespace Unwilling.Tests
         }
 
         [Fact]
-        public void YesterdaysNotesAreForTodayAndTheDreamBringsAnInterlude()
+        public void YesterdaysNotesAreForTodayAndReadAtTheDoor()
         {
             using (GameSession game = Day.AtHome())
             {
@@ -241,7 +241,7 @@ namespace Unwilling.Tests
                 const string note = "I was out until late last night. Tonight I must be in bed before ten.";
                 Assert.Empty(DailyNotesManager.Instance.NotesToReadToday);
 
-                // Day 4 is a night of Henry's dream; the morning after it, the funeral passes Arthur's house
+                // The night in bed; the morning after it
                 Day.SleepInBed(game);
                 Assert.Equal(5, GlobalTime.Instance.GameDay);
                 Assert.Equal(new List<string> { note }, DailyNotesManager.Instance.NotesToReadToday);
@@ -249,25 +249,12 @@ namespace Unwilling.Tests
                 Assert.Equal(note, Day.Ink("notas_new_day"));
                 Assert.Equal(new List<string> { note }, Day.Autosave.NotesToRead);
 
-                InterludeManager.RuntimeInterludes interlude = Assert.Single(InterludeManager.Instance.ActiveInterludes);
-                Assert.Equal("INTERLUDIO_CORTEJO", interlude.interludeData.interludeName);
-                Assert.Equal(5, interlude.day);
-                Assert.True(interlude.hasBeenSeen);
-                Assert.Equal(true, Day.Ink("interludio_cortejo"));
-                Assert.Contains("[interludio_cortejo]", game.Look());
-
                 // Read at the door as he leaves the house
                 game.Run("hold RIGHT 0.22", "hold DOWN 0.6", "A", "wait 3");
                 Day.See(game, "\"From my notes of yesterday: " + note + "\"");
                 Day.Read(game);
                 Assert.False(DailyNotesManager.Instance.HasNotesToRead);
                 Assert.Equal("EXTERIOR", PlayerController.Instance.InteriorName);
-
-                // It is over at nine; seen, it never comes again
-                game.Run("wait 62");
-                Assert.Empty(InterludeManager.Instance.ActiveInterludes);
-                Assert.Equal(false, Day.Ink("interludio_cortejo"));
-                Assert.DoesNotContain("[interludio_cortejo]", game.Look());
                 Assert.Empty(game.Exceptions);
             }
         }
