@@ -20,7 +20,7 @@ The antiques shop is closed.
 GAIL: We are closing, dear. Come back tomorrow.
 
 === THOMAS_SHOP ===
-Closed. The sign on the door says it opens at half past nine.
+{thomas_club == "on": Closed. A card on the door: the club opens at ten tonight.|Closed. The sign on the door says it opens at half past nine.}
 
 === THOMAS_SHOP_KICK ===
 THOMAS: Closing time. Out you go.
@@ -34,6 +34,9 @@ STRANGER: Another grey morning in the finest street of the city.
 
 === TOPHATS_CLUB_PUERTA ===
 {thomas_club == "on": STRANGER: A night of the club. Mr Thomas lets everyone in tonight.|STRANGER: Members only. No card, no club.}
+* {thomas_club == "on" and not thomas_club_tarjeta_item} [PLAYER: Take the card that he holds out.]
+    ~ thomas_club_tarjeta_item = true
+    STRANGER: Mr Thomas's card. Show it at this door, any day the shop is open.
 
 === ACANTILADO ===
 The cliff drops straight into the sea. Better not to go any closer.

@@ -7,20 +7,36 @@
 {RANDOM_INK == 0: LUCAS: Morning. Too early for a walk; my legs wake up after nine.|LUCAS: Morning. The streets are still asleep.}
 + [PLAYER: Good morning to you.] -> END
 
-// Lucas's walk (mission lucas_paseo_rico): he asks Arthur to walk three streets of the rich quarter.
+// Lucas's walk (mission lucas_paseo_rico): he asks Arthur to walk three streets of the rich quarter, hears what he
+// saw, and gives him his magnifying glass.
 === LUCAS_PASEO_RICO ===
-LUCAS: There you are. I have been waiting for someone to walk with.
-LUCAS: Walk three streets of the rich quarter and tell me what you see. Nobody looks at this city anymore.
-* [PLAYER: I will walk them for you.] -> LUCAS_PASEO_RICO_ACEPTAR
-+ [PLAYER: Not today, Lucas.] -> LUCAS_PASEO_RICO_RECHAZAR
+{lucas_paseo_rico_progreso == "blank": LUCAS: There you are. I have been waiting for someone to walk with.}
+{lucas_paseo_rico_progreso == "blank": LUCAS: Walk three streets of the rich quarter and tell me what you see. Nobody looks at this city anymore.}
+{lucas_paseo_rico_progreso == "enproceso" and lucas_paseo_rico != "completado": LUCAS: Three streets. Come back before the lamps are lit.}
+{lucas_paseo_rico_progreso == "enproceso" and lucas_paseo_rico == "completado": LUCAS: Back already? Well, what did you see?}
+{lucas_paseo_rico_progreso == "completado": LUCAS: Look closer. This city hides in plain sight.}
+* {lucas_paseo_rico_progreso == "blank"} [PLAYER: I will walk them for you.] -> LUCAS_PASEO_RICO_ACEPTAR
++ {lucas_paseo_rico_progreso == "blank"} [PLAYER: Not today, Lucas.] -> LUCAS_PASEO_RICO_RECHAZAR
+* {lucas_paseo_rico == "completado"} [PLAYER: Tell him about the three streets.] -> LUCAS_PASEO_RICO_CONTAR
 
 === LUCAS_PASEO_RICO_ACEPTAR ===
 ~ lucas_paseo_rico_progreso = "enproceso"
 ~ lucas_paseo_rico_conteo = 3
 ~ addQuest("lucas_paseo_rico", "*LUCAS_PASEO_RICO_1")
-~ AddDailyNote("NOTE_LUCAS_PASEO")
+~ AddDailyNote("Lucas asked me to walk three streets of the rich quarter and tell him what I saw.")
 LUCAS: Three streets. Come back before the lamps are lit.
 -> END
+
+=== LUCAS_PASEO_RICO_CONTAR ===
+~ addQuest("lucas_paseo_rico", "*LUCAS_PASEO_RICO_3")
+LUCAS: Every house with its curtains drawn, and every curtain moving. Yes. You have the eyes for it.
+* [PLAYER: Take the magnifying glass he holds out.] -> LUCAS_PASEO_RICO_LUPA
+
+=== LUCAS_PASEO_RICO_LUPA ===
+~ lucas_paseo_rico_progreso = "completado"
+~ lupa_item = true
+~ addQuest("lucas_paseo_rico", "*LUCAS_PASEO_RICO_4")
+LUCAS: My eyes are too old for it. Look closer. This city hides in plain sight.
 
 === LUCAS_PASEO_RICO_RECHAZAR ===
 LUCAS: Then another day. Or never; the city doesn't mind.
@@ -40,6 +56,29 @@ Lucas asked me to walk three streets of the rich quarter before night.
 
 === LUCAS_PASEO_RICO_2 ===
 I walked the three streets. The houses watched me back.
+
+=== LUCAS_PASEO_RICO_3 ===
+I told Lucas what I saw. He listened with his eyes closed, as if he walked with me.
+
+=== LUCAS_PASEO_RICO_4 ===
+Lucas gave me his magnifying glass. This city hides in plain sight, he says.
+
+// Dana's welcome: her tea for the new neighbour, and a bottle of her potion (the pain starts the next day).
+=== DANA_DEFAULT ===
+{dana_bienvenida_progreso == "blank": DANA: You must be the one living in Henry's house. I'm Dana. Welcome to the quarter!|DANA: Keep my little bottle close, dear.}
+{dana_bienvenida_progreso == "blank": DANA: I brought you a cup of my tea, still warm. Everyone who comes to stay has one.}
+* {dana_bienvenida_progreso == "blank"} [PLAYER: Drink the tea.] -> DANA_BIENVENIDA_BEBER
+* {dana_bienvenida_progreso == "blank"} [PLAYER: No, thank you.] -> DANA_BIENVENIDA_RECHAZAR
+
+=== DANA_BIENVENIDA_BEBER ===
+~ dana_bienvenida_bebe = true
+~ dana_bienvenida_progreso = "bebido"
+~ medicina_item = true
+DANA: There. And keep this bottle in your coat: a sip of it, should your stomach ever complain.
+
+=== DANA_BIENVENIDA_RECHAZAR ===
+~ dana_bienvenida_progreso = "rechazado"
+DANA: As you wish. The city isn't for everyone.
 
 // Dana's pain: the poison comes back while the game minutes pass (DanaPainManager names the warnings from the second
 // on); a sip of the potion calms it.

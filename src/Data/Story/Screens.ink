@@ -22,6 +22,24 @@ PLAYER: My father's watch. It has never lost a minute.
 === pipa ===
 PLAYER: My pipe. The tobacco ran out a week ago.
 
+=== cerillas ===
+PLAYER: Giles's matches. Now I only need tobacco.
+
+=== fotografia ===
+PLAYER: Henry, Emily and old Saul, young and laughing, under a sky with a comet.
+
+=== entrada_teatro ===
+PLAYER: A ticket for The King in Yellow. Row nine, at eight.
+
+=== medicina ===
+PLAYER: Dana's little bottle. It smells of the same tea.
+
+=== lupa ===
+PLAYER: Lucas's magnifying glass. The city hides in plain sight, he says.
+
+=== thomas_club_tarjeta ===
+PLAYER: Thomas's card. The club's door knows it.
+
 === warehouse_empty ===
 PLAYER: The warehouse is empty. Nothing to sell, nothing to count.
 

@@ -8,6 +8,7 @@
 
 === TAQUILLA_TEATRO_ENTRADA ===
 ~ entrada_teatro = true
+~ entrada_teatro_item = true
 PLAYER: The clerk slides the last ticket of the stalls across the counter. Row nine, at eight.
 
 // At the door (InteriorChangeCollider of OPERA_THEATER): the ticket lets the player in
@@ -49,6 +50,7 @@ PLAYER: My eyes are closing...
     PLAYER: Only for a moment.
 * [PLAYER: Shout at the actors to wake up the play.]
     ~ teatro_interrupcion = "echar"
+    ~ entrada_teatro_item = false
     ATTENDANT: Sir! You are disturbing the play. Out, at once.
 
 === ACT_2_PLAY ===
