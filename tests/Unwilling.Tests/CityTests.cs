@@ -12,6 +12,7 @@ using Unwilling.Hud;
 using Unwilling.Ink;
 using Unwilling.Input;
 using Unwilling.Interior;
+using Unwilling.Inventory;
 using Unwilling.Isometric;
 using Unwilling.Scenes;
 using Unwilling.ScriptableObjects;
@@ -237,7 +238,8 @@ namespace Unwilling.Tests
                 game.Run("hold LEFT 2.6", "hold UP 0.2", "A", "wait 1");
                 Assert.Contains("\"Locked. Emily doesn't open to strangers.\"", game.Look());
                 ReadToTheEnd(game);
-                InkManager.Instance.SetVarState("llave_emily", true);
+                // Saul, at the fountain, gives her key
+                InkManager.Instance.GetFirstStringFromKnot("SAUL_DEFAULT");
                 game.Run("hold DOWN 0.2", "hold UP 0.3", "A", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.EMILY_HOUSE, Player.CurrentInterior);
                 Assert.Equal("Interior_EMILY_HOUSE", InkManager.Instance.GetVarState("WHERE_ARTHUR"));
@@ -261,8 +263,13 @@ namespace Unwilling.Tests
                 Assert.Equal(UIManager.UIState.DIALOGUE, State);
                 Assert.Contains("\"Members only. No card, no club.\"", game.Look());
                 ReadToTheEnd(game);
-                InkManager.Instance.SetVarState("thomas_club_tarjeta_item", true);
+                // On a night of the club the doorman lets him in, and gives him Thomas's card
+                InkManager.Instance.SetVarState("thomas_club", "on");
                 game.Run("hold DOWN 0.2", "hold UP 0.3", "A", "wait 2");
+                Assert.Contains("\"A night of the club. Mr Thomas lets everyone in tonight.\"", game.Look());
+                ReadToTheEnd(game);
+                Assert.Contains("thomas_club_tarjeta", InventoryModel.Instance.ObjectNames);
+                game.Run("wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.TOPHATS_CLUB, Player.CurrentInterior);
                 Assert.Equal("Interior_TOPHATS_CLUB", InkManager.Instance.GetVarState("WHERE_ARTHUR"));
                 Assert.Contains("[tophats_club_floor]", game.Look());

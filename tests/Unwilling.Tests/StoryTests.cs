@@ -4,6 +4,7 @@ using Unwilling.Character;
 using Unwilling.Environment;
 using Unwilling.Ink;
 using Unwilling.Interior;
+using Unwilling.Inventory;
 using Unwilling.Missions;
 using Unwilling.Scenes;
 using Unwilling.Timer;
@@ -43,7 +44,7 @@ namespace Unwilling.Tests
                 Assert.Equal("lucas_paseo_rico", entry.missionVariable);
                 Assert.Equal("*LUCAS_PASEO_RICO_1", entry.missionDescription);
                 DailyNotesManager.Instance.CheckNewDayNotes();
-                Assert.Equal(new List<string> { "NOTE_LUCAS_PASEO" }, DailyNotesManager.Instance.NotesToReadToday);
+                Assert.Equal(new List<string> { "Lucas asked me to walk three streets of the rich quarter and tell him what I saw." }, DailyNotesManager.Instance.NotesToReadToday);
 
                 game.Run("wait 2", "A", "wait 3");
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
@@ -133,10 +134,30 @@ namespace Unwilling.Tests
                 InkManager.Instance.GetFirstStringFromKnot("LUCAS_PASEO_RICO_ACEPTAR");
                 Assert.False(NotebookModel.Instance.NotebookMissionData.Single().isMissionFinished);
 
-                InkManager.Instance.SetVarState("lucas_paseo_rico", "completado");
+                // The third street walked (MissionDataManager's text at its end)
+                InkManager.Instance.GetFirstStringFromKnot("LUCAS_PASEO_RICO_COMPLETADO");
+                Assert.Equal("completado", InkManager.Instance.GetVarState("lucas_paseo_rico"));
                 Assert.True(NotebookModel.Instance.NotebookMissionData.Single().isMissionFinished);
                 Assert.Equal("lucas_paseo_rico", MissionDataManager.Instance.MissionsToDeactivateAtTheEndOfTheDay.Single().missionData.name);
                 Assert.Equal("LUCAS_PASEO_RICO", InkDataManager.Instance.GetCharacterActiveInk("LUCAS"));
+
+                // Told of the walk, Lucas gives his magnifying glass: four notes, the notebook's second page
+                game.Run("hold DOWN 0.5", "wait 0.5", "A", "wait 3");
+                Assert.Contains("\"Back already? Well, what did you see?\"", game.Look());
+                for (int i = 0; i < 8 && UIManager.Instance.State != UIManager.UIState.OFF; i++)
+                {
+                    game.Run("A", "wait 3");
+                }
+                Assert.Equal("*LUCAS_PASEO_RICO_1*LUCAS_PASEO_RICO_2*LUCAS_PASEO_RICO_3*LUCAS_PASEO_RICO_4", NotebookModel.Instance.NotebookMissionData.Single().missionDescription);
+                Assert.Contains("lupa", InventoryModel.Instance.ObjectNames);
+                game.Run("wait 2", "X", "wait 3");
+                string notebook = game.Look();
+                Assert.Contains("\"2 / 2\"", notebook);
+                Assert.Contains("\"Lucas gave me his magnifying glass. This city hides in plain sight, he says.\"", notebook);
+                game.Run("LEFT", "wait 2");
+                Assert.Contains("\"1 / 2\"", game.Look());
+                Assert.Contains("\"I told Lucas what I saw. He listened with his eyes closed, as if he walked with me.\"", game.Look());
+                game.Run("B", "wait 3");
 
                 // Past its end it is not failed: it was done
                 GlobalTime.Instance.SetHourAndMinutes(21, 0);

@@ -3,6 +3,7 @@ using UnityEngine.Playables;
 using Unwilling.Character;
 using Unwilling.Ink;
 using Unwilling.Interior;
+using Unwilling.Inventory;
 using Unwilling.Timer;
 using Xunit;
 
@@ -64,6 +65,10 @@ namespace Unwilling.Tests
                 Assert.False(GlobalTime.Instance.IsTimePaused);
                 Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, PlayerController.Instance.CurrentInterior);
                 Assert.Equal(false, InkManager.Instance.GetVarState("entrada_teatro"));
+                game.Run("Y", "wait 2");
+                Assert.Contains("[item_pipa]", game.Look());
+                Assert.DoesNotContain("[item_entrada_teatro]", game.Look());
+                game.Run("B", "wait 3");
                 game.Run("hold UP 0.2", "wait 0.5", "A", "wait 3");
                 Assert.Contains("\"No ticket, no play. The booth is to your left.\"", game.Look());
                 Assert.Empty(game.Exceptions);
@@ -81,6 +86,7 @@ namespace Unwilling.Tests
             // The booth sells the ticket; the usher takes it at the door
             game.Run("hold UP 0.5", "wait 0.5", "A", "wait 3", "A", "wait 3", "A", "wait 3");
             Assert.Equal(true, InkManager.Instance.GetVarState("entrada_teatro"));
+            Assert.Contains("entrada_teatro", InventoryModel.Instance.ObjectNames);
             game.Run("hold RIGHT 0.9", "hold UP 0.3", "wait 0.5", "A", "wait 3");
             Assert.Contains("\"Good evening. Your ticket, please.\"", game.Look());
             game.Run("A", "wait 3", "A", "wait 3", "A", "wait 3");

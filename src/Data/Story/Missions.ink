@@ -65,8 +65,10 @@ Lucas gave me his magnifying glass. This city hides in plain sight, he says.
 
 // Dana's welcome: her tea for the new neighbour, and a bottle of her potion (the pain starts the next day).
 === DANA_DEFAULT ===
-{dana_bienvenida_progreso == "blank": DANA: You must be the one living in Henry's house. I'm Dana. Welcome to the quarter!|DANA: Keep my little bottle close, dear.}
+{dana_bienvenida_progreso == "blank": DANA: You must be the one living in Henry's house. I'm Dana. Welcome to the quarter!}
 {dana_bienvenida_progreso == "blank": DANA: I brought you a cup of my tea, still warm. Everyone who comes to stay has one.}
+{dana_bienvenida_progreso == "bebido": DANA: Keep my little bottle close, dear.}
+{dana_bienvenida_progreso == "rechazado": DANA: Good day, neighbour.}
 * {dana_bienvenida_progreso == "blank"} [PLAYER: Drink the tea.] -> DANA_BIENVENIDA_BEBER
 * {dana_bienvenida_progreso == "blank"} [PLAYER: No, thank you.] -> DANA_BIENVENIDA_RECHAZAR
 
