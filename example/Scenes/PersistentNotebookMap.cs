@@ -94,6 +94,8 @@ namespace Unwilling.Example
             foreach (MapTeleportDataSO.TeleportNode node in data.MapNodes)
             {
                 CanvasGroup token = Build.Group("Place_" + node.quadrantName, map.transform);
+                // The place's token where the map shows the player in that quadrant
+                token.transform.localPosition = data.HenryPosition.Find(h => h.quadrantName == node.quadrantName).henryPositionInMap;
                 MapPosition position = token.gameObject.AddComponent<MapPosition>();
                 Build.Set(position, "m_positionTokenImage", Build.Image("Token", token.transform, "map_place_token").rectTransform);
                 Build.Set(position, "m_backGlowOne", Build.Image("Glow_1", token.transform, "map_glow", 0f));

@@ -92,7 +92,10 @@ namespace Unwilling.Example
             AddQuadrantParts(hut);
         }
 
-        /// <summary>A poor quarter's square: Harriet at the last place of her ritual, the crowd of the poor's Saturday.</summary>
+        /// <summary>
+        /// A poor quarter's square: Harriet at the last place of her ritual, the crowd of the poor's Saturday; the street
+        /// to the park and the city's edge at the south-east.
+        /// </summary>
         [Scene("Poor_d2")]
         private static void PoorD2()
         {
@@ -102,7 +105,7 @@ namespace Unwilling.Example
             MissionThing(missionObjects, "BIG_CROWD_POOR", new Vector2(0f, 6f), "crowd_poor_big");
             MissionThing(missionObjects, "SMALL_CROWD_POOR", new Vector2(-4f, 4f), "crowd_poor_small");
             MissionNpc(missionObjects, "MYLES_SATURDAY", "MYLES", new Vector2(2f, 5f));
-            LayoutExits(quadrant, "Central_d3");
+            LayoutExits(quadrant, "Central_d3", "Poor_e3");
             AddQuadrantParts(quadrant);
         }
 

@@ -43,13 +43,15 @@ namespace Unwilling.Example
         }
 
         /// <summary>
-        /// The city's edge, in the park: the road out (ExitTheCityTrigger) to the south-east, towards which the camera
-        /// opens as the player comes near.
+        /// The city's edge, in the park: the street from Poor_g4 at the north-west, the road out (ExitTheCityTrigger)
+        /// at the south-east, towards which the camera opens as the player comes near.
         /// </summary>
         [Scene("Poor_h4")]
         private static void PoorH4()
         {
             Quadrant quadrant = BuildQuadrant("Poor_h4", new Vector2(-20f, -80f), new Vector2(25f, 15f));
+            Edges(quadrant, new Vector2(-20f, -80f), 28f);
+            LayoutExits(quadrant, "Poor_g4");
             GameObject exit = Build.Object("Exit_The_City", quadrant.Root, false);
             exit.transform.position = new Vector3(-8f, -88f, 0f);
             exit.AddComponent<SpriteRenderer>().sprite = Build.Sprite("city_exit_road");
@@ -65,6 +67,35 @@ namespace Unwilling.Example
             Build.Set(zoom, "m_aditionalMaxCameraZoom", 3f);
             Build.Set(zoom, "m_distanceToStartZoom", 12f);
             Build.Set(zoom, "m_distanceToFinishZoom", 2f);
+            AddQuadrantParts(quadrant);
+        }
+
+        /// <summary>A street of the poor quarter, between the square of Poor_d2 and the city's edge.</summary>
+        [Scene("Poor_e3")]
+        private static void PoorE3()
+        {
+            PlainStreet("Poor_e3", "Poor_d2", "Poor_g3");
+        }
+
+        /// <summary>The park, on the way to the city's edge.</summary>
+        [Scene("Poor_g3")]
+        private static void PoorG3()
+        {
+            PlainStreet("Poor_g3", "Poor_e3", "Poor_g4");
+        }
+
+        /// <summary>The park's end, before the city's edge.</summary>
+        [Scene("Poor_g4")]
+        private static void PoorG4()
+        {
+            PlainStreet("Poor_g4", "Poor_g3", "Poor_h4");
+        }
+
+        /// <summary>A quadrant of the city with nothing but its streets to the neighbours given (LayoutExits).</summary>
+        private static void PlainStreet(string name, params string[] neighbours)
+        {
+            Quadrant quadrant = StoryQuadrant(name);
+            LayoutExits(quadrant, neighbours);
             AddQuadrantParts(quadrant);
         }
     }

@@ -275,6 +275,7 @@ namespace Unwilling.Character
 
             m_autoMoveDist = distance;
             m_autoMoveDir = new Vector2(Mathf.Clamp(direction.x, -1.0f, 1.0f), Mathf.Clamp(direction.y, -1.0f, 1.0f));
+            m_tagToCollide = string.Empty;
 
             m_autoMoveStartingPlayerPos = m_trans.position;
 

@@ -216,13 +216,14 @@ namespace Unwilling.Tests
                 Assert.Equal(0f, Music("event:/Music/MainMusic").Parameters["Barrio"]);
                 Assert.Equal("EXTERIOR", InkManager.Instance.GetVarState("WHERE_ARTHUR"));
 
-                // Back through the same edge, then north-east into the market square: a place of the map, central music
+                // Back through the same edge (the shopping street a place of the map now), then north-east into the market
+                // square: the next place of the map, central music
                 game.Run("hold LEFT+UP 1.5", "wait 3");
                 Assert.Equal("Rich_a3", GameSceneManager.Instance.ActiveSceneGraphics);
-                Assert.Equal(new List<int> { 0 }, MapModel.Instance.RuntimeMapPlaces);
+                Assert.Equal(new List<int> { 0, 4 }, MapModel.Instance.RuntimeMapPlaces);
                 game.Run("hold LEFT+UP 2", "hold UP 4.5", "wait 5");
                 Assert.Equal("Central_b2", GameSceneManager.Instance.ActiveSceneGraphics);
-                Assert.Equal(new List<int> { 0, 1 }, MapModel.Instance.RuntimeMapPlaces);
+                Assert.Equal(new List<int> { 0, 4, 1 }, MapModel.Instance.RuntimeMapPlaces);
                 Assert.Equal(1f, Music("event:/Music/MainMusic").Parameters["Barrio"]);
                 Assert.Empty(game.Exceptions);
             }

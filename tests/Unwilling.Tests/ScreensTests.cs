@@ -292,11 +292,11 @@ namespace Unwilling.Tests
                 Assert.Contains("\"Arthur's street\"", map);
                 Assert.DoesNotContain("\"Market square\"", map);
                 Assert.Contains("\"300 £\"", map);
-                Assert.Contains("\"20 £\"", map);
+                Assert.Contains("\"10 £\"", map);
 
                 game.Run("Y", "wait 2", "A", "wait 10");
-                Assert.Equal(280, Inventory.Money);
-                Assert.Equal(280, InkManager.Instance.GetVarState("dinero"));
+                Assert.Equal(290, Inventory.Money);
+                Assert.Equal(290, InkManager.Instance.GetVarState("dinero"));
                 Assert.Equal("Rich_a3", GameSceneManager.Instance.ActiveSceneGraphics);
                 Assert.Equal(MapModel.Instance.MapTeleportDataSO.MapNodes[0].quadrantTeleportPosition, PlayerController.Instance.transform.position);
                 Assert.Contains("[carriage]", game.Look());
@@ -317,7 +317,7 @@ namespace Unwilling.Tests
         {
             using (GameSession game = InMarket())
             {
-                Inventory.Money = 19;
+                Inventory.Money = 9;
                 game.Run("B", "wait 3", "Y", "wait 2", "A", "wait 4");
                 Assert.Equal(UIManager.UIState.JUST_TEXT, State);
                 Assert.Contains("\"I can't pay the coachman for that trip.\"", game.Look());
@@ -331,7 +331,7 @@ namespace Unwilling.Tests
                 Assert.Equal(UIManager.UIState.MAP, State);
                 Assert.Contains("\"Market square\"", game.Look());
                 game.Run("B", "wait 3");
-                Assert.Equal(19, Inventory.Money);
+                Assert.Equal(9, Inventory.Money);
                 Assert.Equal("Central_b2", GameSceneManager.Instance.ActiveSceneGraphics);
                 Assert.Empty(game.Exceptions);
             }

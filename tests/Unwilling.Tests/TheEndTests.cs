@@ -60,34 +60,55 @@ namespace Unwilling.Tests
         [Fact]
         public void TheCityExitTurnsArthurBackUntilTheStoryGivesHimAWayOut()
         {
-            using (GameSession game = Day.AtHome())
+            using (GameSession game = new GameSession())
             {
-                PlayerPrefs.SetString("Ending0", "carromato");
+                PlayerPrefs.SetString("Ending0", "doris");
                 PlayerPrefs.SetString("EndingName0", "Bob");
 
-                // To the city's edge, as a carriage leaves him there
-                TempDataHolder.TeleportActivated = true;
-                GameSceneManager.Instance.LoadSceneGraphics("Poor_h4");
-                game.Run("wait 1");
-                PlayerController.Instance.SetInterior(InteriorManager.InteriorToTransition.EXTERIOR);
-                PlayerController.Instance.transform.position = new Vector3(-8f, -84.5f, 0f);
+                // From the park's end (Poor_g4) east into its street at the south-east, and into the city's edge (Arthur
+                // comes in at the side of the street, against the edge's wall)
+                StoryTests.NewGameInTheStreet(game);
+                StoryTests.Travel(game, "Poor_g4", new Vector2(4f, -5.5f));
+                game.Run("hold RIGHT 4", "wait 6");
+                Assert.Equal("Poor_h4", GameSceneManager.Instance.ActiveSceneGraphics);
+
+                // On to the road out: the camera opens, he is told that he can't leave yet, and is pushed back
                 UnityEngine.Camera camera = UnityEngine.Camera.main;
                 float zoom = camera.orthographicSize;
-                game.Run("wait 2", "hold DOWN 1");
+                game.Run("hold RIGHT+DOWN 6.5", "hold DOWN 1");
                 Assert.True(camera.orthographicSize > zoom);
                 Day.See(game, "\"The road out of the city. I can't leave yet, not like this.\"");
+                Vector3 road = PlayerController.Instance.transform.position;
                 Day.Read(game);
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
-                Assert.True(PlayerController.Instance.GetPlayerPosition().y > -86f);
+                Assert.True(Vector3.Distance(PlayerController.Instance.transform.position, road) > 1.9f);
 
-                // With the caravan waiting the ending comes at once: the credits, and no second page for an ending reached before
-                InkManager.Instance.SetVarState("ending", "carromato");
-                game.Run("hold DOWN 1");
+                // Saturday night: the crowd carries him to the market square, and the caravan waits at the city's edge
+                GlobalTime.Instance.DebugAdvanceDay(20);
+                GlobalTime.Instance.SetHourAndMinutes(21, 29);
+                Day.See(game, "\"The crowd of the poor quarter carries Arthur along to the market square.\"");
+                Day.Read(game);
+                Assert.Equal("carromato", Day.Ink("ending"));
+
+                // Back to the city's edge by the map's carriage (a place of the map since he walked into it), and to the road
+                game.Run("B", "wait 3", "Y", "wait 2", "DOWN", "wait 2");
+                Assert.Contains("\"The city's edge\"", game.Look());
+                game.Run("A", "wait 10");
+                Assert.Equal("Poor_h4", GameSceneManager.Instance.ActiveSceneGraphics);
+                game.Run("hold RIGHT+DOWN 3.5");
                 Day.See(game, "\"The caravan waits at the gate. This time I'm leaving.\"");
                 Day.ReadUntil(game, "[credits_background]");
                 Assert.Equal(UIManager.UIState.CREDITS, Day.UI);
-                Assert.Equal("carromato", PlayerPrefs.GetString("Ending0"));
-                Assert.False(PlayerPrefs.HasKey("Ending1"));
+                Assert.Equal("carromato", PlayerPrefs.GetString("Ending1"));
+                Assert.Equal("Arthur", PlayerPrefs.GetString("EndingName1"));
+
+                // Back in the main menu, the gallery's second page is the caravan's
+                for (int i = 0; i < 20 && !GameSession.LoadedScenes.Contains("Start_Menu"); i++)
+                {
+                    game.Run("wait 3");
+                }
+                game.Run("wait 6", "A", "wait 3", "UP", "wait 0.5", "UP", "wait 0.5", "A", "wait 3", "RIGHT", "wait 2");
+                Assert.True(game.Look().Contains("\"Arthur / Arthur left the city in the caravan.\""), game.Look());
                 Assert.Empty(game.Exceptions);
             }
         }

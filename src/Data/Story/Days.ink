@@ -32,15 +32,21 @@ Arthur sleeps. The city goes on without him until the morning.
 === SLEEP_IN_THE_STREETS ===
 Arthur sleeps. He wakes at home, and can't remember the way back.
 
+// The dream of the city (NewDayTransition, on the nights of its days): from then on the city's exit is the way out
+// of the dreamed city
 === CIUDAD_SONADA ===
 Arthur dreams of the city. Every street of it is his, and every street is empty.
+~ final_ciudad_sonada = true
 
-// Saturday night (day 20, half past nine): everyone is called to the market square (NewDayTransition)
+// Saturday night (day 20, half past nine): everyone is called to the market square (NewDayTransition); with the
+// city in the square, the caravan waits at its edge for the night (the exit's way out, EXIT_CITY)
 === SABADO_ESTAS_FUERA ===
 The bells ring all over the city. Everyone is called to the market square.
+~ ending = "carromato"
 
 === SABADO_ESTAS_EN_MEDIO ===
 The crowd of the poor quarter carries Arthur along to the market square.
+~ ending = "carromato"
 
 // The door of the hospital's room: the doctors send Arthur home to sleep.
 === EXIT_HOSPITAL ===
