@@ -63,7 +63,7 @@ namespace Unwilling.Example
                 {
                     Center = new Vector2(0f, -1f),
                     CenterSize = new Vector2(8f, 2f),
-                    Exits = new[] { (IsoVector2.IsoDir.NW, new Vector2(-14f, 2f)), (IsoVector2.IsoDir.SE, new Vector2(14f, -6f)) },
+                    Exits = new[] { (IsoVector2.IsoDir.NW, new Vector2(-14f, 2f)), (IsoVector2.IsoDir.SE, new Vector2(12f, -5f)) },
                     Places = new (string, Vector2)[0],
                     ShadowSpawns = new[] { new Vector2(-3f, -1f), new Vector2(3f, -1f) },
                     Houses = new (string, IsoVector2.IsoDir, Vector2)[0]

@@ -1,6 +1,6 @@
 // Stand-in for the A* Pathfinding Project: the AstarPath component (in the global namespace, as in the
-// plug-in), which holds the graph data. There is no graph here: loading a cached graph does nothing, and
-// Seekers answer with straight paths.
+// plug-in), which holds the graph data. No graph is kept or cached here: each Seeker lays its grid over the
+// scene's walls as they stand when it is asked for a path (see Seeker.cs), so loading a cached graph changes nothing.
 using Pathfinding;
 using UnityEngine;
 
@@ -33,7 +33,7 @@ namespace Pathfinding
         /// <summary>The graph file that LoadFromCache reads.</summary>
         public TextAsset file_cachedStartup;
 
-        /// <summary>Would load the graphs from file_cachedStartup; there are no graphs here, so nothing changes.</summary>
+        /// <summary>Would load the graphs from file_cachedStartup; the Seekers make theirs from the scene, so nothing changes.</summary>
         public void LoadFromCache()
         {
         }

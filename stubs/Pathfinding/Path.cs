@@ -1,6 +1,5 @@
-// Stand-in for the A* Pathfinding Project (Pathfinding): the paths that a Seeker answers with. There is no
-// navigation graph here, so a path is the straight line from its start to its end: two points in
-// vectorPath and a PointNode for each in path.
+// Stand-in for the A* Pathfinding Project (Pathfinding): the paths that a Seeker answers with: the points to
+// walk through in vectorPath (the start, where the path turns, the end) and a PointNode for each in path.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,7 +15,7 @@ namespace Pathfinding
         public uint Tag { get; set; }
     }
 
-    /// <summary>A node at a point in space: the ends of a straight path.</summary>
+    /// <summary>A node at a point in space: a point of a path.</summary>
     public class PointNode : GraphNode
     {
         public PointNode(Vector3 position)
