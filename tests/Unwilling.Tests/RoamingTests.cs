@@ -77,10 +77,18 @@ namespace Unwilling.Tests
                 Assert.True(Vector2.Distance(Node("Node_CORNER"), Feet(giles)) < 0.5f);
                 Assert.Equal(NpcController.NpcState.STOP, giles.GetComponent<NpcController>().GetNpcState());
 
-                // Saul leaves at 8:24 for Emily's house, and goes in
-                WaitUntil(game, 8, 31);
+                // Saul leaves at 8:24 for Emily's house, and goes in: from behind it, he goes round it to its door
+                saul.SetCharacterPosition(Node("Node_House_EMILY_DOOR") + new Vector2(0f, 6.2f) - saul.GetColliderOffset());
+                WaitUntil(game, 8, 33);
                 Assert.False(saul.gameObject.activeSelf);
                 Assert.True(Vector2.Distance(Node("Node_House_EMILY_DOOR"), Feet(saul)) < 1.5f);
+
+                // He comes out at 8:34 for Rich_a1, and goes round the house to the north-west exit behind it
+                WaitUntil(game, 8, 35);
+                Assert.True(saul.gameObject.activeSelf);
+                WaitUntil(game, 8, 45);
+                Assert.False(saul.gameObject.activeSelf);
+                Assert.True(Vector2.Distance(Node("Node_Exit_NW"), Feet(saul)) < 1f);
 
                 // Giles goes back to his shop at 8:49, by the south-east
                 WaitUntil(game, 8, 58);

@@ -322,6 +322,7 @@ namespace Unwilling.Environment
         }
         public void RemoveNpcCharacterFromScene(NpcRoaming character)
         {
+            character.GetComponent<NpcController>().StopMovement();
             character.gameObject.SetActive(false);
         }
         public void ReinstanceShadow(NpcRoaming character)
@@ -1154,6 +1155,7 @@ namespace Unwilling.Environment
                                 {
                                     if (characterToLeaveControler.GetNpcState() == NpcController.NpcState.STOP)
                                     {
+                                        characterToLeave.gameObject.SetActive(true);
                                         ResetToFadeCharacterColliderAndAlpha(characterToLeave);
 
                                         foreach (var nodeToSpawn in m_npcHouseNodes.Where(nodeToSpawn => nodeToSpawn.GetNodeName() == currentLocationStringParsed[2]))
