@@ -31,8 +31,7 @@ namespace DG.Tweening
     {
         Normal,
         Late,
-        Fixed,
-        Manual
+        Fixed
     }
 
     public enum AxisConstraint
@@ -48,10 +47,7 @@ namespace DG.Tweening
         /// <summary>The ease of new tweeners (sequences are linear).</summary>
         public static Ease defaultEaseType = Ease.OutQuad;
 
-        /// <summary>Multiplies the time of every tween.</summary>
-        public static float timeScale = 1f;
-
-        // The live top-level tweens; the ones inside a sequence are driven by it and are not here.
+        // The live tweens.
         private static readonly List<Tween> s_tweens = new List<Tween>();
         private static DOTweenComponent s_component;
 
@@ -87,20 +83,6 @@ namespace DG.Tweening
             return count;
         }
 
-        public static int KillAll(bool complete = false)
-        {
-            int count = 0;
-            foreach (Tween tween in s_tweens.ToArray())
-            {
-                if (tween.m_active)
-                {
-                    tween.DoKill(complete);
-                    count++;
-                }
-            }
-            return count;
-        }
-
         /// <summary>Whether a live tween has that target or id (and, if asked, is playing).</summary>
         public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
         {
@@ -112,12 +94,6 @@ namespace DG.Tweening
                 }
             }
             return false;
-        }
-
-        /// <summary>Updates the tweens of UpdateType.Manual.</summary>
-        public static void ManualUpdate(float deltaTime, float unscaledDeltaTime)
-        {
-            Update(UpdateType.Manual, deltaTime, unscaledDeltaTime);
         }
 
         private static List<Tween> Matching(object targetOrId)
@@ -149,7 +125,6 @@ namespace DG.Tweening
             {
                 s_tweens.Clear();
                 GameObject go = new GameObject("[DOTween]");
-                go.hideFlags = HideFlags.HideInHierarchy;
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 s_component = go.AddComponent<DOTweenComponent>();
             }
@@ -191,11 +166,10 @@ namespace DG.Tweening
                 }
                 try
                 {
-                    tween.Tick((tween.m_isIndependentUpdate ? unscaledDeltaTime : deltaTime) * timeScale);
+                    tween.Tick(tween.m_isIndependentUpdate ? unscaledDeltaTime : deltaTime);
                 }
                 catch (Exception e)
                 {
-                    Runtime.ExceptionCount++;
                     Debug.LogException(e);
                     tween.DoKill(false);
                 }
@@ -215,7 +189,6 @@ namespace DG.Tweening
             }
             catch (Exception e)
             {
-                Runtime.ExceptionCount++;
                 Debug.LogException(e);
             }
         }

@@ -28,8 +28,6 @@ namespace DG.Tweening.Plugins.Options
     public struct QuaternionOptions
     {
         public RotateMode rotateMode;
-        public AxisConstraint axisConstraint;
-        public Vector3 up;
     }
 }
 

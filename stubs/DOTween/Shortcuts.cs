@@ -28,9 +28,6 @@ namespace DG.Tweening
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
             => Move(target, endValue, duration, AxisConstraint.None, snapping);
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-            => Move(target, new Vector3(endValue, 0f, 0f), duration, AxisConstraint.X, snapping);
-
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
             => Move(target, new Vector3(0f, endValue, 0f), duration, AxisConstraint.Y, snapping);
 
@@ -57,9 +54,6 @@ namespace DG.Tweening
 
         public static TweenerCore<Quaternion, Vector3, QuaternionOptions> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
             => Run(TweenPlugins.RotationTweener(() => target.rotation, q => target.rotation = q, endValue, duration, mode), target);
-
-        public static TweenerCore<Quaternion, Vector3, QuaternionOptions> DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-            => Run(TweenPlugins.RotationTweener(() => target.localRotation, q => target.localRotation = q, endValue, duration, mode), target);
 
         public static TweenerCore<float, float, FloatOptions> DOFloat(this Material target, float endValue, string property, float duration)
             => Run(TweenPlugins.FloatTweener(() => target.GetFloat(property), v => target.SetFloat(property, v), endValue, duration), target);
@@ -102,8 +96,5 @@ namespace DG.Tweening
     {
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this SpriteRenderer target, float endValue, float duration)
             => ShortcutExtensions.Run(TweenPlugins.AlphaTweener(() => target.color, c => target.color = c, endValue, duration), target);
-
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this SpriteRenderer target, Color endValue, float duration)
-            => ShortcutExtensions.Run(TweenPlugins.ColorTweener(() => target.color, c => target.color = c, endValue, duration), target);
     }
 }

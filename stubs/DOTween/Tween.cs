@@ -1,6 +1,6 @@
-// Stand-in for DOTween's tweens (DG.Tweening): Tween with its timeline (delay, loops, completion, kill),
+// Stand-in for DOTween's tweens (DG.Tweening): Tween with its timeline (loops, completion, kill),
 // Tweener and TweenerCore<T1, T2, TPlugOptions> that move a value between its start and end, and Sequence
-// that places tweens and callbacks on a timeline and drives them itself.
+// that places intervals and callbacks on a timeline.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -15,22 +15,14 @@ namespace DG.Tweening
 
         public object id;
         public object target;
-        public float timeScale = 1f;
         public TweenCallback onComplete;
-        public TweenCallback onKill;
-        public TweenCallback onStart;
-        public TweenCallback onUpdate;
 
         internal Ease m_ease;
         internal float m_overshoot = 1.70158f;
         internal int m_loops = 1;
         internal LoopType m_loopType;
-        internal float m_delay;
-        internal float m_delayElapsed;
         internal UpdateType m_updateType = UpdateType.Normal;
         internal bool m_isIndependentUpdate;
-        internal bool m_autoKill = true;
-        internal Sequence m_parent;
         internal int m_createdFrame;
 
         internal bool m_active = true;
@@ -47,49 +39,31 @@ namespace DG.Tweening
 
         internal float FullDuration => m_loops < 0 ? float.PositiveInfinity : LoopDuration * m_loops;
 
-        /// <summary>Reads the start values, on the first update after the delay.</summary>
+        /// <summary>Reads the start values, on the first update.</summary>
         internal abstract void Startup();
 
         /// <summary>Shows the tween at this time of this loop (loop 0 is the first).</summary>
         internal abstract void Render(int loop, float loopTime);
 
-        /// <summary>Makes the tween ready to play its timeline again (a sequence restarting its loop).</summary>
-        internal virtual void Rewound()
-        {
-            m_completed = false;
-        }
-
         internal bool IsBackward(int loop) => m_loopType == LoopType.Yoyo && loop % 2 == 1;
 
-        /// <summary>One update of a top-level tween: its delay first, then its timeline.</summary>
+        /// <summary>One update of a tween: its timeline moves on; at its end it is killed.</summary>
         internal void Tick(float deltaTime)
         {
-            deltaTime *= timeScale;
-            if (m_delayElapsed < m_delay)
-            {
-                m_delayElapsed += deltaTime;
-                if (m_delayElapsed < m_delay - Epsilon)
-                {
-                    return;
-                }
-                deltaTime = Math.Max(0f, m_delayElapsed - m_delay);
-                m_delayElapsed = m_delay;
-            }
             MoveTo(m_position + deltaTime, false);
-            if (m_completed && m_autoKill)
+            if (m_completed)
             {
                 DoKill(false);
             }
         }
 
-        /// <summary>Puts the tween at a time after its delay, across its loops; fires OnComplete when it gets to its end.</summary>
+        /// <summary>Puts the tween at a time, across its loops; fires OnComplete when it gets to its end.</summary>
         internal void MoveTo(float to, bool jumping)
         {
             if (!m_started)
             {
                 m_started = true;
                 Startup();
-                DOTween.Invoke(onStart);
             }
             float loopDuration = LoopDuration;
             bool complete = m_loops >= 0 && to >= FullDuration - Epsilon;
@@ -115,7 +89,6 @@ namespace DG.Tweening
             {
                 return;
             }
-            DOTween.Invoke(onUpdate);
             if (complete && !m_completed)
             {
                 m_completed = true;
@@ -142,11 +115,7 @@ namespace DG.Tweening
             m_active = false;
             m_playing = false;
             DOTween.Unregister(this);
-            OnKilled();
-            DOTween.Invoke(onKill);
         }
-
-        internal virtual void OnKilled() { }
     }
 
     public abstract class Tweener : Tween
@@ -185,13 +154,11 @@ namespace DG.Tweening
         private sealed class Item
         {
             public float position;
-            public Tween tween;
             public TweenCallback callback;
         }
 
         private readonly List<Item> m_items = new List<Item>();
         private float m_duration;
-        private float m_lastStart;
         private float m_renderedTime = -1f;
         private int m_renderedLoop;
 
@@ -202,70 +169,20 @@ namespace DG.Tweening
 
         internal override float LoopDuration => m_duration;
 
-        internal Sequence DoAppend(Tween tween) => DoInsert(m_duration, tween);
-
-        /// <summary>Places the tween at the start of the one added last.</summary>
-        internal Sequence DoJoin(Tween tween) => DoInsert(m_lastStart, tween);
-
-        internal Sequence DoInsert(float atPosition, Tween tween)
-        {
-            if (!Adopt(tween))
-            {
-                return this;
-            }
-            AddItem(new Item { position = atPosition, tween = tween });
-            m_lastStart = atPosition;
-            m_duration = Math.Max(m_duration, atPosition + tween.m_delay + tween.FullDuration);
-            return this;
-        }
-
         internal Sequence DoAppendInterval(float interval)
         {
             m_duration += interval;
             return this;
         }
 
-        internal Sequence DoPrependInterval(float interval)
-        {
-            foreach (Item item in m_items)
-            {
-                item.position += interval;
-            }
-            m_lastStart += interval;
-            m_duration += interval;
-            return this;
-        }
-
-        internal Sequence DoAppendCallback(TweenCallback callback) => DoInsertCallback(m_duration, callback);
-
-        internal Sequence DoInsertCallback(float atPosition, TweenCallback callback)
+        // The items stay in order of position: each is appended at the end of the timeline.
+        internal Sequence DoAppendCallback(TweenCallback callback)
         {
             if (callback != null)
             {
-                AddItem(new Item { position = atPosition, callback = callback });
-                m_duration = Math.Max(m_duration, atPosition);
+                m_items.Add(new Item { position = m_duration, callback = callback });
             }
             return this;
-        }
-
-        private bool Adopt(Tween tween)
-        {
-            if (tween == null || !tween.m_active || tween.m_parent != null || tween.m_started || ReferenceEquals(tween, this))
-            {
-                Debug.LogWarning("DOTween: a tween that is killed, started or already nested can't be added to a Sequence.");
-                return false;
-            }
-            DOTween.Unregister(tween);
-            tween.m_parent = this;
-            tween.m_loops = Math.Max(1, tween.m_loops);
-            return true;
-        }
-
-        // Kept in order of position; items at the same position stay in the order they were added.
-        private void AddItem(Item item)
-        {
-            int index = m_items.FindLastIndex(i => i.position <= item.position) + 1;
-            m_items.Insert(index, item);
         }
 
         internal override void Startup() { }
@@ -288,7 +205,6 @@ namespace DG.Tweening
                 }
                 else
                 {
-                    RewindItems();
                     m_renderedTime = -1f;
                 }
                 m_renderedLoop = loop;
@@ -301,57 +217,20 @@ namespace DG.Tweening
 
         private static bool ReachedBackward(float position, float time) => time <= position + Epsilon;
 
-        /// <summary>Moves the timeline from one time to another: the nested tweens follow, the callbacks passed fire in order.</summary>
+        /// <summary>Moves the timeline from one time to another: the callbacks passed fire in order.</summary>
         private void RenderSpan(float from, float to)
         {
             bool forward = to >= from;
             for (int n = 0; n < m_items.Count && m_active; n++)
             {
                 Item item = m_items[forward ? n : m_items.Count - 1 - n];
-                if (item.callback != null)
+                bool passed = forward
+                    ? Reached(item.position, to) && !Reached(item.position, from)
+                    : ReachedBackward(item.position, to) && !ReachedBackward(item.position, from);
+                if (passed && !m_jumping)
                 {
-                    bool passed = forward
-                        ? Reached(item.position, to) && !Reached(item.position, from)
-                        : ReachedBackward(item.position, to) && !ReachedBackward(item.position, from);
-                    if (passed && !m_jumping)
-                    {
-                        DOTween.Invoke(item.callback);
-                    }
+                    DOTween.Invoke(item.callback);
                 }
-                else if (item.tween.m_active)
-                {
-                    // A nested tween starts (and reads its start value) when the timeline gets to it, after its delay.
-                    Tween nested = item.tween;
-                    float start = item.position + nested.m_delay;
-                    if (nested.m_started || Reached(start, to))
-                    {
-                        nested.MoveTo(Mathf.Clamp(to - start, 0f, nested.FullDuration), m_jumping);
-                    }
-                }
-            }
-        }
-
-        private void RewindItems()
-        {
-            foreach (Item item in m_items)
-            {
-                item.tween?.Rewound();
-            }
-        }
-
-        internal override void Rewound()
-        {
-            base.Rewound();
-            RewindItems();
-            m_renderedTime = -1f;
-            m_renderedLoop = 0;
-        }
-
-        internal override void OnKilled()
-        {
-            foreach (Item item in m_items)
-            {
-                item.tween?.DoKill(false);
             }
         }
     }
