@@ -1,5 +1,5 @@
 // Stand-in for the FMOD low-level API (namespace FMOD, version 1.10), of which the game only names the result
-// codes, the vector and 3D attribute structs, and (through `using FMOD;`) the Debug class. There is no sound
+// codes and the vector and 3D attribute structs. There is no sound
 // device here: nothing is heard, the studio stand-in (Studio.cs) only keeps state.
 namespace FMOD
 {
@@ -23,16 +23,5 @@ namespace FMOD
     public struct ATTRIBUTES_3D
     {
         public VECTOR position;
-        public VECTOR velocity;
-        public VECTOR forward;
-        public VECTOR up;
-    }
-
-    /// <summary>
-    /// FMOD's logging settings. Kept for its name only: with `using FMOD; using UnityEngine;` (as in the game's
-    /// AudioController) an unqualified `Debug` is ambiguous, as it is in Unity with the real FMOD.
-    /// </summary>
-    public static class Debug
-    {
     }
 }

@@ -68,10 +68,6 @@ namespace FMODUnity
         /// <summary>release() was called (or RuntimeManager.Reset()): its handles are no longer valid.</summary>
         public bool Released { get; internal set; }
 
-        public int StartCount { get; internal set; }
-
-        public int CueCount { get; internal set; }
-
         public IReadOnlyDictionary<string, float> Parameters => m_parameters;
 
         public FMOD.ATTRIBUTES_3D Attributes { get; internal set; }

@@ -46,7 +46,6 @@ namespace FMOD.Studio
                 return RESULT.ERR_INVALID_HANDLE;
             }
             m_record.State = PLAYBACK_STATE.PLAYING;
-            m_record.StartCount++;
             return RESULT.OK;
         }
 
@@ -98,21 +97,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        /// <summary>The value last set; ERR_EVENT_NOTFOUND (and 0) for a parameter never set.</summary>
-        public RESULT getParameterValue(string name, out float value)
-        {
-            value = 0f;
-            if (!Live)
-            {
-                return RESULT.ERR_INVALID_HANDLE;
-            }
-            if (name == null || !m_record.m_parameters.TryGetValue(name, out value))
-            {
-                return RESULT.ERR_EVENT_NOTFOUND;
-            }
-            return RESULT.OK;
-        }
-
         public RESULT getDescription(out EventDescription description)
         {
             if (!Live)
@@ -124,16 +108,7 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        /// <summary>Counted in InstanceRecord.CueCount.</summary>
-        public RESULT triggerCue()
-        {
-            if (!Live)
-            {
-                return RESULT.ERR_INVALID_HANDLE;
-            }
-            m_record.CueCount++;
-            return RESULT.OK;
-        }
+        public RESULT triggerCue() => Live ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
 
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes)
         {
@@ -183,16 +158,10 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        /// <summary>Every event is taken to have a cue (there is no bank to say otherwise).</summary>
+        /// <summary>A cue is a sustain point that the event's design has; with no bank here, no event has one.</summary>
         public RESULT hasCue(out bool cue)
         {
-            cue = Live;
-            return Live ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
-        public RESULT getPath(out string path)
-        {
-            path = Live ? m_event.path : null;
+            cue = false;
             return Live ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
     }
@@ -230,12 +199,6 @@ namespace FMOD.Studio
             m_vca.volume = volume;
             return RESULT.OK;
         }
-
-        public RESULT getVolume(out float volume)
-        {
-            volume = Live ? m_vca.volume : 0f;
-            return Live ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
     }
 
     internal sealed class EventData
@@ -252,14 +215,8 @@ namespace FMOD.Studio
 
     internal sealed class VcaData
     {
-        public readonly string path;
         public float volume = 1f;
         public bool valid = true;
-
-        public VcaData(string path)
-        {
-            this.path = path;
-        }
     }
 
     /// <summary>What stands in for the loaded banks and the live instances, until RuntimeManager.Reset().</summary>
@@ -310,7 +267,7 @@ namespace FMOD.Studio
             }
             if (!s_vcas.TryGetValue(path, out VcaData data) && create)
             {
-                data = new VcaData(path);
+                data = new VcaData();
                 s_vcas[path] = data;
             }
             return data;

@@ -289,11 +289,6 @@ namespace Ink.Runtime
             m_externals[funcName] = (2, lookaheadSafe, args => { function(Arg<T1>(args[0]), Arg<T2>(args[1])); return null; });
         }
 
-        public void BindExternalFunction(string funcName, Func<object> function, bool lookaheadSafe = false)
-        {
-            m_externals[funcName] = (0, lookaheadSafe, args => function());
-        }
-
         public void BindExternalFunction<T1, T2>(string funcName, Func<T1, T2, object> function, bool lookaheadSafe = false)
         {
             m_externals[funcName] = (2, lookaheadSafe, args => function(Arg<T1>(args[0]), Arg<T2>(args[1])));

@@ -32,8 +32,6 @@ namespace Polyglot
         /// <summary>The languages that have a column, in the header's order.</summary>
         public List<Language> Languages => m_languages;
 
-        public bool HasKey(string key) => m_rows.ContainsKey(key);
-
         /// <summary>The cell of a key in a language's column: null when the key, the column or the cell is missing.</summary>
         public string Cell(string key, Language language)
         {

@@ -87,10 +87,6 @@ namespace Rewired
         }
 
         public Controller controller { get; }
-
-        public int controllerId => controller.id;
-
-        public ControllerType controllerType => controller.type;
     }
 
     /// <summary>A controller that drives an action this frame.</summary>

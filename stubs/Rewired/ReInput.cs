@@ -1,8 +1,8 @@
 // Stand-in for Rewired's entry point (ReInput) and for its input configuration, which is made in Rewired's editor
 // and which we don't have: here it is a built-in default, the keyboard maps of KeyboardMapTable below, read from the
 // keyboard of the engine stand-in (UnityEngine.Input), and the pad maps of PadMapTable for the one joystick that the
-// host plugs in (ConnectJoystick), read from its buttons there. Host-facing (not part of Rewired): DefaultKeyboardMap,
-// KeyForAction, ConnectJoystick, Reset.
+// host plugs in (ConnectJoystick), read from its buttons there. Host-facing (not part of Rewired): KeyForAction,
+// ConnectJoystick, Reset.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -106,11 +106,6 @@ namespace Rewired
 
         /// <summary>Raised when the joystick is unplugged (another one plugged in its place).</summary>
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
-
-        /// <summary>The built-in keyboard maps as one list of their bindings (action, key, pole), in table order.</summary>
-        public static IReadOnlyList<ActionElementMap> DefaultKeyboardMap => KeyboardMapTable
-            .Select(row => new ActionElementMap(row.action, row.key, row.pole))
-            .ToList();
 
         /// <summary>The key bound to the action (its negative key for Pole.Negative), KeyCode.None if there is none.</summary>
         public static KeyCode KeyForAction(string action, Pole pole = Pole.Positive)
