@@ -48,9 +48,6 @@ namespace UnityEngine
 
         public static bool QuitRequested => Runtime.QuitRequested;
 
-        /// <summary>Exceptions thrown by the scripts' messages and coroutines since the last reset.</summary>
-        public static int ExceptionCount => Runtime.ExceptionCount;
-
         public static Action<LogType, string> LogHandler { get; set; }
 
         /// <summary>The folder of persistentDataPath and PlayerPrefs: UNWILLING_DATA_PATH, else ./data.</summary>
@@ -113,22 +110,13 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace);
 
         // Debug drawing belongs to the editor's scene view, which there is none of here.
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
     }
 
     public class Time
@@ -139,9 +127,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
         public static int frameCount { get; private set; }
 
         public static float timeScale
@@ -155,7 +140,6 @@ namespace UnityEngine
             frameCount++;
             unscaledDeltaTime = Engine.FrameTime;
             deltaTime = Engine.FrameTime * s_timeScale;
-            unscaledTime += unscaledDeltaTime;
             time += deltaTime;
             Input.BeginFrame();
         }
@@ -166,7 +150,6 @@ namespace UnityEngine
             deltaTime = 0f;
             unscaledDeltaTime = 0f;
             time = 0f;
-            unscaledTime = 0f;
             frameCount = 0;
         }
     }
@@ -187,24 +170,15 @@ namespace UnityEngine
         /// <summary>The game's data folder (src/Data) as the build copies it beside the program.</summary>
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "Data");
 
-        public static string dataPath => AppContext.BaseDirectory;
-
         public static string version { get; set; } = "1.0";
 
         public static bool isPlaying => true;
 
         public static bool isEditor => false;
 
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-
         public static int targetFrameRate { get; set; } = -1;
 
         public static void Quit() => Runtime.Quit();
-    }
-
-    public enum RuntimePlatform
-    {
-        LinuxPlayer = 13
     }
 
     /// <summary>Kept in PlayerPrefs.json in the data folder, written at every change.</summary>
@@ -245,28 +219,12 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
 
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => s_values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => s_values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => s_values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => s_values.ContainsKey(key);
-
-        public static void DeleteKey(string key)
-        {
-            s_values.Remove(key);
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            s_values.Clear();
-            Save();
-        }
     }
 
     /// <summary>The keyboard, pressed by the host: a key is down on its first frame held, up on the frame after.</summary>
@@ -317,7 +275,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
         public static bool anyKeyDown => s_down.Count > 0;
-        public static bool anyKey => s_held.Count > 0;
 
         /// <summary>"Horizontal" and "Vertical" from the arrow keys; there are no joystick axes here.</summary>
         public static float GetAxis(string axisName)
@@ -332,8 +289,6 @@ namespace UnityEngine
                     return 0f;
             }
         }
-
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         /// <summary>The joysticks plugged in (the Rewired stand-in plugs one in for the host).</summary>
         internal static string[] s_joystickNames = new string[0];
@@ -392,41 +347,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float m_Seconds;
-
-        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-    }
-
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        public float waitTime { get; set; }
-
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public abstract class CustomYieldInstruction : System.Collections.IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-
-        public override bool keepWaiting => !m_predicate();
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal object m_routine;
@@ -437,7 +357,6 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed;
 

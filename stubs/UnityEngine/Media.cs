@@ -26,7 +26,6 @@ namespace UnityEngine.Video
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
         public bool isLooping { get; set; }
-        public bool playOnAwake { get; set; }
         public float targetCameraAlpha { get; set; } = 1f;
         public double time { get; set; }
 
@@ -43,14 +42,6 @@ namespace UnityEngine.Video
             isPlaying = true;
             time = 0;
             m_playEnd = clip != null ? clip.length : 0.0;
-        }
-
-        public void Pause() => isPlaying = false;
-
-        public void Stop()
-        {
-            isPlaying = false;
-            time = 0;
         }
 
         private void Update()
@@ -111,13 +102,6 @@ namespace UnityEngine.Playables
 
         public void Resume() => state = PlayState.Playing;
 
-        public void Stop()
-        {
-            state = PlayState.Paused;
-            time = 0;
-            stopped?.Invoke(this);
-        }
-
         private void Update()
         {
             if (state == PlayState.Playing && playableAsset != null)
@@ -161,13 +145,6 @@ namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsTrue(bool condition, string message = null)
-        {
-            if (!condition)
-            {
-                Debug.LogError("Assertion failed: " + message);
-            }
-        }
     }
 }
 

@@ -36,8 +36,6 @@ namespace UnityEngine
             }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => m_instanceId;
 
         public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -106,18 +104,9 @@ namespace UnityEngine
             root.gameObject.SetSceneRecursive(Runtime.DontDestroyScene);
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Runtime.Instantiate(original, null, null, null);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Runtime.Instantiate(original, parent, null, null);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Runtime.Instantiate(original, null, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Runtime.Instantiate(original, parent, position, rotation);
         }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
@@ -125,16 +114,6 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) => Runtime.FindObjectsOfType(type, false).FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object => Runtime.FindObjectsOfType(typeof(T), false).Cast<T>().ToArray();
-
-        public static Object[] FindObjectsOfType(Type type) => Runtime.FindObjectsOfType(type, false).ToArray();
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        DontSave = 52
     }
 
     /// <summary>A data asset. The example builds them from src/Data; CreateInstance makes a blank one.</summary>
@@ -292,23 +271,9 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null && !(component is Object o && o == null);
-        }
-
         public T[] GetComponents<T>() => m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray();
 
-        public T GetComponentInChildren<T>() => m_transform.GetComponentInChildren<T>();
-
-        public T GetComponentInChildren<T>(bool includeInactive) => m_transform.GetComponentInChildren<T>(includeInactive);
-
         public T[] GetComponentsInChildren<T>() => m_transform.GetComponentsInChildren<T>();
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_transform.GetComponentsInChildren<T>(includeInactive);
-
-        public T GetComponentInParent<T>() => m_transform.GetComponentInParent<T>();
 
         public static GameObject Find(string name)
         {
@@ -320,18 +285,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return Runtime.AllGameObjects().FirstOrDefault(go => go.activeInHierarchy && go.m_tag == tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Runtime.AllGameObjects().Where(go => go.activeInHierarchy && go.m_tag == tag).ToArray();
         }
 
         private bool MatchesPath(string path)
@@ -368,10 +321,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
 
-        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-
-        public bool TryGetComponent<T>(out T component) => m_gameObject.TryGetComponent(out component);
-
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -399,16 +348,6 @@ namespace UnityEngine
                 }
             }
             return default;
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> found = new List<T>();
-            for (Transform t = transform; !ReferenceEquals(t, null); t = t.m_parent)
-            {
-                found.AddRange(t.m_gameObject.GetComponents<T>());
-            }
-            return found.ToArray();
         }
     }
 
@@ -440,8 +379,6 @@ namespace UnityEngine
         internal bool m_onEnableCalled;
         internal object m_messages;
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(System.Collections.IEnumerator routine) => Runtime.StartCoroutine(this, routine);
 
         public Coroutine StartCoroutine(string methodName)
@@ -454,25 +391,11 @@ namespace UnityEngine
             }
             return StartCoroutine((System.Collections.IEnumerator)method.Invoke(this, null));
         }
-
-        public void StopCoroutine(Coroutine routine) => Runtime.StopCoroutine(this, routine);
-
-        public void StopCoroutine(string methodName) => Runtime.StopCoroutines(this, methodName);
-
-        public void StopAllCoroutines() => Runtime.StopCoroutines(this, null);
-
-        public void Invoke(string methodName, float time)
-        {
-            Runtime.Invoke(this, methodName, time);
-        }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     /// <summary>The base of the game's animator state behaviours; nothing plays them here.</summary>
     public abstract class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 }

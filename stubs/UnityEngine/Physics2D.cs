@@ -37,8 +37,6 @@ namespace UnityEngine
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
-        public bool usedByComposite { get; set; }
-
         /// <summary>The collider's outline in world space (a circle as a polygon).</summary>
         internal virtual List<Vector2[]> ComputeWorldPaths() => new List<Vector2[]>();
 
@@ -104,10 +102,8 @@ namespace UnityEngine
             List<Vector2[]> theirs = collider.WorldPaths();
             bool overlapped = Geometry.Overlap(mine, theirs);
             float distance = Geometry.Distance(mine, theirs);
-            return new ColliderDistance2D { distance = overlapped ? -distance : distance, isOverlapped = overlapped, isValid = true };
+            return new ColliderDistance2D { distance = overlapped ? -distance : distance };
         }
-
-        public bool IsTouching(Collider2D collider) => IsLive && collider.IsLive && Geometry.Overlap(WorldPaths(), collider.WorldPaths());
     }
 
     public sealed class BoxCollider2D : Collider2D
@@ -203,8 +199,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2[] GetPath(int index) => (Vector2[])m_paths[index].Clone();
-
         public void SetPath(int index, Vector2[] points)
         {
             pathCount = Math.Max(pathCount, index + 1);
@@ -232,7 +226,6 @@ namespace UnityEngine
         public RigidbodyType2D bodyType { get; set; }
         public float mass { get; set; } = 1f;
         public bool simulated { get; set; } = true;
-        public Vector2 position => transform.position;
 
         public void AddForce(Vector2 force)
         {
@@ -241,11 +234,6 @@ namespace UnityEngine
                 velocity += force / mass * Time.fixedDeltaTime;
             }
         }
-
-        public void MovePosition(Vector2 position)
-        {
-            transform.position = new Vector3(position.x, position.y, transform.position.z);
-        }
     }
 
     public struct RaycastHit2D
@@ -253,10 +241,8 @@ namespace UnityEngine
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
         public Collider2D collider { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -272,20 +258,15 @@ namespace UnityEngine
             layerMask = mask;
             useLayerMask = true;
         }
-
-        public ContactFilter2D NoFilter() => new ContactFilter2D { useTriggers = true };
     }
 
     public struct ColliderDistance2D
     {
         public float distance { get; set; }
-        public bool isOverlapped { get; set; }
-        public bool isValid { get; set; }
     }
 
     public class Physics2D
     {
-        public const int DefaultRaycastLayers = -5;
 
         private static readonly HashSet<(Collider2D, Collider2D)> s_contacts = new HashSet<(Collider2D, Collider2D)>();
 
@@ -297,10 +278,6 @@ namespace UnityEngine
         {
             return Object.FindObjectsOfType<Collider2D>().Where(c => c.IsLive);
         }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
@@ -331,8 +308,7 @@ namespace UnityEngine
                         collider = collider,
                         distance = hitDistance,
                         point = origin + dir * hitDistance,
-                        normal = normal,
-                        fraction = float.IsInfinity(distance) ? 0f : hitDistance / distance
+                        normal = normal
                     });
                 }
             }

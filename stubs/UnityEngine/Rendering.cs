@@ -15,8 +15,6 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-
         internal Texture2D() { }
     }
 
@@ -30,10 +28,6 @@ namespace UnityEngine
     /// <summary>An image asset, known here by its name.</summary>
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; set; }
-        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
-
         public static Sprite Create(string name) => new Sprite { name = name };
     }
 
@@ -50,26 +44,13 @@ namespace UnityEngine
 
         public Material(Shader shader) { this.shader = shader; }
 
-        public Material(Material source)
-        {
-            shader = source.shader;
-            m_properties = new Dictionary<string, object>(source.m_properties);
-        }
-
         internal Material() { }
 
         public Shader shader { get; set; }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         public void SetFloat(string name, float value) => m_properties[name] = value;
         public float GetFloat(string name) => m_properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public void SetColor(string name, Color value) => m_properties[name] = value;
-        public Color GetColor(string name) => m_properties.TryGetValue(name, out object v) && v is Color c ? c : Color.white;
         public void SetTexture(string name, Texture value) => m_properties[name] = value;
         public bool HasProperty(string name) => m_properties.ContainsKey(name);
     }
@@ -85,8 +66,6 @@ namespace UnityEngine
             set { m_enabled = value; }
         }
 
-        public bool isVisible => m_enabled && gameObject.activeInHierarchy;
-
         public string sortingLayerName { get; set; } = "Default";
 
         public int sortingOrder { get; set; }
@@ -97,12 +76,6 @@ namespace UnityEngine
             set { m_material = value; }
         }
 
-        public Material sharedMaterial
-        {
-            get { return material; }
-            set { material = value; }
-        }
-
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.Scale(transform.lossyScale, Vector3.one));
     }
 
@@ -111,8 +84,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public Vector2 size { get; set; } = Vector2.one;
     }
 
     public sealed class SpriteMask : Renderer
@@ -144,37 +115,23 @@ namespace UnityEngine
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
         public float aspect { get; set; } = 16f / 9f;
         public RenderTexture targetTexture { get; set; }
         public Color backgroundColor { get; set; } = Color.black;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int cullingMask { get; set; } = -1;
 
         public void Render() { }
 
         public void RenderWithShader(Shader shader, string replacementTag) { }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 local = position - transform.position;
-            float height = orthographicSize * 2f;
-            return new Vector3((local.x / (height * aspect) + 0.5f) * Screen.width, (local.y / height + 0.5f) * Screen.height, local.z);
-        }
     }
 
     public sealed class Canvas : Behaviour
     {
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public Camera worldCamera { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public class Motion : Object
@@ -211,8 +168,6 @@ namespace UnityEngine
         public float time { get; set; }
         public string functionName { get; set; }
         public string stringParameter { get; set; }
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
     }
 
     public enum AnimatorUpdateMode
@@ -252,17 +207,12 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int fullPathHash { get; internal set; }
-        public int shortNameHash { get; internal set; }
         public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-
-        public bool IsName(string name) => Animator.StringToHash(name) == fullPathHash || Animator.StringToHash(name) == shortNameHash;
     }
 
     public struct AnimatorClipInfo
     {
         public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
     }
 
     /// <summary>
@@ -281,8 +231,6 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public float speed { get; set; } = 1f;
-
-        public bool applyRootMotion { get; set; }
 
         public AnimatorUpdateMode updateMode { get; set; }
 
@@ -356,38 +304,24 @@ namespace UnityEngine
 
         public void ResetTrigger(string name) => m_parameters[name] = false;
         public void SetFloat(string name, float value) => m_parameters[name] = value;
-        public float GetFloat(string name) => m_parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        public void SetBool(string name, bool value) => m_parameters[name] = value;
-        public bool GetBool(string name) => m_parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public void SetInteger(string name, int value) => m_parameters[name] = value;
-        public int GetInteger(string name) => m_parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-
-        public void Play(string stateName) => Play(stateName, 0, 0f);
-        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
-        public void Play(string stateName, int layer, float normalizedTime) => Enter(stateName, normalizedTime);
         public void Play(int stateNameHash, int layer, float normalizedTime) => Enter(m_state, normalizedTime);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             int hash = StringToHash(m_state);
             float length = m_clip?.length ?? 1f;
-            return new AnimatorStateInfo { fullPathHash = hash, shortNameHash = hash, normalizedTime = m_stateTime / length, length = length };
+            return new AnimatorStateInfo { fullPathHash = hash, normalizedTime = m_stateTime / length };
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
-            return new[] { new AnimatorClipInfo { clip = m_clip ?? new AnimationClip { name = m_state }, weight = 1f } };
+            return new[] { new AnimatorClipInfo { clip = m_clip ?? new AnimationClip { name = m_state } } };
         }
 
         public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex)
         {
-            return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = "" }, weight = 0f } };
+            return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = "" } } };
         }
-    }
-
-    public sealed class AudioClip : Object
-    {
-        public float length { get; set; }
     }
 
     public class AudioBehaviour : Behaviour
@@ -397,12 +331,6 @@ namespace UnityEngine
     public sealed class AudioSource : AudioBehaviour
     {
         public float volume { get; set; } = 1f;
-        public AudioClip clip { get; set; }
-        public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
-
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 
     public sealed class Font : Object
@@ -427,8 +355,6 @@ namespace UnityEngine
         public TextAsset(string text) { m_text = text ?? ""; }
 
         public string text => m_text;
-
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(m_text);
     }
 
     public sealed class Gizmos
@@ -437,14 +363,11 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
     }
 
     public class Graphics
     {
         public static void Blit(Texture source, RenderTexture dest) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
     public sealed class Resources
@@ -455,7 +378,6 @@ namespace UnityEngine
     public struct UIVertex
     {
         public Vector3 position;
-        public Color color;
     }
 
     public struct UILineInfo
@@ -555,13 +477,6 @@ namespace UnityEngine
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
 
-    public sealed class TextAreaAttribute : PropertyAttribute
-    {
-        public TextAreaAttribute() { }
-
-        public TextAreaAttribute(int minLines, int maxLines) { }
-    }
-
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute
     {
@@ -580,11 +495,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute
     {
     }
 

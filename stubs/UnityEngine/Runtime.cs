@@ -41,20 +41,12 @@ namespace UnityEngine
             public Coroutine handle;
             public Stack<IEnumerator> stack = new Stack<IEnumerator>();
             public object waitingFor;
-            public float resumeTime;
             public bool done;
         }
 
         private sealed class PendingDestroy
         {
             public Object target;
-            public float time;
-        }
-
-        private sealed class PendingInvoke
-        {
-            public MonoBehaviour target;
-            public string method;
             public float time;
         }
 
@@ -74,7 +66,6 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> s_pendingStart = new List<MonoBehaviour>();
         private static readonly List<Routine> s_routines = new List<Routine>();
         private static readonly List<PendingDestroy> s_destroyQueue = new List<PendingDestroy>();
-        private static readonly List<PendingInvoke> s_invokes = new List<PendingInvoke>();
         private static readonly List<SceneOperation> s_sceneOperations = new List<SceneOperation>();
         internal static readonly List<SceneData> s_scenes = new List<SceneData>();
         internal static readonly Dictionary<string, Action> s_builders = new Dictionary<string, Action>();
@@ -85,7 +76,6 @@ namespace UnityEngine
         private static SceneData s_buildScene;
         private static int s_deferActivation;
 
-        internal static int ExceptionCount;
         internal static bool QuitRequested;
 
         static Runtime()
@@ -264,7 +254,6 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                ExceptionCount++;
                 Debug.LogException(e.InnerException ?? e);
             }
         }
@@ -605,17 +594,6 @@ namespace UnityEngine
             return routine.handle;
         }
 
-        internal static bool IsRoutineDone(object routine) => ((Routine)routine).done;
-
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine coroutine)
-        {
-            if (coroutine?.m_routine is Routine routine && routine.owner == owner)
-            {
-                routine.done = true;
-                s_routines.Remove(routine);
-            }
-        }
-
         internal static void StopCoroutines(MonoBehaviour owner, string methodName)
         {
             foreach (Routine routine in s_routines.Where(r => ReferenceEquals(r.owner, owner)).ToList())
@@ -641,7 +619,6 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    ExceptionCount++;
                     Debug.LogException(e);
                     more = false;
                     routine.stack.Clear();
@@ -659,42 +636,26 @@ namespace UnityEngine
                     continue;
                 }
                 routine.waitingFor = current;
-                if (current is WaitForSeconds wait)
-                {
-                    routine.resumeTime = Time.time + wait.m_Seconds;
-                }
-                else if (current is WaitForSecondsRealtime realtime)
-                {
-                    routine.resumeTime = Time.unscaledTime + realtime.waitTime;
-                }
                 return;
             }
             routine.done = true;
             s_routines.Remove(routine);
         }
 
-        private static bool Ready(Routine routine, bool endOfFrame)
+        private static bool Ready(Routine routine)
         {
             switch (routine.waitingFor)
             {
-                case WaitForEndOfFrame _:
-                    return endOfFrame;
-                case WaitForSeconds _:
-                    return !endOfFrame && Time.time >= routine.resumeTime;
-                case WaitForSecondsRealtime _:
-                    return !endOfFrame && Time.unscaledTime >= routine.resumeTime;
-                case CustomYieldInstruction custom:
-                    return !endOfFrame && !custom.keepWaiting;
                 case AsyncOperation operation:
-                    return !endOfFrame && operation.isDone;
+                    return operation.isDone;
                 case Coroutine coroutine:
-                    return !endOfFrame && (coroutine.m_routine == null || ((Routine)coroutine.m_routine).done);
+                    return coroutine.m_routine == null || ((Routine)coroutine.m_routine).done;
                 default:
-                    return !endOfFrame;
+                    return true;
             }
         }
 
-        private static void RunCoroutines(bool endOfFrame)
+        private static void RunCoroutines()
         {
             foreach (Routine routine in s_routines.ToList())
             {
@@ -702,16 +663,11 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (Ready(routine, endOfFrame))
+                if (Ready(routine))
                 {
                     Advance(routine);
                 }
             }
-        }
-
-        internal static void Invoke(MonoBehaviour target, string method, float delay)
-        {
-            s_invokes.Add(new PendingInvoke { target = target, method = method, time = Time.time + delay });
         }
 
         #endregion
@@ -897,21 +853,12 @@ namespace UnityEngine
             }
             RunPendingStarts();
             RunPhase(m => m.Update);
-            RunCoroutines(false);
+            RunCoroutines();
             foreach (Animator animator in Object.FindObjectsOfType<Animator>())
             {
                 animator.Tick();
             }
-            foreach (PendingInvoke invoke in s_invokes.Where(i => Time.time >= i.time).ToList())
-            {
-                s_invokes.Remove(invoke);
-                if (invoke.target != null && invoke.target.isActiveAndEnabled)
-                {
-                    Call(invoke.target, FindMethod(invoke.target.GetType(), invoke.method));
-                }
-            }
             RunPhase(m => m.LateUpdate);
-            RunCoroutines(true);
             foreach (PendingDestroy pending in s_destroyQueue.Where(d => Time.time >= d.time).ToList())
             {
                 s_destroyQueue.Remove(pending);
@@ -999,13 +946,11 @@ namespace UnityEngine
             s_pendingStart.Clear();
             s_routines.Clear();
             s_destroyQueue.Clear();
-            s_invokes.Clear();
             s_sceneOperations.Clear();
             s_scenes.Clear();
             DontDestroyScene = new SceneData("DontDestroyOnLoad") { isLoaded = true };
             s_scenes.Add(DontDestroyScene);
             s_activeScene = null;
-            ExceptionCount = 0;
             QuitRequested = false;
             SceneManager.ClearEvents();
             Physics2D.Reset();

@@ -24,12 +24,6 @@ namespace UnityEngine.SceneManagement
 
         public bool isLoaded => m_data != null && m_data.isLoaded;
 
-        public int buildIndex => m_data == null ? -1 : Runtime.s_builders.Keys.ToList().IndexOf(m_data.name);
-
-        public bool IsValid() => m_data != null;
-
-        public int rootCount => m_data == null ? 0 : Runtime.Roots(m_data).Count();
-
         public GameObject[] GetRootGameObjects() => m_data == null ? new GameObject[0] : Runtime.Roots(m_data).ToArray();
 
         public static bool operator ==(Scene a, Scene b) => a.m_data == b.m_data;
@@ -60,10 +54,6 @@ namespace UnityEngine.SceneManagement
             activeSceneChanged = null;
         }
 
-        public static int sceneCount => Runtime.s_scenes.Count(s => s.isLoaded && s != Runtime.DontDestroyScene);
-
-        public static Scene GetSceneAt(int index) => new Scene(Runtime.s_scenes.Where(s => s.isLoaded && s != Runtime.DontDestroyScene).ElementAt(index));
-
         public static Scene GetActiveScene() => new Scene(Runtime.s_activeScene);
 
         public static Scene GetSceneByName(string name) => new Scene(Runtime.FindLoadedScene(name));
@@ -88,8 +78,6 @@ namespace UnityEngine.SceneManagement
             Runtime.QueueSceneOperation(new Runtime.SceneOperation { name = sceneName, mode = mode });
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             AsyncOperation operation = new AsyncOperation();
@@ -111,8 +99,6 @@ namespace UnityEngine.SceneManagement
             return operation;
         }
 
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene.name);
-
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
             if (go.transform.parent != null)
@@ -131,28 +117,20 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public abstract class UnityEventBase
-    {
-        public abstract void RemoveAllListeners();
-    }
-
-    public class UnityEvent : UnityEventBase
+    public class UnityEvent
     {
         private UnityAction m_calls;
 
         public void AddListener(UnityAction call) => m_calls += call;
-        public void RemoveListener(UnityAction call) => m_calls -= call;
-        public override void RemoveAllListeners() => m_calls = null;
         public void Invoke() => m_calls?.Invoke();
     }
 
-    public abstract class UnityEvent<T0> : UnityEventBase
+    public abstract class UnityEvent<T0>
     {
         private UnityAction<T0> m_calls;
 
         public void AddListener(UnityAction<T0> call) => m_calls += call;
-        public void RemoveListener(UnityAction<T0> call) => m_calls -= call;
-        public override void RemoveAllListeners() => m_calls = null;
+        public void RemoveAllListeners() => m_calls = null;
         public void Invoke(T0 arg0) => m_calls?.Invoke(arg0);
     }
 }

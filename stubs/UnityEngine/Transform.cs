@@ -45,12 +45,6 @@ namespace UnityEngine
             set { m_localPosition = value; }
         }
 
-        public Quaternion localRotation
-        {
-            get { return m_localRotation; }
-            set { m_localRotation = value; }
-        }
-
         public Vector3 localScale
         {
             get { return m_localScale; }
@@ -83,10 +77,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale => ReferenceEquals(m_parent, null) ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
 
-        public Vector3 right => rotation * Vector3.right;
-
-        public Vector3 up => rotation * Vector3.up;
-
         public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 local = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, point);
@@ -101,11 +91,6 @@ namespace UnityEngine
         }
 
         private static float Divide(float a, float b) => b == 0f ? 0f : a / b;
-
-        public void Translate(Vector3 translation)
-        {
-            position += translation;
-        }
 
         public Transform parent
         {
@@ -166,10 +151,6 @@ namespace UnityEngine
             Runtime.OnActiveInHierarchyChanged(m_gameObject, wasActive);
         }
 
-        public int childCount => m_children.Count;
-
-        public Transform GetChild(int index) => m_children[index];
-
         public int GetSiblingIndex() => ReferenceEquals(m_parent, null) ? Runtime.RootIndex(m_gameObject) : m_parent.m_children.IndexOf(this);
 
         public void SetSiblingIndex(int index)
@@ -199,18 +180,6 @@ namespace UnityEngine
                 }
             }
             return current;
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; !ReferenceEquals(t, null); t = t.m_parent)
-            {
-                if (ReferenceEquals(t, parent))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         public IEnumerator GetEnumerator() => new List<Transform>(m_children).GetEnumerator();
@@ -268,16 +237,5 @@ namespace UnityEngine
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Rect rect => new Rect(-m_pivot.x * m_sizeDelta.x, -m_pivot.y * m_sizeDelta.y, m_sizeDelta.x, m_sizeDelta.y);
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            m_sizeDelta = axis == Axis.Horizontal ? new Vector2(size, m_sizeDelta.y) : new Vector2(m_sizeDelta.x, size);
-        }
-
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
     }
 }

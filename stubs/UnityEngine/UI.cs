@@ -50,57 +50,20 @@ namespace UnityEngine.UI
             get { return m_material ?? (m_material = new Material()); }
             set { m_material = value; }
         }
-
-        public bool raycastTarget { get; set; } = true;
-
-        public Canvas canvas => GetComponentInParent<Canvas>();
-
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            color = new Color(color.r, color.g, color.b, alpha);
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
 
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get => sprite; set => sprite = value; }
-        public Type type { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
-
-        public void SetNativeSize() { }
     }
 
     public class RawImage : MaskableGraphic
     {
-        public Texture texture { get; set; }
-    }
-
-    public enum TextAnchor
-    {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
     }
 
     public class Text : MaskableGraphic
@@ -118,13 +81,9 @@ namespace UnityEngine.UI
         public Font font { get; set; }
         public float lineSpacing { get; set; } = 1f;
         public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
-        public bool supportRichText { get; set; } = true;
 
         /// <summary>Each line of the text (as it breaks) is one font size high.</summary>
         public float preferredHeight => (m_text.Count(c => c == '\n') + 1) * fontSize * lineSpacing;
-
-        public float preferredWidth => m_text.Split('\n').Max(l => l.Length) * fontSize * 0.5f;
 
         public TextGenerator cachedTextGenerator
         {
@@ -228,14 +187,6 @@ namespace UnityEngine.UI
     public class Scrollbar : Selectable
     {
         public float value { get; set; }
-        public float size { get; set; } = 0.2f;
-    }
-
-    public class Slider : Selectable
-    {
-        public float value { get; set; }
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1f;
     }
 
     public class ScrollRect : UIBehaviour
@@ -279,9 +230,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public float horizontalNormalizedPosition { get; set; }
-        public Scrollbar verticalScrollbar { get; set; }
-
         /// <summary>The viewport's and the content's bottom and height, in the viewport's space.</summary>
         private void VerticalBounds(out float viewMin, out float viewSize, out float contentMin, out float contentSize)
         {
@@ -304,7 +252,6 @@ namespace UnityEngine.UI
             public OptionData(string text) { this.text = text; }
 
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
 
         public class DropdownEvent : UnityEvent<int>
@@ -332,10 +279,6 @@ namespace UnityEngine.UI
         }
 
         public void AddOptions(List<string> newOptions) => options.AddRange(newOptions.Select(o => new OptionData(o)));
-
-        public void ClearOptions() => options.Clear();
-
-        public void RefreshShownValue() { }
 
         /// <summary>The open list: a text for each option, under the dropdown; null while it is closed.</summary>
         internal GameObject m_list;
@@ -370,29 +313,13 @@ namespace UnityEngine.UI
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        public float spacing { get; set; }
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
     }
 
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
     public class Mask : UIBehaviour
-    {
-        public bool showMaskGraphic { get; set; } = true;
-    }
-
-    public class Shadow : UIBehaviour
-    {
-        public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
-        public Vector2 effectDistance { get; set; } = new Vector2(1f, -1f);
-    }
-
-    public class Outline : Shadow
     {
     }
 }
@@ -561,8 +488,6 @@ namespace UnityEngine
                     return "[" + go.name + " " + bar.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "]";
                 case Text text when text.enabled && text.text.Trim().Length > 0 && text.color.a * GroupAlpha(go) > 0.01f:
                     return "\"" + text.text.Trim().Replace("\n", " / ") + "\"";
-                case TMPro.TMP_Text tmp when tmp.enabled && tmp.text.Trim().Length > 0 && tmp.color.a * GroupAlpha(go) > 0.01f:
-                    return "\"" + tmp.text.Trim().Replace("\n", " / ") + "\"";
                 case Image image when image.enabled && image.sprite != null && image.color.a * GroupAlpha(go) > 0.01f:
                     return "[" + image.sprite.name + "]";
                 case SpriteRenderer sprite when sprite.enabled && sprite.sprite != null && sprite.color.a > 0.01f && InView(sprite.transform.position):
