@@ -7,8 +7,8 @@ namespace Unwilling.Example
     {
         /// <summary>
         /// The days in the city: Arthur's bed, where he sleeps once he is tired; the town hall's clock across the street
-        /// from his house; and the interludes of the quadrants that have one (their mission objects, off until one
-        /// takes place).
+        /// from his house; the interludes of the quadrants that have one (their mission objects, off until one
+        /// takes place); and the policeman who comes to Arthur's door on the rich Saturday.
         /// </summary>
         [QuadrantPart]
         private static void DaysParts(Quadrant quadrant)
@@ -18,7 +18,9 @@ namespace Unwilling.Example
                 case "Rich_a3":
                     Usable(quadrant.Home.FirstFloor.transform.Find("Bed_Henry").gameObject, "Bed_Henry", new Vector2(1.6f, 1.2f));
                     TownHallClock(quadrant.Root, quadrant.Home.Exterior.transform.position + new Vector3(6f, 3f, 0f));
-                    Interludes(quadrant.Root, ("INTERLUDIO_CORTEJO", quadrant.Home.Exterior.transform.position + new Vector3(-3f, -3f, 0f)));
+                    MissionObjectsManager missionObjects = Interludes(quadrant.Root, ("INTERLUDIO_CORTEJO", quadrant.Home.Exterior.transform.position + new Vector3(-3f, -3f, 0f)));
+                    // The policeman who comes for Arthur on the rich Saturday
+                    MissionNpc(missionObjects, "Policeman_Saturday", "POLICEMAN", quadrant.Home.Exterior.transform.position + new Vector3(4f, -5f, 0f), true);
                     break;
                 case "Central_b4":
                     Interludes(quadrant.Root, ("INTERLUDIO_PREGONERO", new Vector3(96f, -12f, 0f)));
@@ -61,7 +63,7 @@ namespace Unwilling.Example
         /// The scene's interludes (InterludeDataSO names them): each a mission object of its name, inactive until
         /// InterludeManager sets it on, held by the scene's MissionObjectsManager.
         /// </summary>
-        private static void Interludes(Transform parent, params (string name, Vector3 position)[] interludes)
+        private static MissionObjectsManager Interludes(Transform parent, params (string name, Vector3 position)[] interludes)
         {
             MissionObjectsManager manager = Build.Object("Interludes", parent, false).AddComponent<MissionObjectsManager>();
             foreach ((string name, Vector3 position) in interludes)
@@ -74,6 +76,7 @@ namespace Unwilling.Example
                 Build.AddTo(manager, "m_SceneMissionObjects", missionObject);
             }
             manager.gameObject.SetActive(true);
+            return manager;
         }
     }
 }

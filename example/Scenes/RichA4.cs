@@ -10,8 +10,8 @@ namespace Unwilling.Example
     {
         /// <summary>
         /// Rich_a4, the animals' cemetery on the cliff: its exit back to Rich_a3 (north-east), a grave, a bench to
-        /// contemplate the sea and the lighthouse from, the seagulls of the shore and the sound of the sea along it, and
-        /// the cliff's edge that Arthur turns back from.
+        /// contemplate the sea and the lighthouse from, the seagulls of the shore and the sound of the sea along it,
+        /// the cliff's edge that Arthur turns back from, and the place of Saul's grave.
         /// </summary>
         [Scene("Rich_a4")]
         private static void RichA4()
@@ -56,6 +56,14 @@ namespace Unwilling.Example
             Build.Set(cliff, "m_movePlayerInDir", IsoVector2.IsoDir.NE);
             Build.Set(cliff, "inkKnotTarget", "ACANTILADO");
             AddQuadrantParts(quadrant);
+
+            // The quadrant stands where the place under the tree, by the graves, is at (-93.03, -55.16): where the
+            // burial's end (BurialPlayManager) brings the player
+            Vector2 underTheTree = new Vector2(-93.03f, -55.16f);
+            Vector3 offset = underTheTree - new Vector2(3f, 0.5f);
+            quadrant.Root.position += offset;
+            quadrant.Camera.transform.position += offset;
+            SaulsGrave(quadrant, underTheTree);
         }
     }
 }

@@ -59,6 +59,28 @@ namespace Unwilling.Example
                 }
             },
             {
+                "Central_a2", new RoamArea
+                {
+                    Center = new Vector2(0f, -4f),
+                    CenterSize = new Vector2(8f, 3f),
+                    Exits = new[] { (IsoVector2.IsoDir.NE, new Vector2(10.5f, 5.5f)) },
+                    Places = new (string, Vector2)[0],
+                    ShadowSpawns = new[] { new Vector2(-4f, -4f), new Vector2(4f, -4f) },
+                    Houses = new (string, IsoVector2.IsoDir, Vector2)[0]
+                }
+            },
+            {
+                "Central_e5", new RoamArea
+                {
+                    Center = new Vector2(0f, -4f),
+                    CenterSize = new Vector2(8f, 3f),
+                    Exits = new[] { (IsoVector2.IsoDir.NW, new Vector2(-10.5f, 5.5f)) },
+                    Places = new (string, Vector2)[0],
+                    ShadowSpawns = new[] { new Vector2(-4f, -4f), new Vector2(4f, -4f) },
+                    Houses = new (string, IsoVector2.IsoDir, Vector2)[0]
+                }
+            },
+            {
                 "Rich_c1", new RoamArea
                 {
                     Center = new Vector2(0f, -1f),

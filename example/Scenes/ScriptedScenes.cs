@@ -37,6 +37,7 @@ namespace Unwilling.Example
             MissionNpc(missionObjects, "MYLES_SATURDAY", "MYLES", new Vector2(3f, 1f));
             LayoutExits(quadrant, "Central_c2");
             AddQuadrantParts(quadrant);
+            SaulsBurial(quadrant, church);
         }
 
         /// <summary>
@@ -126,14 +127,14 @@ namespace Unwilling.Example
             MissionObjectsManager missionObjects = Build.Add<MissionObjectsManager>("MissionObjectsManager", quadrant.Root);
             MissionNpc(missionObjects, "HARRIET_UNDER_ARREST", "HARRIET", new Vector2(3f, 2f));
             MissionThing(missionObjects, "CAMA", new Vector2(-4f, 4f), "august_bed").gameObject.SetActive(true);
-            LayoutExits(quadrant, "Central_c2", "Poor_d2");
+            LayoutExits(quadrant, "Central_c2", "Poor_d2", "Central_e4");
             AddQuadrantParts(quadrant);
         }
 
         /// <summary>A character that a mission brings into the scene (a mission object, hidden until its state is "on").</summary>
-        private static NpcController MissionNpc(MissionObjectsManager manager, string objectName, string name, Vector2 position)
+        private static NpcController MissionNpc(MissionObjectsManager manager, string objectName, string name, Vector2 position, bool isAlwaysShadow = false)
         {
-            NpcController npc = StoryNpc(name, manager.transform, position);
+            NpcController npc = StoryNpc(name, manager.transform, position, "", isAlwaysShadow);
             npc.gameObject.SetActive(false);
             npc.gameObject.name = objectName;
             MissionObject missionObject = npc.gameObject.AddComponent<MissionObject>();

@@ -173,7 +173,7 @@ namespace Unwilling.Tests
                 UnityEngine.Camera camera = UnityEngine.Camera.main;
                 Assert.Equal(PlayerController.PlayerState.SIT, Player.State);
                 Assert.True(camera.GetComponent<CameraManager>().IsContemplating);
-                Assert.InRange(Vector2.Distance(camera.transform.position, new Vector2(-12f, -8f)), 0f, 0.5f);
+                Assert.InRange(Vector2.Distance(camera.transform.position, GameObject.Find("Lighthouse").transform.position), 0f, 0.5f);
                 Assert.InRange(camera.orthographicSize, 6.8f, 7f);
                 Assert.Contains("[lighthouse]", game.Look());
                 Assert.True(Music("event:/Music/Contemplate").Playing);
