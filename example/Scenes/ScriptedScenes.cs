@@ -119,16 +119,16 @@ namespace Unwilling.Example
             AddQuadrantParts(quadrant);
         }
 
-        /// <summary>August's quarter: his bed, and Harriet taken away by the police.</summary>
+        /// <summary>August's quarter: his bed, and the police station, where Harriet is brought when she is arrested.</summary>
         [Scene("Central_d3")]
         private static void CentralD3()
         {
             Quadrant quadrant = StoryQuadrant("Central_d3");
             MissionObjectsManager missionObjects = Build.Add<MissionObjectsManager>("MissionObjectsManager", quadrant.Root);
-            MissionNpc(missionObjects, "HARRIET_UNDER_ARREST", "HARRIET", new Vector2(3f, 2f));
             MissionThing(missionObjects, "CAMA", new Vector2(-4f, 4f), "august_bed").gameObject.SetActive(true);
             LayoutExits(quadrant, "Central_c2", "Poor_d2", "Central_e4");
             AddQuadrantParts(quadrant);
+            PoliceStation(quadrant, missionObjects);
         }
 
         /// <summary>A character that a mission brings into the scene (a mission object, hidden until its state is "on").</summary>
