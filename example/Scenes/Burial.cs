@@ -68,12 +68,7 @@ namespace Unwilling.Example
             mourners.transform.position = grave + new Vector2(-1.6f, 0.2f);
             NpcController bishop = StoryNpc("BISHOP", ceremony.transform, grave + new Vector2(1.3f, 0.3f), "ENTIERRO_SAUL_CEMENTERIO", true);
 
-            NpcController gravekeeper = BuildNpc("GRAVEKEEPER", ceremony.transform, grave + new Vector2(4f, -1.5f), "", true, true);
-            gravekeeper.gameObject.SetActive(false);
-            gravekeeper.gameObject.AddComponent<Seeker>();
-            gravekeeper.gameObject.AddComponent<NpcRoaming>();
-            gravekeeper.gameObject.AddComponent<NpcGoTo>().Destination = grave + new Vector2(1f, -0.6f);
-            gravekeeper.gameObject.SetActive(true);
+            Gravekeeper(ceremony.transform, grave + new Vector2(4f, -1.5f), grave + new Vector2(1f, -0.6f));
 
             ceremony.AddComponent<PlayableDirector>().playableAsset = Act("Cemetery_Burial", 20f);
             ceremony.AddComponent<ActivatePlayableDirector>();
@@ -81,6 +76,35 @@ namespace Unwilling.Example
             Build.Set(missionObject, "m_missionObjectName", "CEMENTERY_BURIAL_CEREMONY");
             Build.Set(missionObject, "m_shadowToSpeak", bishop);
             Build.AddTo(missionObjects, "m_SceneMissionObjects", missionObject);
+        }
+
+        /// <summary>
+        /// The gravekeeper, drawn in eight directions, who walks to the grave when he comes into the scene (NpcGoTo): a
+        /// character whose Seeker answers his paths before he looks for them again, as the roaming prefabs' do.
+        /// </summary>
+        private static void Gravekeeper(Transform parent, Vector2 position, Vector2 destination)
+        {
+            GameObject go = Build.Object("NPC_GRAVEKEEPER", parent, false);
+            go.transform.position = position;
+            go.tag = "NPC";
+            SpriteRenderer body = go.AddComponent<SpriteRenderer>();
+            body.sprite = Build.Sprite("npc_gravekeeper");
+            body.sortingLayerName = "Mid-Ground";
+            go.AddComponent<Animator>();
+            go.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            PolygonCollider2D feet = go.AddComponent<PolygonCollider2D>();
+            feet.points = IsometricFeet();
+            feet.offset = new Vector2(0f, -0.8f);
+            Build.Set(go.AddComponent<IsometricCollider>(), "m_offset", feet.offset);
+            go.AddComponent<Seeker>();
+            go.AddComponent<CharacterMovement>();
+            go.AddComponent<CharacterEightDirectionsAnimationController>();
+            go.AddComponent<NpcRoaming>();
+            NpcController npc = go.AddComponent<NpcController>();
+            Build.Set(npc, "m_npcName", "GRAVEKEEPER");
+            Build.Set(npc, "m_isAlwaysShadow", true);
+            go.AddComponent<NpcGoTo>().Destination = destination;
+            go.SetActive(true);
         }
     }
 }

@@ -214,6 +214,7 @@ namespace Unwilling.Example
             SpriteRenderer renderer = Build.Add<SpriteRenderer>(name + "_Sprite", root);
             renderer.sprite = Build.Sprite(sprite ?? name.ToLowerInvariant());
             renderer.material.SetFloat("_Fade", 0f);
+            renderer.gameObject.AddComponent<IsometricStaticObject>();
             if (size != Vector2.zero)
             {
                 Wall(name + "_Base", root, position, size);

@@ -28,8 +28,8 @@ namespace Unwilling.Example
             Build.Set(view, "m_saveModeText", Build.Text("Save_Mode_Label", root, "", "NEWGAME_SAVE_MODE"));
 
             // The photos: femthur and arthur, the places on the passport and the points they move through
-            Build.Set(view, "m_femthurPhotoImage", Build.Image("Photo_Femthur", root, "photo_femthur"));
-            Build.Set(view, "m_arthurPhotoImage", Build.Image("Photo_Arthur", root, "photo_arthur"));
+            Build.Set(view, "m_femthurPhotoImage", BlinkingPhoto(root, "Photo_Femthur", "photo_femthur", true));
+            Build.Set(view, "m_arthurPhotoImage", BlinkingPhoto(root, "Photo_Arthur", "photo_arthur", false));
             Build.Set(view, "m_photoHighlight", Build.Image("Photo_Highlight", root, "photo_highlight"));
             Build.Set(view, "m_photoRectTrans", new List<RectTransform> { Find(root, "Photo_Femthur"), Find(root, "Photo_Arthur") });
             Build.Set(view, "m_carnetPhotoPositions", Points(root, "Photo_Place_", 2));
@@ -139,6 +139,17 @@ namespace Unwilling.Example
                 points.Add(point);
             }
             return points;
+        }
+
+        /// <summary>A passport photo whose eyes close now and then (CharacterBlink: quickly, or slowly).</summary>
+        private static Image BlinkingPhoto(Transform root, string name, string sprite, bool quickly)
+        {
+            Image photo = Build.Image(name, root, sprite);
+            CharacterBlink blink = photo.gameObject.AddComponent<CharacterBlink>();
+            Build.Set(blink, "m_portraitEyesOpen", photo);
+            Build.Set(blink, "m_portraitEyesClosed", Build.Image(name + "_Eyes_Closed", photo.transform, sprite + "_eyes_closed", 0f));
+            Build.Set(blink, "mode", quickly);
+            return photo;
         }
 
         private static VideoClip Clip(string name) => new VideoClip { name = name, length = 60.0 };

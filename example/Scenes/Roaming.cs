@@ -231,6 +231,8 @@ namespace Unwilling.Example
                 Build.Set(npc, "m_shadowTransformation", transformation);
                 if (normalSprite != null)
                 {
+                    // T takes it out of its shadow form at once
+                    go.AddComponent<ShadowTransformer>();
                     string[] states = { "Idle_Front", "Idle_Front_Lat", "Idle_Side", "Idle_Back_Lat", "Idle_Back", "Walk_Front", "Walk_Front_Lat", "Walk_Side", "Walk_Back_Lat", "Walk_Back" };
                     Sprite normal = Build.Sprite(normalSprite);
                     Build.Set(npc, "m_normalFormAnimator", new RuntimeAnimatorController { animationClips = states.Select(s => new AnimationClip { name = s, sprite = normal }).ToArray() });

@@ -192,7 +192,7 @@ namespace Unwilling.Tests
                 Assert.Contains("\"The cliff drops straight into the sea. Better not to go any closer.\"", game.Look());
                 ReadToTheEnd(game);
                 game.Run("wait 1");
-                Assert.InRange(Feet.y, -6.8f, -5f);
+                Assert.InRange(Feet.y - GameObject.Find("Rich_a4").transform.position.y, -6.8f, -5f);
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, Player.State);
                 Assert.Empty(game.Exceptions);
             }

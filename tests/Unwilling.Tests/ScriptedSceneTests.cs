@@ -117,6 +117,74 @@ namespace Unwilling.Tests
         }
 
         [Fact]
+        public void SaulsBurialHarrietsDustAndArrestAndTheMayorsSaturdayPlayWhereTheStoryBringsThePlayer()
+        {
+            using (GameSession game = new GameSession())
+            {
+                StoryTests.NewGameInTheStreet(game);
+
+                // Saul's burial, the second morning: the church plays it with the player in a pew, then the grave
+                GlobalTime.Instance.DebugAdvanceDay(2);
+                GlobalTime.Instance.SetHourAndMinutes(10, 0);
+                StoryTests.Travel(game, "Central_a2", new Vector2(0f, 3f));
+                game.Run("A", "wait 2");
+                string church = game.Look();
+                Assert.Contains("[arthur_seated_front]", church);
+                Assert.Contains("[npc_bishop]", church);
+                game.Run("wait 35");
+                Assert.Equal("Rich_a4", GameSceneManager.Instance.ActiveSceneGraphics);
+                Assert.Contains("\"Saul, sailor of this city, rest in the ground you crossed the sea to reach.\"", game.Look());
+                Assert.Equal(UnityEngine.Playables.PlayState.Playing, GameObject.Find("CEMENTERY_BURIAL_CEREMONY").GetComponent<UnityEngine.Playables.PlayableDirector>().state);
+                Assert.InRange(Vector2.Distance(GameObject.Find("NPC_GRAVEKEEPER").transform.position, GameObject.Find("CEMENTERY_BURIAL_CEREMONY").transform.position), 0f, 1.5f);
+                game.Run("A", "wait 3", "A", "wait 3", "A", "wait 3", "A", "wait 20");
+                Assert.Contains("[saul_tomb]", game.Look());
+                Assert.DoesNotContain("[npc_bishop]", game.Look());
+                Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
+
+                // Harriet's dust, wiped off at her stall while her mission is on
+                StoryTests.Travel(game, "Central_b2", new Vector2(76.2f, 150.3f));
+                game.Run("hold UP 0.05", "A", "wait 3", "A", "wait 3");
+                string crates = game.Look();
+                Assert.Contains("\"Wipe the dust off.\"", crates);
+                Assert.Contains("[crates_dust]", crates);
+                game.Run("A", "wait 3", "A", "wait 2");
+                Assert.DoesNotContain("[crates_dust]", game.Look());
+
+                // Who saw Harriet's ritual reports it at the police station: the police take her, and the player as a witness
+                InkManager.Instance.SetVarState("harriet_ritual_lugar3", "completado");
+                StoryTests.Travel(game, "Central_d3", new Vector2(126.1f, 104.6f));
+                game.Run("hold UP 0.05", "A", "wait 3", "A", "wait 3");
+                Assert.Contains("\"Harriet does rituals at night in the poor quarter.\"", game.Look());
+                game.Run("A", "wait 3", "A", "wait 3");
+                Assert.Equal(true, InkManager.Instance.GetVarState("policia_comisaria_hablado"));
+                game.Run("A", "wait 10");
+                Assert.Equal(InteriorManager.InteriorToTransition.POLICE_STATION, PlayerController.Instance.CurrentInterior);
+                string station = game.Look();
+                Assert.Contains("\"You! You brought them to me.\"", station);
+                Assert.Contains("[interior_police_station_office]", station);
+                Assert.DoesNotContain("[npc_policeman]", station);
+                game.Run("A", "wait 3", "A", "wait 3", "A", "wait 5");
+                Assert.DoesNotContain("[npc_harriet]", game.Look());
+
+                // The rich Saturday: a policeman takes the player from his door into the mayor's office
+                GlobalTime.Instance.DebugAdvanceDay(20);
+                InkManager.Instance.SetVarState("sabado", "rico");
+                InkManager.Instance.SetVarState("sabado_rico_helper", "rico");
+                StoryTests.Travel(game, "Rich_a3", new Vector2(-61f, -34.2f));
+                MissionDataManager.Instance.CheckEventsWhenExitingFromArthurHouse();
+                game.Run("wait 6");
+                Assert.Contains("\"Good morning. The mayor sends for you; today is the day he spoke of.\"", game.Look());
+                game.Run("A", "wait 3", "A", "wait 3", "A", "wait 10");
+                Assert.Equal("Central_e5", GameSceneManager.Instance.ActiveSceneGraphics);
+                Assert.Equal(InteriorManager.InteriorToTransition.TOWNHALL, PlayerController.Instance.CurrentInterior);
+                string office = game.Look();
+                Assert.Contains("\"There you are. Tonight the whole city gathers in the market square.\"", office);
+                Assert.Contains("[npc_wallace]", office);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
         public void DanasPoisonHurtsAfterAnHourAndASipOfThePotionCalmsIt()
         {
             using (GameSession game = new GameSession())

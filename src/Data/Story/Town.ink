@@ -46,7 +46,7 @@ The panel gives way without a sound.
 VAR policia_comisaria_hablado = false
 === POLICIA_COMISARIA ===
 POLICEMAN: The station is closed to the public. Unless you have something to report.
-* {harriet_ritual_resultado != "off"} [PLAYER: Harriet does rituals at night in the poor quarter.] -> POLICIA_COMISARIA_DENUNCIA
+* {harriet_ritual_lugar3 == "completado" or harriet_ritual_resultado == "mal"} [PLAYER: Harriet does rituals at night in the poor quarter.] -> POLICIA_COMISARIA_DENUNCIA
 + [PLAYER: Nothing to report.] -> END
 
 === POLICIA_COMISARIA_DENUNCIA ===
