@@ -45,6 +45,9 @@ namespace Unwilling.Example
                     cabin.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { ride }, defaultState = "Ride_Down" };
                     Build.Set(cabin.gameObject.AddComponent<ElevatorShake>(), "m_characterOffset", 0.4f);
                     Build.Set(lair, "m_elevatorParentToShake", cabin.GetComponent<ElevatorShake>());
+                    // The scene's camera looks at the elevator, where the scene starts (in the frame that loads it the
+                    // camera of the church is still the main one)
+                    quadrant.Camera.transform.position = new Vector3(cabin.transform.position.x, cabin.transform.position.y, -10f);
                     break;
                 case "Intro_Dream":
                     Vector2 dream = new Vector2(117.68f, -21.28f);
