@@ -56,10 +56,9 @@ namespace Unwilling.Example
 
         /// <summary>
         /// A character of the story standing in a scene: body, feet collider, movement and animation, with the knot
-        /// that its conversation starts from (empty: InkDataManager's active knot for its name); its animation in eight
-        /// directions, for one drawn in all eight.
+        /// that its conversation starts from (empty: InkDataManager's active knot for its name).
         /// </summary>
-        public static NpcController BuildNpc(string name, Transform parent, Vector2 position, string knot = "", bool isAlwaysShadow = false, bool eightDirections = false)
+        public static NpcController BuildNpc(string name, Transform parent, Vector2 position, string knot = "", bool isAlwaysShadow = false)
         {
             GameObject go = Build.Object("NPC_" + name, parent, false);
             go.transform.position = position;
@@ -74,14 +73,7 @@ namespace Unwilling.Example
             feet.offset = new Vector2(0f, -0.8f);
             Build.Set(go.AddComponent<IsometricCollider>(), "m_offset", feet.offset);
             go.AddComponent<CharacterMovement>();
-            if (eightDirections)
-            {
-                go.AddComponent<CharacterEightDirectionsAnimationController>();
-            }
-            else
-            {
-                go.AddComponent<CharacterAnimationController>();
-            }
+            go.AddComponent<CharacterAnimationController>();
             NpcController npc = go.AddComponent<NpcController>();
             Build.Set(npc, "m_npcName", name);
             Build.Set(npc, "m_npcInkKnot", knot);
