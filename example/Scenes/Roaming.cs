@@ -59,6 +59,28 @@ namespace Unwilling.Example
                 }
             },
             {
+                "Central_a2", new RoamArea
+                {
+                    Center = new Vector2(0f, -4f),
+                    CenterSize = new Vector2(8f, 3f),
+                    Exits = new[] { (IsoVector2.IsoDir.NE, new Vector2(10.5f, 5.5f)) },
+                    Places = new (string, Vector2)[0],
+                    ShadowSpawns = new[] { new Vector2(-4f, -4f), new Vector2(4f, -4f) },
+                    Houses = new (string, IsoVector2.IsoDir, Vector2)[0]
+                }
+            },
+            {
+                "Central_e5", new RoamArea
+                {
+                    Center = new Vector2(0f, -4f),
+                    CenterSize = new Vector2(8f, 3f),
+                    Exits = new[] { (IsoVector2.IsoDir.NW, new Vector2(-10.5f, 5.5f)) },
+                    Places = new (string, Vector2)[0],
+                    ShadowSpawns = new[] { new Vector2(-4f, -4f), new Vector2(4f, -4f) },
+                    Houses = new (string, IsoVector2.IsoDir, Vector2)[0]
+                }
+            },
+            {
                 "Rich_c1", new RoamArea
                 {
                     Center = new Vector2(0f, -1f),
@@ -209,6 +231,8 @@ namespace Unwilling.Example
                 Build.Set(npc, "m_shadowTransformation", transformation);
                 if (normalSprite != null)
                 {
+                    // T takes it out of its shadow form at once
+                    go.AddComponent<ShadowTransformer>();
                     string[] states = { "Idle_Front", "Idle_Front_Lat", "Idle_Side", "Idle_Back_Lat", "Idle_Back", "Walk_Front", "Walk_Front_Lat", "Walk_Side", "Walk_Back_Lat", "Walk_Back" };
                     Sprite normal = Build.Sprite(normalSprite);
                     Build.Set(npc, "m_normalFormAnimator", new RuntimeAnimatorController { animationClips = states.Select(s => new AnimationClip { name = s, sprite = normal }).ToArray() });

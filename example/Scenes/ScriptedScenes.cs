@@ -37,6 +37,7 @@ namespace Unwilling.Example
             MissionNpc(missionObjects, "MYLES_SATURDAY", "MYLES", new Vector2(3f, 1f));
             LayoutExits(quadrant, "Central_c2");
             AddQuadrantParts(quadrant);
+            SaulsBurial(quadrant, church);
         }
 
         /// <summary>
@@ -121,22 +122,22 @@ namespace Unwilling.Example
             AddQuadrantParts(quadrant);
         }
 
-        /// <summary>August's quarter: his bed, and Harriet taken away by the police.</summary>
+        /// <summary>August's quarter: his bed, and the police station, where Harriet is brought when she is arrested.</summary>
         [Scene("Central_d3")]
         private static void CentralD3()
         {
             Quadrant quadrant = StoryQuadrant("Central_d3");
             MissionObjectsManager missionObjects = Build.Add<MissionObjectsManager>("MissionObjectsManager", quadrant.Root);
-            MissionNpc(missionObjects, "HARRIET_UNDER_ARREST", "HARRIET", new Vector2(3f, 2f));
             MissionThing(missionObjects, "CAMA", new Vector2(-4f, 4f), "august_bed").gameObject.SetActive(true);
-            LayoutExits(quadrant, "Central_c2", "Poor_d2");
+            LayoutExits(quadrant, "Central_c2", "Poor_d2", "Central_e4");
             AddQuadrantParts(quadrant);
+            PoliceStation(quadrant, missionObjects);
         }
 
         /// <summary>A character that a mission brings into the scene (a mission object, hidden until its state is "on").</summary>
-        private static NpcController MissionNpc(MissionObjectsManager manager, string objectName, string name, Vector2 position)
+        private static NpcController MissionNpc(MissionObjectsManager manager, string objectName, string name, Vector2 position, bool isAlwaysShadow = false)
         {
-            NpcController npc = StoryNpc(name, manager.transform, position);
+            NpcController npc = StoryNpc(name, manager.transform, position, "", isAlwaysShadow);
             npc.gameObject.SetActive(false);
             npc.gameObject.name = objectName;
             MissionObject missionObject = npc.gameObject.AddComponent<MissionObject>();

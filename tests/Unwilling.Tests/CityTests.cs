@@ -174,7 +174,7 @@ namespace Unwilling.Tests
                 UnityEngine.Camera camera = UnityEngine.Camera.main;
                 Assert.Equal(PlayerController.PlayerState.SIT, Player.State);
                 Assert.True(camera.GetComponent<CameraManager>().IsContemplating);
-                Assert.InRange(Vector2.Distance(camera.transform.position, new Vector2(-12f, -8f)), 0f, 0.5f);
+                Assert.InRange(Vector2.Distance(camera.transform.position, GameObject.Find("Lighthouse").transform.position), 0f, 0.5f);
                 Assert.InRange(camera.orthographicSize, 6.8f, 7f);
                 Assert.Contains("[lighthouse]", game.Look());
                 Assert.True(Music("event:/Music/Contemplate").Playing);
@@ -193,7 +193,7 @@ namespace Unwilling.Tests
                 Assert.Contains("\"The cliff drops straight into the sea. Better not to go any closer.\"", game.Look());
                 ReadToTheEnd(game);
                 game.Run("wait 1");
-                Assert.InRange(Feet.y, -6.8f, -5f);
+                Assert.InRange(Feet.y - GameObject.Find("Rich_a4").transform.position.y, -6.8f, -5f);
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, Player.State);
                 Assert.Empty(game.Exceptions);
             }
