@@ -73,7 +73,8 @@ namespace Unwilling.Tests
                 // Lucas stops Arthur walking on into him; turned to him, A talks
                 game.Run("hold DOWN 2.5", "hold LEFT+DOWN 0.1", "wait 0.5", "A", "wait 3");
                 Assert.Equal("off", InkManager.Instance.GetVarState("lucas_paseo_rico"));
-                Assert.Contains("\"Morning. Too early for a walk; my legs wake up after nine.\"", game.Look());
+                // one of his two chats, at random
+                Assert.Contains("\"Morning. ", game.Look());
                 // B leaves the chat at once
                 game.Run("B", "wait 2");
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
