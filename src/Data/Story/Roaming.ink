@@ -1,6 +1,6 @@
 // The shadows of the streets: a citizen of the rich district, who knows old Saul, and a policeman. The NPCs of the
 // routines: Saul at the fountain, with Emily's key; Giles at the corner, with matches for Arthur's pipe (Wallace's talk,
-// at the corner in the mornings, is in Town.ink).
+// at the corner in the afternoon, is in Town.ink).
 === STRANGER_RICH ===
 STRANGER: Old Saul? The sailor with the grey beard. He feeds the pigeons at the fountain every morning.
 ~ DESCRIPCION_SAUL = true

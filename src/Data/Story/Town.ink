@@ -8,7 +8,7 @@ BISHOP: Saul, sailor of this city, rest in the ground you crossed the sea to rea
 BISHOP: Earth to earth. The gulls will keep watch over you.
 PLAYER: Goodbye, old Saul.
 
-// The mayor, in his office of the town hall (Central_e5) and from ten to one at the corner of Arthur's street: he asks
+// The mayor, in his office of the town hall (Central_e5) and in the afternoon at the corner of Arthur's street: he asks
 // what the city needs (his police walk the streets from the next place that Arthur enters); standing by him brings the
 // rich Saturday.
 === WALLACE_DEFAULT ===
