@@ -40,6 +40,7 @@ namespace Unwilling.Tests
                 Assert.Contains("\"Español\"", screen);
                 Assert.Contains("\"Sonido\"", screen);
                 Assert.Contains("Doris tuvo la última palabra.", InkManager.Instance.GetFirstStringFromKnot("ENDING_DORIS"));
+                Assert.Contains("La última mañana. El banco está frío y la plaza, vacía.", InkManager.Instance.GetFirstStringFromKnot("BANCO_FINAL"));
                 first.Run("B", "wait 2");
                 Assert.Contains("\"Nueva partida\"", first.Look());
                 Assert.Empty(first.Exceptions);
