@@ -68,7 +68,10 @@ namespace Unwilling.Tests
                 Assert.Equal(NpcRoaming.RoamState.STANDING, saul.GetRoamState());
                 Assert.Null(Npc("GILES"));
 
-                // Giles comes from his shop in Rich_c1 to the corner at 8:20: he enters by the south-east at 8:14
+                // Giles comes from his shop in Rich_c1 to the corner at 8:20: he enters by the south-east at 8:14, even
+                // while someone stands on its only exit node
+                WaitUntil(game, 8, 13);
+                GameObject.Find("Node_Exit_SE").GetComponent<AreaNode>().IsNodeOccupied = true;
                 WaitUntil(game, 8, 15);
                 NpcRoaming giles = Npc("GILES");
                 Assert.True(Vector2.Distance(Node("Node_Exit_SE"), Feet(giles)) < 2.5f);

@@ -1540,6 +1540,7 @@ namespace Unwilling.Environment
                 int i = 0;
 
                 int currNodeIndex = UnityEngine.Random.Range(0, m_exitNodes.Count-1);
+                int nodesTried = 0;
 
                 while (i < 1)
                 {
@@ -1552,12 +1553,14 @@ namespace Unwilling.Environment
 
                     if (m_exitNodes[currNodeIndex].GetNodeDirection() == direction)
                     {
-                        if (!outNode.IsNodeOccupied)
+                        // after a whole round with every exit of that direction occupied, the first one of them
+                        if (!outNode.IsNodeOccupied || nodesTried >= m_exitNodes.Count)
                         {
                             i++;
                         }
                     }
                     currNodeIndex++;
+                    nodesTried++;
                 }
                 return outNode;
             }
