@@ -1553,7 +1553,7 @@ namespace Unwilling.Environment
 
                     if (m_exitNodes[currNodeIndex].GetNodeDirection() == direction)
                     {
-                        // after a whole round with every exit of that direction occupied, the first one of them
+                        // after a whole round with every exit of that direction occupied, the next one of them
                         if (!outNode.IsNodeOccupied || nodesTried >= m_exitNodes.Count)
                         {
                             i++;
