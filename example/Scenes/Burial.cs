@@ -84,18 +84,7 @@ namespace Unwilling.Example
         /// </summary>
         private static void Gravekeeper(Transform parent, Vector2 position, Vector2 destination)
         {
-            GameObject go = Build.Object("NPC_GRAVEKEEPER", parent, false);
-            go.transform.position = position;
-            go.tag = "NPC";
-            SpriteRenderer body = go.AddComponent<SpriteRenderer>();
-            body.sprite = Build.Sprite("npc_gravekeeper");
-            body.sortingLayerName = "Mid-Ground";
-            go.AddComponent<Animator>();
-            go.AddComponent<Rigidbody2D>().gravityScale = 0f;
-            PolygonCollider2D feet = go.AddComponent<PolygonCollider2D>();
-            feet.points = IsometricFeet();
-            feet.offset = new Vector2(0f, -0.8f);
-            Build.Set(go.AddComponent<IsometricCollider>(), "m_offset", feet.offset);
+            GameObject go = NpcBody("GRAVEKEEPER", parent, position);
             go.AddComponent<Seeker>();
             go.AddComponent<CharacterMovement>();
             go.AddComponent<CharacterEightDirectionsAnimationController>();

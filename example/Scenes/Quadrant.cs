@@ -60,6 +60,24 @@ namespace Unwilling.Example
         /// </summary>
         public static NpcController BuildNpc(string name, Transform parent, Vector2 position, string knot = "", bool isAlwaysShadow = false)
         {
+            GameObject go = NpcBody(name, parent, position);
+            go.AddComponent<CharacterMovement>();
+            go.AddComponent<CharacterAnimationController>();
+            NpcController npc = go.AddComponent<NpcController>();
+            Build.Set(npc, "m_npcName", name);
+            Build.Set(npc, "m_npcInkKnot", knot);
+            Build.Set(npc, "m_npcState", NpcController.NpcState.STOP);
+            Build.Set(npc, "m_isAlwaysShadow", isAlwaysShadow);
+            go.SetActive(true);
+            return npc;
+        }
+
+        /// <summary>
+        /// A character's body, inactive until its builder has added the rest: its sprite (npc_ + the name), animator,
+        /// rigid body and the isometric collider of its feet.
+        /// </summary>
+        public static GameObject NpcBody(string name, Transform parent, Vector2 position)
+        {
             GameObject go = Build.Object("NPC_" + name, parent, false);
             go.transform.position = position;
             go.tag = "NPC";
@@ -72,15 +90,7 @@ namespace Unwilling.Example
             feet.points = IsometricFeet();
             feet.offset = new Vector2(0f, -0.8f);
             Build.Set(go.AddComponent<IsometricCollider>(), "m_offset", feet.offset);
-            go.AddComponent<CharacterMovement>();
-            go.AddComponent<CharacterAnimationController>();
-            NpcController npc = go.AddComponent<NpcController>();
-            Build.Set(npc, "m_npcName", name);
-            Build.Set(npc, "m_npcInkKnot", knot);
-            Build.Set(npc, "m_npcState", NpcController.NpcState.STOP);
-            Build.Set(npc, "m_isAlwaysShadow", isAlwaysShadow);
-            go.SetActive(true);
-            return npc;
+            return go;
         }
 
         /// <summary>
