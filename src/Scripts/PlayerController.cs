@@ -326,6 +326,8 @@ namespace Unwilling.Character
 
         public void ResetVariables()
         {
+            m_possibleToInteract = false;
+            m_possibleToTalk = false;
         }
 
         /// <summary>

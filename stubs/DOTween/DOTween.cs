@@ -83,12 +83,12 @@ namespace DG.Tweening
             return count;
         }
 
-        /// <summary>Whether a live tween has that target or id (and, if asked, is playing).</summary>
+        /// <summary>Whether a live tween, not at its end, has that target or id (and, if asked, is playing).</summary>
         public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
         {
             foreach (Tween tween in Matching(targetOrId))
             {
-                if (!alsoCheckIfIsPlaying || tween.IsPlaying())
+                if (!tween.m_completed && (!alsoCheckIfIsPlaying || tween.IsPlaying()))
                 {
                     return true;
                 }

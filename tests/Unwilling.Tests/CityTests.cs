@@ -168,6 +168,10 @@ namespace Unwilling.Tests
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, Player.State);
                 Assert.Equal("Stand_Up_Back_Lat", Player.GetComponent<Animator>().CurrentState);
                 Assert.Equal(UIManager.UIState.OFF, State);
+                // A again: he sits on the same bench again
+                game.Run("A", "wait 1");
+                Assert.Equal(PlayerController.PlayerState.SIT, Player.State);
+                game.Run("B", "wait 1");
 
                 // In the animals' cemetery, the bench over the sea: the camera goes to the lighthouse, with its music
                 game.Run("hold UP 0.8", "hold LEFT+DOWN 3.2", "wait 3", "hold LEFT 3", "hold DOWN 2.1", "A", "wait 4");

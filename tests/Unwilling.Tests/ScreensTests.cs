@@ -308,6 +308,12 @@ namespace Unwilling.Tests
                 Assert.Equal(new List<int> { 0, 1 }, MapModel.Instance.RuntimeMapPlaces);
                 game.Run("B", "wait 3");
                 Assert.Contains("\"Market square\"", game.Look());
+
+                // The selection down to the market square and back: the fare's tag and the pin come back with it
+                game.Run("Y", "wait 2", "DOWN", "wait 2", "UP", "wait 10");
+                string back = game.Look();
+                Assert.Contains("\"10 £\"", back);
+                Assert.Contains("[map_pushpin_mark]", back);
                 Assert.Empty(game.Exceptions);
             }
         }
