@@ -14,6 +14,17 @@ namespace Unwilling.Tests
     /// <summary>Job 30: the endings, stored for the gallery as the credits roll.</summary>
     public class TheEndTests
     {
+        /// <summary>Waits out the credits to the main menu, opens Endings and turns to its second page.</summary>
+        private static string GallerySecondPageAfterTheCredits(GameSession game)
+        {
+            for (int i = 0; i < 20 && !GameSession.LoadedScenes.Contains("Start_Menu"); i++)
+            {
+                game.Run("wait 3");
+            }
+            game.Run("wait 6", "A", "wait 3", "UP", "wait 0.5", "UP", "wait 0.5", "A", "wait 3", "RIGHT", "wait 2");
+            return game.Look();
+        }
+
         [Fact]
         public void OnTheLastDaysBenchTheStoryEndsAndTheGalleryShowsTheEnding()
         {
@@ -47,12 +58,8 @@ namespace Unwilling.Tests
                 Assert.Equal("juliet", PlayerPrefs.GetString("Ending1"));
                 Assert.Equal("Ana", PlayerPrefs.GetString("EndingName1"));
 
-                for (int i = 0; i < 20 && !GameSession.LoadedScenes.Contains("Start_Menu"); i++)
-                {
-                    game.Run("wait 3");
-                }
-                game.Run("wait 6", "A", "wait 3", "UP", "wait 0.5", "UP", "wait 0.5", "A", "wait 3", "RIGHT", "wait 2");
-                Assert.True(game.Look().Contains("\"Ana / Arthur and Juliet left the city together.\""), game.Look());
+                string gallery = GallerySecondPageAfterTheCredits(game);
+                Assert.True(gallery.Contains("\"Ana / Arthur and Juliet left the city together.\""), gallery);
                 Assert.Empty(game.Exceptions);
             }
         }
@@ -103,12 +110,8 @@ namespace Unwilling.Tests
                 Assert.Equal("Arthur", PlayerPrefs.GetString("EndingName1"));
 
                 // Back in the main menu, the gallery's second page is the caravan's
-                for (int i = 0; i < 20 && !GameSession.LoadedScenes.Contains("Start_Menu"); i++)
-                {
-                    game.Run("wait 3");
-                }
-                game.Run("wait 6", "A", "wait 3", "UP", "wait 0.5", "UP", "wait 0.5", "A", "wait 3", "RIGHT", "wait 2");
-                Assert.True(game.Look().Contains("\"Arthur / Arthur left the city in the caravan.\""), game.Look());
+                string gallery = GallerySecondPageAfterTheCredits(game);
+                Assert.True(gallery.Contains("\"Arthur / Arthur left the city in the caravan.\""), gallery);
                 Assert.Empty(game.Exceptions);
             }
         }
