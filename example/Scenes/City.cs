@@ -161,6 +161,7 @@ namespace Unwilling.Example
         public static SpriteRenderer Cover(string name, Transform parent)
         {
             SpriteRenderer cover = Build.Add<SpriteRenderer>(name, parent);
+            cover.sprite = Build.Sprite(name.ToLowerInvariant());
             cover.color = new Color(0f, 0f, 0f, 0f);
             return cover;
         }
