@@ -37,7 +37,10 @@ namespace Unwilling.Example
             Build.Add<SpriteRenderer>("Calamity").sprite = Build.Sprite("calamity");
 
             GameObject cinematic = Build.Object("Ending_Cinematic", null, false);
-            cinematic.AddComponent<PlayableDirector>().playableAsset = new TimelineAsset { name = "Calamity_Timeline", fixedDuration = 12.0 };
+            TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
+            timeline.name = "Calamity_Timeline";
+            timeline.fixedDuration = 12.0;
+            cinematic.AddComponent<PlayableDirector>().playableAsset = timeline;
             Build.Set(cinematic.AddComponent<EndingCinematic>(), "m_endingMusic", "event:/Music/Ending");
             cinematic.SetActive(true);
         }
