@@ -124,6 +124,8 @@ namespace Unwilling.Tests
                 Assert.Equal(0.925f, SettingsManager.Instance.SFXVolume, 3);
                 Assert.Equal(0.85f * 0.70f, RuntimeManager.VcaVolume("vca:/Music"), 3);
                 Assert.Equal(0.85f * 0.925f, RuntimeManager.VcaVolume("vca:/SFX"), 3);
+                // A on a slider leaves the menu open
+                first.Run("A", "wait 1");
                 Assert.Contains("[Music_Volume 0.70]", first.Look());
                 first.Run("B", "wait 2");
 

@@ -119,7 +119,6 @@ namespace Unwilling.MenuSettings
             else if (InputRewiredManager.Instance.A_ButtonPressed || InputRewiredManager.Instance.START_ButtonPressed || InputRewiredManager.Instance.ENTER_ButtonPressed)
             {
                 UseSelected();
-                CloseSoundOptionsInterface();
             }
             else if (InputRewiredManager.Instance.B_ButtonPressed || InputRewiredManager.Instance.ESCAPE_ButtonDown)
             {
