@@ -632,7 +632,9 @@ namespace Unwilling.Menu
                     // Fade in the photo highlight
                     m_photoHighlight.DOFade(1f, 0.3f).SetEase(Ease.InOutSine);
                     m_newGameMenuViewState = NewGameMenuViewState.SHOWN;
-                    animComplete();
+                    if (animComplete != null) {
+                        animComplete();
+                    }
                 });
             });
         }
@@ -658,7 +660,9 @@ namespace Unwilling.Menu
                 if (i == 0) {
                     m_pronounTexts[((int)m_pronounChosen + i) % 3].DOFade(1f, 0.4f).SetEase(Ease.InOutSine).OnComplete(()=>
                     {
-                        animComplete();
+                        if (animComplete != null) {
+                            animComplete();
+                        }
                     });
                 }
             }
@@ -682,7 +686,9 @@ namespace Unwilling.Menu
                 m_rectTextsToMove[((int)m_pronounChosen + i) % 3].DOLocalMove(m_positionsToDisplace[i].localPosition, 0.4f).SetEase(Ease.InOutSine);
                 if (i == 0) {
                     m_pronounTexts[((int)m_pronounChosen + i) % 3].DOFade(1f, 0.4f).SetEase(Ease.InOutSine).OnComplete(() => {
-                        animComplete();
+                        if (animComplete != null) {
+                            animComplete();
+                        }
                     });
                 }
             }
