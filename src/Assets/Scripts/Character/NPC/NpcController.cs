@@ -237,14 +237,14 @@ namespace Unwilling.Character
                     m_hasShadowBeenSpoken = false;
                 }
 
-                if (global::Unwilling.Utils.Singleton<global::Unwilling.Ink.InkManager>.Instance.GetVarState("sabado").ToString() == "pobre" && m_npcName.Contains("Police"))
-                {
-                    m_npcInkKnot = "SABADO_POBRE_AGENTES";
-                    m_hasShadowBeenSpoken = false;
-                }
             }
             #endregion
             #region POLICE
+            if (m_isAlwaysShadow && global::Unwilling.Utils.Singleton<global::Unwilling.Ink.InkManager>.Instance.GetVarState("sabado").ToString() == "pobre" && m_npcName.Contains("POLICEMAN"))
+            {
+                m_npcInkKnot = "SABADO_POBRE_AGENTES";
+                m_hasShadowBeenSpoken = false;
+            }
             // ==== If the saturday went the rich way, the police will talk about it
             if (m_isAlwaysShadow && m_npcName.Contains("POLICEMAN"))
             {
