@@ -424,6 +424,7 @@ namespace Unwilling.Environment
                             int i = 0;
 
                             int randNodeIndex = UnityEngine.Random.Range(0, m_exitNodes.Count);
+                            bool didLoop = false;
                             int currNodeIndex = randNodeIndex;
 
                             while (i < 1)
@@ -432,6 +433,12 @@ namespace Unwilling.Environment
                                 if (currNodeIndex >= m_exitNodes.Count)
                                 {
                                     currNodeIndex = 0;
+                                    didLoop = true;
+                                }
+
+                                if (randNodeIndex == currNodeIndex && didLoop)
+                                {
+                                    break;
                                 }
 
                                 entryNode = m_exitNodes[currNodeIndex];
@@ -562,7 +569,7 @@ namespace Unwilling.Environment
 
                             ResetToFadeCharacterColliderAndAlpha(charInstance);
 
-                            if (m_currentSceneName == "Poor_d3" && NodeToGo.GetNodeDirection() == IsoDir.SE)
+                            if (m_currentSceneName == "Poor_d3" && NodeToGo != null && NodeToGo.GetNodeDirection() == IsoDir.SE)
                             {
                                 charInstance.SetCharacterPosition(m_interiorEntries[0].GetEnterPosition() - (Vector3)charInstance.GetColliderOffset());
                                 charInstance.ExitHouseOrInteriorToExterior(m_interiorEntries[0].GetExitDirection(),
@@ -580,7 +587,7 @@ namespace Unwilling.Environment
                                                                             }
                                                                            );
                             }
-                            else if (m_currentSceneName == "Poor_d3" && NodeToGo.GetNodeDirection() != IsoDir.SE)
+                            else if (m_currentSceneName == "Poor_d3" && NodeToGo != null && NodeToGo.GetNodeDirection() != IsoDir.SE)
                             {
                                 charInstance.SetCharacterPosition(m_interiorEntries[1].GetEnterPosition() - (Vector3)charInstance.GetColliderOffset());
                                 charInstance.ExitHouseOrInteriorToExterior(m_interiorEntries[1].GetExitDirection(),
@@ -994,7 +1001,7 @@ namespace Unwilling.Environment
                                                                 }
                                                                 else
                                                                 {
-                                                                    NPCLeavingTheScene(characterToLeave, characterPath[m_indexOfTheScene + 1]);
+                                                                    NPCLeavingTheScene(characterToLeave, characterPath[cachedSceneIndex + 1]);
                                                                 }
                                                             }
                                                         );
@@ -2013,6 +2020,7 @@ namespace Unwilling.Environment
                                         int i = 0;
 
                                         int randNodeIndex = UnityEngine.Random.Range(0, m_exitNodes.Count);
+                                        bool didLoop = false;
                                         int currNodeIndex = randNodeIndex;
 
                                         while (i < 1)
@@ -2021,6 +2029,12 @@ namespace Unwilling.Environment
                                             if (currNodeIndex >= m_exitNodes.Count)
                                             {
                                                 currNodeIndex = 0;
+                                                didLoop = true;
+                                            }
+
+                                            if (randNodeIndex == currNodeIndex && didLoop)
+                                            {
+                                                break;
                                             }
 
                                             entryNode = m_exitNodes[currNodeIndex];
@@ -2116,9 +2130,16 @@ namespace Unwilling.Environment
             int i = 0;
 
             int currNodeIndex = UnityEngine.Random.Range(0, m_spawnNodes.Count-1);
+            int nodesTriedSinceLastSpawn = 0;
 
             while (i < chosenAmountOfShadows)
             {
+                // a whole round of nodes without placing a shadow ends the spawning
+                if (nodesTriedSinceLastSpawn > m_spawnNodes.Count)
+                {
+                    break;
+                }
+                nodesTriedSinceLastSpawn++;
 
                 if(currNodeIndex >= m_spawnNodes.Count)
                 {
@@ -2142,6 +2163,7 @@ namespace Unwilling.Environment
 
                                     m_currentShadowsInScene += 1;
                                     i++;
+                                    nodesTriedSinceLastSpawn = 0;
                                     break;
                                 }
                             }
@@ -2157,9 +2179,15 @@ namespace Unwilling.Environment
                 int chosenPoliceAmountOfShadows = Mathf.Clamp(UnityEngine.Random.Range(m_minPoliceShadowsAlreadyInScene, m_maxPoliceShadowsAlreadyInScene), 0, m_spawnNodes.Count);
                 currNodeIndex = UnityEngine.Random.Range(0, m_spawnNodes.Count - 1);
                 i = 0;
+                nodesTriedSinceLastSpawn = 0;
 
                 while (i < chosenPoliceAmountOfShadows)
                 {
+                    if (nodesTriedSinceLastSpawn > m_spawnNodes.Count)
+                    {
+                        break;
+                    }
+                    nodesTriedSinceLastSpawn++;
 
                     if (currNodeIndex >= m_spawnNodes.Count)
                     {
@@ -2181,6 +2209,7 @@ namespace Unwilling.Environment
 
                                     m_currentPoliceShadowsInScene += 1;
                                     i++;
+                                    nodesTriedSinceLastSpawn = 0;
                                     break;
                                 }
                             }
