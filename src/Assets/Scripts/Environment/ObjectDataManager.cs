@@ -39,6 +39,12 @@ namespace Unwilling.Environment
 
         public void SetObjectStateData(string objName, string state)
         {
+            ObjectData existing = m_objectDatas.FirstOrDefault(x => x.objectName == objName);
+            if (existing != null)
+            {
+                existing.objectState = state;
+                return;
+            }
             ObjectData newData = new ObjectData();
             newData.objectName = objName;
             newData.objectState = state;
