@@ -344,7 +344,7 @@ namespace Unwilling.Environment
         private bool IsWindowBroken()
         {
 
-            if (m_canWindowBeBroken && !m_isWindowBroken && m_daysWindowsAreBroken.Count > 0 && !m_daysWindowsAreBroken.Contains(Singleton<GlobalTime>.Instance.GameDay))
+            if (m_canWindowBeBroken && !m_isWindowBroken && m_daysWindowsAreBroken.Count > 0 && m_daysWindowsAreBroken.Contains(Singleton<GlobalTime>.Instance.GameDay))
             {
                 m_isWindowBroken = true;
                 m_windowRenderer.sprite = m_brokenSpriteWindow;
