@@ -496,7 +496,9 @@ namespace Unwilling.LoadMenu {
                     });
                 }
 
-                m_selectedGameIndex -= 1;   
+                if (m_selectedGameIndex > 0) {
+                    m_selectedGameIndex -= 1;
+                }
                 DOTween.Sequence().AppendInterval(m_fileMovmenetSpeed).AppendCallback(()=> {
                     if(callback != null) {
                         callback();
