@@ -74,11 +74,12 @@ namespace Unwilling.MenuSettings
 
             m_resolutionsSupported = distinctResolutions.ToArray();
             
+            m_resolutionIndex = 0;
             for (int i = 0; i < m_resolutionsSupported.Length; ++i)
             {
-                if (m_resolutionsSupported[i].height == Screen.currentResolution.height)
+                if (m_resolutionsSupported[i].height == Screen.height)
                 {
-                    if (m_resolutionsSupported[i].width == Screen.currentResolution.width)
+                    if (m_resolutionsSupported[i].width == Screen.width)
                     {
                         m_resolutionIndex = i;
                         break;
@@ -86,7 +87,7 @@ namespace Unwilling.MenuSettings
                 }
             }
             
-            m_runtimeVideoSettings = new OptionsVideoView.VideoSettingsDataView(Screen.currentResolution, Utils.Singleton<Settings.SettingsManager>.Instance.FullScreen, Utils.Singleton<Settings.SettingsManager>.Instance.VSync, Utils.Singleton<Settings.SettingsManager>.Instance.Effects);
+            m_runtimeVideoSettings = new OptionsVideoView.VideoSettingsDataView(new Resolution { width = Screen.width, height = Screen.height }, Utils.Singleton<Settings.SettingsManager>.Instance.FullScreen, Utils.Singleton<Settings.SettingsManager>.Instance.VSync, Utils.Singleton<Settings.SettingsManager>.Instance.Effects);
             
             m_optionsVideoView.SetInterfaceSettings(m_runtimeVideoSettings);
         }
