@@ -36,7 +36,7 @@ namespace Unwilling.Tests
                 Assert.Contains("\"I will walk them for you.\"", choices);
                 Assert.Contains("\"Not today, Lucas.\"", choices);
 
-                game.Run("A", "wait 1");
+                game.Run("A", "wait 0.3");
                 Assert.Contains("\"Notebook updated\"", game.Look());
                 Assert.Equal("enproceso", InkManager.Instance.GetVarState("lucas_paseo_rico_progreso"));
                 Assert.Equal(3, InkManager.Instance.GetVarState("lucas_paseo_rico_conteo"));
@@ -46,7 +46,8 @@ namespace Unwilling.Tests
                 DailyNotesManager.Instance.CheckNewDayNotes();
                 Assert.Equal(new List<string> { "Lucas asked me to walk three streets of the rich quarter and tell him what I saw." }, DailyNotesManager.Instance.NotesToReadToday);
 
-                game.Run("wait 2", "A", "wait 3");
+                // B while the notice is still opening ends the talk all the same
+                game.Run("B", "wait 3");
                 Assert.Equal(PlayerController.PlayerState.FREE_ROAM, PlayerController.Instance.State);
 
                 // The notebook has the walk, unread

@@ -85,15 +85,27 @@ namespace Unwilling.UI.Dialogue
         {
             m_isInAnimation = false;
 
+            if (m_notificationPanelState == NotificationState.CLOSING)
+            {
+                m_animator.SetTrigger("Close_Notification");
+                m_isInAnimation = true;
+                return;
+            }
+
             DOTween.Sequence()
                 .AppendInterval(m_stayTime)
                 .AppendCallback(() =>
                 {
                     if (m_notificationPanelState == NotificationState.OPENING)
+                    {
+                        UIExtensions.UIAnimComplete openCallback = animComplete;
                         CloseNotification(() =>
                         {
                             gameObject.SetActive(false);
+                            if (openCallback != null)
+                                openCallback();
                         });
+                    }
                 }
                 );
         }
