@@ -72,6 +72,9 @@ namespace Unwilling.UI.Dialogue
                 m_leftSpeakerName = leftSpeaker;
 
                 // Right speaker
+                if (rightSpeaker == null)
+                    rightSpeaker = string.Empty;
+
                 if (rightSpeaker != string.Empty && m_storyType != DialogueManager.StoryType.DESCRIPTION)
                 {
                     m_rightSpeakerName = rightSpeaker;
