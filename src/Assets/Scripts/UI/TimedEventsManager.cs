@@ -75,6 +75,7 @@ namespace Unwilling.UI
         public void ResetEvents()
         {
             m_listDialogueEndedEventsCallback.Clear();
+            m_isCallbackCalled = false;
         }
 
         private void TriggerNextEvent()
