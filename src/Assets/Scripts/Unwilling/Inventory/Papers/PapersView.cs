@@ -93,7 +93,7 @@ namespace Unwilling.Inventory.Papers
         /// </summary>
         public void ShowPapersInterface(UIAnimComplete callback)
         {
-            this.animComplete = callback;
+            this.animComplete = null;
             this.m_selectedPaperIndex = 0;
 
             // Fade the folder and the paper
@@ -114,7 +114,10 @@ namespace Unwilling.Inventory.Papers
 
                 ShowDocumentNames(0, () =>
                    {
-                       HighlightCurrentText(this.m_currentHighlightPosition);
+                       if (this.m_papersData.Count > 0)
+                       {
+                           HighlightCurrentText(this.m_currentHighlightPosition);
+                       }
 
                        this.m_dividersCanvasGroup.DOFade(1f, 0.2f).SetEase(Ease.InOutQuad);
 
@@ -127,7 +130,7 @@ namespace Unwilling.Inventory.Papers
                        this.m_selectectObjHighlightImg.DOFade(1f, 0.2f).SetEase(Ease.InOutQuad).OnComplete(() =>
                        {
                            this.m_notebookViewState = PapersViewState.SHOWN;
-                           animComplete();
+                           callback();
                        });
                    });
             });
@@ -226,6 +229,8 @@ namespace Unwilling.Inventory.Papers
                         {
                             ShowDocumentNames(0, () =>
                             {
+                                this.animComplete = null;
+
                                 // Avoids error when the list is empty
                                 if (papersToSwap.Count > 0)
                                 {
