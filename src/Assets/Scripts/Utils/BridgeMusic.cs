@@ -18,6 +18,7 @@ public class BridgeMusic : MonoBehaviour
         if (col.tag == "Player" && TempDataHolder.InstantiateBridgeMusic)
         {
             m_eventInstance = RuntimeManager.CreateInstance(m_bridgeMusic);
+            m_eventInstance.start();
         }
     }
 
