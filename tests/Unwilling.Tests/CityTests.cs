@@ -108,26 +108,26 @@ namespace Unwilling.Tests
             using (GameSession game = Day.AtHome())
             {
                 // Henrietta's letter on the desk: a document (the first one shows the document's help first)
-                game.Run("hold UP 0.35", "hold RIGHT 0.8", "A", "wait 2", "A", "wait 2");
+                game.Run("hold UP 0.35", "hold RIGHT 0.9", "A", "wait 2", "A", "wait 2");
                 Assert.Equal(UIManager.UIState.DOCUMENT, State);
                 Assert.Contains("[carta_henrietta_page0]", game.Look());
                 game.Run("B", "wait 2");
                 Assert.Equal(UIManager.UIState.OFF, State);
 
                 // The newspaper by the door
-                game.Run("hold DOWN 0.45", "A", "wait 2");
+                game.Run("hold DOWN 0.55", "A", "wait 2");
                 Assert.Equal(UIManager.UIState.NEWSPAPER, State);
                 Assert.Contains("[journal_dia_1_page0]", game.Look());
                 game.Run("B", "wait 2");
 
                 // Out by the door, to the letterbox: a description, the player's thought
-                game.Run("hold LEFT 0.25", "hold DOWN 0.5", "A", "wait 4", "A", "wait 1", "hold LEFT 0.4", "hold UP 0.2", "A", "wait 1");
+                game.Run("hold LEFT 0.35", "hold DOWN 0.6", "A", "wait 4", "A", "wait 1", "hold LEFT 0.5", "hold UP 0.3", "A", "wait 1");
                 Assert.Equal(UIManager.UIState.DESCRIPTION, State);
                 Assert.Contains("\"My letterbox. Empty, as every morning since Henry's death.\"", game.Look());
                 ReadToTheEnd(game);
 
                 // Emily's window: the view inside, with its music, until B
-                game.Run("hold LEFT 1.55", "hold UP 0.2", "A", "wait 1");
+                game.Run("hold LEFT 1.65", "hold UP 0.3", "A", "wait 1");
                 Assert.Equal(UIManager.UIState.WINDOW, State);
                 Assert.Contains("[window_view_emily_room]", game.Look());
                 Assert.True(Music("event:/Music/Window").Playing);
@@ -138,7 +138,7 @@ namespace Unwilling.Tests
                 Assert.False(Music("event:/Music/MainMusic").Paused);
 
                 // The man in the street: a conversation, the player choosing what to ask
-                game.Run("hold DOWN 0.85", "hold LEFT 2", "A", "wait 1");
+                game.Run("hold DOWN 0.95", "hold LEFT 2.1", "A", "wait 1");
                 Assert.Equal(UIManager.UIState.DIALOGUE, State);
                 string talk = game.Look();
                 Assert.Contains("\"Another grey morning in the finest street of the city.\"", talk);
@@ -159,7 +159,7 @@ namespace Unwilling.Tests
             using (GameSession game = InTheStreet())
             {
                 // The bench of the square, from above: he sits on it facing north-east
-                game.Run("hold LEFT 2.5", "hold DOWN 1.5", "A", "wait 1");
+                game.Run("hold LEFT 2.6", "hold DOWN 1.6", "A", "wait 1");
                 Assert.Equal(PlayerController.PlayerState.SIT, Player.State);
                 Assert.InRange(Vector2.Distance(Origin + new Vector2(-6f, -6.5f), Feet), 0f, 0.001f);
                 Assert.Equal("Sit_Down_Back_Lat", Player.GetComponent<Animator>().CurrentState);
@@ -174,7 +174,7 @@ namespace Unwilling.Tests
                 game.Run("B", "wait 1");
 
                 // In the animals' cemetery, the bench over the sea: the camera goes to the lighthouse, with its music
-                game.Run("hold UP 0.8", "hold LEFT+DOWN 3.2", "wait 3", "hold LEFT 3", "hold DOWN 2.1", "A", "wait 4");
+                game.Run("hold UP 0.9", "hold LEFT+DOWN 3.3", "wait 3", "hold LEFT 3.1", "hold DOWN 2.2", "A", "wait 4");
                 UnityEngine.Camera camera = UnityEngine.Camera.main;
                 Assert.Equal(PlayerController.PlayerState.SIT, Player.State);
                 Assert.True(camera.GetComponent<CameraManager>().IsContemplating);
@@ -193,7 +193,7 @@ namespace Unwilling.Tests
                 Assert.False(Music("event:/Music/MainMusic").Paused);
 
                 // Down to the cliff's edge: he thinks better of it and steps back, free to go on
-                game.Run("hold LEFT 0.5", "hold DOWN 1.8", "wait 1");
+                game.Run("hold LEFT 0.6", "hold DOWN 1.9", "wait 1");
                 Assert.Contains("\"The cliff drops straight into the sea. Better not to go any closer.\"", game.Look());
                 ReadToTheEnd(game);
                 game.Run("wait 1");
@@ -239,21 +239,21 @@ namespace Unwilling.Tests
             using (GameSession game = InTheStreet())
             {
                 // Emily's door: locked without her key, open with it
-                game.Run("hold LEFT 2.6", "hold UP 0.2", "A", "wait 1");
+                game.Run("hold LEFT 2.7", "hold UP 0.3", "A", "wait 1");
                 Assert.Contains("\"Locked. Emily doesn't open to strangers.\"", game.Look());
                 ReadToTheEnd(game);
                 // Saul, at the fountain, gives her key
                 InkManager.Instance.GetFirstStringFromKnot("SAUL_DEFAULT");
-                game.Run("hold DOWN 0.2", "hold UP 0.3", "A", "wait 2");
+                game.Run("hold DOWN 0.3", "hold UP 0.4", "A", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.EMILY_HOUSE, Player.CurrentInterior);
                 Assert.Equal("Interior_EMILY_HOUSE", InkManager.Instance.GetVarState("WHERE_ARTHUR"));
                 Assert.Contains("[emily_house_floor]", game.Look());
-                game.Run("hold DOWN 0.3", "A", "wait 2");
+                game.Run("hold DOWN 0.4", "A", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
                 Assert.DoesNotContain("[emily_house_floor]", game.Look());
 
                 // In the shopping street at a quarter past eight: Thomas's shop opens at half past nine...
-                game.Run("hold DOWN 0.3", "hold RIGHT 2.55", "hold RIGHT+DOWN 4", "wait 3", "hold DOWN 1.9", "hold RIGHT 3.65", "hold UP 0.2", "A", "wait 1");
+                game.Run("hold DOWN 0.4", "hold RIGHT 2.65", "hold RIGHT+DOWN 4.1", "wait 3", "hold DOWN 2", "hold RIGHT 3.75", "hold UP 0.3", "A", "wait 1");
                 Assert.Equal("Rich_c1", GameSceneManager.Instance.ActiveSceneGraphics);
                 Assert.Equal(8, GlobalTime.Instance.GameHours);
                 Assert.Contains("\"Closed. The sign on the door says it opens at half past nine.\"", game.Look());
@@ -262,14 +262,14 @@ namespace Unwilling.Tests
 
                 // At half past nine it is open; his club, at its back, wants Thomas's card
                 GlobalTime.Instance.SetHourAndMinutes(9f, 30f);
-                game.Run("hold DOWN 0.2", "hold UP 0.3", "A", "wait 2", "hold UP 2", "A", "wait 1");
+                game.Run("hold DOWN 0.3", "hold UP 0.4", "A", "wait 2", "hold UP 2.1", "A", "wait 1");
                 Assert.Equal(InteriorManager.InteriorToTransition.THOMAS_SHOP, Player.CurrentInterior);
                 Assert.Equal(UIManager.UIState.DIALOGUE, State);
                 Assert.Contains("\"Members only. No card, no club.\"", game.Look());
                 ReadToTheEnd(game);
                 // On a night of the club the doorman lets him in, and gives him Thomas's card
                 InkManager.Instance.SetVarState("thomas_club", "on");
-                game.Run("hold DOWN 0.2", "hold UP 0.3", "A", "wait 2");
+                game.Run("hold DOWN 0.3", "hold UP 0.4", "A", "wait 2");
                 Assert.Contains("\"A night of the club. Mr Thomas lets everyone in tonight.\"", game.Look());
                 ReadToTheEnd(game);
                 Assert.Contains("thomas_club_tarjeta", InventoryModel.Instance.ObjectNames);
@@ -277,11 +277,11 @@ namespace Unwilling.Tests
                 Assert.Equal(InteriorManager.InteriorToTransition.TOPHATS_CLUB, Player.CurrentInterior);
                 Assert.Equal("Interior_TOPHATS_CLUB", InkManager.Instance.GetVarState("WHERE_ARTHUR"));
                 Assert.Contains("[tophats_club_floor]", game.Look());
-                game.Run("hold UP 0.5", "A", "wait 2", "hold DOWN 1", "A", "wait 2");
+                game.Run("hold UP 0.6", "A", "wait 2", "hold DOWN 1.1", "A", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
 
                 // Gail's antiques are open from eight: in, with its customers and its music
-                game.Run("hold LEFT 2.5", "hold UP 0.5", "A", "wait 2");
+                game.Run("hold LEFT 2.6", "hold UP 0.6", "A", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.GAIL_ANTIQUES, Player.CurrentInterior);
                 string inside = game.Look();
                 Assert.Contains("[gail_antiques_floor]", inside);
@@ -315,20 +315,20 @@ namespace Unwilling.Tests
 
                 // Back into the house: the camera keeps within the interior's bounds (center (4, 2), ±10 by ±6, less
                 // the 8.9 by 5 of its half view) as the player goes from wall to wall
-                game.Run("hold UP 0.2", "A", "wait 2", "hold RIGHT 1", "wait 2");
+                game.Run("hold UP 0.3", "A", "wait 2", "hold RIGHT 1.1", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.ARTHUR_HOME, Player.CurrentInterior);
                 Assert.Equal(6.5f, Feet.x - Origin.x, 1);
                 Assert.Equal(4f + 10f - 5f * 16f / 9f, camera.position.x - Origin.x, 2);
-                game.Run("hold LEFT 2", "wait 2");
+                game.Run("hold LEFT 2.1", "wait 2");
                 Assert.Equal(1.5f, Feet.x - Origin.x, 1);
                 Assert.Equal(4f - 10f + 5f * 16f / 9f, camera.position.x - Origin.x, 2);
                 Assert.InRange(camera.position.y - Origin.y, 1f, 3f);
 
                 // Out again: it follows him in the street, a step ahead, and stops at the quadrant's bounds (±30)
-                game.Run("hold RIGHT 0.6", "hold DOWN 1", "A", "wait 2");
+                game.Run("hold RIGHT 0.7", "hold DOWN 1.1", "A", "wait 2");
                 Assert.Equal(InteriorManager.InteriorToTransition.EXTERIOR, Player.CurrentInterior);
                 Assert.InRange(Vector2.Distance(camera.position, Feet), 0f, 1.2f);
-                game.Run("hold DOWN 0.4", "hold RIGHT 6", "wait 2");
+                game.Run("hold DOWN 0.5", "hold RIGHT 6.1", "wait 2");
                 Assert.True(Feet.x - Origin.x > 25f);
                 Assert.Equal(30f - 5f * 16f / 9f, camera.position.x - Origin.x, 2);
                 Assert.Equal(-10f, camera.position.z);

@@ -129,13 +129,13 @@ namespace Unwilling.Tests
                 Assert.Contains("[npc_saul_shadow]", game.Look());
 
                 // The neighbour by the door tells Ana about old Saul, the shadow by the fountain
-                game.Run("hold RIGHT 0.5", "A", "wait 1");
+                game.Run("hold RIGHT 0.6", "A", "wait 1");
                 Assert.Contains("\"Old Saul? The sailor with the grey beard. He feeds the pigeons at the fountain every morning.\"", game.Look());
                 game.Run("A", "wait 1", "A", "wait 1");
                 Assert.Equal(true, InkManager.Instance.GetVarState("DESCRIPCION_SAUL"));
                 Assert.True(saul.IsInShadowForm());
 
-                game.Run("hold LEFT 1.5");
+                game.Run("hold LEFT 1.6");
                 Assert.False(saul.IsInShadowForm());
                 Assert.Equal(false, InkManager.Instance.GetVarState("SOMBRA_SAUL"));
                 Assert.Contains("event:/SFX/Shadow/Transformation", FMODUnity.RuntimeManager.OneShots);

@@ -48,7 +48,7 @@ namespace Unwilling.Tests
             {
                 StoryTests.NewGameInTheStreet(game);
                 StoryTests.Travel(game, "Central_a2", new Vector2(0f, 3f));
-                game.Run("A", "wait 2", "hold UP 0.7", "wait 0.5", "A", "wait 3");
+                game.Run("A", "wait 2", "hold UP 0.8", "wait 0.5", "A", "wait 3");
                 Assert.Contains("\"The stairs behind the altar go down, and down.\"", game.Look());
                 game.Run("A", "wait 3", "A", "wait 3");
                 Assert.Contains("Ancient_Lair", GameSession.LoadedScenes);

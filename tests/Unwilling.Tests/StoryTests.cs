@@ -28,7 +28,7 @@ namespace Unwilling.Tests
             {
                 NewGameInTheStreet(game);
                 GlobalTime.Instance.SetHourAndMinutes(9, 0);
-                game.Run("wait 0.5", "hold DOWN 0.5", "wait 0.5", "A", "wait 3");
+                game.Run("wait 0.5", "hold DOWN 0.6", "wait 0.5", "A", "wait 3");
                 Assert.Contains("\"There you are. I have been waiting for someone to walk with.\"", game.Look());
 
                 game.Run("A", "wait 3", "A", "wait 3");
@@ -58,7 +58,7 @@ namespace Unwilling.Tests
                 Assert.Contains("[notebook_unread]", notebook);
 
                 // A street of the rich quarter walked: west below Emily's house, north, then north-west into the theater's
-                game.Run("B", "wait 2", "hold UP 0.4", "hold LEFT 3.8", "hold UP 2", "hold UP+LEFT 1.5", "wait 4");
+                game.Run("B", "wait 2", "hold UP 0.5", "hold LEFT 3.9", "hold UP 2.1", "hold UP+LEFT 1.6", "wait 4");
                 Assert.Equal("Rich_a1", GameSceneManager.Instance.ActiveSceneGraphics);
                 Assert.Equal(2, InkManager.Instance.GetVarState("lucas_paseo_rico_conteo"));
                 Assert.Empty(game.Exceptions);
@@ -145,7 +145,7 @@ namespace Unwilling.Tests
                 Assert.Equal("LUCAS_PASEO_RICO", InkDataManager.Instance.GetCharacterActiveInk("LUCAS"));
 
                 // Told of the walk, Lucas gives his magnifying glass: four notes, the notebook's second page
-                game.Run("hold DOWN 0.5", "wait 0.5", "A", "wait 3");
+                game.Run("hold DOWN 0.6", "wait 0.5", "A", "wait 3");
                 Assert.Contains("\"Back already? Well, what did you see?\"", game.Look());
                 for (int i = 0; i < 8 && UIManager.Instance.State != UIManager.UIState.OFF; i++)
                 {

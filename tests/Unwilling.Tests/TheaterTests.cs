@@ -74,7 +74,7 @@ namespace Unwilling.Tests
                 Assert.Contains("[item_pipa]", game.Look());
                 Assert.DoesNotContain("[item_entrada_teatro]", game.Look());
                 game.Run("B", "wait 3");
-                game.Run("hold UP 0.2", "wait 0.5", "A", "wait 3");
+                game.Run("hold UP 0.3", "wait 0.5", "A", "wait 3");
                 Assert.Contains("\"No ticket, no play. The booth is to your left.\"", game.Look());
                 Assert.Empty(game.Exceptions);
             }
@@ -89,10 +89,10 @@ namespace Unwilling.Tests
             Assert.Contains("[theater_entrance_lit]", game.Look());
 
             // The booth sells the ticket; the usher takes it at the door
-            game.Run("hold UP 0.5", "wait 0.5", "A", "wait 3", "A", "wait 3", "A", "wait 3");
+            game.Run("hold UP 0.6", "wait 0.5", "A", "wait 3", "A", "wait 3", "A", "wait 3");
             Assert.Equal(true, InkManager.Instance.GetVarState("entrada_teatro"));
             Assert.Contains("entrada_teatro", InventoryModel.Instance.ObjectNames);
-            game.Run("hold RIGHT 0.9", "hold UP 0.3", "wait 0.5", "A", "wait 3");
+            game.Run("hold RIGHT 1", "hold UP 0.4", "wait 0.5", "A", "wait 3");
             Assert.Contains("\"Good evening. Your ticket, please.\"", game.Look());
             game.Run("A", "wait 3", "A", "wait 3", "A", "wait 3");
             Assert.Equal(InteriorManager.InteriorToTransition.OPERA_THEATER, PlayerController.Instance.CurrentInterior);

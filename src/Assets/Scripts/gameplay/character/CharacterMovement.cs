@@ -104,6 +104,8 @@ namespace Unwilling.Character
         {
             m_rayDir = Vector2.zero;
             m_rBody2D.velocity = Vector2.zero;
+            m_transitionTime = 0.0f;
+            m_transitionSpeed = 0.0f;
             m_moveState = MovementState.STOP;
         }
 
@@ -525,6 +527,8 @@ namespace Unwilling.Character
         private void MoveDecel()
         {
             m_rBody2D.velocity = Vector2.zero;
+            m_transitionTime = 0.0f;
+            m_transitionSpeed = 0.0f;
             m_moveState = MovementState.STOP;
         }
     }
