@@ -91,7 +91,7 @@ namespace Unwilling.Hud
             EvHideHud += HideHud;
             EvShowHud += ShowHud;
 
-            ResetGame.EvResetGame += EvHideHud;
+            ResetGame.EvResetGame += HideHud;
         }
 
         private void OnDisable()
@@ -105,7 +105,7 @@ namespace Unwilling.Hud
             EvHideHud -= HideHud;
             EvShowHud -= ShowHud;
 
-            ResetGame.EvResetGame -= EvHideHud;
+            ResetGame.EvResetGame -= HideHud;
         }
 
         private void OnDestroy()
