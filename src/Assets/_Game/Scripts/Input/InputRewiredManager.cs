@@ -474,7 +474,8 @@ namespace Unwilling.Input
 		{
 			get
 			{
-				if (m_player.GetButton ("Move Down"))
+				if (m_player.GetButton ("Move Down") ||
+					UnityEngine.Input.GetAxis (m_pressOnceAxisHolder.leftJoystickYAxis.axisName) < -m_minPressedThreshold)
 				{
 					return true;
 				}
