@@ -314,7 +314,8 @@ namespace Unwilling.Camera
                 m_cam.orthographicSize = newCameraSize;
 
                 if (m_contemplatingHelper && 
-                    Vector2.Distance(m_trans.position, m_posBeforeContemplating) > 0.5f &&
+                    (Vector2.Distance(m_trans.position, m_posBeforeContemplating) > 0.5f
+                    || Vector2.Distance(m_trans.position, m_contemplateTarget) < 0.5f) &&
                    (Singleton<InputRewiredManager>.Instance.A_ButtonPressed 
                    || Singleton<InputRewiredManager>.Instance.B_ButtonPressed 
                    || Singleton<InputRewiredManager>.Instance.X_ButtonPressed
