@@ -106,11 +106,13 @@ namespace Unwilling
                     m_basePageImage.DOFade(1, m_fadeDuration).SetEase(Ease.OutExpo);
                     m_bgImage.DOFade(1, 0.3f).SetEase(Ease.OutExpo).OnComplete(()=> {
                     ShowLateralArrowsAndTitles(0, () => {
+                        animComplete = null;
                         HighlightCurrentText(m_currentHighlightPosition);
                         m_dividersCanvasGroup.DOFade(1, 0.2f).SetEase(Ease.OutExpo);
                         m_selectedMissionTitle.DOFade(1, 0.2f).SetEase(Ease.OutExpo);
                         ShowDescriptionText(0, 99, () => {
                             m_notebookViewState = NotebookViewState.SHOWN;
+                            animComplete = callback;
                             animComplete();
                         });
                     });
@@ -270,7 +272,8 @@ namespace Unwilling
                         }
                     }
 
-                    m_allMissionsData[index].isMissionUpdated = false;
+                    if (m_allMissionsData.Count > 0)
+                        m_allMissionsData[index].isMissionUpdated = false;
 
                     if (index + m_missionsPerPage < m_allMissionsData.Count)
                     {
@@ -377,7 +380,7 @@ namespace Unwilling
                         {
                             m_selectedMissionDescription[i].HideDescriptionText(() => {
 
-                                if (pageToShow > Mathf.CeilToInt(m_allMissionsData[indexOfTheMission].missionDescription.Count / 3f))
+                                if (m_allMissionsData.Count > 0 && pageToShow > Mathf.CeilToInt(m_allMissionsData[indexOfTheMission].missionDescription.Count / 3f))
                                 {
                                     pageToShow = Mathf.CeilToInt(m_allMissionsData[indexOfTheMission].missionDescription.Count / 3f);
                                 }
