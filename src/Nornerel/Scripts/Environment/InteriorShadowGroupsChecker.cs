@@ -30,6 +30,7 @@ namespace Unwilling.Environment
         private void CheckWhichShadowGroupActivate()
         {
             int indexShadowInUse = Singleton<ShadowInteriorManager>.Instance.GetIndexOfShadowsActiveForThisShop(myInterior);
+            foreach (GameObject subgroup in m_shadowSubgroups) subgroup.SetActive(false);
             if (indexShadowInUse < m_shadowSubgroups.Count) m_shadowSubgroups[indexShadowInUse].SetActive(true);
             else m_shadowSubgroups[m_shadowSubgroups.Count-1].SetActive(true);
         }
