@@ -124,10 +124,10 @@ namespace Unwilling.UI.Pause {
             m_allowInput = false;
             FMODUnity.RuntimeManager.PlayOneShot (m_closePauseInterfaceSound, Vector3.zero);
             m_pauseView.RemoveHelpInterface(() => {
-                Singleton<GlobalTime>.Instance.SetTimePaused(false);
+                Singleton<GlobalTime>.Instance.SetTimePaused(m_wasTimePaused);
                 Time.timeScale = 1.0f;
                 m_pauseState = PauseState.HIDDEN;
-                pauseClosedCallback();
+                if (pauseClosedCallback != null) pauseClosedCallback();
             });
         }
 
@@ -150,7 +150,7 @@ namespace Unwilling.UI.Pause {
             m_pauseView.RemoveDocumentHelpInterface (() => {
                 Time.timeScale = 1.0f;
                 m_pauseState = PauseState.HIDDEN;
-                pauseClosedCallback ();
+                if (pauseClosedCallback != null) pauseClosedCallback ();
             });
         }
 
@@ -162,10 +162,10 @@ namespace Unwilling.UI.Pause {
             m_allowInput = false;
             FMODUnity.RuntimeManager.PlayOneShot (m_closePauseInterfaceSound, Vector3.zero);
             m_pauseView.HidePauseInterface (() => {
-                Singleton<GlobalTime>.Instance.SetTimePaused(false);
+                Singleton<GlobalTime>.Instance.SetTimePaused(m_wasTimePaused);
                 Time.timeScale = 1.0f;
                 m_pauseState = PauseState.HIDDEN;
-                if (callUIManager) {
+                if (callUIManager && pauseClosedCallback != null) {
                     pauseClosedCallback ();
                 }
                 if (callbackAnimComplete != null) {

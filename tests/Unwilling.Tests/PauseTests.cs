@@ -92,6 +92,8 @@ namespace Unwilling.Tests
                 game.Run("ESC", "wait 1");
                 Assert.False(PauseShown(game));
                 Assert.Equal(UIManager.UIState.DIALOGUE, UIManager.Instance.State);
+                // The dream's clock stays stopped
+                Assert.True(GlobalTime.Instance.IsTimePaused);
             }
         }
 
