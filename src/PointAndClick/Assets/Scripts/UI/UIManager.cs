@@ -490,7 +490,10 @@ namespace Unwilling.UI {
          private void WarehouseInventoryHasCLosed() {
             FreeInvolvedActors();
             m_uiState = UIState.OFF;
-            GlobalTime.Instance.SetTimePaused(false);
+            if(GlobalTime.Instance.GameDay != 21) {
+                // Re enable hte time of the game
+                GlobalTime.Instance.SetTimePaused(false);
+            }
             TimedEventsManager.Instance.CheckEvents();
         }
 
