@@ -169,6 +169,7 @@ namespace Unwilling.Inventory
                         if (!Convert.ToBoolean(Singleton<InkManager>.Instance.GetVarState(invObj.objectName + "_item")) && m_documentNames.Contains(invObj.objectName))
                         {
                             m_documentNames.Remove(invObj.objectName);
+                            m_documentsData.RemoveAll(p => p.paperVariable == invObj.objectName);
                         }
                         break;
 
@@ -185,6 +186,7 @@ namespace Unwilling.Inventory
                         if (!Convert.ToBoolean(Singleton<InkManager>.Instance.GetVarState(invObj.objectName + "_item")) && m_newspaperNames.Contains(invObj.objectName))
                         {
                             m_newspaperNames.Remove(invObj.objectName);
+                            m_newspaperData.RemoveAll(p => p.paperVariable == invObj.objectName);
                         }
                         break;
                 }
