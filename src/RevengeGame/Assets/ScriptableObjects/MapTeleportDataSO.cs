@@ -56,7 +56,7 @@ namespace Unwilling.ScriptableObjects
             // Make the array simmetric
             for (int i = 0; i < m_ArrayToTravelFromAToB.Length; ++i)
             {
-                for (int j = 0; j < m_ArrayToTravelFromAToB[i].costToTravelFromA.Length; ++j)
+                for (int j = 0; j < m_ArrayToTravelFromAToB[i].costToTravelFromA.Length && j < m_ArrayToTravelFromAToB.Length; ++j)
                 {
                     if (i != j)
                         m_ArrayToTravelFromAToB[j].costToTravelFromA[i] = m_ArrayToTravelFromAToB[i].costToTravelFromA[j];
