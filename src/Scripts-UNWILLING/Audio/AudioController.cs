@@ -113,6 +113,10 @@ namespace Unwilling.Audio {
                             if(m_interiorMusicEvent.isValid()) {//Interior can have more than a DIALOGUE State
                                 m_interiorMusicEvent.setPaused(true);
                             }
+                            if (m_auxiliarMusicEvent.isValid()) {
+                                m_auxiliarMusicEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+                                m_auxiliarMusicEvent.release();
+                            }
                             m_auxiliarMusicEvent = RuntimeManager.CreateInstance(m_currentMusicString);
                             m_auxiliarMusicEvent.start();
                             break;
@@ -257,6 +261,14 @@ namespace Unwilling.Audio {
                 m_musicEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
                 m_musicEvent.release();
             }
+            if (m_interiorMusicEvent.isValid()) {
+                m_interiorMusicEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+                m_interiorMusicEvent.release();
+            }
+            if (m_auxiliarMusicEvent.isValid()) {
+                m_auxiliarMusicEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+                m_auxiliarMusicEvent.release();
+            }
         }
 
         public void PauseMusic() {
@@ -360,9 +372,9 @@ namespace Unwilling.Audio {
                 ATTRIBUTES_3D attributes = new ATTRIBUTES_3D();
                 if (_eventInstance.get3DAttributes(out attributes) != RESULT.OK) {
                     attributes = new ATTRIBUTES_3D();
-                    attributes.position = FMODUnity.RuntimeUtils.ToFMODVector(pos);
-                    _eventInstance.set3DAttributes(attributes);
                 }
+                attributes.position = FMODUnity.RuntimeUtils.ToFMODVector(pos);
+                _eventInstance.set3DAttributes(attributes);
             }
 
             public string Name {
