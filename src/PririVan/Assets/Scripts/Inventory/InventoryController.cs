@@ -131,7 +131,7 @@ namespace Unwilling.Inventory
                 Singleton<GlobalTime>.Instance.SetTimePaused(false);
 
                 m_inventoryState = InventoryState.HIDDEN;
-                if (callUIManager)
+                if (callUIManager && inventoryClosedCallback != null)
                     inventoryClosedCallback();
 
                 if (callbackAnimComplete != null)

@@ -117,7 +117,7 @@ namespace Unwilling.Inventory.Papers
             {
                 Singleton<GlobalTime>.Instance.SetTimePaused(false);
                 m_inventoryPaperState = InventoryPaperState.HIDDEN;
-                if(callUIManager)
+                if(callUIManager && inventoryPapersClosedCallback != null)
                 {
                     inventoryPapersClosedCallback();
                 }
