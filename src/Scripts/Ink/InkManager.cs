@@ -181,10 +181,7 @@ namespace Unwilling.Ink
 
         public void SetVarListener(string varName, VarListener callback)
         {
-            m_inkStory.ObserveVariable(varName, (variableName, value) =>
-            {
-                callback(variableName, value);
-            });
+            m_inkStory.ObserveVariable(varName, (Story.VariableObserver)Delegate.CreateDelegate(typeof(Story.VariableObserver), callback.Target, callback.Method));
         }
 
         public void RemoveVarListener(string varName, Story.VariableObserver callback)
@@ -198,6 +195,11 @@ namespace Unwilling.Ink
 
         public void ResetStory()
         {
+            if (m_masterInkAsset == null)
+            {
+                InitInk();
+                return;
+            }
             switch (SettingsManager.Instance.GameLanguageConfig)
             {
                 case Language.French:
