@@ -86,11 +86,18 @@ namespace Unwilling.UI.Ending
             CheckEndingsFinished();
 
             m_indexToShow = 0;
-            m_rightEndingImage.sprite = m_listOfAllEndingSprites[m_endingsUnlockedList[m_indexToShow]];
-            Singleton<InkManager>.Instance.GoToKnot(m_listOfAllEndingKnots[m_endingsUnlockedList[m_indexToShow]]);
-            m_endingRightText.text = Singleton<InkManager>.Instance.GetNextStoryText();
-            m_endingLeftText.text = Singleton<InkManager>.Instance.GetFirstStringFromKnot(m_listOfAllEndingKnots[m_endingsUnlockedList[m_indexToShow]]);
-            RemoveFirstLineInString();
+            if (m_endingsUnlockedList.Count > m_indexToShow)
+            {
+                m_rightEndingImage.sprite = m_listOfAllEndingSprites[m_endingsUnlockedList[m_indexToShow]];
+                Singleton<InkManager>.Instance.GoToKnot(m_listOfAllEndingKnots[m_endingsUnlockedList[m_indexToShow]]);
+                m_endingRightText.text = Singleton<InkManager>.Instance.GetNextStoryText();
+                m_endingLeftText.text = Singleton<InkManager>.Instance.GetFirstStringFromKnot(m_listOfAllEndingKnots[m_endingsUnlockedList[m_indexToShow]]);
+                RemoveFirstLineInString();
+            }
+            else
+            {
+                m_rightEndingImage.sprite = m_blockedPage;
+            }
             m_lefttNumberPageText.text = 1.ToString();
             m_rightNumberPageText.text = 2.ToString();
             m_endingState = EndingState.ANIMATION;
