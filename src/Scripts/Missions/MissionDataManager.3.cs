@@ -223,7 +223,7 @@ namespace Unwilling.Missions {
                                 Singleton<PlayerController>.Instance.PlayerTalking(npcMyles[0]);
                                 Singleton<UIManager>.Instance.StartConversation(Singleton<PlayerController>.Instance,npcMyles, Constants.CNV_SABADO_POBRE_IGLESIA,false,false, new UIAnimComplete(()=>{
                                     Singleton<UIManager>.Instance.ConversationHasEnded(); 
-                                    Singleton<GlobalTime>.Instance.SetTimePaused(true);
+                                    Singleton<GlobalTime>.Instance.SetTimePaused(false);
                                     Singleton<PlayerController>.Instance.EnablePlayerFreeRoam();
                                 }));
                             });
