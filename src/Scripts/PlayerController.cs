@@ -657,7 +657,7 @@ namespace Unwilling.Character
 
                                     break;
                                 case "contemplate":
-                                    PlayerSits(IsoVector2.GetEuclideanDirectionFromVector(GetPlayerPosition() - ((Vector2)m_interactableObjects[0].transform.position + m_interactableObjects[0].Center)),
+                                    PlayerSits(IsoVector2.GetEuclideanDirectionFromVector(GetPlayerPosition() - ((Vector2)objToInteract.transform.position + objToInteract.Center)),
                                         objToInteract.transform.position, objToInteract.SitUpTeleport, objToInteract.SitBottomTeleport,
                                         objToInteract.UpperPlaceToSit, objToInteract.BottomPlaceToSit, () =>
                                     {
@@ -677,7 +677,7 @@ namespace Unwilling.Character
 
                                     break;
                                 case "silla":
-                                    PlayerSits(IsoVector2.GetEuclideanDirectionFromVector(GetPlayerPosition() - ((Vector2)m_interactableObjects[0].transform.position + m_interactableObjects[0].Center)),
+                                    PlayerSits(IsoVector2.GetEuclideanDirectionFromVector(GetPlayerPosition() - ((Vector2)objToInteract.transform.position + objToInteract.Center)),
                                         objToInteract.transform.position, objToInteract.SitUpTeleport, objToInteract.SitBottomTeleport,
                                         objToInteract.UpperPlaceToSit, objToInteract.BottomPlaceToSit, () =>
                                     {
@@ -786,7 +786,7 @@ namespace Unwilling.Character
 
                                 break;
                             case "contemplate":
-                                PlayerSits(IsoVector2.GetEuclideanDirectionFromVector(GetPlayerPosition() - ((Vector2)m_interactableObjects[0].transform.position + m_interactableObjects[0].Center)),
+                                PlayerSits(IsoVector2.GetEuclideanDirectionFromVector(GetPlayerPosition() - ((Vector2)objToInteract.transform.position + objToInteract.Center)),
                                     objToInteract.transform.position, objToInteract.SitUpTeleport, objToInteract.SitBottomTeleport,
                                     objToInteract.UpperPlaceToSit, objToInteract.BottomPlaceToSit, () =>
                                 {
@@ -806,7 +806,7 @@ namespace Unwilling.Character
 
                                 break;
                             case "silla":
-                                PlayerSits(IsoVector2.GetEuclideanDirectionFromVector(GetPlayerPosition() - ((Vector2)m_interactableObjects[0].transform.position + m_interactableObjects[0].Center)),
+                                PlayerSits(IsoVector2.GetEuclideanDirectionFromVector(GetPlayerPosition() - ((Vector2)objToInteract.transform.position + objToInteract.Center)),
                                     objToInteract.transform.position, objToInteract.SitUpTeleport, objToInteract.SitBottomTeleport,
                                     objToInteract.UpperPlaceToSit, objToInteract.BottomPlaceToSit, () =>
                                 {
