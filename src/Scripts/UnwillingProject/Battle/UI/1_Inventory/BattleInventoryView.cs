@@ -55,9 +55,9 @@ namespace Unwilling.Inventory
             for (int i = 0; i < m_boxes.Count; i++)
             {
 
-                if (i == 0 && i < objectList.Count && objectList[i + topLeftCornerIndex] == "POCKET_WATCH")
+                if (i == 0 && i + topLeftCornerIndex < objectList.Count && objectList[i + topLeftCornerIndex] == "POCKET_WATCH")
                     continue;
-                if (i < objectList.Count)
+                if (i + topLeftCornerIndex < objectList.Count)
                 {
                     InventoryDataSO.InventoryObject inventoryObj = m_inventoryDataSO.InventoryObjects.First(obj => obj.objectName == objectList[i + topLeftCornerIndex]);
                     m_boxes[i].SetObjectImg(inventoryObj.objectImg);
@@ -204,7 +204,6 @@ namespace Unwilling.Inventory
         /// </summary>
         public void SelectObjectAtIndex(int index, UIAnimComplete callback = null)
         {
-            animComplete = callback;
 
             // If the index is 1 and the watch is active, we have to put 2 instead, for the second gear
             if (m_watch.gameObject.activeInHierarchy && index == 1)
@@ -228,6 +227,8 @@ namespace Unwilling.Inventory
                 m_inventoryElements[index + 1].SetActive();
                 m_selectedObjIndex = index + 1;
             }
+
+            callback?.Invoke();
         }
 
         private void Init()
