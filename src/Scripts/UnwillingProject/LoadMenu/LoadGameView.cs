@@ -87,7 +87,7 @@ namespace Unwilling.LoadMenu
 
             foreach (RectTransform prefab in m_gamesSavedPrefabs)
             {
-                if (prefab != m_gamesSavedPrefabs[m_amountOfPrefabsToShow - 1])
+                if (m_amountOfPrefabsToShow == 0 || prefab != m_gamesSavedPrefabs[m_amountOfPrefabsToShow - 1])
                 {
                     prefab.DOAnchorPos(new Vector2(-1800, prefab.anchoredPosition.y), m_transitionDuration / 1.5f)
                     .SetEase(Ease.InBack);
