@@ -239,6 +239,8 @@ namespace Unwilling.Tests
                     Assert.Equal(prices[i] + (good.objectName == sold.objectName ? 1f : -0.1f), good.sellValue, 3);
                     Assert.Equal(good.sellValue * 1.1f, good.buyValue, 3);
                     Assert.Equal(good.sellValue, market.PriceForItemsEveryday[2].objectsToCheckPrice[i].sellValue, 3);
+                    // The day before keeps its own prices, for its newspaper
+                    Assert.Equal(prices[i], market.PriceForItemsEveryday[1].objectsToCheckPrice[i].sellValue, 3);
                     // Restocked by half the first stock plus one (one to four), never above five
                     int restocked = available[i] + Mathf.Clamp(initial[i] / 2 + 1, 1, 4);
                     if (restocked <= 5)
@@ -250,7 +252,6 @@ namespace Unwilling.Tests
                         Assert.InRange(good.availableQuantity, 4, 5);
                     }
                 }
-                Assert.Same(market.PriceForItemsEveryday[1].objectsToCheckPrice, market.PriceForItemsEveryday[2].objectsToCheckPrice);
                 Assert.Empty(game.Exceptions);
             }
         }

@@ -194,7 +194,7 @@ namespace Unwilling.UI.Commerce
 
             if (m_priceForItemsEveryday.Count > 0)
             {
-                objectsToCheckPrice = m_priceForItemsEveryday[GlobalTime.Instance.GameDay - 1].objectsToCheckPrice;
+                objectsToCheckPrice = m_priceForItemsEveryday[GlobalTime.Instance.GameDay - 1].objectsToCheckPrice.Select(o => new RuntimeObjectData(o.objectName, o.sellValue, o.buyValue)).ToList();
                 if (m_objectsSoldDaily.Count > 0)
                 {
                     for (int i = 0; i < m_objectsSoldDaily.Count; i++)
@@ -447,6 +447,9 @@ namespace Unwilling.UI.Commerce
                         break;
                 }
             } while (acceptShop);
+
+            if (!m_cityShopsData[shop].objectsData.Any(o => o.availableQuantity > 0))
+                return;
 
             int random = UnityEngine.Random.Range(0, m_cityShopsData[shop].objectsData.Count);
 
