@@ -188,6 +188,12 @@ namespace Unwilling.MenuSettings
         {
             for (int i = 0; i < m_rightArrowsRect.Count; i++)
             {
+                m_rightArrowsImage.Add(m_rightArrowsRect[i].GetComponent<Image>());
+            }
+
+            for (int i = 0; i < m_leftArrowsRect.Count; i++)
+            {
+                m_leftArrowsImage.Add(m_leftArrowsRect[i].GetComponent<Image>());
             }
         }
         #endregion
