@@ -198,7 +198,7 @@ namespace Unwilling.UI.Dialogue
             m_exitAllowedFrame = int.MaxValue;
             m_canChoose = false;
             m_activeSide = SpeakerSide.NONE;
-            m_currentSpeaker = storyType == StoryType.DESCRIPTION || m_rightSpeaker == string.Empty ? m_leftSpeaker : m_rightSpeaker;
+            m_currentSpeaker = storyType == StoryType.DESCRIPTION || m_rightSpeaker == string.Empty || m_leftSpeaker != PlayerName ? m_leftSpeaker : m_rightSpeaker;
 
             bool hasKnot = string.IsNullOrEmpty(knot) || Singleton<InkManager>.Instance.GoToKnot(knot);
             m_isStoryRunning = true;
