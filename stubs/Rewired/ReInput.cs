@@ -68,7 +68,7 @@ namespace Rewired
 
         /// <summary>
         /// The built-in pad maps: action → the joystick's button, numbered as Unity numbers a pad's (the game's other
-        /// input map, Crazy_Chickens' InputManager, has them so): A 0, B 1, X 2, Y 3, LB 4, RB 5, Back 6, Start 7.
+        /// input map, InputManager, has them so): A 0, B 1, X 2, Y 3, LB 4, RB 5, Back 6, Start 7.
         /// The first joystick's buttons are read through UnityEngine.Input as KeyCode.Joystick1Button0 on.
         /// </summary>
         private static readonly (string action, KeyCode key, Pole pole)[] PadMapTable =
