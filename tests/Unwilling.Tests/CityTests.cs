@@ -25,7 +25,7 @@ using Xunit;
 namespace Unwilling.Tests
 {
     /// <summary>
-    /// Jobs 15-22: walking the city, interacting, sitting, the quadrants, the buildings, the camera, the HUD and the
+    /// Walking the city, interacting, sitting, the quadrants, the buildings, the camera, the HUD and the
     /// sound, from a new game in Arthur's house (Rich_a3); then the rules they rest on.
     /// </summary>
     public class CityTests

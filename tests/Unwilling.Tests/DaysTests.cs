@@ -106,7 +106,7 @@ namespace Unwilling.Tests
         public static SaveGameData Autosave => SaveGameManager.Instance.DeserializeGameFile(PlayerPrefs.GetString("CurrentSave"));
     }
 
-    /// <summary>Jobs 23-25 and 31: the clock; tiredness, sleep and the new day; deferred events; daily notes and interludes.</summary>
+    /// <summary>The clock; tiredness, sleep and the new day; deferred events; daily notes and interludes.</summary>
     public class DaysTests
     {
         private static void AssertAngle(float expected, float actual)

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Job 12: the endings gallery of the main menu.</summary>
+    /// <summary>The endings gallery of the main menu.</summary>
     public class EndingsTests
     {
         /// <summary>Two endings stored, as the end of a game stores them; then from the main menu to its Endings (option 4).</summary>

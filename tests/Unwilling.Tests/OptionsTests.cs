@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Jobs 8-11: the options (language, video, sound, credits), kept for the next start.</summary>
+    /// <summary>The options (language, video, sound, credits), kept for the next start.</summary>
     public class OptionsTests
     {
         /// <summary>From the start to the options menu (main menu option 3), its first row selected.</summary>

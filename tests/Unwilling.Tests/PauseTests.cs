@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Jobs 13 and 14: the pause menu in a game (resume, help, save and exit), the help overlays, the hard reset.</summary>
+    /// <summary>The pause menu in a game (resume, help, save and exit), the help overlays, the hard reset.</summary>
     public class PauseTests
     {
         /// <summary>A new game for Ana (saving each morning), up to Henry's dream.</summary>

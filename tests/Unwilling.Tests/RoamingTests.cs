@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Jobs 40-43: the NPCs' routines and the shadows, the city's pathfinding, shadows until met, the debug overlays.</summary>
+    /// <summary>The NPCs' routines and the shadows, the city's pathfinding, shadows until met, the debug overlays.</summary>
     public class RoamingTests
     {
         /// <summary>A new game for Ana, through Henry's dream, until she wakes in Arthur's house at eight.</summary>

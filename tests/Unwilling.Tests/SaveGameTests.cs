@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Jobs 4-7: the new game, saving, continuing, loading and deleting a saved game.</summary>
+    /// <summary>The new game, saving, continuing, loading and deleting a saved game.</summary>
     public class SaveGameTests
     {
         [Fact]

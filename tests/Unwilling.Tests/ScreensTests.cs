@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Jobs 32-39: the player's screens, opened in free roam in Arthur's house after a new game, or in the
+    /// <summary>The player's screens, opened in free roam in Arthur's house after a new game, or in the
     /// market square (Central_b2), where Harriet has her stall and the carriage stops.</summary>
     public class ScreensTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Job 28: scenes that the story's variables start (MissionDataManager's events and the scene managers).</summary>
+    /// <summary>Scenes that the story's variables start (MissionDataManager's events and the scene managers).</summary>
     public class ScriptedSceneTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Jobs 1-3: the boot and the logos, the title, the main menu.</summary>
+    /// <summary>The boot and the logos, the title, the main menu.</summary>
     public class StartTests
     {
         [Fact]

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Jobs 26-27: conversations with the story's characters, and the missions that change them.</summary>
+    /// <summary>Conversations with the story's characters, and the missions that change them.</summary>
     public class StoryTests
     {
         [Fact]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Job 30: the endings, stored for the gallery as the credits roll.</summary>
+    /// <summary>The endings, stored for the gallery as the credits roll.</summary>
     public class TheEndTests
     {
         /// <summary>Waits out the credits to the main menu, opens Endings and turns to its second page.</summary>

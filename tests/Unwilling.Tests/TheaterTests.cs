@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Unwilling.Tests
 {
-    /// <summary>Job 29: the theater's night, from the ticket to the play and its acts.</summary>
+    /// <summary>The theater's night, from the ticket to the play and its acts.</summary>
     public class TheaterTests
     {
         [Fact]
