@@ -54,10 +54,6 @@ namespace Unwilling.Audio {
 
         void OnApplicationQuit() {
             StopMusic();
-            if (m_auxiliarMusicEvent.isValid()) {
-                m_auxiliarMusicEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
-                m_auxiliarMusicEvent.release();
-            }
         }
 
         public void CreateUncontrolledEvent(string newMusicEvent) {
