@@ -27,6 +27,7 @@ namespace Unwilling.LoadMenu
         private UIAnimComplete uiInverseAnimComplete;
 
         private int m_amountOfPrefabsToShow = 0;
+        private List<RectTransform> m_prefabsToShow = new List<RectTransform>();
 
         [SerializeField] private RectTransform m_deleteFilePopup = null;
         [SerializeField] private TextMeshProUGUI m_deleteButtonText = null;
@@ -64,7 +65,7 @@ namespace Unwilling.LoadMenu
 
             for (int i = 0; i < m_amountOfPrefabsToShow; i++)
             {
-                m_gamesSavedPrefabs[i].DOAnchorPos(new Vector2(0, endPos.y + ((-(i + 1) * 110) + 250)), m_transitionDuration / 1.5f)
+                m_prefabsToShow[i].DOAnchorPos(new Vector2(0, endPos.y + ((-(i + 1) * 110) + 250)), m_transitionDuration / 1.5f)
                 .SetEase(Ease.OutExpo);
             }
         }
@@ -272,7 +273,7 @@ namespace Unwilling.LoadMenu
 
             for (int i = 0; i < m_amountOfPrefabsToShow; i++)
             {
-                m_gamesSavedPrefabs[i].DOAnchorPos(m_gamesSavedPrefabs[i].anchoredPosition + new Vector2(0f, 110), m_transitionDuration / 5f)
+                m_prefabsToShow[i].DOAnchorPos(m_prefabsToShow[i].anchoredPosition + new Vector2(0f, 110), m_transitionDuration / 5f)
                 .SetEase(Ease.OutExpo);
             }
             uiAnimComplete?.Invoke();
@@ -287,7 +288,7 @@ namespace Unwilling.LoadMenu
 
             for (int i = 0; i < m_amountOfPrefabsToShow; i++)
             {
-                m_gamesSavedPrefabs[i].DOAnchorPos(m_gamesSavedPrefabs[i].anchoredPosition - new Vector2(0f, 110), m_transitionDuration / 5f)
+                m_prefabsToShow[i].DOAnchorPos(m_prefabsToShow[i].anchoredPosition - new Vector2(0f, 110), m_transitionDuration / 5f)
                 .SetEase(Ease.OutExpo);
             }
             uiAnimComplete?.Invoke();
@@ -309,6 +310,7 @@ namespace Unwilling.LoadMenu
             SetGameSaveSelectedData(gameAtTheCenterIndex, saveData);
 
             m_amountOfPrefabsToShow = 0;
+            m_prefabsToShow.Clear();
 
             for (int i = 0; i < m_gamesSavedPrefabs.Count; i++)
             {
@@ -323,6 +325,7 @@ namespace Unwilling.LoadMenu
                         continue;
 
                     m_amountOfPrefabsToShow++;
+                    m_prefabsToShow.Add(m_gamesSavedPrefabs[i]);
 
                     m_gamesSavedPrefabs[i].gameObject.SetActive(true);
 
@@ -379,7 +382,7 @@ namespace Unwilling.LoadMenu
             for (int i = 0; i < m_amountOfPrefabsToShow; i++)
             {
                 int prefabIndex = i;
-                m_gamesSavedPrefabs[i].DOAnchorPos(m_gamesSavedPrefabs[i].anchoredPosition +
+                m_prefabsToShow[i].DOAnchorPos(m_prefabsToShow[i].anchoredPosition +
                  new Vector2(-2000f, 0), m_transitionDuration * 2.25f)
                 .SetEase(Ease.InExpo).OnComplete(() =>
                 {
